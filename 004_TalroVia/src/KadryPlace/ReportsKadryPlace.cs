@@ -1,0 +1,109 @@
+namespace TalroVia.KadryPlace
+{
+    /// <summary>
+    /// Holds the fixed list of payroll analysis reports for this module. Each AddReport call takes
+    /// a title, a query, and the labels of its two result columns. Every query returns exactly two
+    /// columns, a period key and a value, in that order.
+    /// </summary>
+    public class ReportsKadryPlace : Galnevex.Library.Reports
+    {
+        /// <summary>
+        /// All reports are registered here, once per instance, in the order they are listed. Each
+        /// query joins WYPLATA to its month (MIESIAC) and contract (UMOWA). The period comes only
+        /// from the %LOW_YEAR%, %LOW_MONTH%, %HIGH_YEAR% and %HIGH_MONTH% tokens.
+        /// </summary>
+        public ReportsKadryPlace() : base()
+        {
+            // Each report filters a period by turning year and month into one month index, ROK *
+            // 12 + MIESIAC, so ranges can cross a year boundary. For example, 2023-11 gives
+            // 2023*12+11 = 24287 and 2024-02 gives 2024*12+2 = 24290, and every month between
+            // falls inside. Comparing year and month separately would not work this way. Both
+            // bounds are inclusive.
+            base.AddReport("Wartość wypłaconych wynagrodzeń wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), SUM(W.WYPLATA) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##') HAVING SUM(W.WYPLATA) > 0",
+                "Miesiąc", "Suma [zł]");
+
+            // Groups by M.ROK alone, so each year's sum takes in only the months inside the chosen
+            // period. A partial first or last year is summed over just those months.
+            base.AddReport("Wartość wypłaconych wynagrodzeń wg lat",
+                "SELECT M.ROK, SUM(W.WYPLATA) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY M.ROK HAVING SUM(W.WYPLATA) > 0",
+                "Rok", "Suma [zł]");
+
+            // Same month and contract filters as the net report, summed over W.BRUTTO instead of
+            // W.WYPLATA.
+            base.AddReport("Wartość wynagrodzeń brutto wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##') HAVING SUM(W.BRUTTO) > 0",
+                "Miesiąc", "Suma [zł]");
+
+            base.AddReport("Wartość wynagrodzeń brutto wg lat",
+                "SELECT M.ROK, SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY M.ROK HAVING SUM(W.BRUTTO) > 0",
+                "Rok", "Suma [zł]");
+
+            // Unlike the all-contract reports, the by-type reports filter rows with W.BRUTTO > 0
+            // in WHERE and have no HAVING. Zero and negative payouts are left out row by row,
+            // rather than by their total.
+            base.AddReport("Wynagrodzenia brutto z umów o pracę wg lat",
+                "SELECT M.ROK, SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (1, 2, 3, 4) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY M.ROK",
+                "Rok", "Suma [zł]");
+
+            base.AddReport("Wynagrodzenia brutto z umów zlecenia wg lat",
+                "SELECT M.ROK, SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (5, 7) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY M.ROK",
+                "Rok", "Suma [zł]");
+
+            base.AddReport("Wynagrodzenia brutto z umów o dzieło wg lat",
+                "SELECT M.ROK, SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (6) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY M.ROK",
+                "Rok", "Suma [zł]");
+
+            base.AddReport("Wynagrodzenia brutto z umów o pracę wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (1, 2, 3, 4) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+            base.AddReport("Wynagrodzenia brutto z umów zlecenia wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (5, 7) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+            base.AddReport("Wynagrodzenia brutto z umów o dzieło wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), SUM(W.BRUTTO) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (6) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+            // Sums W.CALKOWITY_KOSZT using the same filters as the net and gross reports, so the
+            // three series line up month by month.
+            base.AddReport("Całkowity koszt zatrudnienia wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), SUM(W.CALKOWITY_KOSZT) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##') HAVING SUM(W.CALKOWITY_KOSZT) > 0",
+                "Miesiąc", "Suma [zł]");
+
+            // The yearly form of the cost report. Years whose total is zero or below are left out
+            // by HAVING.
+            base.AddReport("Całkowity koszt zatrudnienia wg lat",
+                "SELECT M.ROK, SUM(W.CALKOWITY_KOSZT) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY M.ROK HAVING SUM(W.CALKOWITY_KOSZT) > 0",
+                "Rok", "Suma [zł]");
+
+            // COUNT(*) counts payout rows with gross above zero in each month, not distinct
+            // people. Two payouts to one person in a month count twice.
+            base.AddReport("Liczba zatrudnionych pracowników wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), COUNT(*) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+            // Same headcount as the report above, limited to contract types 1 to 4. It must keep
+            // the same id set as the employment-contract gross reports so the counts and sums
+            // match.
+            base.AddReport("Liczba zatrudnionych na umowę o pracę wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), COUNT(*) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (1, 2, 3, 4) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+            // Headcount limited to contract type 6, matching the set used by the gross-by-month
+            // report for that type.
+            base.AddReport("Liczba zatrudnionych na umowę o dzieło wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), COUNT(*) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (6) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+            // Headcount limited to contract types 5 and 7, matching the set used by the
+            // gross-by-month report for that type.
+            base.AddReport("Liczba zatrudnionych na umowę zlecenia wg miesięcy",
+                "SELECT Format(M.ROK * 100 + M.MIESIAC,'####-##'), COUNT(*) FROM ((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) WHERE W.BRUTTO > 0 AND U.ID_ZATRUDNIENIE IN (5, 7) AND M.ROK * 12 + M.MIESIAC >= %LOW_YEAR% * 12 + %LOW_MONTH% AND M.ROK * 12 + M.MIESIAC <= %HIGH_YEAR% * 12 + %HIGH_MONTH% AND (MONTH(U.DATA_WYGASNIECIA) >= M.MIESIAC AND YEAR(U.DATA_WYGASNIECIA) = M.ROK OR YEAR(U.DATA_WYGASNIECIA) > M.ROK) AND (U.ZWOLNIONY = TRUE AND (MONTH(U.DATA_ZWOLNIENIA) >= M.MIESIAC AND YEAR(U.DATA_ZWOLNIENIA) = M.ROK OR YEAR(U.DATA_ZWOLNIENIA) > M.ROK) OR U.ZWOLNIONY = FALSE) AND (MONTH(U.DATA_ZATRUDNIENIA) <= M.MIESIAC AND YEAR(U.DATA_ZATRUDNIENIA) = M.ROK OR YEAR(U.DATA_ZATRUDNIENIA) < M.ROK) GROUP BY Format(M.ROK * 100 + M.MIESIAC,'####-##')",
+                "Miesiąc", "Suma [zł]");
+
+
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TalroVia.Ksiegowosc
+{
+	using Galnevex.Library;
+
+	public partial class Ksiegowosc : Main
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Galnevex.Library
+{	
+    public enum DataBaseEngine
+    {
+        Access = 0,
+        SQLite = 1,
+        MySQL = 2
+    }
+}

@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace Galnevex.Library
+{
+    [DataContract]
+    public class NetCheck
+    {
+        [DataMember]
+        public int Response;
+
+        [DataMember]
+        public int Status = -1;
+    }
+}

@@ -1,0 +1,13 @@
+namespace Galnevex.Library
+{
+	public enum Result
+	{
+		Ok = 0,
+
+		Yes = 1,
+
+		No = 2,
+
+		Cancel = 3
+	}
+}
