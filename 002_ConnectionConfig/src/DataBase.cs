@@ -9,6 +9,10 @@ using System.Text.Json.Nodes;
 
 namespace ConnectionConfig
 {
+    public enum DataBaseEngine { Access, SQLite, MySQL, Cloud };
+    public enum DataBaseMode { Create, OpenWrite };
+    public delegate void ProgressDelegage(int progress, string description, bool connected, bool finished);
+
     /// <summary>
     /// Wraps one open connection to an Access, SQLite, MySQL or cloud store and copies its tables
     /// and rows into another instance. Only Access, MySQL and Cloud get a connection or commands;

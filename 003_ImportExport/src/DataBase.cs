@@ -247,6 +247,8 @@ namespace ImportExport
 							sb.Append("INTEGER PRIMARY KEY AUTOINCREMENT UNIQUE");
 						else if (dc.DataType.Name == "Int32")
 							sb.Append("INTEGER");
+						else if (dc.DataType.Name == "Int64")
+							sb.Append("INTEGER");
 						else if (dc.DataType.Name == "Boolean")
 							sb.Append("INTEGER");
 						else if (dc.DataType.Name == "Decimal")
