@@ -8,7 +8,7 @@ namespace TalroVia
         {
             ImageFileName = "jpk.png";
             SetChoice("Wybierz rodzaj JPK", "FORM_CODE", "jpk.png", null);
-            AddChoiceSection("Rodzaje", new KodFormularza());
+            AddChoiceSection("Rodzaje", new KodFormularza(false));
         }
 
         /// <summary>

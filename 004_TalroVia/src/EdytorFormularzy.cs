@@ -48,7 +48,7 @@ namespace TalroVia
       editor.AddDataField(caption, columnName, editorFieldType, required, maxLength, pattern, defaultValue);
     }
 
-    public void AddDataField(string caption, string columnName, Type dictionary, string dictionaryField, EditorFieldType editorFieldType = EditorFieldType.Normal, bool required = false)
+    public void AddDataField(string caption, string columnName, Type dictionary, string dictionaryField, EditorFieldType editorFieldType = EditorFieldType.Button, bool required = false)
     {
       editor.AddDataField(caption, columnName, dictionary, dictionaryField, editorFieldType, required);
     }

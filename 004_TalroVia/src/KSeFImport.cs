@@ -420,10 +420,10 @@ namespace TalroVia
                         }
                         // Gross price and line totals are derived from net using VAT_STAWKA.
                         // Exempt and other non-numeric rates give rate 0, so gross equals net.
-                        pozycja["CENA_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["CENA"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["CENA_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["CENA"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), IloscMiejscCena.LiczbaMiejsc);
                         pozycja["WARTOSC_NETTO"] = wartoscNetto;
-                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
-                        pozycja["WARTOSC_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+                        pozycja["WARTOSC_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
                     }
                     else if (parser["P_9B"] != null)
                     {
@@ -452,10 +452,10 @@ namespace TalroVia
                         }
                         // Net price, VAT and net value are derived back from gross at the line's
                         // rate.
-                        pozycja["CENA"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["CENA_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["CENA"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["CENA_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), IloscMiejscCena.LiczbaMiejsc);
                         pozycja["WARTOSC_BRUTTO"] = wartoscBrutto;
-                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
-                        pozycja["WARTOSC_NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+                        pozycja["WARTOSC_NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
                     }
                     pozycja["GTU"] = Utils.ToInt(parser["GTU"]);
                 }));
@@ -771,10 +771,10 @@ namespace TalroVia
                         {
                             pozycja["CENA"] = cenaNetto;
                         }
-                        pozycja["CENA_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["CENA"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["CENA_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["CENA"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), IloscMiejscCena.LiczbaMiejsc);
                         pozycja["WARTOSC_NETTO"] = wartoscNetto;
-                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
-                        pozycja["WARTOSC_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+                        pozycja["WARTOSC_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
                         // This records whether the last line was priced from net (1) or from gross
                         // (2).
                         wyliczanie = 1;
@@ -804,10 +804,10 @@ namespace TalroVia
                         {
                             pozycja["CENA_BRUTTO"] = cenaBrutto;
                         }
-                        pozycja["CENA"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["CENA_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["CENA"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["CENA_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), IloscMiejscCena.LiczbaMiejsc);
                         pozycja["WARTOSC_BRUTTO"] = wartoscBrutto;
-                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
-                        pozycja["WARTOSC_NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]));
+                        pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+                        pozycja["WARTOSC_NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
                         wyliczanie = 2;
                     }
                     pozycja["GTU"] = Utils.ToInt(parser["GTU"]);

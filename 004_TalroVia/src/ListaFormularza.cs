@@ -103,24 +103,24 @@ namespace TalroVia
       IsPrint = false;
     }
 
-    public override void AddColumn(string caption, string columnName, GridColumnType gridColumnType = GridColumnType.Normal)
+    public override void AddColumn(string caption, string columnName, GridColumnType gridColumnType = GridColumnType.Text)
     {
       base.AddColumn(columnName, columnName, gridColumnType);
       // The hint is the caption text after the first ": ". With no ": ", IndexOf gives -1 and the
       // whole caption is kept.
       base.GridColumns[columnName].Hint = caption.Substring(caption.IndexOf(": ") + 1);
     }
-    public override void AddColumn(string caption, string columnName, string joinTableName, GridColumnType gridColumnType = GridColumnType.Normal)
+    public override void AddColumn(string caption, string columnName, string joinTableName, GridColumnType gridColumnType = GridColumnType.Text)
     {
       base.AddColumn(columnName, columnName, joinTableName, gridColumnType);
       base.GridColumns[columnName].Hint = caption.Substring(caption.IndexOf(": ") + 1);
     }
-    public override void AddColumn(string caption, string columnName, string joinColumnName, string joinTableName, GridColumnType gridColumnType = GridColumnType.Normal)
+    public override void AddColumn(string caption, string columnName, string joinColumnName, string joinTableName, GridColumnType gridColumnType = GridColumnType.Text)
     {
       base.AddColumn(columnName, columnName, joinColumnName, joinTableName, gridColumnType);
       base.GridColumns[columnName].Hint = caption.Substring(caption.IndexOf(": ") + 1);
     }
-    public override void AddColumn(int a, string caption, string sql, string columnName, GridColumnType gridColumnType = GridColumnType.Normal)
+    public override void AddColumn(int a, string caption, string sql, string columnName, GridColumnType gridColumnType = GridColumnType.Text)
     {
       base.AddColumn(0, columnName, sql, columnName, gridColumnType);
       base.GridColumns[columnName].Hint = caption.Substring(caption.IndexOf(": ") + 1);

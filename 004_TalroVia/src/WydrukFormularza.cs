@@ -199,7 +199,7 @@ namespace TalroVia
                 wiersz.Add(PrintFunctions.Text(tekst, szerokosc, 0, StringAlignment.Near, true, FontStyle.Bold, 7), 0);
         }
 
-        protected void DodajOpis(string opis, float szerokosc)
+        protected void DodajOpis(string opis, float szerokosc = 50)
         {
             DodajPole(opis, "", szerokosc, WydrukFormularzaTypPola.Opis, StringAlignment.Near, FontStyle.Bold);
         }
@@ -214,7 +214,7 @@ namespace TalroVia
             DodajPole(opis, "", szerokosc, WydrukFormularzaTypPola.Opis, StringAlignment.Center, FontStyle.Bold);
         }
 
-        protected void DodajTekst(string tytul, string pole, float szerokosc)
+        protected void DodajTekst(string tytul, string pole, float szerokosc = 22)
         {
             // A leading '!' means the rest of the name is a column of the register row rather than
             // an XML tag; "!NIP" reads dane["NIP"].
@@ -237,7 +237,7 @@ namespace TalroVia
                 DodajPole(tytul, DaneXML(pole), szerokosc, WydrukFormularzaTypPola.TylkoDoOdczytu, StringAlignment.Near, FontStyle.Bold);
         }
 
-        protected void DodajKwota(string tytul, string pole, float szerokosc)
+        protected void DodajKwota(string tytul, string pole, float szerokosc = 22)
         {
             DodajPole(tytul, DaneXML(pole), szerokosc, WydrukFormularzaTypPola.Edycja, StringAlignment.Far, FontStyle.Bold);
         }

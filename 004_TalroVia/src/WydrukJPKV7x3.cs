@@ -3,13 +3,9 @@ using System;
 using Galnevex.Library;
 using System.Data;
 using System.Collections.ObjectModel;
-using Galnevex.Library.Controls;
 using static Galnevex.Library.DataBase;
 using static Galnevex.Library.DataFunctions;
-using static Galnevex.Library.Language;
 using static Galnevex.Library.Utils;
-using static TalroVia.WydrukiFunkcje;
-using static TalroVia.UslugiElektroniczne;
 
 namespace TalroVia
 {

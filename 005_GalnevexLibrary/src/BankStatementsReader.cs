@@ -1,5 +1,4 @@
 using Ionic.Zlib;
-using Galnevex.Library.Application.Commands.ImportFromBankAccount;
 
 namespace Galnevex.Library
 {

@@ -124,7 +124,7 @@ namespace Galnevex.Library
             }
         }
 
-        public void SetDefaultSize(int width, int height, bool resize)
+        public void SetDefaultSize(int width, int height, bool resize = false)
         {
             Width = width;
             Height = height;

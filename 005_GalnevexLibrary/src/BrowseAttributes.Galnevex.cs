@@ -189,7 +189,7 @@ namespace Galnevex.Library
 
 			// Data type can only be chosen on insert; changing it later would leave stored values
 			// of the old type.
-			if (EditorMode == Controller.EditorMode.Insert)
+			if (EditorMode == Galnevex.Library.EditorMode.Insert)
 			{
 				AddDataField("Typ danych", "DATA_TYPE", new AttributeType(), true, null, false);
 			}

@@ -19,7 +19,7 @@ namespace Galnevex.Library
 		Type viewMore;
 		string moreCaption;
 
-		public Choice(string title, string columnName, string imageFileName, Type viewMore, string moreCaption)
+		public Choice(string title, string columnName, string imageFileName, Type viewMore = null, string moreCaption = "")
 		{
 			this.sections = new Collection<ChoiceSection>();
 			this.title = title;

@@ -1,9 +1,5 @@
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using Galnevex.Library.Interfaces.Infrastructure.WebskiResponses;
-using Galnevex.Library.Infrastructure.WebskiResponses;
-using Galnevex.Library.Application.Queries.GetCompanyQuery;
-using Galnevex.Library.Application.Mappings;
 
 namespace Galnevex.Library
 {

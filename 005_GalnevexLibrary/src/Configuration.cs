@@ -94,16 +94,9 @@ namespace Galnevex.Library
     /// <summary>
     /// Joins section and key with a dot. ExplodeParam splits them again at the first dot.
     /// </summary>
-    public void AddDataField(string caption, string section, string key, EditorFieldType editorFieldType, bool required = false, int maxLength = 0, string pattern = "")
+    public void AddDataField(string caption, string section, string key, EditorFieldType editorFieldType = EditorFieldType.Text, bool required = false, int maxLength = 0, string mask = "")
     {
-      AddDataField(caption, section + "." + key, editorFieldType, required, maxLength, pattern, null);
-    }
-
-
-
-    public void AddDataField(string caption, string section, string key, string fieldListKey, string fieldListText, string tableList, string whereList = "", string orderByList = "", bool required = false)
-    {
-      AddDataField(caption, section + "." + key, fieldListKey, fieldListText, tableList, whereList, orderByList, required, null, "", false);
+      AddDataField(caption, section + "." + key, editorFieldType, required, maxLength, mask, null);
     }
 
 

@@ -72,7 +72,7 @@ namespace Galnevex.Library
     }
 
 
-    public static bool BrowserOpen(Browser browser, bool isDialog)
+    public static bool BrowserOpen(Browser browser, bool isDialog = false)
     {
       return controller.BrowserOpen(browser, isDialog);
     }

@@ -174,7 +174,7 @@ namespace Galnevex.Library
         /// Pastes the clipboard into tableName; returns null when it holds another table. With a
         /// master table each copy is linked to filterId.
         /// </summary>
-        public static System.Collections.ObjectModel.Collection<long> Paste(string tableName, string masterTableName, long filterId, string excludedTables = "")
+        public static System.Collections.ObjectModel.Collection<long> Paste(string tableName, string masterTableName = null, long filterId = 0, string excludedTables = "")
 		{
 			var NewIdentities = new System.Collections.ObjectModel.Collection<long>();
 			if (Clipboard.tableName != tableName)

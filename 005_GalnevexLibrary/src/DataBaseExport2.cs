@@ -2,8 +2,6 @@ using System.Data.Common;
 
 using System.Drawing.Imaging;
 using Ionic.Zlib;
-using Galnevex.Library.Properties;
-using Galnevex.Library.Application.Queries.GetCompanyQuery;
 
 namespace Galnevex.Library
 {	

@@ -1,6 +1,3 @@
-using Galnevex.Library.Application.Commands;
-using Galnevex.Library.Commands;
-using Galnevex.Library.Queries;
 using System.Data;
 using System.Security.Cryptography.Xml;
 

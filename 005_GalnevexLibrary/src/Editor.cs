@@ -157,7 +157,7 @@ public class Editor : Base
             lastEditorSection.AddDataField(editorField);
         }
 
-        public void AddDataField(string caption, string columnName, EditorFieldType editorFieldType, bool required = false, int maxLength = 0, string pattern = "", object? defaultValue = null)
+        public void AddDataField(string caption, string columnName, EditorFieldType editorFieldType = EditorFieldType.Text, bool required = false, int maxLength = 0, string pattern = "", object? defaultValue = null)
         {
 
             // A Label type adds no visible field: it only looks up or creates the field for
@@ -233,7 +233,7 @@ public class Editor : Base
 
 
 
-        public void AddChoiceOption(long id, string text)
+        public void AddChoiceOption(long id, string text = "")
         {
             choice.AddChoice(id, text);
         }
@@ -587,9 +587,9 @@ public class Editor : Base
                     source = Utils.GetXMLTag(content, groupTag, true);
                 }
                 string value = Utils.GetXMLTag(source, tag, true);
-                // When the tag is absent and GetXMLTag returns null, the field keeps its current
-                // value.
-                if (value != null)
+                // When the tag is absent and GetXMLTag returns an empty text, the field keeps its
+                // current value.
+                if (!string.IsNullOrEmpty(value))
                 {
                     editorField.Value = value;
                 }

@@ -83,6 +83,15 @@ namespace Galnevex.Library
 			AddDetail(caption, columnName, gridColumnType);
 		}
 
+		public virtual void AddColumn(string caption, string columnName, GridColumnType gridColumnType, bool visible)
+		{
+			GridColumn gridColumn = new GridColumn(caption, columnName, gridColumnType);
+			gridColumn.Visible = visible;
+			gridColumns.Add(gridColumn);
+			IsViewSummary = IsViewSummary || PossibleViewSummary(caption, gridColumnType);
+			AddDetail(caption, columnName, gridColumnType);
+		}
+
 		public virtual void AddColumn(string caption, string columnName, string joinTableName, GridColumnType gridColumnType = GridColumnType.Text)
 		{
 			gridColumns.Add(new GridColumn(caption, columnName, joinTableName, gridColumnType));
@@ -108,6 +117,14 @@ namespace Galnevex.Library
 		{
 			gridColumns.Add(new GridColumn(caption, columnName, dataFieldListItems));
 			// List-backed columns never turn on the view summary.
+			AddDetail(caption, columnName, dataFieldListItems);
+		}
+
+		public virtual void AddColumn(string caption, string columnName, Collection<DataFieldListItem> dataFieldListItems, bool visible)
+		{
+			GridColumn gridColumn = new GridColumn(caption, columnName, dataFieldListItems);
+			gridColumn.Visible = visible;
+			gridColumns.Add(gridColumn);
 			AddDetail(caption, columnName, dataFieldListItems);
 		}
 

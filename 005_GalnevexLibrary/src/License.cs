@@ -156,7 +156,7 @@ namespace Galnevex.Library
             catch (Exception)
             {
                 //ewentualnie brak uprawnień
-                List<string> p = null;
+                System.Net.WebHeaderCollection p = null;
                 Internet.Get("https://www.vendor.example/webservices/readonly?date=" + Utils.ToDateTimeString(FirstRun) + "&key=" + Code + "&app=" + Application + "&name=" + Environment.MachineName, p, "");
                 if ((!IsRegister && FirstRun.AddDays(20.0) < DateTime.Now) || !File.Exists(fileName))
                 {

@@ -873,8 +873,6 @@ namespace Galnevex.Library
                         break;
                     index2 = index;
                     this.isNextDocument = true;
-                    PrintEndDocument printEndDocument = objects[index] as PrintEndDocument;
-                    this.fileName = printEndDocument.FileName;
                     break;
                 }
 
@@ -920,6 +918,8 @@ namespace Galnevex.Library
             if (index2 >= 0)
             {
                 objects[index2].Prepare(this.marginLeft + left, height);
+                // The document end learns its file name while it is prepared.
+                this.fileName = (objects[index2] as PrintEndDocument).FileName;
                 this.isNext = true;
             }
         }

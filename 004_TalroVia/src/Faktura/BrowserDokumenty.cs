@@ -47,9 +47,9 @@ namespace TalroVia.Faktura
                 }
             };
             DefiniujKolumny();
-            AddGridPreview(new BrowserPozycje(), "");
+            AddGridPreview(new BrowserPozycje(null), "");
             AddGridPreview(new BrowserZestawienieVAT(null, WidokZestawieniaVAT.Podglad), "");
-            AddGridPreview(new BrowserSplaty(this), "");
+            AddGridPreview(new BrowserSplaty(this, null), "");
             if (this is BrowserDokumentySprzedazy)
             {
                 SetLeftTopTreeDate("Daty wystawienia", "DATA_WYSTAWIENIA", "NAGLOWEK", "(ANULOWANY IS NULL OR ANULOWANY = FALSE) AND ID_DOKUMENT IN (" + Dokument.DokumentySprzedazy() + ") AND NOT ID_DOKUMENT IN (" + Dokument.DokumentyProforma() + ") AND NOT ID_DOKUMENT IN (" + Dokument.DokumentyOferty() + ") AND NOT ID_DOKUMENT IN (" + Dokument.DokumentyZamowienia() + ")", null);

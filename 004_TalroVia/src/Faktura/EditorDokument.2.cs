@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Galnevex.Library;
-using TalroVia.Magazyn;
 using TalroVia.Rachunek;
 
 namespace TalroVia.Faktura

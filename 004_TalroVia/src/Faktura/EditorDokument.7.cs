@@ -529,7 +529,7 @@ namespace TalroVia.Faktura
         private string PrefixKonto()
         {
             // Currency documents use a separate save-fields key with the suffix ".PLN".
-            if (Faktura.Dokument.Walutowy(this["ID_DOKUMENT"].AsLong))
+            if (Dokument.Walutowy(this["ID_DOKUMENT"].AsLong))
             {
                 return "SaveFields." + this.TableName + ".PLN";
             }

@@ -1,10 +1,8 @@
 using Galnevex.Library;
-using Galnevex.Library.Controls;
 using TalroVia.Classes;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
-using System.Windows.Forms;
 
 namespace TalroVia.Faktura
 {
@@ -23,11 +21,6 @@ namespace TalroVia.Faktura
         private static BrowserWaluty browserWaluty;
         private bool blokadaKomunikatow;
         private bool bylRozliczony;
-
-        public KalkulatorCen KalkulatorCen
-        {
-            get { return kalkulatorCen; }
-        }
 
         /// <summary>
         /// The static browserWaluty field is reset by every new editor, so a currency browser held

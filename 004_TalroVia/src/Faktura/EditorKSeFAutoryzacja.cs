@@ -1,6 +1,4 @@
 using Galnevex;
-using Galnevex.Fiscal;
-using Galnevex.Ksiega;
 using Galnevex.Library;
 using TalroVia.Ksiega;
 
@@ -24,7 +22,7 @@ namespace TalroVia.Faktura
 		Title = "Autoryzacja";
 		}
 
-	protected override void Create()
+	public override void Create()
 		{
 		Title = "Autoryzuj dostęp";
 		// Method 0 is a certificate choice and method 2 is a file round-trip. Any other value adds

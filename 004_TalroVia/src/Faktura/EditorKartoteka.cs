@@ -1,5 +1,6 @@
 using Galnevex.Library;
 using System;
+using TalroVia.Ksiegowosc;
 
 namespace TalroVia.Faktura
 {

@@ -2,6 +2,7 @@ using Galnevex.Library;
 using System;
 using System.Collections.ObjectModel;
 using System.Data;
+using TalroVia.Ksiegowosc;
 
 namespace TalroVia.Faktura
 {

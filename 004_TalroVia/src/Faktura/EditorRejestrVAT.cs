@@ -11,7 +11,7 @@ namespace TalroVia.Faktura {
       ImageFileName = "calendar.png";
     }
 
-    protected override void Create() {
+    public override void Create() {
       AddSection("Dane dokumentu");
       // The date can be picked only from the calendar.
       AddDataField("Data ujęcia w rejestrze VAT", "DATA_REJESTR", EditorFieldType.CalendarOnly);

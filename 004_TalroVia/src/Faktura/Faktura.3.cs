@@ -1,7 +1,5 @@
 using Galnevex.Library;
 using TalroVia.Faktura;
-using TalroVia.Ksiegowacz;
-using TalroVia.Wydruk;
 using System;
 using System.Data;
 using System.Text;

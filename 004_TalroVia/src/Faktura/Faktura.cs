@@ -5,7 +5,7 @@ using TalroVia.KSeF;
 
 namespace TalroVia.Faktura
 {
-    public class Faktura : Main
+    public partial class Faktura : Main
     {
         /// <summary>
         /// Static so the JestFakturaVAT and JestSprzedazMagazyn checks can be made without an

@@ -6,6 +6,7 @@ using System.Dynamic;
 using System.Globalization;
 
 using Galnevex.Library;
+using TalroVia.Ksiegowosc;
 
 namespace TalroVia.Faktura
 {

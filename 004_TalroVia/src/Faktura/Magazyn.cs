@@ -598,7 +598,7 @@ namespace TalroVia.Faktura
         /// opening stock, plus the signed movements since then. Any of the three ids given as 0
         /// means nothing is excluded. Unknown items, services and composite items return 0.
         /// </summary>
-        public static float ObliczStanNaDzien(long idKartoteka, DateTime data, long idNaglowekPomin1, long idNaglowekPomin2, long idInwentaryzacjaPomin)
+        public static float ObliczStanNaDzien(long idKartoteka, DateTime data, long idNaglowekPomin1 = 0, long idNaglowekPomin2 = 0, long idInwentaryzacjaPomin = 0)
         {
             DataRow tKartoteka = DataBase.TopSelect("*", "KARTOTEKA", "(USLUGA = FALSE OR USLUGA IS NULL) AND (SKLADNIKI = FALSE OR SKLADNIKI IS NULL) AND ID_KARTOTEKA = " + idKartoteka.ToString());
             if (tKartoteka == null)

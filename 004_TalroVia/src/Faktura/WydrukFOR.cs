@@ -47,7 +47,7 @@ namespace TalroVia.Faktura
             // dropped as in an inner join.
             stringBuilder.AppendLine("K.PODLEGA_FOR = TRUE");
             stringBuilder.AppendLine("AND");
-            stringBuilder.AppendLine("N.ID_DOKUMENT IN (" + Galnevex.Library.Dokument.DokumentyZakupu() + ")");
+            stringBuilder.AppendLine("N.ID_DOKUMENT IN (" + Dokument.DokumentyZakupu() + ")");
             stringBuilder.AppendLine("AND");
             stringBuilder.AppendLine(string.Format("YEAR(N.DATA_SPRZEDAZY) = {0}", base.GetParameter("WydrukFPPRSFOR", "Rok").AsInt));
             stringBuilder.AppendLine("GROUP BY");

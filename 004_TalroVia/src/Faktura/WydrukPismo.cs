@@ -12,6 +12,7 @@ namespace TalroVia.Faktura
    public class WydrukPismo : PrintModule
    {
       DataRow data;
+      string tableName;
       PrintTable table;
 
       string tytul = "";
@@ -203,8 +204,10 @@ namespace TalroVia.Faktura
 
       public string TableName
       {
+         get { return tableName; }
          set
          {
+            tableName = value;
             // Loads the single row whose identity equals Id from the named table. This row
             // supplies the @column tags and the file name.
             data = DataBase.TopSelect("*", value, DataFunctions.WhereIdentity(value, Id), "", "");

@@ -1,4 +1,3 @@
-using Galnevex.Library.Controls;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Pkcs;

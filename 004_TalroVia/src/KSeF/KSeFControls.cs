@@ -1,4 +1,3 @@
-using Galnevex.Library.Controls;
 
 namespace TalroVia.KSeF {
     public class EditorLadowanieCertyfikatuOffline : EditorLadowanieCertyfikatu {

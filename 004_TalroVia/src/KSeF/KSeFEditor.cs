@@ -12,7 +12,7 @@ namespace TalroVia.KSeF
 			base.DescriptionColumnName = "KSEF_NUMBER";
 			base.ImageFileName = "koryguj.png";
 			AddSection("Notatki");
-			AddDataField("Notatki", "ATTENTION", EditorFieldType.Text, editable: false, 0, "", null);
+			AddDataField("Notatki", "ATTENTION", EditorFieldType.Text, required: false, 0, "", null);
 		}
 	}
 

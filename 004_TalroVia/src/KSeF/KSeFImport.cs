@@ -21,11 +21,11 @@ namespace TalroVia.KSeF
     {
       string str = "";
       if (nazwa != "")
-        str = DataFunctions.Or(str, DataFunctions.WhereEquals("NAZWA", (object) nazwa));
+        str = DataFunctions.Or(str, DataFunctions.WhereEquals("NAZWA", nazwa));
       if (kod != "")
-        str = DataFunctions.Or(str, DataFunctions.WhereEquals("KOD", (object) kod));
+        str = DataFunctions.Or(str, DataFunctions.WhereEquals("KOD", kod));
       if (gtin != "")
-        str = DataFunctions.Or(str, DataFunctions.WhereEquals("GTIN", (object) gtin));
+        str = DataFunctions.Or(str, DataFunctions.WhereEquals("GTIN", gtin));
       if (str == "")
         return 0;
       DataTable dataTable = DataBase.Select("ID_KARTOTEKA, NAZWA, KOD, GTIN", "KARTOTEKA", str, "", "", 0, 0);

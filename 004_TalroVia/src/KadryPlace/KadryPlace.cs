@@ -7,7 +7,7 @@ using Microsoft.Win32;
 
 namespace TalroVia.KadryPlace
 {
-    public class KadryPlace : Main
+    public partial class KadryPlace : Main
     {
         public KadryPlace()
         {

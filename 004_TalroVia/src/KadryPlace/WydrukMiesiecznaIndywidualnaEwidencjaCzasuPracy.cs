@@ -370,7 +370,7 @@ namespace TalroVia.KadryPlace
       obecnosciDni = DataBase.Select("OD.*, N.SYMBOL", "OBECNOSC_DZIEN OD LEFT OUTER JOIN NIEOBECNOSC N ON OD.ID_NIEOBECNOSC = N.ID_NIEOBECNOSC", "ID_OBECNOSC = " + Id, "DATA", "", 0, 0);
       // With several databases the company name is added to the title so the printouts can be told
       // apart.
-      if (License.IsMultiDataBase)
+      if (Galnevex.Library.License.IsMultiDataBase)
       {
         Title = "Miesięczna indywidualna ewidencja czasu pracy - " + dane["NAZWISKO"] + " " + dane["IMIE"] + " - " + dane["ROK"] + " - " + Utils.ToMonthString(dane["MIESIAC"]) + " - " + Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
       }

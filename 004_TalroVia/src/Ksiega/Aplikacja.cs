@@ -1,6 +1,4 @@
 using Galnevex;
-using Galnevex.Fiscal;
-using Galnevex.Ksiega;
 using Galnevex.Library;
 
 namespace TalroVia.Ksiega

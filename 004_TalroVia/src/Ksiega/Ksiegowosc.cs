@@ -1,6 +1,5 @@
 using Galnevex.Library;
 using TalroVia.Faktura;
-using TalroVia.Tabele;
 using System;
 using System.Data;
 
@@ -53,7 +52,7 @@ namespace TalroVia.Ksiega
         /// Upgrade steps run once per new version; the flag written at the end stops them running
         /// again.
         /// </summary>
-        protected override void DataBaseReorganization()
+        public override void DataBaseReorganization()
         {
             if (!Settings.ReadBool("Program", "NewVersion"))
             {

@@ -26,7 +26,7 @@ namespace TalroVia.Ksiegowosc
 			// Przychodowy.
 			AddSum("Suma wydatków", "WARTOSC", "zł", "RODZAJ = 2");
 			AddSum("Suma przychodów", "WARTOSC", "zł", "RODZAJ = 1");
-			AddPrint("Dowód wewnętrzny", typeof(WydrukDowodWewnetrzny), first: true, show: false);
+			AddPrint("Dowód wewnętrzny", typeof(WydrukDowodWewnetrzny), isMain: true, isLandscape: false);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using Galnevex.Library;
 
 namespace TalroVia.Ksiegowosc
@@ -289,6 +290,36 @@ namespace TalroVia.Ksiegowosc
 			Add(new DataFieldListItem(1L, "Wartość sprzedanych towarów i usług"));
 			Add(new DataFieldListItem(2L, "Pozostałe przychody"));
 		}
+
+		/// <summary>
+		/// Code of a column given by its number in the book (7 and 8 for income, 10 to 13, 15 and 16
+		/// for expenses; these numbers never clash, so both kinds go through here). Any other value is
+		/// taken as a code already and returned as it is.
+		/// </summary>
+		public static int Kolumna(int numer)
+		{
+			switch (numer)
+			{
+				case 7:
+					return WartoscSprzedanychTowarowUslug;
+				case 8:
+					return PozostalePrzychody;
+				case 10:
+					return KolumnaRozchoduKsiega.ZakupTowarowHandlowychMaterialow;
+				case 11:
+					return KolumnaRozchoduKsiega.KosztyUboczneZakupu;
+				case 12:
+					return KolumnaRozchoduKsiega.WynagrodzeniaGotowceNaturze;
+				case 13:
+					return KolumnaRozchoduKsiega.PozostaleWydatki;
+				case 15:
+					return KolumnaRozchoduKsiega.Kolumna15;
+				case 16:
+					return KolumnaRozchoduKsiega.WartoscKosztowDzialalnosciBadawczoRozwojowej;
+				default:
+					return numer;
+			}
+		}
 	}
 
 	public class KolumnaRozchoduKsiega : Collection<DataFieldListItem>
@@ -359,6 +390,29 @@ namespace TalroVia.Ksiegowosc
 			Add(new DataFieldListItem(9L, "14%"));
 			Add(new DataFieldListItem(8L, "15%"));
 			Add(new DataFieldListItem(5L, "17%"));
+		}
+
+		/// <summary>
+		/// Code of the rate given as text, as the list shows it ("8,5%"; "8,5", "8.5" and "8,5 %" too).
+		/// A text that names no rate of the list gives Brak.
+		/// </summary>
+		public static int Stawka(string stawka)
+		{
+			CultureInfo polski = CultureInfo.GetCultureInfo("pl-PL");
+			decimal wartosc;
+			if (!decimal.TryParse((stawka ?? "").Replace("%", "").Replace('.', ',').Trim(), NumberStyles.Number, polski, out wartosc))
+			{
+				return Brak;
+			}
+			foreach (DataFieldListItem item in new StawkaRyczaltu())
+			{
+				decimal pozycja;
+				if (decimal.TryParse(item.Value.Replace("%", ""), NumberStyles.Number, polski, out pozycja) && pozycja == wartosc)
+				{
+					return int.Parse(item.Key);
+				}
+			}
+			return Brak;
 		}
 	}
 

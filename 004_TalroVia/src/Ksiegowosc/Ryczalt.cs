@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using Galnevex.Library;
 using TalroVia.Faktura;
-using TalroVia.Faktura.VatSprzedaz;
 
 namespace TalroVia.Ksiegowosc
 {

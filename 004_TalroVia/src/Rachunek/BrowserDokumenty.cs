@@ -38,7 +38,7 @@ namespace TalroVia.Rachunek
 
             DefiniujKolumny();
 
-            AddGridPreview(new BrowserPozycje(), "");
+            AddGridPreview(new BrowserPozycje(null), "");
 
 			SetLeftTopTreeDate("Daty wystawienia", "DATA_WYSTAWIENIA", "NAGLOWEK");
 		}

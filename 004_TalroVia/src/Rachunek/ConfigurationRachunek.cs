@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using This = TalroVia.Rachunek;
 using Galnevex.Library;
+using TalroVia.Faktura;
 
 namespace TalroVia.Rachunek
 {

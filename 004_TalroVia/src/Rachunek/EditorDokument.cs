@@ -3,6 +3,8 @@ using System.Data;
 using System.Collections.Generic;
 using System.Threading;
 using Galnevex.Library;
+using TypSkutkuKorekty = TalroVia.Faktura.TypSkutkuKorekty;
+using Waluta = TalroVia.Faktura.Waluta;
 
 namespace TalroVia.Rachunek
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 
 using Galnevex.Library;
 using TalroVia.Faktura;
+using TalroVia.Ksiegowosc;
 
 namespace TalroVia.Rachunek
 {

@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 
 using Galnevex.Library;
+using TalroVia.Ksiegowosc;
 
 namespace TalroVia.Rachunek
 {

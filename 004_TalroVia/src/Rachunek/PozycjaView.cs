@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using Galnevex.Library;
-using TalroVia.Kartoteki;
 using System.Collections.ObjectModel;
+using TalroVia.Ksiegowosc;
 
 namespace TalroVia.Rachunek
 {

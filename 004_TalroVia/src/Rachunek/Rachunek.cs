@@ -3,7 +3,6 @@ using System.Linq;
 using Org.BouncyCastle.X509;
 using System.IO;
 using Galnevex.Library;
-using Galnevex.Library.Documents;
 using System.Data;
 using System.Security.Cryptography;
 using Org.BouncyCastle.OpenSsl;
