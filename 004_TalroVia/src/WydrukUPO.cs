@@ -37,12 +37,6 @@ namespace TalroVia
             FileNamePattern = "UPO %NUMER%";
         }
 
-        protected override void Replace(out string fileName)
-        {
-            // %NUMER% is the reference number of the first receipt printed.
-            fileName = PrintManager.FileNamePattern.Replace("%NUMER%", Utils.FilterFileName(rejestry.Rows.Count > 0 ? rejestry.Rows[0]["REFERENCE_NUMBER"].ToString() : ""));
-        }
-
         public override void CreatePrint()
         {
             for (int i = 0; i < rejestry.Rows.Count; i++)
@@ -78,7 +72,12 @@ namespace TalroVia
                 }
                 upo.Close();
                 PrintManager.Add(upo);
-                EndDocument();
+                // Each receipt's file is named after its own reference number.
+                string numer = rejestr["REFERENCE_NUMBER"].ToString();
+                PrintManager.EndDocument(delegate (out string fileName)
+                {
+                    fileName = PrintManager.FileNamePattern.Replace("%NUMER%", Utils.FilterFileName(numer));
+                });
             }
         }
 

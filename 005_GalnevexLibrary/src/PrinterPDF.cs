@@ -29,7 +29,6 @@ namespace Galnevex.Library
         {
             FontResolver.Register();
             document = new PdfDocument();
-            document.Info.Creator = "Galnevex.Library";
             newPage = true;
             fonts = new Dictionary<string, XFont>();
             images = new Dictionary<object, XImage>();

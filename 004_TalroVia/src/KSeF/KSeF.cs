@@ -108,7 +108,10 @@ namespace TalroVia.KSeF
         /// </summary>
         public static void ZapiszFaktury(string ids)
         {
-            DataTable dokumenty = DataBase.Select("N.*, D.NAZWA AS DOKUMENT_NAZWA", "NAGLOWEK N LEFT OUTER JOIN DOKUMENT D ON D.ID_DOKUMENT = N.ID_DOKUMENT", DataFunctions.In("N.ID_NAGLOWEK", Identyfikatory(ids)), "N.ID_NAGLOWEK", "", 0, 0);
+            Collection<long> lista = Identyfikatory(ids);
+            if (lista.Count == 0)
+                return;
+            DataTable dokumenty = DataBase.Select("N.*, D.NAZWA AS DOKUMENT_NAZWA", "NAGLOWEK N LEFT OUTER JOIN DOKUMENT D ON D.ID_DOKUMENT = N.ID_DOKUMENT", DataFunctions.In("N.ID_NAGLOWEK", lista), "N.ID_NAGLOWEK", "", 0, 0);
             if (dokumenty.Rows.Count == 0)
                 return;
 
@@ -147,7 +150,10 @@ namespace TalroVia.KSeF
         /// </summary>
         public static void PrzeniesDoDokumenty(string ids)
         {
-            DataTable faktury = DataBase.Select("*", "_KSEF_DOCUMENT", DataFunctions.In("ID__KSEF_DOCUMENT", Identyfikatory(ids)), "", "", 0, 0);
+            Collection<long> lista = Identyfikatory(ids);
+            if (lista.Count == 0)
+                return;
+            DataTable faktury = DataBase.Select("*", "_KSEF_DOCUMENT", DataFunctions.In("ID__KSEF_DOCUMENT", lista), "", "", 0, 0);
             KSeFImport import = new KSeFImport();
             int przeniesione = 0;
             DataBase.BeginTransaction();
