@@ -646,12 +646,12 @@ namespace TalroVia.Faktura.WinForms
       // For a receipt (Paragon), positions and payment share the height below the document strip
       // equally, with payment placed 10 px under positions. Otherwise only the payment width
       // follows the left section.
-      if (tabControlPlatnosc != null && EditorDokument["ID_DOKUMENT"].AsLong!=(long) Dokument.Types.Paragon)
+      if (tabControlPlatnosc != null && EditorDokument["ID_DOKUMENT"].AsLong!=Dokument.DokumentSprzedazParagon)
       {
         tabControlPlatnosc.Width = szerokoscLewa;
       }
       else if (tabControlDokument != null && 
-               EditorDokument["ID_DOKUMENT"].AsLong == (long) Dokument.Types.Paragon)
+               EditorDokument["ID_DOKUMENT"].AsLong == Dokument.DokumentSprzedazParagon)
       {
         int wysokoscPola =
             (ClientSize.Height - tabControlDokument.Height - ButtonsHeight - 40) / 2;

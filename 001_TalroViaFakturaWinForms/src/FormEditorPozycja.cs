@@ -29,8 +29,8 @@ namespace TalroVia.Faktura.WinForms
             base.CreateForm();
             // Corrections and debit notes get no picker, and their NAZWA field keeps its full
             // width.
-            if ((!Dokumenty.Dokument.Korekta((Editor as EditorPozycja).Naglowek["ID_DOKUMENT"].AsLong)) &&
-                (!Dokumenty.Dokument.NotaObciazeniowa((Editor as EditorPozycja).Naglowek["ID_DOKUMENT"].AsLong)))
+            if ((!Dokument.Korekta((Editor as EditorPozycja).Naglowek["ID_DOKUMENT"].AsLong)) &&
+                (!Dokument.NotaObciazeniowa((Editor as EditorPozycja).Naglowek["ID_DOKUMENT"].AsLong)))
             {
                 LastParentControl = LastTabControl.TabPages[0];
                 // The width scales the 16 px icon by DPI and adds 10 px of padding: 26 px at 96

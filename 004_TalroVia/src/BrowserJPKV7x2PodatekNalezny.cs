@@ -22,7 +22,7 @@ namespace TalroVia
 
             // Each header is "FieldName: description". The text before the colon matches the data
             // column passed as the second argument.
-            AddColumn("LpSprzedazy: Lp. wiersza ewidencji", "LpSprzedazy", GridColumnType.Decimal);
+            AddColumn("LpSprzedazy: Lp. wiersza ewidencji", "LpSprzedazy", GridColumnType.Integer);
             AddColumn("KodKrajuNadaniaTIN: Kod kraju nadania numeru, za pomocą którego nabywca, dostawca lub usługodawca jest zidentyfikowany na potrzeby podatku lub podatku od wartości dodanej", "KodKrajuNadaniaTIN", GridColumnType.Text);
             AddColumn("NrKontrahenta: Numer, za pomocą którego nabywca, dostawca lub usługodawca jest zidentyfikowany na potrzeby podatku lub podatku od wartości dodanej (wyłącznie kod cyfrowo - literowy)", "NrKontrahenta", GridColumnType.Text);
             AddColumn("NazwaKontrahenta: Imię i nazwisko lub nazwa nabywcy, dostawcy lub usługodawcy", "NazwaKontrahenta", GridColumnType.Text);

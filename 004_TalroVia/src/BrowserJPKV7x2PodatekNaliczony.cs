@@ -15,7 +15,7 @@ namespace TalroVia
             SortColumn = "LpZakupu";
 
 
-            AddColumn("LpZakupu: Lp. wiersza ewidencji", "LpZakupu", GridColumnType.Decimal);
+            AddColumn("LpZakupu: Lp. wiersza ewidencji", "LpZakupu", GridColumnType.Integer);
             AddColumn("KodKrajuNadaniaTIN: Kod kraju nadania numeru, za pomocą którego dostawca lub usługodawca jest zidentyfikowany na potrzeby podatku lub podatku od wartości dodanej", "KodKrajuNadaniaTIN", GridColumnType.Text);
             AddColumn("NrDostawcy: Numer, za pomocą którego dostawca lub usługodawca jest zidentyfikowany na potrzeby podatku lub podatku od wartości dodanej (wyłącznie kod cyfrowo-literowy)", "NrDostawcy", GridColumnType.Text);
             AddColumn("NazwaDostawcy: Imię i nazwisko lub nazwa dostawcy lub usługodawcy", "NazwaDostawcy", GridColumnType.Text);

@@ -807,6 +807,8 @@ namespace TalroVia
     {
         public const int DokumentSprzedazy = 1;
         public const int DokumentZakupu = 2;
+        public const int Sprzedaz = DokumentSprzedazy;
+        public const int Zakup = DokumentZakupu;
 
         public TypDokumentuKSeF()
         {

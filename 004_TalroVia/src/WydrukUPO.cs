@@ -22,10 +22,10 @@ namespace TalroVia
             Title = "Urzędowe poświadczenie odbioru";
             // Rows are read again so the receipt text is there even when the grid did not load it.
             // Only documents that already have a receipt are printed.
-            rejestry = DataBase.Select("*", "_JPK_REGISTER", DataFunctions.In("ID__JPK_REGISTER", dataRows) + " AND NOT UPO IS NULL AND UPO <> ''", "DATE_CREATE", "", 0, 0);
+            rejestry = DataRows.Count > 0 ? DataBase.Select("*", "_JPK_REGISTER", DataFunctions.In("ID__JPK_REGISTER", DataRows) + " AND NOT UPO IS NULL AND UPO <> ''", "DATE_CREATE", "", 0, 0) : new DataTable();
             if (rejestry.Rows.Count == 0)
             {
-                if (dataRows.Count == 1)
+                if (DataRows.Count <= 1)
                     Abort("Dla tego dokumentu nie otrzymano jeszcze urzędowego poświadczenia odbioru (UPO). Odśwież statusy i spróbuj ponownie.");
                 else
                     Abort("Dla żadnego z zaznaczonych dokumentów nie otrzymano jeszcze urzędowego poświadczenia odbioru (UPO).");

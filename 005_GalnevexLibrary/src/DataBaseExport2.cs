@@ -21,6 +21,10 @@ namespace Galnevex.Library
 
 		Normal = 1,
 
-		Large = 2
+		Large = 2,
+
+		// Other names used by the TalroVia prints for the standard size.
+		Document = Normal,
+		Size10 = Normal
 	}
 }

@@ -152,13 +152,29 @@ namespace Galnevex.Library
         public static string Alias(string tableName)
         {
             // Outside WinForms the alias is readable and stable, for example "T" + "DOC_ITEM"
-            // gives "TDOCITEM". On WinForms it comes from GetHashCode, which is not guaranteed to
-            // be the same across runtimes or processes.
+            // gives "TDOCITEM". On WinForms it comes from the string hash of .NET Framework, which
+            // queries of the program also write out, e.g. T730393937 for NAGLOWEK.
             if(!Utils.IsWinForms)
             {
                 return "T" + tableName.Replace("_", "");
             }
-            return "T" + Math.Abs(tableName.GetHashCode());
+            return "T" + Math.Abs(HashCode(tableName));
+        }
+
+        // The string hash of .NET Framework, the same under every runtime (Mono's differs)
+        private static int HashCode(string text)
+        {
+            int hash1 = (5381 << 16) + 5381;
+            int hash2 = hash1;
+            for (int index = 0; index < text.Length; index += 4)
+            {
+                hash1 = ((hash1 << 5) + hash1 + (hash1 >> 27)) ^ (text[index] | (index + 1 < text.Length ? text[index + 1] << 16 : 0));
+                if (index + 2 < text.Length)
+                {
+                    hash2 = ((hash2 << 5) + hash2 + (hash2 >> 27)) ^ (text[index + 2] | (index + 3 < text.Length ? text[index + 3] << 16 : 0));
+                }
+            }
+            return hash1 + hash2 * 1566083941;
         }
 
         // Alias tabeli do użycia w zapytaniu FROM

@@ -16,6 +16,18 @@ namespace Galnevex.Library
 
 		Rollbacked = 6,
 
-		Closed = 7
+		Closed = 7,
+
+		// Other names used by the TalroVia modules and the WinForms programs. Append is Update: an
+		// edited document keeps its number. Browse and Realize are read after the window is gone,
+		// when a saved document is printed.
+		Add = Insert,
+		AddRecord = Insert,
+		None = Insert,
+		Edit = Update,
+		Modify = Update,
+		Append = Update,
+		Browse = Commited,
+		Realize = Commited
 	}
 }

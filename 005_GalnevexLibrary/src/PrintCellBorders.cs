@@ -12,6 +12,13 @@ namespace Galnevex.Library
 
 		Left = 8,
 
-		All = 15
+		All = 15,
+
+		// Other names used by the TalroVia prints. BottomFull | RightHalf is the left, bottom and right
+		// edge, as the same cells of the Rachunek receipt are drawn.
+		Box = All,
+		Double = All,
+		BottomFull = Left | Bottom | Right,
+		RightHalf = Right
 	}
 }

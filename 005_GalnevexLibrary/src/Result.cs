@@ -8,6 +8,9 @@ namespace Galnevex.Library
 
 		No = 2,
 
-		Cancel = 3
+		Cancel = 3,
+
+		OK = Ok,
+		Successful = Ok
 	}
 }

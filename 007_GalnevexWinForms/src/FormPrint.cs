@@ -1,30 +1,59 @@
+using System;
 using Galnevex.Library;
 
 namespace Galnevex.WinForms
 {
-    // SKELETON (helper E replaces the bodies)
+    /// <summary>
+    /// Print window: the parameters of the print module (the library's Print editor), then on
+    /// "&amp;Drukuj" the preview of the pages, from which they are printed, saved to PDF or mailed.
+    /// A print without parameters goes straight to the preview.
+    /// </summary>
     public class FormPrint : FormEditor
     {
-        public FormPrint(PrintItem printItem) { }
-    }
+        private PrintItem printItem;
 
-    public class FormReports : System.Windows.Forms.Form
-    {
-        public FormReports(Reports reports) { }
-    }
+        public FormPrint(PrintItem printItem)
+        {
+            this.printItem = printItem;
+            Editor = new Print(printItem);
+        }
 
-    public static class FormSendMail
-    {
-        public static bool OpenSendMail(PrintItem printItem) { throw new System.NotImplementedException(); }
-    }
+        /// <summary>
+        /// Whether the module asks for any parameter the user can see.
+        /// </summary>
+        private bool HasParameters
+        {
+            get
+            {
+                foreach (EditorField editorField in Editor.Fields)
+                {
+                    if (!editorField.IsSeparator && editorField.EditorFieldType != EditorFieldType.Hidden)
+                        return true;
+                }
+                return false;
+            }
+        }
 
-    public abstract class DrukarkaFiskalna
-    {
-        public abstract void Otworz();
-        public abstract void Start(string numer, string nip, int liczbaLinii);
-        public abstract void Linia(int lp, string nazwa, float ilosc, string jm, string ptu, decimal cena, decimal wartosc, decimal rabat, int precyzjaJM);
-        public abstract void FormaPlatnosci(string forma, decimal kwota);
-        public abstract void Stop(decimal suma, decimal wplata);
-        public abstract void Zamknij();
+        protected override void FormShown(object sender, EventArgs e)
+        {
+            base.FormShown(sender, e);
+            if (!HasParameters && Post())
+                DialogResult = System.Windows.Forms.DialogResult.OK;
+        }
+
+        /// <summary>
+        /// With the parameters accepted, shows the preview; the parameter window closes with it.
+        /// </summary>
+        protected override bool Post()
+        {
+            if (!base.Post())
+                return false;
+            using (FormPrintPreview preview = new FormPrintPreview(printItem))
+            {
+                if (preview.Build())
+                    preview.ShowDialog(this);
+            }
+            return true;
+        }
     }
 }

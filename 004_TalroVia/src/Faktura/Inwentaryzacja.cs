@@ -468,8 +468,8 @@ namespace TalroVia.Faktura
             AddColumn("JM", "JM_IDENTYFIKATOR", Galnevex.Library.GridColumnType.Text);
             // The grid type is offset from Decimal by the unit precision setting, so precision 2
             // selects the type two steps after Decimal.
-            AddColumn("Ilość księgowa", "ILOSC_KSIEGOWA", (Galnevex.Library.GridColumnType)(Galnevex.Library.Settings.ReadInt("Ogolne", "PrecyzjaJM", 0) + Galnevex.Library.GridColumnType.Decimal));
-            AddColumn("Ilość stwierdzona", "ILOSC_SPISANA", (Galnevex.Library.GridColumnType)(Galnevex.Library.Settings.ReadInt("Ogolne", "PrecyzjaJM", 0) + Galnevex.Library.GridColumnType.Decimal));
+            AddColumn("Ilość księgowa", "ILOSC_KSIEGOWA", (Galnevex.Library.GridColumnType)(Galnevex.Library.Settings.ReadInt("Ogolne", "PrecyzjaJM", 0) + Galnevex.Library.GridColumnType.Float0));
+            AddColumn("Ilość stwierdzona", "ILOSC_SPISANA", (Galnevex.Library.GridColumnType)(Galnevex.Library.Settings.ReadInt("Ogolne", "PrecyzjaJM", 0) + Galnevex.Library.GridColumnType.Float0));
             AddColumn("Cena [zł]", "CENA", Galnevex.Library.GridColumnType.Money);
             AddColumn("Wartość księgowa [zł]", "WARTOSC_KSIEGOWA", Galnevex.Library.GridColumnType.Money);
             AddColumn("Wartość stwierdzona [zł]", "WARTOSC_SPISANA", Galnevex.Library.GridColumnType.Money);

@@ -11,6 +11,8 @@ namespace TalroVia.Faktura
         public const int Ustawowe = 1;
         public const int TransakcjeHandlowe = 2;
         public const int Umowne = 3;
+        public const int Handlowe = TransakcjeHandlowe;
+        public const int Inne = Umowne;
 
         public WydrukNotaOdsetkowaRodzajOdsetek()
         {

@@ -11,6 +11,7 @@ namespace TalroVia.Ksiega
 	  Ksiega,
 	  Ryczalt,
 	  MalaKsiegowosc,
-	  PelnaRachunkowosc
+	  PelnaRachunkowosc,
+	  InterfaceKsiegowy = Ksiega
 	  }
   }

@@ -48,7 +48,7 @@ namespace TalroVia.Ksiegowosc
       }
       else
       {
-        AddOption(typeof(SendMail), OptionActions.Execute, "E-mail", "email.png", "Wyślij e-mail do kontrahenta...", "M,Control",
+        AddOption(typeof(SendMail), OptionActions.Open, "E-mail", "email.png", "Wyślij e-mail do kontrahenta...", "M,Control",
           "Kliknij, aby wysłać e-mail do kontrahenta...", true);
       }
       AddOption(new EventHandler(WWWClick), "www", "www.png", "Idź do strony www kontrahenta...", "W,Control",

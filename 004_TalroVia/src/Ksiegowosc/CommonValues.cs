@@ -224,6 +224,10 @@ namespace TalroVia.Ksiegowosc
 
 		public const int Kosztowy = 2;
 
+		public const int PRZYCHODOWY = Przychodowy;
+
+		public const int ROZCHODOWY = Kosztowy;
+
 		public RodzajDowoduWewnetrznego()
 		{
 			Add(new DataFieldListItem(1L, "Przychodowy"));

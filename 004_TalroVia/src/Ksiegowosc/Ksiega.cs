@@ -488,7 +488,7 @@ namespace TalroVia.Ksiegowosc
                 AddDataField("Zapłacono", "ZAPLACONO", EditorFieldType.Logic, false);
                 AddDataField("Termin płatności", "DATA_TERMIN", EditorFieldType.Date, false);
                 AddSeparator("Kontrahent");
-                AddDataField("NIP", "NIP", EditorFieldType.Number, false);
+                AddDataField("NIP", "NIP", EditorFieldType.NIP, false);
                 AddDataField("Nazwisko i imię (lub nazwa firmy)", "FIRMA", typeof(BrowserKontrahenci), "NAZWA", EditorFieldType.String, true);
                 AddDataField("Adres kontrahenta", "ADRES", EditorFieldType.String, true);
                 if (this["RODZAJ"].AsInt == 1)

@@ -11,6 +11,11 @@ namespace TalroVia.Ksiegowosc
     public class RodzajWpisuRyczaltu : Collection<DataFieldListItem>
     {
         /// <summary>
+        /// Zwykły wpis, the only kind counted as income.
+        /// </summary>
+        public const int Ewidencja = 1;
+
+        /// <summary>
         /// Rodzaj wpisu w rejestrze ryczałtu
         /// </summary>
         public RodzajWpisuRyczaltu()

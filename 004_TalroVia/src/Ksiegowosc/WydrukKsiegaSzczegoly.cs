@@ -39,7 +39,7 @@ namespace TalroVia.Ksiegowosc
             PrintFunctions.FontScale = FontScale.Small;
 
             // Any period other than Miesiac is printed as a quarter.
-            if (okres == OkresKsiegowy.Miesiac)
+            if (okres == OkresKsiegowy.Miesieczny)
             {
                 PrintManager.Title = "Podatkowa księga przychodów i rozchodów za " + Utils.ToMonthString(miesiac) + " " + rok.ToString();
             }

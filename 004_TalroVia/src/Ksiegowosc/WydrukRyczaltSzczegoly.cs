@@ -34,7 +34,7 @@ namespace TalroVia.Ksiegowosc
 
             // Only the Miesiac period uses the month. Every other period value titles the print by
             // quarter, so the unused one of miesiac and kwartal is ignored.
-            if (okres == OkresKsiegowy.Miesiac)
+            if (okres == OkresKsiegowy.Miesieczny)
             {
                 PrintManager.Title = "Ewidencja przychodów za " + Utils.ToMonthString(miesiac) + " " + rok;
             }

@@ -42,7 +42,7 @@ namespace TalroVia.Ksiegowosc
             this.PrintManager.Landscape = true;
 
             // główne zmienne
-            if (okres == OkresKsiegowy.mc) this.PrintManager.Title = "Ewidencja przychodów za " + Utils.ToMonthString(miesiac) + " " + rok;
+            if (okres == OkresKsiegowy.Miesieczny) this.PrintManager.Title = "Ewidencja przychodów za " + Utils.ToMonthString(miesiac) + " " + rok;
             else this.PrintManager.Title = "Ewidencja przychodów za " + Utils.ToQuarterString(kwartal) + " " + rok;
 
             // tworzenie tabelki stawek
