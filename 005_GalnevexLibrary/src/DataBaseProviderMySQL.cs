@@ -201,7 +201,7 @@ namespace Galnevex.Library
 			{
 				dataTable.Load(reader);
 			}
-			return dataTable;
+			return AllowNulls(dataTable);
 		}
 
 		public override DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0, int offset = 0)
@@ -277,6 +277,11 @@ namespace Galnevex.Library
 			{
 				setDataRow(dataRow);
 			}
+			// An editor copies all its fields into the row, the empty identity field too.
+			if (dataRow.IsNull(0) || Convert.ToInt64(dataRow[0]) <= 0)
+			{
+				dataRow[0] = DataBase.GetId();
+			}
 			dataTable.Rows.Add(dataRow);
 			Post(dataRow);
 			return dataRow;
@@ -284,9 +289,23 @@ namespace Galnevex.Library
 
 		public override DataRow Insert(string table, SetDataRowDelegate setDataRow = null)
 		{
-			DataTable dataTable = dataSet.Tables[table].Clone();
+			DataTable dataTable = AllowNulls(dataSet.Tables[table].Clone());
 			dataTable.TableName = table;
 			return Insert(dataTable, setDataRow);
+		}
+
+		/// <summary>
+		/// Rows handed out take an empty value in any column, as an editor first copies all its
+		/// fields into the row and sets the identity last.
+		/// </summary>
+		private static DataTable AllowNulls(DataTable dataTable)
+		{
+			dataTable.PrimaryKey = null;
+			foreach (DataColumn dataColumn in dataTable.Columns)
+			{
+				dataColumn.AllowDBNull = true;
+			}
+			return dataTable;
 		}
 
 		public override DataRow Update(string table, long id)

@@ -122,11 +122,12 @@ namespace Galnevex.Library
         }
 
         /// <summary>
-        /// An empty line of the default size.
+        /// An empty line of the default size; it is narrow, so in a table it takes the width of
+        /// its column and widens none.
         /// </summary>
         public PrintText Space()
         {
-            return Text("", 100);
+            return Text("");
         }
 
         /// <summary>

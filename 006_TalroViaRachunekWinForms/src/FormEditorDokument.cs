@@ -282,7 +282,7 @@ namespace TalroVia.Rachunek.WinForms
             // Section names for issuer, buyer and addressee come from the print settings, so tab
             // pages are looked up under whatever names are configured there.
             string sekcjaNabywcy = Settings.ReadString("Wydruk", "NazwaOdbiorcy", "");
-            string sekcjaAdresata = Settings.ReadString("Wydruk", "NazwaAdresata", "");
+            string sekcjaAdresata = Settings.ReadString("Wydruk", "NazwaKoresp", "");
 
             int iFieldsCount1, leftHeight;
 

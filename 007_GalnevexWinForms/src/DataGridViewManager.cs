@@ -29,6 +29,7 @@ namespace Galnevex.WinForms
         private bool binding;
         private bool selecting;
         private bool detached;
+        private bool fitted;
         private bool pendingSelect;
         private long pendingId;
         private string baseRowFilter = "";
@@ -71,6 +72,23 @@ namespace Galnevex.WinForms
             }
         }
 
+        /// <summary>
+        /// A tick for any yes/no value (bool, "true"/"false", 0/1): Mono's check box cell takes only a
+        /// bool value and does not ask CellFormatting.
+        /// </summary>
+        private class LogicCell : DataGridViewCheckBoxCell
+        {
+            protected override object GetValue(int rowIndex)
+            {
+                return Utils.ToBool(base.GetValue(rowIndex));
+            }
+
+            protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter valueTypeConverter, System.ComponentModel.TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
+            {
+                return base.GetFormattedValue(Utils.ToBool(value), rowIndex, ref cellStyle, valueTypeConverter, formattedValueTypeConverter, context);
+            }
+        }
+
         public DataGridViewManager(Grid grid, Control parent)
             : base(grid)
         {
@@ -89,6 +107,7 @@ namespace Galnevex.WinForms
             dataGridView.BackgroundColor = SystemColors.Window;
             dataGridView.EnterPressed = (s, e) => RunDefaultAction();
             dataGridView.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) RunDefaultAction(); };
+            dataGridView.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0 && !dataGridView.Rows[e.RowIndex].Selected) SelectRowAndUpdate(e.RowIndex); };
             dataGridView.CellContentClick += CellContentClick;
             dataGridView.CellFormatting += CellFormatting;
             dataGridView.SelectionChanged += (s, e) => { if (!binding && !selecting) UpdateSelection(true); };
@@ -113,6 +132,10 @@ namespace Galnevex.WinForms
             dataGridView.Disposed += (s, e) => Detach();
 
             parent.Controls.Add(dataGridView);
+            // The columns are there before the first Open (a form may size them at once).
+            binding = true;
+            CreateColumns();
+            binding = false;
             if (grid.DataTable != null)
             {
                 Bind();
@@ -224,6 +247,19 @@ namespace Galnevex.WinForms
             {
                 RestoreSelection();
             }
+            if (!fitted)
+            {
+                // Measured once the rows are on screen.
+                if (dataGridView.IsHandleCreated)
+                {
+                    dataGridView.BeginInvoke((Action)FitColumns);
+                }
+                else
+                {
+                    dataGridView.HandleCreated -= FitColumnsLater;
+                    dataGridView.HandleCreated += FitColumnsLater;
+                }
+            }
             ViewManagerDataChange?.Invoke(this);
         }
 
@@ -232,7 +268,7 @@ namespace Galnevex.WinForms
             dataGridView.Columns.Clear();
             foreach (GridColumn gridColumn in grid.GridColumns)
             {
-                DataGridViewColumn column = gridColumn.IsLogic ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                DataGridViewColumn column = gridColumn.IsLogic ? (DataGridViewColumn)new DataGridViewCheckBoxColumn { CellTemplate = new LogicCell() } : new DataGridViewTextBoxColumn();
                 column.Name = gridColumn.AliasName;
                 column.DataPropertyName = gridColumn.AliasName;
                 column.HeaderText = gridColumn.Caption;
@@ -252,6 +288,43 @@ namespace Galnevex.WinForms
                 }
                 dataGridView.Columns.Add(column);
             }
+        }
+
+        /// <summary>
+        /// Without saved column settings the columns are widened once to the texts of the first rows
+        /// (at most 300 points); the user's widths are kept from then on. The texts are measured
+        /// here, as Mono's DataGridViewColumn.GetPreferredWidth gives no width.
+        /// </summary>
+        private void FitColumns()
+        {
+            if (fitted || IsClosed || grid.GridColumns.IsLoadSettings || dataGridView.Rows.Count == 0)
+            {
+                return;
+            }
+            fitted = true;
+            foreach (DataGridViewColumn column in dataGridView.Columns)
+            {
+                if (column.Visible && !(column is DataGridViewCheckBoxColumn))
+                {
+                    int width = 0;
+                    for (int i = 0; i < Math.Min(dataGridView.Rows.Count, 50); i++)
+                    {
+                        string text = Convert.ToString(dataGridView.Rows[i].Cells[column.Index].FormattedValue);
+                        width = Math.Max(width, TextRenderer.MeasureText(text, dataGridView.Font).Width + Schemas.Scale(10));
+                    }
+                    width = Math.Min(width, Schemas.Scale(300));
+                    if (width > column.Width)
+                    {
+                        column.Width = width;
+                    }
+                }
+            }
+        }
+
+        private void FitColumnsLater(object sender, EventArgs e)
+        {
+            dataGridView.HandleCreated -= FitColumnsLater;
+            dataGridView.BeginInvoke((Action)FitColumns);
         }
 
         private void ShowSortGlyph()
@@ -334,6 +407,15 @@ namespace Galnevex.WinForms
             {
                 selecting = false;
             }
+        }
+
+        /// <summary>
+        /// A right click selects the row under the mouse before the context menu opens.
+        /// </summary>
+        private void SelectRowAndUpdate(int index)
+        {
+            SelectRow(index);
+            UpdateSelection(true);
         }
 
         /// <summary>

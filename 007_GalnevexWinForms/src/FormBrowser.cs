@@ -47,7 +47,6 @@ namespace Galnevex.WinForms
         public FormBrowser()
         {
             StartPosition = FormStartPosition.CenterParent;
-            KeyPreview = true;
             Load += FormLoad;
             FormClosed += (s, e) => Detach();
         }
@@ -106,7 +105,8 @@ namespace Galnevex.WinForms
             ShowInformations();
 
             browser.Open();
-            LoadSplitterSettings();
+            // The splitters are placed once the window has its final size (also inside another one).
+            BeginInvoke((Action)LoadSplitterSettings);
             ShowCount();
             dataGridViewManager.DataGridView.Select();
             loaded = true;
@@ -183,7 +183,7 @@ namespace Galnevex.WinForms
             detailsListView.HeaderStyle = ColumnHeaderStyle.Nonclickable;
             detailsListView.Columns.Add("Pole", Schemas.Scale(110));
             detailsListView.Columns.Add("Wartość", Schemas.Scale(150));
-            detailsPanel = new Panel { Dock = DockStyle.Right, Width = Schemas.Scale(270) };
+            detailsPanel = new Panel { Dock = DockStyle.Right, Width = Schemas.Scale(240) };
             detailsPanel.Controls.Add(detailsListView);
             detailsSplitter = new Splitter { Dock = DockStyle.Right };
             splitBottom.Panel1.Controls.Add(detailsSplitter);
@@ -301,7 +301,7 @@ namespace Galnevex.WinForms
 
             filterTextBox = new TextBox { Dock = DockStyle.Right, Width = Schemas.Scale(150) };
             filterTextBox.TextChanged += (s, e) => dataGridViewManager.Filter(filterTextBox.Text.Trim());
-            Label filterLabel = new Label { Text = "Szukaj:", Dock = DockStyle.Right, AutoSize = true, TextAlign = ContentAlignment.MiddleRight, BackColor = toolStrip.BackColor };
+            Label filterLabel = new Label { Text = "Szukaj:", Dock = DockStyle.Right, AutoSize = true, TextAlign = ContentAlignment.MiddleRight, BackColor = toolStrip.BackColor, Font = toolStrip.Font };
             Panel toolPanel = new Panel { Dock = DockStyle.Top, Height = Math.Max(toolStrip.PreferredSize.Height, filterTextBox.PreferredHeight) + 2, BackColor = toolStrip.BackColor };
             toolPanel.Controls.Add(toolStrip);
             toolPanel.Controls.Add(filterLabel);
@@ -527,8 +527,8 @@ namespace Galnevex.WinForms
             {
                 return;
             }
-            int width = Settings.ReadUserInt(Name, "Width", browser.Width > 0 ? Schemas.Scale(browser.Width) : Schemas.Scale(900));
-            int height = Settings.ReadUserInt(Name, "Height", browser.Height > 0 ? Schemas.Scale(browser.Height) : Schemas.Scale(600));
+            int width = Settings.ReadUserInt(Name, "Width", browser.Width > 0 ? Schemas.Scale(browser.Width) : Schemas.Scale(1024));
+            int height = Settings.ReadUserInt(Name, "Height", browser.Height > 0 ? Schemas.Scale(browser.Height) : Schemas.Scale(700));
             Size = new Size(width, height);
             if (Settings.Exists(Name, "Left") && !IsDictionary)
             {

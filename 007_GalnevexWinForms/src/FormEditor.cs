@@ -124,6 +124,10 @@ namespace Galnevex.WinForms
             get { return Schemas.Scale(23); }
         }
 
+        /// <summary>
+        /// A new record: the choice (CreateChoice, FormChoice unless there is one item),
+        /// BeforeInsert, Editor.Insert and the dialog. The new record's id, 0 when cancelled.
+        /// </summary>
         public long Insert()
         {
             flow = EditorMode.Insert;
@@ -148,6 +152,7 @@ namespace Galnevex.WinForms
             return posted ? Editor.Id : 0;
         }
 
+        /// <summary>Editor.Update(id) and the dialog; true when saved. Configuration editors use id 0.</summary>
         public bool Update(long id)
         {
             flow = EditorMode.Update;
@@ -162,6 +167,7 @@ namespace Galnevex.WinForms
             return posted;
         }
 
+        /// <summary>Editor.Open and the dialog, without a transaction; true when confirmed and valid.</summary>
         public bool Open()
         {
             flow = EditorMode.Open;
@@ -433,8 +439,19 @@ namespace Galnevex.WinForms
                 bool hasButton = field.Dictionary != null || IsFileField(field);
                 Control control = CreateFieldControl(field);
                 control.Name = field.ColumnName;
-                control.SetBounds(left, top, hasButton ? width - ButtonWidth - 4 : width, control is TextBox && ((TextBox)control).Multiline ? (rows - 1) * Space + TextBoxHeight : TextBoxHeight);
+                if (field.EditorFieldType == EditorFieldType.LongText && section.Fields.Count == 1)
+                {
+                    // A long text alone on its page takes the whole width; the page's caption is its own.
+                    label.Visible = false;
+                    control.SetBounds(MarginTop, top, tabPage.ClientSize.Width - 2 * MarginTop, (rows - 1) * Space + TextBoxHeight);
+                }
+                else
+                {
+                    control.SetBounds(left, top, hasButton ? width - ButtonWidth - 4 : width, field.EditorFieldType == EditorFieldType.LongText ? (rows - 1) * Space + TextBoxHeight : TextBoxHeight);
+                }
                 AddFieldControl(tabPage, field, control);
+                // Behind the fields, which subclasses may move over the label column.
+                label.SendToBack();
 
                 if (hasButton)
                 {
@@ -639,15 +656,13 @@ namespace Galnevex.WinForms
         /// </summary>
         protected virtual void FormShown(object sender, EventArgs e)
         {
-            if (LastTabControl != null && LastTabControl.TabPages.Count > 0)
+            foreach (EditorField field in Editor.Fields)
             {
-                foreach (Control control in LastTabControl.TabPages[0].Controls)
+                Control control;
+                if (fieldControls.TryGetValue(field, out control) && controlFields.ContainsKey(control) && control.Enabled && control.Visible)
                 {
-                    if (controlFields.ContainsKey(control) && control.Enabled)
-                    {
-                        control.Focus();
-                        break;
-                    }
+                    control.Focus();
+                    break;
                 }
             }
             if (flow == EditorMode.Insert && !string.IsNullOrEmpty(Editor.AutoActionFieldName))
@@ -691,6 +706,19 @@ namespace Galnevex.WinForms
                     }
                     control.Focus();
                 }
+                return false;
+            }
+            // The business rules: an absolute one refuses the save, a conditional one asks.
+            if (!Editor.AbsoluteValidation(out message))
+            {
+                if (message != "")
+                {
+                    Controller.Warning(message);
+                }
+                return false;
+            }
+            if (!Editor.ConditionalValidation(out message) && !Controller.QuestionYesNo(message))
+            {
                 return false;
             }
             if (flow != EditorMode.Open)
@@ -1232,10 +1260,7 @@ namespace Galnevex.WinForms
         protected ToolStripMenuItem AddToolStripMenuItem(ContextMenuStrip menu, string text, string imageFileName, EventHandler onClick, string shortcut)
         {
             ToolStripMenuItem item = new ToolStripMenuItem(text, string.IsNullOrEmpty(imageFileName) ? null : Schemas.Image(imageFileName, 16, 16), onClick);
-            if (!string.IsNullOrEmpty(shortcut))
-            {
-                item.ShortcutKeys = (Keys)Enum.Parse(typeof(Keys), shortcut);
-            }
+            item.ShortcutKeys = ViewManager.ParseShortcut(shortcut);
             menu.Items.Add(item);
             return item;
         }

@@ -27,12 +27,24 @@ namespace Galnevex.WinForms
         private readonly Panel panel;
         private readonly Dictionary<Type, Form> windows = new Dictionary<Type, Form>();
         private readonly Dictionary<Type, ToolStripButton> buttons = new Dictionary<Type, ToolStripButton>();
+        private static bool errorsShown;
         private bool opened;
         private bool closed;
 
         public FormMain(Galnevex.Library.Main main)
         {
             FormController.Initialize();
+            if (!errorsShown)
+            {
+                // An error in a window (Mono ends the program on one) is shown and the program goes
+                // on.
+                Application.ThreadException += (s, e) =>
+                {
+                    Console.Error.WriteLine(e.Exception);
+                    Controller.Error(Message(e.Exception));
+                };
+                errorsShown = true;
+            }
 
             this.main = main;
 

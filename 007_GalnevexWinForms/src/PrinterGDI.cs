@@ -9,8 +9,8 @@ namespace Galnevex.WinForms
 {
     /// <summary>
     /// Printer that draws onto a GDI+ Graphics: a page of the preview or of a PrintDocument. The
-    /// sheet is A4 at 100 DPI, so a device unit is 1/100 inch, the page unit of a printer's Graphics;
-    /// the caller sets Graphics before each page is prepared, its origin at the corner of the sheet.
+    /// sheet is A4 at 100 DPI, so a device unit is 1/100 inch; the caller sets Graphics (and
+    /// GraphicsScale) before each page is prepared, its origin at the corner of the sheet.
     /// </summary>
     public class PrinterGDI : Printer
     {

@@ -78,7 +78,7 @@ namespace Galnevex.WinForms
                 int visible = Math.Max(1, area.Width / Math.Max(1, (int)graphics.MeasureString("00 000,00", font).Width + 10));
                 visible = Math.Min(visible, Math.Max(1, count));
                 slotWidth = area.Width / visible;
-                barWidth = Math.Max(1, slotWidth * 2 / 3);
+                barWidth = Math.Max(1, Math.Min(slotWidth * 2 / 3, 60));
                 ScrollVisible = count > visible;
                 ScrollMin = 0;
                 ScrollMax = Math.Max(0, count - visible);

@@ -44,7 +44,7 @@ namespace TalroVia.Rachunek
 
             AddOption(typeof(EditorKartotekaPrzecena), OptionActions.Edit, "Przecena", @"przecena.png", "Przeceń towary lub usługi...", "B,Control", "Kliknij, aby przecenić zaznaczone towary lub usługi...", false);
 
-            AddOption(typeof(EditorDokumentKartoteka), OptionActions.Open, "Dokument", @"dokumenty.png", "Utwórz dokument z towarem lub usługą...", "D,Control", "Kliknij, aby utworzyć dokument z zaznaczonym towarem lub usługą...", true);
+            AddOption(typeof(EditorDokumentKartoteka), OptionActions.Insert, "Dokument", @"dokumenty.png", "Utwórz dokument z towarem lub usługą...", "D,Control", "Kliknij, aby utworzyć dokument z zaznaczonym towarem lub usługą...", true);
 
             SetLeftTopTreeCategory("Kategorie", "IDENTYFIKATOR", "KARTOTEKA_KATEGORIA", "", "", @"kartotekikategorie.png", typeof(EditorTowaryUslugiKategorie));
 

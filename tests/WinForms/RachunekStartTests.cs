@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Galnevex.Library;
+using Galnevex.WinForms;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The Rachunek program (006) started through FormMain on the MariaDB that scripts/mariadb.sh starts.</summary>
+    public class RachunekStartTests
+    {
+        const string Db = "tests_rachunek";
+
+        /// <summary>An empty database with the program's schema, and connection.xml beside the program pointing at it.</summary>
+        static void PrepareDataBase()
+        {
+            MariaDb.Ensure(Db, Db, Db);
+            var tables = MariaDb.Scalar(Db, Db, Db, "SELECT GROUP_CONCAT(TABLE_NAME) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + Db + "'");
+            if (tables is string names)
+                MariaDb.Command(Db, Db, Db, "DROP TABLE " + string.Join(", ", names.Split(',').Select(n => "`" + n + "`")));
+            var p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < 006_TalroViaRachunekWinForms/rachunek.sql\"", Db))
+            { WorkingDirectory = MariaDb.Root, UseShellExecute = false });
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
+            File.WriteAllText(Path.Combine(Utils.CurrentPath, "connection.xml"), string.Format(
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ConnectionConfig>\n  <Method>Remote</Method>\n  <Remote>\n    <Server>127.0.0.1</Server>\n" +
+                "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", Db));
+        }
+
+        static IEnumerable<Control> All(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>Fills in and saves the company-data window of the first start when it is open.</summary>
+        static void FillCompanyData(ref string shown)
+        {
+            var form = Application.OpenForms.OfType<FormEditor>().FirstOrDefault(f => f.Visible);
+            if (form == null || shown != null)
+                return;
+            shown = form.GetType().FullName;
+            form.Editor["DaneFirmy.NazwaFirmy"].Value = "Firma Testowa";
+            form.Editor["DaneFirmy.Adres"].Value = "Prosta 1";
+            form.Editor["DaneFirmy.Kod"].Value = "00-001";
+            form.Editor["DaneFirmy.Miejscowosc"].Value = "Warszawa";
+            All(form).OfType<Button>().First(b => b.Text == form.Editor.ButtonText).PerformClick();
+        }
+
+        [Fact]
+        public void FirstStartAsksForTheCompanyDataAndBuildsTheMenu()
+        {
+            PrepareDataBase();
+            var main = new TalroVia.Rachunek.Rachunek();
+            License.Initialize();
+            Assert.False(License.IsLocked, "The trial of this machine has run out (" + Utils.TempPath + ").");
+            // The program's forms (FormEditorDaneFirmy, FormBrowserDokumenty) are found in its loaded assembly.
+            Assert.NotNull(typeof(TalroVia.Rachunek.WinForms.FormEditorDaneFirmy).Assembly);
+
+            string shown = null;
+            FormMain form = null;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) => FillCompanyData(ref shown);
+            timer.Start();
+            var errors = Dialogs.Answer(DialogResult.OK, () =>
+            {
+                form = new FormMain(main);
+                form.Show();
+                Application.DoEvents();
+            });
+            timer.Stop();
+            try
+            {
+                Assert.Empty(errors);
+                Assert.Equal("TalroVia.Rachunek.WinForms.FormEditorDaneFirmy", shown);
+                Assert.Equal("Firma Testowa", Settings.ReadString("DaneFirmy", "NazwaFirmy", ""));
+                Assert.Equal("Pakiet Przedsiębiorcy Rachunek", form.Text);
+                var items = form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().ToList();
+                Assert.Equal(new[] { "Dokumenty", "KSeF", "Należności", "Kontrahenci", "Towary i usługi", "Zestawienia", "Słowniki", "Konfiguracja" }, items.Select(i => i.Text));
+                var slowniki = items[6].DropDownItems;
+                Assert.Equal(11, slowniki.OfType<ToolStripMenuItem>().Count());
+                Assert.Equal(2, slowniki.OfType<ToolStripSeparator>().Count());
+                var browser = All(form).OfType<FormBrowser>().Single();
+                Assert.Equal("TalroVia.Rachunek.WinForms.FormBrowserDokumenty", browser.GetType().FullName);
+                Assert.True(browser.Visible);
+            }
+            finally
+            {
+                form.Close();
+                form.Dispose();
+                File.Delete(Path.Combine(Utils.CurrentPath, "connection.xml"));
+            }
+        }
+    }
+}
