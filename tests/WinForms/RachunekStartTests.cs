@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,22 +12,6 @@ namespace Tests
     public class RachunekStartTests
     {
         const string Db = "tests_rachunek";
-
-        /// <summary>An empty database with the program's schema, and connection.xml beside the program pointing at it.</summary>
-        static void PrepareDataBase()
-        {
-            MariaDb.Ensure(Db, Db, Db);
-            var tables = MariaDb.Scalar(Db, Db, Db, "SELECT GROUP_CONCAT(TABLE_NAME) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + Db + "'");
-            if (tables is string names)
-                MariaDb.Command(Db, Db, Db, "DROP TABLE " + string.Join(", ", names.Split(',').Select(n => "`" + n + "`")));
-            var p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < 006_TalroViaRachunekWinForms/rachunek.sql\"", Db))
-            { WorkingDirectory = MariaDb.Root, UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
-            File.WriteAllText(Path.Combine(Utils.CurrentPath, "connection.xml"), string.Format(
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ConnectionConfig>\n  <Method>Remote</Method>\n  <Remote>\n    <Server>127.0.0.1</Server>\n" +
-                "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", Db));
-        }
 
         static IEnumerable<Control> All(Control control)
         {
@@ -57,7 +40,7 @@ namespace Tests
         [Fact]
         public void FirstStartAsksForTheCompanyDataAndBuildsTheMenu()
         {
-            PrepareDataBase();
+            RachunekDb.Prepare(Db);
             var main = new TalroVia.Rachunek.Rachunek();
             License.Initialize();
             Assert.False(License.IsLocked, "The trial of this machine has run out (" + Utils.TempPath + ").");
