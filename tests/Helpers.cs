@@ -37,16 +37,11 @@ namespace Tests
     /// <summary>The MariaDB server that scripts/mariadb.sh starts on 127.0.0.1.</summary>
     static class MariaDb
     {
-        public static string Root
-        {
-            get
-            {
-                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!File.Exists(Path.Combine(dir.FullName, "TalroVia.sln")))
-                    dir = dir.Parent;
-                return dir.FullName;
-            }
-        }
+        /// <summary>The repository's folder: the one above this source file's, wherever the tests are built.</summary>
+        public static string Root => RootOf();
+
+        static string RootOf([System.Runtime.CompilerServices.CallerFilePath] string file = "") =>
+            Path.GetDirectoryName(Path.GetDirectoryName(file));
 
         /// <summary>Starts the server if needed and creates the database and its user.</summary>
         public static void Ensure(string database, string user, string password)

@@ -14,7 +14,7 @@ namespace TalroVia.Faktura.WinForms
 			System.Windows.Forms.Application.EnableVisualStyles();
 			// This must run before any window is created.
 			System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-            System.Windows.Forms.Application.Run(new Galnevex.WinForms.FormMain(new Faktura(Aplikacja.Faktura)));
+            System.Windows.Forms.Application.Run(new Galnevex.WinForms.FormMain(new Faktura(args.Length > 0 ? (Aplikacja)Enum.Parse(typeof(Aplikacja), args[0]) : Aplikacja.FakturaVAT)));
 		}
 	}
 }

@@ -160,7 +160,6 @@ namespace TalroVia
                 xml.Add("tns:P_23", Utils.ToBoolString(false));
                 xml.Add("tns:P_106E_2", Utils.ToBoolString(false));
                 xml.Add("tns:P_106E_3", Utils.ToBoolString(false));
-                xml.Add("tns:P_106E_3A", Utils.ToBoolString(false));
 
                 // Corrections also carry the reason, the corrected invoice number and its period.
                 // Those columns are read only when this check is true.

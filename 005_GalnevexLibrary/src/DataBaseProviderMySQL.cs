@@ -358,7 +358,8 @@ namespace Galnevex.Library
 					string separator = index > 0 ? ", " : "";
 					DbParameter parameter = command.CreateParameter();
 					parameter.ParameterName = ParameterName(index);
-					parameter.Value = dataRow[columns[index]];
+					// A Yes/No column holds no empty value in Access: an empty one is written as false.
+					parameter.Value = columns[index].DataType == typeof(bool) && dataRow.IsNull(columns[index]) ? false : dataRow[columns[index]];
 					command.Parameters.Add(parameter);
 					if (insert)
 					{
@@ -395,7 +396,7 @@ namespace Galnevex.Library
 
 		/// <summary>
 		/// Carries a statement in Access's dialect over to MySQL: DATEVALUE, IIF, DATEDIFF,
-		/// DATEADD, DATESERIAL, CCUR, CDATE, INT, FIX, CINT, SWITCH, FIRST, DATE(), NOW, TOP n and
+		/// DATEADD, DATESERIAL, CCUR, CDATE, INT, FIX, CINT, CBOOL, SWITCH, FIRST, DATE(), NOW, TOP n and
 		/// the &amp; operator. Text in quotes is left alone, and so is SQL written for MySQL.
 		/// </summary>
 		public static string Translate(string sql)
@@ -416,7 +417,9 @@ namespace Galnevex.Library
 					index = end;
 					continue;
 				}
-				if (c == '&' && !(index + 1 < sql.Length && sql[index + 1] == '&'))
+				// Access also joins text with + where one side is a text in quotes.
+				if ((c == '&' && !(index + 1 < sql.Length && sql[index + 1] == '&')) ||
+					(c == '+' && (result.ToString().TrimEnd().EndsWith("'") || sql.Substring(index + 1).TrimStart().StartsWith("'"))))
 				{
 					result.Append("||");
 					index++;
@@ -499,7 +502,7 @@ namespace Galnevex.Library
 			switch (name)
 			{
 				case "DATEVALUE": case "IIF": case "DATEDIFF": case "DATEADD": case "DATESERIAL": case "CCUR":
-				case "CDATE": case "INT": case "FIX": case "CINT": case "SWITCH": case "FIRST": case "DATE": case "FORMAT":
+				case "CDATE": case "INT": case "FIX": case "CINT": case "CBOOL": case "SWITCH": case "FIRST": case "DATE": case "FORMAT":
 					break;
 				default:
 					return null;
@@ -549,6 +552,8 @@ namespace Galnevex.Library
 					return "TRUNCATE(" + a[0] + ", 0)";
 				case "CINT":
 					return "ROUND(" + a[0] + ")";
+				case "CBOOL":
+					return "((" + a[0] + ") <> 0)";
 				case "FIRST":
 					return "MIN(" + a[0] + ")";
 				case "FORMAT":

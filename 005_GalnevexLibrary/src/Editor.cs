@@ -445,6 +445,12 @@ public class Editor : Base
             {
                 this[Choice.ColumnName].Value = Choice.Id;
             }
+            // A record added in a grid filtered by its master (a section of another editor) is
+            // linked to that master, as Paste links the rows it copies.
+            if (ownerView != null && ownerView.FilterId > 0 && !string.IsNullOrEmpty(ownerView.MasterTableName))
+            {
+                this[DataFunctions.Identity(ownerView.MasterTableName)].Value = ownerView.FilterId;
+            }
             LoadSaveFields();
             SetDefault();
             foreach (DataColumn dataColumn in dataRow.Table.Columns)

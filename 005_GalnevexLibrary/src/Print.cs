@@ -359,11 +359,12 @@ namespace Galnevex.Library
         /// <summary>
         /// Breaks a single word with no spaces into equal chunks, trying 2, 3, ... parts until it
         /// fits. For example, 10 letters with part 2 gives letters = 6, so a newline goes before
-        /// the sixth letter. If nothing fits, the last attempt is returned anyway.
+        /// the sixth letter. If nothing fits, the last attempt is returned anyway. A word that fits
+        /// is compared rounded to 2 decimals, as in WrapLine, so float noise does not split it.
         /// </summary>
         public string WrapWord(string text, float maxWidth)
         {
-            if (TextWidth(text) <= maxWidth)
+            if (Utils.Round2(TextWidth(text)) <= Utils.Round2(maxWidth))
                 return text;
             string newText = text;
             for (int part = 2; part <= text.Length / 2; part++)

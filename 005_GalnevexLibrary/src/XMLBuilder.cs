@@ -73,9 +73,9 @@ namespace Galnevex.Library
             if (isWhiteSpace && space.Length>0)
                 space = space.Substring(0, space.Length - 1);
             
-            // The + 2 + 2 counts "<" and ">" plus the CRLF written by Open, so this only matches
+            // The + 2 counts "<" and ">", then the line end written by Open, so this only matches
             // when whitespace is on and the tag has no attributes.
-            if (pos >= 0 && content.Length == pos + name.Length + 2 + 2)
+            if (pos >= 0 && content.Length == pos + name.Length + 2 + Environment.NewLine.Length)
             {
                 xml = new StringBuilder(content.Substring(0, pos - space.Length));
                 return;

@@ -95,6 +95,24 @@ namespace Galnevex.WinForms
             return new FormView(view);
         }
 
+        /// <summary>
+        /// The form for a new view of the type. A program's form that makes its own browser of the
+        /// type keeps it and no second one is made: a browser's constructor may hook itself up (to
+        /// the KSeF state, for one), so the one shown must be the one made last.
+        /// </summary>
+        public static Form CreateViewForm(Type viewType)
+        {
+            Type formType = FindFormType(viewType, typeof(FormBrowser));
+            if (formType != null)
+            {
+                FormBrowser form = (FormBrowser)Activator.CreateInstance(formType, true);
+                if (form.Browser != null && form.Browser.GetType() == viewType)
+                    return form;
+                form.Dispose();
+            }
+            return CreateViewForm((Galnevex.Library.View)Activator.CreateInstance(viewType));
+        }
+
         #endregion
 
         #region Static helpers of the programs
@@ -105,7 +123,7 @@ namespace Galnevex.WinForms
         /// </summary>
         public static Form ShowDictionary(Type browserType)
         {
-            Form form = CreateViewForm((Galnevex.Library.View)Activator.CreateInstance(browserType));
+            Form form = CreateViewForm(browserType);
             SetDictionary(form);
             form.ShowDialog();
             return form;

@@ -126,7 +126,8 @@ namespace Galnevex.WinForms
 
         /// <summary>
         /// A new record: the choice (CreateChoice, FormChoice unless there is one item),
-        /// BeforeInsert, Editor.Insert and the dialog. The new record's id, 0 when cancelled.
+        /// BeforeInsert, Editor.Insert (InsertLink when IdLink is set) and the dialog. The new
+        /// record's id, 0 when cancelled.
         /// </summary>
         public long Insert()
         {
@@ -141,7 +142,15 @@ namespace Galnevex.WinForms
                 ShowAbortMessage();
                 return 0;
             }
-            Editor.Insert();
+            // With IdLink set (an InsertLink option) the new record is a copy of the linked one.
+            if (Editor.IdLink > 0)
+            {
+                Editor.InsertLink(Editor.IdLink);
+            }
+            else
+            {
+                Editor.Insert();
+            }
             if (Editor.Aborted)
             {
                 Editor.Rollback();
@@ -433,7 +442,9 @@ namespace Galnevex.WinForms
                 label.UseMnemonic = false;
                 label.TextAlign = ContentAlignment.MiddleLeft;
                 int labelHeight = Math.Max(TextBoxHeight, TextRenderer.MeasureText(label.Text, Font).Height + 2);
-                label.SetBounds(MarginTop, top - (labelHeight - TextBoxHeight) / 2, labelWidth, labelHeight);
+                // As wide as its own caption, so that a label brought to the front does not cover
+                // a field that a subclass moved into the label column.
+                label.SetBounds(MarginTop, top - (labelHeight - TextBoxHeight) / 2, Math.Min(labelWidth, TextRenderer.MeasureText(label.Text, Font).Width + Schemas.Scale(12)), labelHeight);
                 tabPage.Controls.Add(label);
 
                 bool hasButton = field.Dictionary != null || IsFileField(field);
@@ -497,6 +508,9 @@ namespace Galnevex.WinForms
                     dateTimePicker.ShowUpDown = field.EditorFieldType == EditorFieldType.Time;
                     dateTimePicker.ShowCheckBox = !field.Requiered;
                     dateTimePicker.ValueChanged += new EventHandler(ControlChanged);
+                    // Mono's picker raises no ValueChanged when its check box is ticked or cleared.
+                    dateTimePicker.MouseUp += new MouseEventHandler(ControlChanged);
+                    dateTimePicker.KeyUp += new KeyEventHandler(ControlChanged);
                     return dateTimePicker;
                 case EditorFieldType.Boolean:
                     CheckBox checkBox = new CheckBox();
@@ -597,8 +611,27 @@ namespace Galnevex.WinForms
                 }
             }
 
+            if (grid.GridSums.Count > 0)
+            {
+                // The grid's sums right of the buttons, as the status bar of a browser shows them.
+                Label sumsLabel = new Label();
+                sumsLabel.TextAlign = ContentAlignment.MiddleRight;
+                sumsLabel.SetBounds(left, buttonTop, tabPage.ClientSize.Width - MarginTop - left, ButtonHeight);
+                sumsLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+                tabPage.Controls.Add(sumsLabel);
+                dataGridViewManager.ViewManagerDataChange += delegate
+                {
+                    string sums = "";
+                    foreach (GridSum gridSum in grid.GridSums)
+                    {
+                        sums += (sums != "" ? "   " : "") + gridSum.Caption.TrimEnd(':') + ": " + Utils.ToCurrencyString(gridSum.Value, 2) + (gridSum.Unit != "" ? " " + gridSum.Unit : "");
+                    }
+                    sumsLabel.Text = sums;
+                };
+            }
+
             DataGridView dataGridView = dataGridViewManager.DataGridView;
-            int bottom = left == MarginTop ? tabPage.ClientSize.Height - MarginBottom : buttonTop - Schemas.Scale(6);
+            int bottom = left == MarginTop && grid.GridSums.Count == 0 ? tabPage.ClientSize.Height - MarginBottom : buttonTop - Schemas.Scale(6);
             dataGridView.SetBounds(MarginTop, MarginTop, tabPage.ClientSize.Width - 2 * MarginTop, bottom - MarginTop);
             dataGridView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 

@@ -425,7 +425,7 @@ namespace Galnevex.WinForms
         {
             if (!windows.TryGetValue(type, out Form form) || form.IsDisposed)
             {
-                form = FormController.CreateViewForm((Galnevex.Library.View)Activator.CreateInstance(type));
+                form = FormController.CreateViewForm(type);
                 form.TopLevel = false;
                 form.FormBorderStyle = FormBorderStyle.None;
                 form.ShowInTaskbar = false;

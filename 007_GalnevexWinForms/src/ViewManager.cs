@@ -249,7 +249,8 @@ namespace Galnevex.WinForms
         {
             if (option.OnClick != null)
             {
-                option.OnClick(sender, e);
+                // The handlers read the clicked Option (its Tag) from the sender.
+                option.OnClick(option, e);
             }
             else if (option.Type != null)
             {

@@ -98,6 +98,7 @@ namespace Tests
                 DataBaseProviderMySQL.Translate("SELECT TOP 1 * FROM A WHERE X = (SELECT TOP 2 B FROM C ORDER BY D)"));
             Assert.Equal("IF(DATEDIFF( NOW(), DATA_TERMIN) > 0, 1, 0)", DataBaseProviderMySQL.Translate("IIF(DATEDIFF('d', DATA_TERMIN, NOW) > 0, 1, 0)"));
             Assert.Equal("P.NAZWISKO || ' & ' || P.IMIE", DataBaseProviderMySQL.Translate("P.NAZWISKO & ' & ' & P.IMIE"));
+            Assert.Equal("NAZWA_WYDRUK || ' nr ' || NUMER, A + 1", DataBaseProviderMySQL.Translate("NAZWA_WYDRUK + ' nr ' + NUMER, A + 1"));
             Assert.Equal("X <= CURDATE() AND DATE(Y) = 1", DataBaseProviderMySQL.Translate("X <= DATE() AND DATE(Y) = 1"));
         }
     }

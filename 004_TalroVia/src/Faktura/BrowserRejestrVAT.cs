@@ -62,6 +62,57 @@ namespace TalroVia.Faktura
     }
 
     /// <summary>
+    /// Starts on the period, register and kind remembered by OpenGrid (the defaults are the current
+    /// month of all documents) and builds the options that OznaczOkres ticks: the years with their
+    /// months (tag yyyymm), the registers (tag idDokument) and the monthly or quarterly kind.
+    /// </summary>
+    protected override void Create()
+    {
+      base.Create();
+      string sekcja = this is BrowserRejestrVATSprzedaz ? "RejestrVATSprzedaz" : "RejestrVATZakupy";
+      rok = Settings.ReadInt(sekcja, "Rok", DateTime.Now.Year);
+      miesiac = Settings.ReadInt(sekcja, "Miesiac", DateTime.Now.Month);
+      idDokument = Settings.ReadLong(sekcja, "Dokument", 0);
+      rodzaj = Settings.ReadInt(sekcja, "Rodzaj", 0);
+
+      // The years run from the earliest register date (this year when there is none) to next year.
+      int min = Utils.ToInt(DataBase.SimpleSelect("MIN(YEAR(DATA_REJESTR))", "NAGLOWEK", "", "", ""));
+      if (min == 0 || min > DateTime.Now.Year)
+        min = DateTime.Now.Year;
+      Options lata = new Options();
+      for (int i = min; i <= DateTime.Now.Year + 1; i++)
+      {
+        Options miesiace = new Options();
+        for (int j = 1; j <= 12; j++)
+          miesiace.Add(new EventHandler(OkresClick), j.ToMonthString()).Tag = i * 100 + j;
+        lata.Add(miesiace, i.ToString()).Tag = i;
+      }
+
+      Options dokumenty = new Options();
+      dokumenty.Add(new EventHandler(DokumentClick), "Wszystkie dokumenty").Tag = 0L;
+      string lista = this is BrowserRejestrVATSprzedaz ? Dokument.DokumentyPodlegajaceVATSprzedaz() : Dokument.DokumentyPodlegajaceVATZakupy();
+      foreach (DataRow dokument in DataBase.Select("ID_DOKUMENT, NAZWA", "DOKUMENT", "ID_DOKUMENT IN (" + lista + ")", "PRIORYTET", "", 0, 0).Rows)
+        dokumenty.Add(new EventHandler(DokumentClick), dokument["NAZWA"].ToString()).Tag = Utils.ToLong(dokument["ID_DOKUMENT"]);
+      if (this is BrowserRejestrVATSprzedaz)
+      {
+        dokumenty.Add(new EventHandler(DokumentClick), "Dobowe raporty fiskalne").Tag = 10000L;
+        dokumenty.Add(new EventHandler(DokumentClick), "Miesięczne raporty fiskalne").Tag = 10010L;
+      }
+
+      Options rodzajeRejestru = new Options();
+      rodzajeRejestru.Add(new EventHandler(RodzajClick), "Miesięczny").Tag = 0;
+      rodzajeRejestru.Add(new EventHandler(RodzajClick), "Kwartalny").Tag = 1;
+
+      AddOption(new EventHandler(PoprzedniClick), "", "poprzedni.png", "Poprzedni okres", "Control,Left", "Kliknij, aby przejść do poprzedniego okresu");
+      okresy = AddOption(lata, "Okres", "calendar.png");
+      AddOption(new EventHandler(NastepnyClick), "", "nastepny.png", "Następny okres", "Control,Right", "Kliknij, aby przejść do następnego okresu");
+      rejestry = AddOption(dokumenty, "Rejestr", "rejestryvat.png");
+      rodzaje = AddOption(rodzajeRejestru, "Rodzaj", "calendar.png");
+      foreach (Option option in rodzaje.Options)
+        option.Check = rodzaj == (int)option.Tag;
+    }
+
+    /// <summary>
     /// Adds a net column "N&lt;ID_VAT&gt;" and a VAT column "V&lt;ID_VAT&gt;" for each Polish rate,
     /// plus two sums per rate, then total net, brutto and VAT sums. OpenGrid fills GridSums by
     /// position, so this order must not change: with 3 rates, indexes 0-5 are per rate, 6 is net, 7

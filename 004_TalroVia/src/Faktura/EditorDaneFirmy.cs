@@ -48,7 +48,7 @@ public class EditorDaneFirmy : Configuration {
 
         Company company = new REST().Company(editorField.Value.ToString());
 
-        if (company != null) {
+        if (company != null && company.Status != -1) {
 
           // Notifications are held back while many fields are written, so each assignment does not
           // fire its own change handling; Refresh runs once afterwards.
@@ -88,7 +88,7 @@ public class EditorDaneFirmy : Configuration {
 
       PostCode postCode = new REST().PostCode(editorField.Value.ToString());
 
-      if (postCode != null) 
+      if (postCode != null && Utils.ToString(postCode.City) != "") 
         this["DaneFirmy.Miejscowosc"].Value = postCode.City;
     }
 

@@ -9,6 +9,66 @@ namespace TalroVia.KSeF
 	public class BrowserDokumentyKSeF : Browser
 	{
 		/// <summary>
+		/// The invoices listed in KSeF (_KSEF_DOCUMENT), as KSeF.PobierzFaktury stores them. Rows
+		/// come only from KSeF, so there is no adding; editing gives the notes.
+		/// </summary>
+		public BrowserDokumentyKSeF()
+		{
+			TableName = "_KSEF_DOCUMENT";
+			Title = "KSeF";
+			ImageFileName = "ksef.png";
+			SortColumn = "ISSUE_DATE";
+			SortDescending = true;
+
+			Editor = typeof(EditorDokumentKSeFInformacje);
+
+			AddColumn("Typ dokumentu", "DOCUMENT_TYPE", new DokumentKSeFTyp());
+			AddColumn("Rodzaj faktury", "IDENTIFIER", "_KSEF_DOCUMENT_TYPE");
+			AddColumn("Numer dokumentu", "INVOICE_NUMBER", GridColumnType.Text);
+			AddColumn("Numer KSeF", "KSEF_NUMBER", GridColumnType.Text);
+			AddColumn("Data wystawienia", "ISSUE_DATE", GridColumnType.Date);
+			AddColumn("Data wystawienia w KSeF", "INVOICING_DATE", GridColumnType.DateTime);
+			AddColumn("Data przyjęcia w KSeF", "ACQUISITION_DATE", GridColumnType.DateTime);
+			AddColumn("Data zapisu w KSeF", "PERMANENT_STORAGE_DATE", GridColumnType.DateTime);
+			AddColumn("Identyfikator nabywcy", "IDENTIFIER_VALUE", GridColumnType.Text);
+			AddColumn("Identyfikator kontrahenta", "CONTRACTOR_IDENTIFIER", GridColumnType.Text);
+			AddColumn("Nazwa kontrahenta", "CONTRACTOR_NAME", GridColumnType.LongText);
+			AddColumn("Wartość netto", "NET_AMOUNT", GridColumnType.Currency);
+			AddColumn("Wartość VAT", "VAT_AMOUNT", GridColumnType.Currency);
+			AddColumn("Wartość brutto", "GROSS_AMOUNT", GridColumnType.Currency);
+			AddColumn("Waluta", "CURRENCY_IDENTIFIER", GridColumnType.Text);
+			AddColumn("Pobrano", "DOWNLOADED", GridColumnType.Boolean);
+			AddColumn("Rozliczony", "PAID", GridColumnType.Boolean);
+			AddColumn("Data rozliczenia", "DATE_PAID", GridColumnType.Date);
+			AddColumn("Notatki", "ATTENTION", GridColumnType.LongText);
+
+			AddOption(PobierzKSeFClick, "Pobierz", "refresh.png", "&Pobierz dokumenty z KSeF...", "R,Control", "Kliknij, aby pobrać z KSeF listę dokumentów sprzedaży i zakupu...");
+			AddOption(WizualizacjaClick, "Wizualizuj", "dokumenty.png", "&Wizualizuj dokument...", "D,Control", "Kliknij, aby zobaczyć dokument...");
+			AddOption(ExportClick, "Zapisz do XML", "ksef.png", "&Zapisz dokument do XML...", "", "Kliknij, aby zapisać zaznaczone dokumenty do plików XML...", false);
+			// Purchase invoices become documents of the invoice program; the bill program has none.
+			if (Main.Subtitle != "Rachunek")
+			{
+				AddOption(PrzeniesClick, "Przenieś", "forward.png", "Przenieś do &dokumentów...", "", "Kliknij, aby przenieść zaznaczone dokumenty zakupu do dokumentów...", false);
+			}
+			AddOptionSeparator();
+			AddOption(RozliczClick, "Rozlicz", "rozliczenia.png", "Rozlic&z dokument...", "Z,Control", "Kliknij, aby rozliczyć dokument...");
+			AddOption(UsunClick, "Usuń", "delete.png", "&Usuń wpis", "", "Kliknij, aby usunąć wpis z listy...");
+
+			SetLeftTopTreeDate("Daty wystawienia", "ISSUE_DATE", "_KSEF_DOCUMENT");
+
+			SetDefaultVisible("DOCUMENT_TYPE, _KSEF_DOCUMENT_TYPE_IDENTIFIER, INVOICE_NUMBER, KSEF_NUMBER, ISSUE_DATE, CONTRACTOR_NAME, GROSS_AMOUNT, CURRENCY_IDENTIFIER, PAID");
+			AddSum("Suma sprzedaży brutto", "GROSS_AMOUNT", "", DataFunctions.WhereEquals("DOCUMENT_TYPE", DokumentKSeFTyp.Sprzedaz));
+			AddSum("Suma zakupów brutto", "GROSS_AMOUNT", "", DataFunctions.WhereEquals("DOCUMENT_TYPE", DokumentKSeFTyp.Zakup));
+
+			IsInsert = false;
+			IsDelete = false;
+			IsPaste = false;
+
+			// While KSeF works only the state is shown; when it ends the list is read again.
+			TalroVia.KSeF.KSeF.ZmianaStanu = OdswiezWidok;
+		}
+
+		/// <summary>
 		/// The status bar is set and statuses are refreshed only when the service is both reachable
 		/// and logged in. Otherwise nothing is shown.
 		/// </summary>

@@ -448,7 +448,16 @@ namespace TalroVia.KSeF
             }
 
             XslCompiledTransform transform = new XslCompiledTransform();
-            transform.Load(arkusz, new XsltSettings(true, false), new XmlUrlResolver());
+            try
+            {
+                transform.Load(arkusz, new XsltSettings(true, false), new XmlUrlResolver());
+            }
+            catch (WebException)
+            {
+                // The stylesheet is read from the Ministry's site, which may be out of reach.
+                Controller.Error("Nie można w tej chwili wygenerować wizualizacji.");
+                return;
+            }
             StringWriter html = new StringWriter();
             using (XmlReader reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings() { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {

@@ -991,9 +991,9 @@ namespace TalroVia.Rachunek
 			{
 				Ksiegowanie.Zaksieguj(Id);
 			}
-			// Only an inserted document fulfilling a pro-forma marks its source as realized.
+			// Only a document inserted from a pro-forma (InsertLink) marks its source as realized.
 			// Editing the result later leaves the source untouched.
-			if (EditorMode == EditorMode.Insert && Dokument.Proforma(idRealizowanyRodzaj))
+			if (EditorMode == EditorMode.InsertLink && Dokument.Proforma(idRealizowanyRodzaj))
 			{
 				DataBase.Command("UPDATE NAGLOWEK SET REALIZOWANY = TRUE WHERE ID_NAGLOWEK = " + IdLink.ToString());
 			}

@@ -43,9 +43,9 @@ namespace TalroVia.Rachunek
             this.AddColumn(Settings.ReadString("Ogolne", "Cecha", ""), "KOD", GridColumnType.Text);
             this.AddColumn("PKWiU / CN", "PKWIU", GridColumnType.Text);
             this.AddColumn("JM", "JM_IDENTYFIKATOR", GridColumnType.Text);
-            this.AddColumn("Ilość", "ILOSC", GridColumnType.Float + (int)Settings.ReadInt("Ogolne", "PrecyzjaJM", 0));
-            this.AddColumn("Cena [zł]", "CENA", GridColumnType.Float + (int)Settings.ReadInt("Ogolne", "PrecyzjaCen", 0));
-            this.AddColumn("Cena", "CENA_WALUTA", GridColumnType.Float + (int)Settings.ReadInt("Ogolne", "PrecyzjaCen", 0));
+            this.AddColumn("Ilość", "ILOSC", GridColumnType.Float0 + (int)Settings.ReadInt("Ogolne", "PrecyzjaJM", 0));
+            this.AddColumn("Cena [zł]", "CENA", GridColumnType.Float0 + (int)Settings.ReadInt("Ogolne", "PrecyzjaCen", 0));
+            this.AddColumn("Cena", "CENA_WALUTA", GridColumnType.Float0 + (int)Settings.ReadInt("Ogolne", "PrecyzjaCen", 0));
             this.AddColumn("Rabat [%]", "RABAT", GridColumnType.Real);
             this.AddColumn("Wartość [zł]", "WARTOSC", GridColumnType.Currency);
             this.AddColumn("Wartość", "WARTOSC_WALUTA", GridColumnType.Currency);

@@ -66,6 +66,9 @@ namespace TalroVia.Rachunek
                 rodzajDowodu += " KP";
             else if (GetParameter(nameof(WydrukDowodWplaty), "Rodzaj").AsInt == 1)
                 rodzajDowodu += " BP";
+            // Stored for Replace, which builds the file name after the print: the receipt type,
+            // followed there by " nr " and the number, but not the fallback title.
+            rodzajDokumentu = rodzajDowodu;
             
             // Example: Rodzaj 0 with number "12/2" gives "Dowód wpłaty KP nr 12/2"; with no number
             // the title falls back to the source document below.
@@ -73,9 +76,6 @@ namespace TalroVia.Rachunek
                 rodzajDowodu += " nr " + naglowek["ROZLICZENIE_NUMER"].ToString();
 
             Title = rodzajDowodu;
-            // Stored for Replace, which builds the file name after the print, so the file name
-            // carries the receipt type and number but not the fallback title.
-            rodzajDokumentu = rodzajDowodu;
 
             if (naglowek["ROZLICZENIE_NUMER"].ToString() == "")
                 Title += " do " + ReadString("Wydruk", "Nazwa", "") + " nr " + naglowek["NUMER"].ToString();

@@ -1,0 +1,1412 @@
+-- Database of the Faktura program (001), both editions (Faktura VAT and Sprzedaż i magazyn), on
+-- MariaDB 10.11: the tables and columns that the Faktura module (004_TalroVia/src/Faktura), the
+-- KSeF, JPK and Allegro code it reaches, the program's forms (001_TalroViaFakturaWinForms/src) and
+-- the library (005_GalnevexLibrary) read and write, and the dictionary rows its jobs need.
+-- Runs on an empty database and again on a filled one: tables are created when missing, rows are
+-- added when their id is free.
+--   scripts/mariadb.sh faktura faktura faktura
+--   mysql -h 127.0.0.1 -u faktura -pfaktura faktura < 001_TalroViaFakturaWinForms/faktura.sql
+-- Conventions of the library: the identity of table T is its first column ID_T (ids from
+-- DataBase.GetId, above 2^31), a link to table U is ID_U; yes/no columns are BOOLEAN, money is
+-- DECIMAL(19,4), quantities, prices and rates DECIMAL(19,6). Every column but the identity takes
+-- NULL: DataBase.Insert adds rows with the columns its callers leave unset.
+
+SET NAMES utf8mb4 COLLATE utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Library tables
+-- ---------------------------------------------------------------------------------------------
+
+-- Settings (Settings.cs); ID__USER is set for per-user values, PATH is cut to 96 characters.
+CREATE TABLE IF NOT EXISTS _SETTING (
+    ID__SETTING BIGINT NOT NULL,
+    PATH VARCHAR(96),
+    VAL MEDIUMTEXT,
+    ID__USER BIGINT,
+    PRIMARY KEY (ID__SETTING),
+    KEY PATH (PATH)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Users (UserContext.cs, Login.cs, GridUsers.cs, EditorUser.cs), with the KSeF certificate, its
+-- private key and password of each user (Faktura/EditorUserFaktura.cs, KSeF.cs).
+CREATE TABLE IF NOT EXISTS _USER (
+    ID__USER BIGINT NOT NULL,
+    ACTIVE BOOLEAN,
+    KSEF_CERTYFIKAT MEDIUMTEXT,
+    KSEF_CERTYFIKAT_NAZWA VARCHAR(255),
+    KSEF_CERTYFIKAT_ODCISK VARCHAR(255),
+    KSEF_HASLO VARCHAR(255),
+    KSEF_KLUCZ_PRYWATNY MEDIUMTEXT,
+    KSEF_KLUCZ_PRYWATNY_NAZWA VARCHAR(255),
+    KSEF_UZYWA_CERTYFIKATU BOOLEAN,
+    LOGIN VARCHAR(255),
+    NAME VARCHAR(255),
+    PASSWORD VARCHAR(255),
+    PERMISSION_ADD BOOLEAN,
+    PERMISSION_CONFIGURATION BOOLEAN,
+    PERMISSION_DELETE BOOLEAN,
+    PERMISSION_EDIT BOOLEAN,
+    PRIMARY KEY (ID__USER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Register of user operations (OperationRegister.cs, BrowserOperationRegister.cs; the columns of
+-- Main.CreateRegisterOperation).
+CREATE TABLE IF NOT EXISTS _REGISTER (
+    ID__REGISTER BIGINT NOT NULL,
+    ID__USER BIGINT,
+    DT DATETIME,
+    WINDOW VARCHAR(32),
+    OPERATION VARCHAR(255),
+    DETAILS VARCHAR(255),
+    TABLE_NAME VARCHAR(255),
+    IDENTITY BIGINT,
+    PRIMARY KEY (ID__REGISTER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Reminders (Reminder.cs, BrowserReminder.cs, EditorReminder.cs).
+CREATE TABLE IF NOT EXISTS _REMINDER (
+    ID__REMINDER BIGINT NOT NULL,
+    DATE_START DATETIME,
+    DESCRIPTION MEDIUMTEXT,
+    ENABLED BOOLEAN,
+    PRIMARY KEY (ID__REMINDER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Attachments of records (GridAttachment, EditorAttachment: ID_KEY is the record's id) and the
+-- Store (Store.cs: TABLE_NAME '(STORE)', FILENAME '(identity)'), e.g. the logo, the stamp and the
+-- KSeF certificates.
+CREATE TABLE IF NOT EXISTS _ATTACHMENT (
+    ID__ATTACHMENT BIGINT NOT NULL,
+    ID_KEY BIGINT,
+    TABLE_NAME VARCHAR(255),
+    FILENAME VARCHAR(255),
+    TYPE VARCHAR(255),
+    DESCRIPTION MEDIUMTEXT,
+    DATETIME_CREATE DATETIME,
+    DATA LONGBLOB,
+    PRIMARY KEY (ID__ATTACHMENT),
+    KEY ID_KEY (ID_KEY),
+    KEY FILENAME (FILENAME)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Extra fields of KONTRAHENT and KARTOTEKA (BrowseAttributes.Galnevex.cs; the values are kept as
+-- <A{id}>value</A{id}> in the table's ATTRIBUTES column). DATA_TYPE is an AttributeType constant.
+CREATE TABLE IF NOT EXISTS _ATTRIBUTE (
+    ID__ATTRIBUTE BIGINT NOT NULL,
+    TABLE_NAME VARCHAR(255),
+    IDENTYFIER VARCHAR(255),
+    DATA_TYPE INT,
+    REQUIRED BOOLEAN,
+    VISIBLE BOOLEAN,
+    PRIMARY KEY (ID__ATTRIBUTE)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Old storage of the print logo and stamp, moved to the Store by Rachunek.UpdateDataBase.
+CREATE TABLE IF NOT EXISTS _BUFFER (
+    ID__BUFFER BIGINT NOT NULL,
+    NAME VARCHAR(255),
+    CONTENT MEDIUMTEXT,
+    PRIMARY KEY (ID__BUFFER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Saved views and their columns (GridGridPreferencesColumnEditor.cs; the columns of the DDL in
+-- Ksiegowosc.DataBaseReorganization).
+CREATE TABLE IF NOT EXISTS _VIEW (
+    ID__VIEW BIGINT NOT NULL,
+    PATH VARCHAR(250),
+    ID__VIEW_COLUMN_SORT BIGINT,
+    SORT_DESCENDING INT,
+    TYPE INT,
+    HEIGHT DOUBLE,
+    PRIMARY KEY (ID__VIEW)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+CREATE TABLE IF NOT EXISTS _VIEW_COLUMN (
+    ID__VIEW_COLUMN BIGINT NOT NULL,
+    ID__VIEW BIGINT,
+    COLUMN_NAME VARCHAR(64),
+    CAPTION VARCHAR(64),
+    WIDTH DOUBLE,
+    DISPLAY_INDEX INT,
+    VISIBLE BOOLEAN,
+    PRIMARY KEY (ID__VIEW_COLUMN)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Default e-mail texts (DefaultMails.cs, BrowserDefaultMails.cs, EditorDefaultMails.cs). SUBJECT
+-- names the text in the list; %COLUMN% in CONTENT takes that column of the printed document,
+-- %DOKUMENT_NAZWA% the print name.
+CREATE TABLE IF NOT EXISTS EMAIL (
+    ID_EMAIL BIGINT NOT NULL,
+    SUBJECT VARCHAR(255),
+    CONTENT MEDIUMTEXT,
+    PRIMARY KEY (ID_EMAIL)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Documents
+-- ---------------------------------------------------------------------------------------------
+
+-- Document headers of every kind: sales, purchases, warehouse documents, orders, offers and pro
+-- formas (EditorDokument*.cs, BrowserDokumenty and its kinds, BrowserWszystkieNaleznosciZobowiazania,
+-- BrowserNaleznosciZobowiazania2, EditorDokumentRozlicz, Rozrachunki, Magazyn, Ksiegowanie, the
+-- Wydruk* printouts, BrowserRejestrVAT*, ReportsFaktura; KSeF.cs, KSeF/KSeFExport.cs,
+-- KSeF/KSeFImport.cs, the JPK files; 001 FormEditorDokument, FormBrowserDokumenty).
+-- ID_DOKUMENT is a Dokument kind (a DOKUMENT row); MNOZNIK and PRZELICZANY come from it (stock moves
+-- by the line's MNOZNIK times PRZELICZANY); ID_GRUPA is its numbering group; the _PLN columns hold
+-- the amounts in złoty; the _PRZED, PRZED_ and ROZNICA_ columns the totals before a correction or
+-- an advance and the difference; FIRMA_ the seller as it was when the document was issued.
+-- ZAKSIEGOWANY is a StatusKsiegowania value, STATUS_KSEF a StatusKSeF code, TYP_KOREKTY a
+-- TypSkutkuKorekty value, PODMIOT3_ROLA a Podmiot3Rola value, WYLICZANIE a WyliczanieCen value,
+-- PLATNIK_CENA a RodzajeDefiniowanychCen value, GTU and PROCEDURA bit sets of the lines' codes, LP
+-- the place in the VAT register (BrowserRejestrVAT.NadajNumery).
+CREATE TABLE IF NOT EXISTS NAGLOWEK (
+    ID_NAGLOWEK BIGINT NOT NULL,
+    ID_ADRESAT BIGINT,
+    ID_DOKUMENT BIGINT,
+    ID_DOKUMENT_POWIAZANY BIGINT,
+    ID_GRUPA BIGINT,
+    ID_KONTRAHENT BIGINT,
+    ID_NAGLOWEK_POWIAZANY BIGINT,
+    ID_PLATNIK BIGINT,
+    ID_PODMIOT3 BIGINT,
+    ADRESAT_ADRES VARCHAR(255),
+    ADRESAT_EMAIL VARCHAR(255),
+    ADRESAT_GLN VARCHAR(255),
+    ADRESAT_KOD VARCHAR(255),
+    ADRESAT_KRAJ VARCHAR(255),
+    ADRESAT_MIEJSCOWOSC VARCHAR(255),
+    ADRESAT_NAZWA MEDIUMTEXT,
+    ANULOWANY BOOLEAN,
+    BANK VARCHAR(255),
+    BANK_WALUTOWE VARCHAR(255),
+    DATA_KOREKTY DATETIME,
+    DATA_REJESTR DATETIME,
+    DATA_ROZLICZENIA DATETIME,
+    DATA_SPRZEDAZY DATETIME,
+    DATA_SPRZEDAZY_KOREKTY DATETIME,
+    DATA_TERMIN DATETIME,
+    DATA_WYSTAWIENIA DATETIME,
+    DATA_ZALICZKI DATETIME,
+    DNI_TERMIN INT,
+    DOTYCZY_DOKUMENTOW MEDIUMTEXT,
+    DOTYCZY_WIELU BOOLEAN,
+    DO_ZAPLATY DECIMAL(19,4),
+    DO_ZAPLATY_PLN DECIMAL(19,4),
+    DRUKOWANY BOOLEAN,
+    ELEMENT_REFERENCE_NUMBER VARCHAR(255),
+    FIRMA_ADRES VARCHAR(255),
+    FIRMA_BDO VARCHAR(255),
+    FIRMA_EORI VARCHAR(255),
+    FIRMA_GLN VARCHAR(255),
+    FIRMA_KAPITAL VARCHAR(255),
+    FIRMA_KOD VARCHAR(255),
+    FIRMA_KRS VARCHAR(255),
+    FIRMA_MIEJSCOWOSC VARCHAR(255),
+    FIRMA_NAZWA MEDIUMTEXT,
+    FIRMA_NIP VARCHAR(255),
+    FIRMA_REGON VARCHAR(255),
+    FIRMA_REX VARCHAR(255),
+    GRUPA_VAT BOOLEAN,
+    GTU INT,
+    JST BOOLEAN,
+    KONTO VARCHAR(255),
+    KONTO_WALUTOWE VARCHAR(255),
+    KOSZT_ZAKUPU_BRUTTO DECIMAL(19,4),
+    KOSZT_ZAKUPU_NETTO DECIMAL(19,4),
+    KSEF_HASH VARCHAR(255),
+    KSEF_KORYGOWANA VARCHAR(255),
+    KSEF_REFERENCE_NUMBER VARCHAR(255),
+    KWOTA_POZOSTALO DECIMAL(19,4),
+    KWOTA_POZOSTALO_PLN DECIMAL(19,4),
+    KWOTA_ZAPLACONO DECIMAL(19,4),
+    KWOTA_ZAPLACONO_PLN DECIMAL(19,4),
+    LP INT,
+    MARZA DECIMAL(19,4),
+    MARZA_NETTO DECIMAL(19,4),
+    MARZA_PROCENT DECIMAL(19,6),
+    MIEJSCE_WYSTAWIENIA VARCHAR(255),
+    MNOZNIK INT,
+    NARZUT_PROCENT DECIMAL(19,6),
+    NOTA_KORYGOWANA MEDIUMTEXT,
+    NOTA_PRAWIDLOWA MEDIUMTEXT,
+    NUMER VARCHAR(255),
+    NUMER_DODATKOWY VARCHAR(255),
+    NUMER_DZIEN INT,
+    NUMER_KOREKTY VARCHAR(255),
+    NUMER_MIESIAC INT,
+    NUMER_ROK INT,
+    ODWROTNE_OBCIAZENIE BOOLEAN,
+    OSOBA_ODBIERAJACA VARCHAR(255),
+    OSOBA_WYSTAWIAJACA VARCHAR(255),
+    OZNACZENIE_SPRZEDAZY VARCHAR(255),
+    PLATNIK_ADRES VARCHAR(255),
+    PLATNIK_CENA INT,
+    PLATNIK_GLN VARCHAR(255),
+    PLATNIK_KOD VARCHAR(255),
+    PLATNIK_KRAJ VARCHAR(255),
+    PLATNIK_MIEJSCOWOSC VARCHAR(255),
+    PLATNIK_NAZWA MEDIUMTEXT,
+    PLATNIK_NIP VARCHAR(255),
+    PLATNIK_PESEL VARCHAR(255),
+    PLATNIK_RABAT DECIMAL(19,6),
+    PLATNOSC_IDENTYFIKATOR VARCHAR(255),
+    PLN_NA_WALUTOWYCH BOOLEAN,
+    PODMIOT3_ADRES VARCHAR(255),
+    PODMIOT3_GLN VARCHAR(255),
+    PODMIOT3_KOD VARCHAR(255),
+    PODMIOT3_KRAJ VARCHAR(255),
+    PODMIOT3_MIEJSCOWOSC VARCHAR(255),
+    PODMIOT3_NAZWA MEDIUMTEXT,
+    PODMIOT3_NIP VARCHAR(255),
+    PODMIOT3_PESEL VARCHAR(255),
+    PODMIOT3_ROLA INT,
+    PODMIOT_POWIAZANY BOOLEAN,
+    POTRACENIA DECIMAL(19,4),
+    POWOD_KOREKTY MEDIUMTEXT,
+    PROCEDURA INT,
+    PRZED_BRUTTO DECIMAL(19,4),
+    PRZED_BRUTTO_PLN DECIMAL(19,4),
+    PRZED_NETTO DECIMAL(19,4),
+    PRZED_NETTO_PLN DECIMAL(19,4),
+    PRZED_VAT DECIMAL(19,4),
+    PRZED_VAT_PLN DECIMAL(19,4),
+    PRZELICZANY INT,
+    RABAT_OD_WARTOSCI BOOLEAN,
+    ROLNIK_DOWOD_DATA DATETIME,
+    ROLNIK_DOWOD_NUMER VARCHAR(255),
+    ROLNIK_DOWOD_ORGAN VARCHAR(255),
+    ROZLICZONY BOOLEAN,
+    ROZNICA_BRUTTO DECIMAL(19,4),
+    ROZNICA_BRUTTO_PLN DECIMAL(19,4),
+    ROZNICA_NETTO DECIMAL(19,4),
+    ROZNICA_NETTO_PLN DECIMAL(19,4),
+    ROZNICA_VAT DECIMAL(19,4),
+    ROZNICA_VAT_PLN DECIMAL(19,4),
+    SESSION_REFERENCE_NUMBER VARCHAR(255),
+    SPLIT_PAYMENT BOOLEAN,
+    STATUS_KSEF INT,
+    SUMA_BRUTTO DECIMAL(19,4),
+    SUMA_BRUTTO_PLN DECIMAL(19,4),
+    SUMA_BRUTTO_PRZED DECIMAL(19,4),
+    SUMA_BRUTTO_PRZED_PLN DECIMAL(19,4),
+    SUMA_NETTO DECIMAL(19,4),
+    SUMA_NETTO_PLN DECIMAL(19,4),
+    SUMA_NETTO_PRZED DECIMAL(19,4),
+    SUMA_NETTO_PRZED_PLN DECIMAL(19,4),
+    SUMA_VAT DECIMAL(19,4),
+    SUMA_VAT_PLN DECIMAL(19,4),
+    SUMA_VAT_PRZED DECIMAL(19,4),
+    SUMA_VAT_PRZED_PLN DECIMAL(19,4),
+    SWIFT VARCHAR(255),
+    SWIFT_WALUTOWE VARCHAR(255),
+    TYP_KOREKTY INT,
+    UWAGI MEDIUMTEXT,
+    UWAGI_UKRYTE MEDIUMTEXT,
+    WALUTA_DATA DATETIME,
+    WALUTA_DATA_KOREKTA DATETIME,
+    WALUTA_IDENTYFIKATOR VARCHAR(255),
+    WALUTA_KURS DECIMAL(19,6),
+    WALUTA_KURS_KOREKTA DECIMAL(19,6),
+    WALUTA_PRZELICZNIK INT,
+    WALUTA_PRZELICZNIK_KOREKTA INT,
+    WALUTA_SYMBOL VARCHAR(255),
+    WALUTA_TABELA VARCHAR(255),
+    WALUTA_TABELA_KOREKTA VARCHAR(255),
+    WPLATA DECIMAL(19,4),
+    WPLATA_PLN DECIMAL(19,4),
+    WYLICZANIE INT,
+    WYSLANY BOOLEAN,
+    WYSLANY_DO_KSEF BOOLEAN,
+    ZAKSIEGOWANY INT,
+    ZALICZKA DECIMAL(19,4),
+    ZALICZKA_PLN DECIMAL(19,4),
+    ZALICZKA_ZWROT DECIMAL(19,4),
+    ZALICZKA_ZWROT_PLN DECIMAL(19,4),
+    ZAPLACONO BOOLEAN,
+    ZESTAWIENIEVAT BOOLEAN,
+    ZREALIZOWANY BOOLEAN,
+    PRIMARY KEY (ID_NAGLOWEK),
+    KEY DATA_WYSTAWIENIA (DATA_WYSTAWIENIA),
+    KEY ID_DOKUMENT (ID_DOKUMENT),
+    KEY ID_KONTRAHENT (ID_KONTRAHENT),
+    KEY KSEF_REFERENCE_NUMBER (KSEF_REFERENCE_NUMBER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Document lines (EditorPozycja, BrowserPozycje, EditorPozycjaRabat, EditorDokumenty, Magazyn,
+-- the printouts, KSeF and JPK export). MNOZNIK is the document kind's; ROZNICOWA marks the negated
+-- copy of a corrected line, the KOREKTA_ columns the corrected values; SKLADNIK marks a component
+-- line of a set (SKLADNIKI); ID_POTRACENIE the FPPRS fund a farmer line pays into;
+-- RYCZALT_KOLUMNA is a StawkaRyczaltu value, KSIEGA_KOLUMNA_ a KolumnaPrzychoduKsiega or
+-- KolumnaRozchoduKsiega value. WydrukDokument reads the price of a line printed in złoty from the
+-- _PLN price columns.
+CREATE TABLE IF NOT EXISTS POZYCJA (
+    ID_POZYCJA BIGINT NOT NULL,
+    ID_KARTOTEKA BIGINT,
+    ID_NAGLOWEK BIGINT,
+    ID_POTRACENIE BIGINT,
+    ID_POZYCJA_DOTYCZY BIGINT,
+    CENA DECIMAL(19,6),
+    CENA_BRUTTO DECIMAL(19,6),
+    CENA_BRUTTO_PLN DECIMAL(19,6),
+    CENA_BRUTTO_RABAT DECIMAL(19,6),
+    CENA_BRUTTO_RABAT_PLN DECIMAL(19,6),
+    CENA_NETTO_RABAT DECIMAL(19,6),
+    CENA_NETTO_RABAT_PLN DECIMAL(19,6),
+    CENA_PLN DECIMAL(19,6),
+    CENA_ZAKUPU DECIMAL(19,6),
+    CZAS_DODANIA DATETIME,
+    DODANY BOOLEAN,
+    DOTYCZY_DOKUMENTU BOOLEAN,
+    EAN VARCHAR(255),
+    GTIN VARCHAR(255),
+    GTU INT,
+    ILOSC DECIMAL(19,6),
+    JM_IDENTYFIKATOR VARCHAR(255),
+    KOD VARCHAR(255),
+    KOREKTA_CENA DECIMAL(19,6),
+    KOREKTA_CENA_BRUTTO DECIMAL(19,6),
+    KOREKTA_CENA_BRUTTO_RABAT DECIMAL(19,6),
+    KOREKTA_CENA_NETTO_RABAT DECIMAL(19,6),
+    KOREKTA_CENA_ZAKUPU DECIMAL(19,6),
+    KOREKTA_EAN VARCHAR(255),
+    KOREKTA_GTIN VARCHAR(255),
+    KOREKTA_ID_POTRACENIE BIGINT,
+    KOREKTA_ILOSC DECIMAL(19,6),
+    KOREKTA_JM_IDENTYFIKATOR VARCHAR(255),
+    KOREKTA_KOD VARCHAR(255),
+    KOREKTA_NAZWA MEDIUMTEXT,
+    KOREKTA_PKOB VARCHAR(255),
+    KOREKTA_PKWIU VARCHAR(255),
+    KOREKTA_RABAT DECIMAL(19,6),
+    KOREKTA_VAT_IDENTYFIKATOR VARCHAR(255),
+    KOREKTA_VAT_STAWKA DECIMAL(19,6),
+    KSIEGA_BADANIA_OPIS VARCHAR(255),
+    KSIEGA_KOLUMNA_PRZYCHOD INT,
+    KSIEGA_KOLUMNA_ROZCHOD INT,
+    KSIEGA_OPIS_PRZYCHOD VARCHAR(255),
+    KSIEGA_OPIS_ROZCHOD VARCHAR(255),
+    KSIEGA_UWAGI_PRZYCHOD VARCHAR(255),
+    KSIEGA_UWAGI_ROZCHOD VARCHAR(255),
+    LP INT,
+    MARZA DECIMAL(19,4),
+    MNOZNIK INT,
+    NARZUT_KWOTA DECIMAL(19,4),
+    NARZUT_PROCENT DECIMAL(19,6),
+    NAZWA MEDIUMTEXT,
+    NIEUWZGLEDNIANY BOOLEAN,
+    PKOB VARCHAR(255),
+    PKWIU VARCHAR(255),
+    PROCEDURA INT,
+    RABAT DECIMAL(19,6),
+    ROZNICOWA BOOLEAN,
+    RYCZALT_KOLUMNA INT,
+    RYCZALT_UWAGI VARCHAR(255),
+    SKLADNIK BOOLEAN,
+    SKLADNIKI BOOLEAN,
+    SREDNIA_CENA_DOSTAW DECIMAL(19,6),
+    USLUGA BOOLEAN,
+    VAT_IDENTYFIKATOR VARCHAR(255),
+    VAT_STAWKA DECIMAL(19,6),
+    WARTOSC_BRUTTO DECIMAL(19,4),
+    WARTOSC_BRUTTO_PLN DECIMAL(19,4),
+    WARTOSC_NETTO DECIMAL(19,4),
+    WARTOSC_NETTO_PLN DECIMAL(19,4),
+    WARTOSC_VAT DECIMAL(19,4),
+    WARTOSC_VAT_PLN DECIMAL(19,4),
+    PRIMARY KEY (ID_POZYCJA),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK),
+    KEY ID_KARTOTEKA (ID_KARTOTEKA)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- VAT summary of a document by rate (EditorDokument.ObliczZestawienieVAT, BrowserZestawienieVAT,
+-- EditorZestawienieVAT; the printouts, KSeF export, the VAT registers). RODZAJ is a
+-- RodzajZestawieniaVAT value; ZMIENIONY marks a summary the user corrected by hand.
+CREATE TABLE IF NOT EXISTS ZESTAWIENIE_VAT (
+    ID_ZESTAWIENIE_VAT BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    RODZAJ INT,
+    VAT_IDENTYFIKATOR VARCHAR(255),
+    VAT_STAWKA DECIMAL(19,6),
+    WARTOSC_BRUTTO DECIMAL(19,4),
+    WARTOSC_BRUTTO_PLN DECIMAL(19,4),
+    WARTOSC_NETTO DECIMAL(19,4),
+    WARTOSC_NETTO_PLN DECIMAL(19,4),
+    WARTOSC_VAT DECIMAL(19,4),
+    WARTOSC_VAT_PLN DECIMAL(19,4),
+    ZMIENIONY BOOLEAN,
+    PRIMARY KEY (ID_ZESTAWIENIE_VAT),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Further third parties of a document (GridPodmiotyTrzecie, EditorPodmiotTrzeci; WydrukDokument,
+-- KSeF export); ROLA is a Podmiot3Rola value.
+CREATE TABLE IF NOT EXISTS NAGLOWEK_PODMIOT3 (
+    ID_NAGLOWEK_PODMIOT3 BIGINT NOT NULL,
+    ID_KONTRAHENT BIGINT,
+    ID_NAGLOWEK BIGINT,
+    ADRES VARCHAR(255),
+    GLN VARCHAR(255),
+    KOD VARCHAR(255),
+    KRAJ VARCHAR(255),
+    MIEJSCOWOSC VARCHAR(255),
+    NAZWA MEDIUMTEXT,
+    NIP VARCHAR(255),
+    PESEL VARCHAR(255),
+    ROLA INT,
+    PRIMARY KEY (ID_NAGLOWEK_PODMIOT3),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Additional key-value descriptions of a document (GridDokumentOpisy, EditorDokumentOpis; the
+-- printout, KSeF export and import).
+CREATE TABLE IF NOT EXISTS DODATKOWY_OPIS (
+    ID_DODATKOWY_OPIS BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    KLUCZ VARCHAR(255),
+    LP INT,
+    WARTOSC VARCHAR(255),
+    PRIMARY KEY (ID_DODATKOWY_OPIS),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Deductions of a farmer (RR) invoice for the agricultural promotion funds, one per FUNDUSZ row
+-- (EditorDokument.UtworzPotracenia, ObliczFPPRS, BrowserFPPRS, WydrukFPPRS).
+CREATE TABLE IF NOT EXISTS POTRACENIE (
+    ID_POTRACENIE BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    KWOTA DECIMAL(19,4),
+    NAZWA VARCHAR(255),
+    PROCENT DECIMAL(19,6),
+    WARTOSC DECIMAL(19,4),
+    PRIMARY KEY (ID_POTRACENIE),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Kinds of document (Dokument.cs; BrowserUstawieniaDokumentow, EditorUstawieniaDokumentow,
+-- EditorWyborNumeracji, GeneratorNumeru, the choice of EditorDokument). The kinds are the
+-- constants of TalroVia.Faktura.Dokument; 1001 to 1005 are the nodes of the kinds' tree
+-- (ID_DOKUMENT_ID of a kind). RODZAJ is a DokumentTyp value; MNOZNIK -1 for issues and sales, 1 for
+-- receipts and purchases; PRZELICZANY 1 when the document moves stock; NUMERACJA a RodzajNumeracji
+-- value and WYLICZANIE a WyliczanieCen value, both empty until the first document of the kind
+-- asks for them (FormEditorDokument.BeforeInsert); DOSTEPNY and DOSTEPNY_LACZNIE whether the kind
+-- is offered (the latter for the combined list of Sprzedaż i magazyn); DOKUMENT_UZYTY marks a kind
+-- that has documents.
+CREATE TABLE IF NOT EXISTS DOKUMENT (
+    ID_DOKUMENT BIGINT NOT NULL,
+    ID_DOKUMENT_ID BIGINT,
+    ID_GRUPA BIGINT,
+    DOKUMENT_UZYTY BOOLEAN,
+    DOSTEPNY BOOLEAN,
+    DOSTEPNY_LACZNIE BOOLEAN,
+    INFORMACJA MEDIUMTEXT,
+    MASKA VARCHAR(255),
+    MNOZNIK INT,
+    NAZWA VARCHAR(255),
+    NAZWA_WYDRUK VARCHAR(255),
+    NUMERACJA INT,
+    NUMER_DODATKOWY VARCHAR(255),
+    PRIORYTET INT,
+    PRZELICZANY INT,
+    RODZAJ INT,
+    UWAGI MEDIUMTEXT,
+    WYLICZANIE INT,
+    ZWOLNIENIE MEDIUMTEXT,
+    PRIMARY KEY (ID_DOKUMENT)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Numbering groups (BrowserGrupyNumeracji, EditorGrupaNumeracji): the documents of one group share
+-- their numbers when Dokumenty.WspolnaNumeracja is on (GeneratorNumeru).
+CREATE TABLE IF NOT EXISTS GRUPA (
+    ID_GRUPA BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    PRIMARY KEY (ID_GRUPA)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Columns of the document printout (BrowserKolumny, EditorKolumna; WydrukDokument). NAZWA is the
+-- POZYCJA column, SZEROKOSC its width in percent (the NAZWA column takes what the others leave).
+CREATE TABLE IF NOT EXISTS WYDRUK (
+    ID_WYDRUK BIGINT NOT NULL,
+    ID_DOKUMENT BIGINT,
+    NAZWA VARCHAR(255),
+    PRIORYTET INT,
+    SZEROKOSC DOUBLE,
+    TYTUL VARCHAR(255),
+    WIDOCZNOSC BOOLEAN,
+    PRIMARY KEY (ID_WYDRUK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Payments, cash and bank
+-- ---------------------------------------------------------------------------------------------
+
+-- Payments of documents (BrowserSplaty, EditorSplata, EditorDokumentRozlicz, Rozrachunki;
+-- BrowserRozrachunkiDokumenty); ID_ROZRACHUNKI is the cash or bank entry that paid it,
+-- WPLATA_POCZATKOWA marks the payment made when the document was issued.
+CREATE TABLE IF NOT EXISTS SPLATA (
+    ID_SPLATA BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    ID_ROZRACHUNKI BIGINT,
+    ID_ROZRACHUNKI_RODZAJ BIGINT,
+    DATA DATETIME,
+    KWOTA DECIMAL(19,4),
+    KWOTA_PLN DECIMAL(19,4),
+    NUMER VARCHAR(255),
+    WALUTA_DATA DATETIME,
+    WALUTA_IDENTYFIKATOR VARCHAR(255),
+    WALUTA_KURS DECIMAL(19,6),
+    WALUTA_PRZELICZNIK INT,
+    WALUTA_SYMBOL VARCHAR(255),
+    WALUTA_TABELA VARCHAR(255),
+    WPLATA_POCZATKOWA BOOLEAN,
+    PRIMARY KEY (ID_SPLATA),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK),
+    KEY ID_ROZRACHUNKI (ID_ROZRACHUNKI)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Cash and bank entries (BrowserRozrachunki "Kasa i bank", EditorRozrachunki, RozrachunkiImport,
+-- WydrukRaportKasowy, WydrukWyciagBankowy); ID_ROZRACHUNKI_RODZAJ is a RodzajeRozrachunkow value,
+-- ZA_DOKUMENTY marks an entry that pays documents.
+CREATE TABLE IF NOT EXISTS ROZRACHUNKI (
+    ID_ROZRACHUNKI BIGINT NOT NULL,
+    ID_KONTRAHENT BIGINT,
+    ID_NAGLOWEK BIGINT,
+    ID_ROZRACHUNKI_RODZAJ BIGINT,
+    BANK VARCHAR(255),
+    DATA DATETIME,
+    KONTO VARCHAR(255),
+    KONTRAHENT_ADRES VARCHAR(255),
+    KONTRAHENT_KOD VARCHAR(255),
+    KONTRAHENT_KRAJ VARCHAR(255),
+    KONTRAHENT_MIEJSCOWOSC VARCHAR(255),
+    KONTRAHENT_NAZWA MEDIUMTEXT,
+    KONTRAHENT_NIP VARCHAR(255),
+    KONTRAHENT_PESEL VARCHAR(255),
+    KSEF_REFERENCE_NUMBER VARCHAR(255),
+    NUMER VARCHAR(255),
+    POZOSTALO DECIMAL(19,4),
+    POZOSTALO_PLN DECIMAL(19,4),
+    PRZYCHOD DECIMAL(19,4),
+    PRZYCHOD_PLN DECIMAL(19,4),
+    ROZCHOD DECIMAL(19,4),
+    ROZCHOD_PLN DECIMAL(19,4),
+    ROZLICZONY BOOLEAN,
+    SUMA_SPLAT DECIMAL(19,4),
+    SUMA_SPLAT_PLN DECIMAL(19,4),
+    SWIFT VARCHAR(255),
+    TYTUL VARCHAR(255),
+    UKRYTY BOOLEAN,
+    UWAGI MEDIUMTEXT,
+    WALUTA BOOLEAN,
+    WALUTA_DATA DATETIME,
+    WALUTA_IDENTYFIKATOR VARCHAR(255),
+    WALUTA_KURS DECIMAL(19,6),
+    WALUTA_PRZELICZNIK INT,
+    WALUTA_SYMBOL VARCHAR(255),
+    WALUTA_TABELA VARCHAR(255),
+    ZA_DOKUMENTY BOOLEAN,
+    PRIMARY KEY (ID_ROZRACHUNKI)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Kinds of cash and bank entry (RodzajeRozrachunkow: 1 KP, 2 KW, 3 BP, 4 BW, 5 and 6 the paid
+-- sales and purchase documents that BrowserRozrachunki lists beside the entries).
+CREATE TABLE IF NOT EXISTS ROZRACHUNKI_RODZAJ (
+    ID_ROZRACHUNKI_RODZAJ BIGINT NOT NULL,
+    NAZWA VARCHAR(255),
+    PRIMARY KEY (ID_ROZRACHUNKI_RODZAJ)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Bank accounts of the company (BrowserKonta, EditorKonto; Faktura.PrzepiszKonta).
+CREATE TABLE IF NOT EXISTS KONTO (
+    ID_KONTO BIGINT NOT NULL,
+    AKTYWNE BOOLEAN,
+    BANK VARCHAR(255),
+    IDENTYFIKATOR VARCHAR(255),
+    KONTO VARCHAR(255),
+    SWIFT VARCHAR(255),
+    WALUTA VARCHAR(255),
+    PRIMARY KEY (ID_KONTO)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Contractors and goods
+-- ---------------------------------------------------------------------------------------------
+
+-- Contractors (BrowserKontrahenci, EditorKontrahent, EditorDokument.ZapiszKontrahenta,
+-- EditorPodmiotTrzeci, RozrachunkiImport); CENA is the RodzajeDefiniowanychCen price level the
+-- contractor buys at, RABAT its discount in percent, ID_PLATNOSC its payment form.
+CREATE TABLE IF NOT EXISTS KONTRAHENT (
+    ID_KONTRAHENT BIGINT NOT NULL,
+    ID_ADRESAT_KRAJ BIGINT,
+    ID_KONTRAHENT_KATEGORIA BIGINT,
+    ID_KRAJ BIGINT,
+    ID_PLATNOSC BIGINT,
+    ADRES VARCHAR(255),
+    ADRESAT_ADRES VARCHAR(255),
+    ADRESAT_GLN VARCHAR(255),
+    ADRESAT_KOD VARCHAR(255),
+    ADRESAT_MIEJSCOWOSC VARCHAR(255),
+    ADRESAT_NAZWA VARCHAR(255),
+    ATTRIBUTES MEDIUMTEXT,
+    CENA INT,
+    EMAIL VARCHAR(255),
+    FAKS VARCHAR(255),
+    GLN VARCHAR(255),
+    GRUPA_VAT BOOLEAN,
+    IDENTYFIKATOR VARCHAR(255),
+    JST BOOLEAN,
+    KOD VARCHAR(255),
+    KONTO VARCHAR(255),
+    KONTO_INDYWIDUALNE VARCHAR(255),
+    MIEJSCOWOSC VARCHAR(255),
+    NAZWA MEDIUMTEXT,
+    NIP VARCHAR(255),
+    OSOBA_KONTAKTOWA VARCHAR(255),
+    PESEL VARCHAR(255),
+    PODLEGA_FOR BOOLEAN,
+    PODMIOT_POWIAZANY BOOLEAN,
+    RABAT DECIMAL(19,6),
+    RODZAJ_DOSTAWCA BOOLEAN,
+    RODZAJ_ODBIORCA BOOLEAN,
+    SPLIT_PAYMENT BOOLEAN,
+    TELEFON VARCHAR(255),
+    TERMIN_PLATNOSCI INT,
+    UWAGI MEDIUMTEXT,
+    WWW VARCHAR(255),
+    PRIMARY KEY (ID_KONTRAHENT),
+    KEY NIP (NIP)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Kinds of contractor (BrowserKontrahenciRodzaje, TreeKontrahenciRodzaje, EditorKontrahentRodzaj);
+-- ID_..._ID is the parent, 0 for none.
+CREATE TABLE IF NOT EXISTS KONTRAHENT_KATEGORIA (
+    ID_KONTRAHENT_KATEGORIA BIGINT NOT NULL,
+    ID_KONTRAHENT_KATEGORIA_ID BIGINT,
+    IDENTYFIKATOR VARCHAR(255),
+    PRIMARY KEY (ID_KONTRAHENT_KATEGORIA)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Goods and services (BrowserKartoteki, EditorKartoteka, EditorKartotekaPrzecena, Magazyn,
+-- MagazynNaDzien, Inwentaryzacja; EditorPozycja.ZapiszKartoteke, Allegro, KSeF import). CENA1 to
+-- CENA4 are the net prices, CENA_BRUTTO1 to 4 and WARTOSC_VAT1 to 4 their gross prices and VAT;
+-- STAN_POCZATKOWY and DATA the opening stock and its date, STAN_AKTUALNY the stock now;
+-- SKLADNIKI marks a set made of KARTOTEKA_SKLADNIK rows; ID_FUNDUSZ the FPPRS fund of farmer
+-- produce; the JEST_ and OPLATA_CUKROWA columns the sugar levy (WydrukOplataCukrowa).
+CREATE TABLE IF NOT EXISTS KARTOTEKA (
+    ID_KARTOTEKA BIGINT NOT NULL,
+    ID_FUNDUSZ BIGINT,
+    ID_JM BIGINT,
+    ID_KARTOTEKA_KATEGORIA BIGINT,
+    ID_VAT BIGINT,
+    ATTRIBUTES MEDIUMTEXT,
+    CENA1 DECIMAL(19,6),
+    CENA2 DECIMAL(19,6),
+    CENA3 DECIMAL(19,6),
+    CENA4 DECIMAL(19,6),
+    CENA_BRUTTO1 DECIMAL(19,6),
+    CENA_BRUTTO2 DECIMAL(19,6),
+    CENA_BRUTTO3 DECIMAL(19,6),
+    CENA_BRUTTO4 DECIMAL(19,6),
+    CENA_ZAKUPU_NA_DZIEN_BRUTTO DECIMAL(19,6),
+    CENA_ZAKUPU_NA_DZIEN_NETTO DECIMAL(19,6),
+    CENA_ZAKUPU_OSTATNIA DECIMAL(19,6),
+    CENA_ZAKUPU_OSTATNIA_NETTO DECIMAL(19,6),
+    CENA_ZAKUPU_SREDNIA DECIMAL(19,6),
+    CENA_ZAKUPU_SREDNIA_NETTO DECIMAL(19,6),
+    CENA_ZAKUPU_SREDNIA_OSTATNIA_BRUTTO DECIMAL(19,6),
+    CENA_ZAKUPU_SREDNIA_OSTATNIA_NETTO DECIMAL(19,6),
+    DATA DATETIME,
+    DATA_SPRZEDAZY DATETIME,
+    DATA_UZYCIA DATETIME,
+    DATA_ZAKUPU DATETIME,
+    EAN VARCHAR(255),
+    GTIN VARCHAR(255),
+    GTU INT,
+    IDENTYFIKATOR VARCHAR(255),
+    ILOSC_CUKRU_100ML DECIMAL(19,6),
+    JEST_ELEKTROLIT BOOLEAN,
+    JEST_KOFEINA BOOLEAN,
+    JEST_OPLATA_CUKROWA BOOLEAN,
+    JEST_SLODZIK BOOLEAN,
+    JEST_SOK_20PROC BOOLEAN,
+    KOD VARCHAR(255),
+    KSIEGA_BADANIA_OPIS VARCHAR(255),
+    KSIEGA_KOLUMNA_PRZYCHOD INT,
+    KSIEGA_KOLUMNA_ROZCHOD INT,
+    KSIEGA_OPIS_PRZYCHOD VARCHAR(255),
+    KSIEGA_OPIS_ROZCHOD VARCHAR(255),
+    KSIEGA_UWAGI_PRZYCHOD VARCHAR(255),
+    KSIEGA_UWAGI_ROZCHOD VARCHAR(255),
+    NARZUT DECIMAL(19,6),
+    NAZWA MEDIUMTEXT,
+    OBJETOSC_JM DECIMAL(19,6),
+    OPLATA_CUKROWA DECIMAL(19,6),
+    OPLATA_CUKROWA_JM VARCHAR(255),
+    PKOB VARCHAR(255),
+    PKWIU VARCHAR(255),
+    PODLEGA_FOR BOOLEAN,
+    PROCEDURA INT,
+    PRZYCHOD DECIMAL(19,4),
+    ROZCHOD DECIMAL(19,4),
+    RYCZALT_KOLUMNA INT,
+    RYCZALT_UWAGI VARCHAR(255),
+    SKLADNIKI BOOLEAN,
+    STAN_AKTUALNY DECIMAL(19,6),
+    STAN_MINIMALNY DECIMAL(19,6),
+    STAN_NA_DZIEN DECIMAL(19,6),
+    STAN_POCZATKOWY DECIMAL(19,6),
+    USLUGA BOOLEAN,
+    WARTOSC_VAT1 DECIMAL(19,6),
+    WARTOSC_VAT2 DECIMAL(19,6),
+    WARTOSC_VAT3 DECIMAL(19,6),
+    WARTOSC_VAT4 DECIMAL(19,6),
+    PRIMARY KEY (ID_KARTOTEKA),
+    KEY EAN (EAN)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Categories of goods and services (TreeTowaryUslugiKategorie, EditorTowaryUslugiKategorie);
+-- ID_..._ID is the parent, 0 for none.
+CREATE TABLE IF NOT EXISTS KARTOTEKA_KATEGORIA (
+    ID_KARTOTEKA_KATEGORIA BIGINT NOT NULL,
+    ID_KARTOTEKA_KATEGORIA_ID BIGINT,
+    IDENTYFIKATOR VARCHAR(255),
+    PRIMARY KEY (ID_KARTOTEKA_KATEGORIA)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Components of a set (BrowserSkladniki, EditorSkladnik): ID_SKLADNIK is the component's KARTOTEKA.
+CREATE TABLE IF NOT EXISTS KARTOTEKA_SKLADNIK (
+    ID_KARTOTEKA_SKLADNIK BIGINT NOT NULL,
+    ID_KARTOTEKA BIGINT,
+    ID_SKLADNIK BIGINT,
+    ILOSC DECIMAL(19,6),
+    JM_IDENTYFIKATOR VARCHAR(255),
+    NAZWA MEDIUMTEXT,
+    WARTOSC_BRUTTO DECIMAL(19,4),
+    WARTOSC_NETTO DECIMAL(19,4),
+    PRIMARY KEY (ID_KARTOTEKA_SKLADNIK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Individual prices of goods for a contractor (BrowserCenniki, BrowserCennikiKontrahenci,
+-- EditorCennik; EditorPozycja).
+CREATE TABLE IF NOT EXISTS WARUNKI (
+    ID_WARUNKI BIGINT NOT NULL,
+    ID_KARTOTEKA BIGINT,
+    ID_KONTRAHENT BIGINT,
+    ID_VAT BIGINT,
+    CENA_BRUTTO DECIMAL(19,6),
+    CENA_NETTO DECIMAL(19,6),
+    EAN VARCHAR(255),
+    IDENTYFIKATOR VARCHAR(255),
+    KOD VARCHAR(255),
+    PRIMARY KEY (ID_WARUNKI)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Agricultural promotion funds (FPPRS) a farmer invoice deducts: percent of the net value or an
+-- amount per unit (EditorDokument.UtworzPotracenia; EditorKartoteka).
+CREATE TABLE IF NOT EXISTS FUNDUSZ (
+    ID_FUNDUSZ BIGINT NOT NULL,
+    KWOTA DECIMAL(19,4),
+    NAZWA VARCHAR(255),
+    PROCENT DECIMAL(19,6),
+    PRIMARY KEY (ID_FUNDUSZ)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Warehouses (BrowserMagazyny, EditorMagazyn).
+CREATE TABLE IF NOT EXISTS MAGAZYN (
+    ID_MAGAZYN BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    NAZWA VARCHAR(255),
+    PRIMARY KEY (ID_MAGAZYN)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Stock-taking
+-- ---------------------------------------------------------------------------------------------
+
+-- Stock-takings (BrowserInwentaryzacja, EditorInwentaryzacja; 001 FormEditorInwentaryzacja);
+-- RODZAJ_CEN is a RodzajeInwentaryzacji value; a closed one (ZAMKNIETA) sets the stock of its date.
+CREATE TABLE IF NOT EXISTS INWENTARYZACJA_NAGLOWEK (
+    ID_INWENTARYZACJA_NAGLOWEK BIGINT NOT NULL,
+    DATA DATETIME,
+    OSOBA VARCHAR(255),
+    PRZEDMIOT VARCHAR(255),
+    RODZAJ VARCHAR(255),
+    RODZAJ_CEN INT,
+    ROZNICA DECIMAL(19,4),
+    SORTOWANIE INT,
+    SPOSOB VARCHAR(255),
+    UKRYJ_ZEROWE BOOLEAN,
+    WARTOSC_KSIEGOWA DECIMAL(19,4),
+    WARTOSC_SPISANA DECIMAL(19,4),
+    ZAMKNIETA BOOLEAN,
+    ZMIENIONO BOOLEAN,
+    PRIMARY KEY (ID_INWENTARYZACJA_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Lines of a stock-taking (BrowserInwentaryzacjaPozycja, EditorInwentaryzacjaPozycja). INDEKS
+-- is unique: the header's id times 2^32 plus the item's (Faktura.UtworzIndeksInwentaryzacji).
+CREATE TABLE IF NOT EXISTS INWENTARYZACJA_POZYCJA (
+    ID_INWENTARYZACJA_POZYCJA BIGINT NOT NULL,
+    ID_INWENTARYZACJA_NAGLOWEK BIGINT,
+    ID_KARTOTEKA BIGINT,
+    ID_POZYCJA BIGINT,
+    CENA DECIMAL(19,6),
+    EAN VARCHAR(255),
+    GTIN VARCHAR(255),
+    ILOSC_KSIEGOWA DECIMAL(19,6),
+    ILOSC_SPISANA DECIMAL(19,6),
+    INDEKS BIGINT,
+    JM_IDENTYFIKATOR VARCHAR(255),
+    KATEGORIA VARCHAR(255),
+    KOD VARCHAR(255),
+    LP INT,
+    NAZWA MEDIUMTEXT,
+    WARTOSC_KSIEGOWA DECIMAL(19,4),
+    WARTOSC_SPISANA DECIMAL(19,4),
+    PRIMARY KEY (ID_INWENTARYZACJA_POZYCJA),
+    KEY ID_INWENTARYZACJA_NAGLOWEK (ID_INWENTARYZACJA_NAGLOWEK),
+    UNIQUE KEY INDEKS (INDEKS)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Dictionaries
+-- ---------------------------------------------------------------------------------------------
+
+-- Units (BrowserJM, EditorJM).
+CREATE TABLE IF NOT EXISTS JM (
+    ID_JM BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    NAZWA VARCHAR(255),
+    PRIMARY KEY (ID_JM)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- VAT rates (BrowserVAT, EditorVAT; EditorPozycja, KalkulatorCen). KRAJ is the country of a foreign
+-- rate (empty or Polska for the domestic ones), PODSTAWOWA the basic rate of its country, PTU the
+-- fiscal printer's rate letter.
+CREATE TABLE IF NOT EXISTS VAT (
+    ID_VAT BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    KRAJ VARCHAR(255),
+    PODSTAWOWA BOOLEAN,
+    PTU VARCHAR(255),
+    STAWKA DECIMAL(5,2),
+    PRIMARY KEY (ID_VAT)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Payment forms (BrowserFormyPlatnosci, EditorFormyPlatnosci); ZAPLACONO: paid at once.
+CREATE TABLE IF NOT EXISTS PLATNOSC (
+    ID_PLATNOSC BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    ZAPLACONO BOOLEAN,
+    PRIMARY KEY (ID_PLATNOSC)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Countries (BrowserKraje, EditorKraje); SKROT is the ISO code KSeF export writes.
+CREATE TABLE IF NOT EXISTS KRAJ (
+    ID_KRAJ BIGINT NOT NULL,
+    KRAJ_UE BOOLEAN,
+    NAZWA VARCHAR(255),
+    SKROT VARCHAR(255),
+    PRIMARY KEY (ID_KRAJ)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Currencies (BrowserWaluty, EditorWaluta); KURS is the NBP mid rate, WALUTA_UZYTA marks a currency
+-- used on a document.
+CREATE TABLE IF NOT EXISTS WALUTA (
+    ID_WALUTA BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    KURS DECIMAL(19,6),
+    NAZWA VARCHAR(255),
+    PRZELICZNIK INT,
+    SYMBOL VARCHAR(255),
+    WALUTA_UZYTA BOOLEAN,
+    PRIMARY KEY (ID_WALUTA)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Remarks to documents (BrowserUwagi, EditorUwagi).
+CREATE TABLE IF NOT EXISTS UWAGI (
+    ID_UWAGI BIGINT NOT NULL,
+    TRESC MEDIUMTEXT,
+    PRIMARY KEY (ID_UWAGI)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Reasons of correction (BrowserPowodKorekty, EditorPowodKorekty; picked into NAGLOWEK.POWOD_KOREKTY).
+CREATE TABLE IF NOT EXISTS POWOD_KOREKTY (
+    ID_POWOD_KOREKTY BIGINT NOT NULL,
+    UWAGI MEDIUMTEXT,
+    PRIMARY KEY (ID_POWOD_KOREKTY)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Tax offices (ConfigurationFaktura "Urząd skarbowy podatnika", the JPK files: KodUrzedu).
+CREATE TABLE IF NOT EXISTS URZAD_SKARBOWY (
+    ID_URZAD_SKARBOWY BIGINT NOT NULL,
+    KOD VARCHAR(255),
+    NAZWA VARCHAR(255),
+    PRIMARY KEY (ID_URZAD_SKARBOWY)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- Allegro
+-- ---------------------------------------------------------------------------------------------
+
+-- Orders downloaded from Allegro (Allegro.cs, BrowserAllegro, EditorAllegro); ID_NAGLOWEK is the
+-- document made of it.
+CREATE TABLE IF NOT EXISTS ALLEGRO (
+    ID_ALLEGRO BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    ADRESAT_ADRES VARCHAR(255),
+    ADRESAT_KOD VARCHAR(255),
+    ADRESAT_KRAJ VARCHAR(255),
+    ADRESAT_MIEJSCOWOSC VARCHAR(255),
+    ADRESAT_NAZWA MEDIUMTEXT,
+    ANULOWANY BOOLEAN,
+    DATA_SPRZEDAZY DATETIME,
+    EMAIL VARCHAR(255),
+    JEST_FAKTURA BOOLEAN,
+    KOSZT_DOSTAWY DECIMAL(19,4),
+    LOGIN VARCHAR(255),
+    PLATNIK_ADRES VARCHAR(255),
+    PLATNIK_KOD VARCHAR(255),
+    PLATNIK_KRAJ VARCHAR(255),
+    PLATNIK_MIEJSCOWOSC VARCHAR(255),
+    PLATNIK_NAZWA MEDIUMTEXT,
+    PLATNIK_NIP VARCHAR(255),
+    PLATNOSC_IDENTYFIKATOR VARCHAR(255),
+    UWAGI MEDIUMTEXT,
+    WALUTA_IDENTYFIKATOR VARCHAR(255),
+    WARTOSC_BRUTTO DECIMAL(19,4),
+    ZAFAKTUROWANE BOOLEAN,
+    PRIMARY KEY (ID_ALLEGRO)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Lines of an Allegro order (GridAllegroPozycje, EditorAllegroPozycja).
+CREATE TABLE IF NOT EXISTS ALLEGRO_POZYCJA (
+    ID_ALLEGRO_POZYCJA BIGINT NOT NULL,
+    ID_ALLEGRO BIGINT,
+    CENA_BRUTTO DECIMAL(19,6),
+    DATA_SPRZEDAZY DATETIME,
+    ILOSC DECIMAL(19,6),
+    NAZWA MEDIUMTEXT,
+    TYTUL VARCHAR(255),
+    TYTUL_ZEWNETRZNY VARCHAR(255),
+    VAT_STAWKA DECIMAL(19,6),
+    PRIMARY KEY (ID_ALLEGRO_POZYCJA),
+    KEY ID_ALLEGRO (ID_ALLEGRO)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Allegro offer titles of a good (BrowserTytulyAllegro, EditorTytulAllegro; Allegro.cs matches the
+-- lines of an order by them).
+CREATE TABLE IF NOT EXISTS KARTOTEKA_ALLEGRO (
+    ID_KARTOTEKA_ALLEGRO BIGINT NOT NULL,
+    ID_KARTOTEKA BIGINT,
+    TYTUL VARCHAR(255),
+    PRIMARY KEY (ID_KARTOTEKA_ALLEGRO)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- ---------------------------------------------------------------------------------------------
+-- KSeF and JPK
+-- ---------------------------------------------------------------------------------------------
+
+-- Invoices listed in KSeF (KSeF.cs, BrowserDokumentyKSeF, EditorRozliczDokumentKSeF,
+-- EditorDokumentKSeFInformacje, EditorNaleznosc, BrowserDokumenty.WyslijDoKSeFClick).
+-- DOCUMENT_TYPE is a DokumentKSeFTyp value.
+CREATE TABLE IF NOT EXISTS _KSEF_DOCUMENT (
+    ID__KSEF_DOCUMENT BIGINT NOT NULL,
+    ID__KSEF_DOCUMENT_TYPE BIGINT,
+    DOCUMENT_TYPE INT,
+    KSEF_NUMBER VARCHAR(255),
+    INVOICE_NUMBER VARCHAR(255),
+    INVOICE_HASH VARCHAR(255),
+    IDENTIFIER_VALUE VARCHAR(255),
+    CONTRACTOR_IDENTIFIER VARCHAR(255),
+    CONTRACTOR_NAME MEDIUMTEXT,
+    CURRENCY_IDENTIFIER VARCHAR(255),
+    NET_AMOUNT DECIMAL(19,4),
+    VAT_AMOUNT DECIMAL(19,4),
+    GROSS_AMOUNT DECIMAL(19,4),
+    ISSUE_DATE DATETIME,
+    INVOICING_DATE DATETIME,
+    ACQUISITION_DATE DATETIME,
+    PERMANENT_STORAGE_DATE DATETIME,
+    XML MEDIUMTEXT,
+    DOWNLOADED BOOLEAN,
+    PAID BOOLEAN,
+    DATE_PAID DATETIME,
+    ATTENTION MEDIUMTEXT,
+    PRIMARY KEY (ID__KSEF_DOCUMENT),
+    KEY KSEF_NUMBER (KSEF_NUMBER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Kinds of KSeF invoice (DokumentKSeFRodzaj: sale 1001 to 1012, purchase +1000, related +2000).
+CREATE TABLE IF NOT EXISTS _KSEF_DOCUMENT_TYPE (
+    ID__KSEF_DOCUMENT_TYPE BIGINT NOT NULL,
+    IDENTIFIER VARCHAR(255),
+    NAME VARCHAR(255),
+    PRIMARY KEY (ID__KSEF_DOCUMENT_TYPE)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Register of the JPK files and declarations (BrowserJPK, BrowserDokumentyElektroniczne,
+-- EditorDokumentyElektroniczne, EditorAutoryzacjaDokumentu, WysylkaJPK, WydrukUPO). FORM_CODE is a
+-- KodFormularza value, DOCUMENT_TYPE a RodzajDokumentuElektronicznego value, AUTHORIZATION2 a
+-- MetodaAutoryzacjiJPK value, STATUS the gateway's status code (200 delivered).
+CREATE TABLE IF NOT EXISTS _JPK_REGISTER (
+    ID__JPK_REGISTER BIGINT NOT NULL,
+    AUTHORIZATION2 INT,
+    DATE_CREATE DATETIME,
+    DATE_DELIVERY DATETIME,
+    DATE_SEND DATETIME,
+    DATE_UPDATE DATETIME,
+    DELIVERED BOOLEAN,
+    DOCUMENT_TYPE INT,
+    FORM_CODE INT,
+    IS_UPO BOOLEAN,
+    MESSAGE MEDIUMTEXT,
+    PERIOD VARCHAR(255),
+    PURPOSE_SUBMITTING INT,
+    REFERENCE_NUMBER VARCHAR(255),
+    STATUS INT,
+    UPO MEDIUMTEXT,
+    XML MEDIUMTEXT,
+    PRIMARY KEY (ID__JPK_REGISTER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+-- ---------------------------------------------------------------------------------------------
+-- Rows
+-- ---------------------------------------------------------------------------------------------
+
+-- The one user: active and without a password, so UserContext.Initialize logs in by itself.
+-- Id 1 is the user EditorUser never deactivates; "admin" is UserContext's default last login.
+INSERT IGNORE INTO _USER (ID__USER, LOGIN, PASSWORD, NAME, ACTIVE, PERMISSION_ADD, PERMISSION_EDIT, PERMISSION_DELETE, PERMISSION_CONFIGURATION) VALUES
+    (1, 'admin', '', 'Administrator', TRUE, TRUE, TRUE, TRUE, TRUE);
+
+-- E-mail texts of the printouts: 100 document (WydrukDokument), 200 transfer order
+-- (WydrukPoleceniePrzelewu*), 300 cash receipt (WydrukDokumentKasowy*), 400 payment demand
+-- (WydrukWezwanieDoZaplaty), 500 interest note (WydrukNotaOdsetkowa).
+INSERT IGNORE INTO EMAIL (ID_EMAIL, SUBJECT, CONTENT) VALUES
+    (100, 'Dokument', 'Dzień dobry,\r\n\r\nw załączeniu przesyłamy dokument %DOKUMENT_NAZWA% nr %NUMER% z dnia %DATA_WYSTAWIENIA% na kwotę %SUMA_BRUTTO% %WALUTA_SYMBOL%.\r\n\r\nZ poważaniem'),
+    (200, 'Polecenie przelewu', 'Dzień dobry,\r\n\r\nw załączeniu przesyłamy polecenie przelewu do dokumentu nr %NUMER%.\r\n\r\nZ poważaniem'),
+    (300, 'Dowód wpłaty', 'Dzień dobry,\r\n\r\nw załączeniu przesyłamy dowód wpłaty nr %NUMER%.\r\n\r\nZ poważaniem'),
+    (400, 'Wezwanie do zapłaty', 'Dzień dobry,\r\n\r\nw załączeniu przesyłamy wezwanie do zapłaty należności, których termin płatności minął.\r\n\r\nZ poważaniem'),
+    (500, 'Nota odsetkowa', 'Dzień dobry,\r\n\r\nw załączeniu przesyłamy notę odsetkową za nieterminową zapłatę.\r\n\r\nZ poważaniem');
+
+-- The kinds of TalroVia.Faktura.Dokument and the nodes of their tree. Kinds made from another
+-- document (corrections, invoices to a receipt, WZ, order or offer, final invoices) are not
+-- offered for adding; neither is the bill (1), which a VAT payer does not issue. Purchase
+-- documents keep the supplier's number (manual numbering) and get their way of pricing here;
+-- the others ask for both on their first document.
+INSERT IGNORE INTO DOKUMENT (ID_DOKUMENT, ID_DOKUMENT_ID, ID_GRUPA, NAZWA, NAZWA_WYDRUK, RODZAJ, PRIORYTET, MNOZNIK, PRZELICZANY, NUMERACJA, WYLICZANIE, DOSTEPNY, DOSTEPNY_LACZNIE, DOKUMENT_UZYTY) VALUES
+    (1001, 0, NULL, 'Sprzedaż', 'Sprzedaż', 1, 1001, NULL, NULL, NULL, NULL, FALSE, FALSE, FALSE),
+    (1002, 0, NULL, 'Zakup', 'Zakup', 2, 1002, NULL, NULL, NULL, NULL, FALSE, FALSE, FALSE),
+    (1003, 0, NULL, 'Magazyn', 'Magazyn', 3, 1003, NULL, NULL, NULL, NULL, FALSE, FALSE, FALSE),
+    (1004, 0, NULL, 'Zamówienia od odbiorców, oferty i proformy', 'Zamówienia od odbiorców, oferty i proformy', 4, 1004, NULL, NULL, NULL, NULL, FALSE, FALSE, FALSE),
+    (1005, 0, NULL, 'Zamówienia do dostawców', 'Zamówienia do dostawców', 5, 1005, NULL, NULL, NULL, NULL, FALSE, FALSE, FALSE),
+    (1, 1001, 3, 'Rachunek', 'Rachunek', 1, 2, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (2, 1001, 1, 'Faktura VAT', 'Faktura VAT', 1, 4, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (3, 1001, 2, 'Faktura VAT korygująca', 'Faktura VAT korygująca', 1, 6, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (4, 1004, 5, 'Faktura proforma', 'Faktura proforma', 4, 8, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (5, 1001, 1, 'Faktura VAT marża', 'Faktura VAT marża', 1, 10, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (7, 1001, 1, 'Faktura VAT walutowa', 'Faktura VAT', 1, 12, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (8, 1001, 2, 'Faktura VAT walutowa korygująca', 'Faktura VAT korygująca', 1, 14, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (9, 1002, 15, 'Rachunek zakupu', 'Rachunek zakupu', 2, 16, 1, 1, 1, 2, TRUE, TRUE, FALSE),
+    (10, 1002, 15, 'Faktura VAT zakupu', 'Faktura VAT zakupu', 2, 18, 1, 1, 1, 1, TRUE, TRUE, FALSE),
+    (11, 1002, 15, 'Faktura VAT zakupu korygująca', 'Faktura VAT zakupu korygująca', 2, 20, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (12, 1002, 15, 'Faktura proforma zakupu', 'Faktura proforma zakupu', 2, 22, 1, 1, 1, 1, TRUE, TRUE, FALSE),
+    (13, 1002, 15, 'Faktura VAT marża zakupu', 'Faktura VAT marża zakupu', 2, 24, 1, 1, 1, 2, TRUE, TRUE, FALSE),
+    (14, 1002, 7, 'Nota korygująca', 'Nota korygująca', 2, 26, 1, 0, 1, 2, TRUE, TRUE, FALSE),
+    (15, 1001, 1, 'Faktura VAT do paragonu', 'Faktura VAT', 1, 28, -1, 0, NULL, NULL, FALSE, FALSE, FALSE),
+    (16, 1002, 8, 'Faktura VAT RR', 'Faktura VAT RR', 2, 30, 1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (17, 1001, 1, 'Faktura VAT MP', 'Faktura VAT MP', 1, 32, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (18, 1001, 1, 'Faktura WDT', 'Faktura WDT', 1, 34, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (19, 1001, 1, 'Faktura eksportowa', 'Faktura eksportowa', 1, 36, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (20, 1001, 4, 'Paragon', 'Paragon', 1, 38, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (21, 1001, 1, 'Faktura zaliczkowa', 'Faktura zaliczkowa', 1, 40, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (22, 1001, 1, 'Faktura VAT do WZ', 'Faktura VAT', 1, 42, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (23, 1002, 15, 'Faktura VAT zakupu do PZ', 'Faktura VAT zakupu', 2, 44, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (24, 1003, 10, 'WZ - wydanie zewnętrzne', 'WZ', 3, 46, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (25, 1003, 11, 'PZ - przyjęcie zewnętrzne', 'PZ', 3, 48, 1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (26, 1003, 14, 'MM+ - przesunięcie międzymagazynowe (przyjęcie)', 'MM+', 3, 50, 1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (27, 1003, 14, 'MM- - przesunięcie międzymagazynowe (wydanie)', 'MM-', 3, 52, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (28, 1001, 1, 'Faktura końcowa', 'Faktura końcowa', 1, 54, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (29, 1001, 1, 'Faktura wewnętrzna', 'Faktura wewnętrzna', 1, 56, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (30, 1001, 1, 'Faktura detaliczna', 'Faktura detaliczna', 1, 58, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (40, 1001, 1, 'Faktura VAT odwrotne obciążenie', 'Faktura VAT odwrotne obciążenie', 1, 60, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (50, 1001, 1, 'Faktura uproszczona', 'Faktura uproszczona', 1, 62, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (60, 1003, 12, 'RW - rozchód wewnętrzny', 'RW', 3, 64, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (70, 1003, 13, 'PW - przychód wewnętrzny', 'PW', 3, 66, 1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (80, 1002, 15, 'Faktura VAT zakupu walutowa', 'Faktura VAT zakupu', 2, 68, 1, 1, 1, 1, TRUE, TRUE, FALSE),
+    (81, 1002, 15, 'Faktura VAT zakupu walutowa korygująca', 'Faktura VAT zakupu korygująca', 2, 70, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (82, 1002, 15, 'Faktura WNT', 'Faktura WNT', 2, 72, 1, 1, 1, 1, TRUE, TRUE, FALSE),
+    (83, 1005, 9, 'Zamówienie do dostawcy', 'Zamówienie do dostawcy', 5, 74, 1, 0, 1, 1, TRUE, TRUE, FALSE),
+    (84, 1002, 15, 'Faktura VAT zakupu do zamówienia', 'Faktura VAT zakupu', 2, 76, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (85, 1005, 9, 'Zamówienie do dostawcy walutowe', 'Zamówienie do dostawcy', 5, 78, 1, 0, 1, 1, TRUE, TRUE, FALSE),
+    (86, 1002, 15, 'Faktura VAT zakupu walutowa do zamówienia', 'Faktura VAT zakupu', 2, 80, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (87, 1002, 15, 'Rachunek zakupu korygujący', 'Rachunek zakupu korygujący', 2, 82, 1, 1, 1, 2, FALSE, FALSE, FALSE),
+    (88, 1002, 15, 'Rachunek zakupu do PZ', 'Rachunek zakupu', 2, 84, 1, 1, 1, 2, FALSE, FALSE, FALSE),
+    (89, 1002, 15, 'Faktura WNT korygująca', 'Faktura WNT korygująca', 2, 86, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (90, 1002, 2, 'Faktura VAT RR korygująca', 'Faktura VAT RR korygująca', 2, 88, 1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (91, 1002, 15, 'Faktura zaliczkowa zakupu', 'Faktura zaliczkowa zakupu', 2, 90, 1, 0, 1, 1, TRUE, TRUE, FALSE),
+    (92, 1002, 15, 'Faktura końcowa zakupu', 'Faktura końcowa zakupu', 2, 92, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (93, 1002, 15, 'Faktura zaliczkowa zakupu walutowa', 'Faktura zaliczkowa zakupu', 2, 94, 1, 0, 1, 1, TRUE, TRUE, FALSE),
+    (94, 1002, 15, 'Faktura końcowa zakupu walutowa', 'Faktura końcowa zakupu', 2, 96, 1, 1, 1, 1, FALSE, FALSE, FALSE),
+    (95, 1002, 15, 'Faktura zaliczkowa zakupu korygująca', 'Faktura zaliczkowa zakupu korygująca', 2, 98, 1, 0, 1, 1, FALSE, FALSE, FALSE),
+    (96, 1002, 15, 'Faktura zaliczkowa zakupu walutowa korygująca', 'Faktura zaliczkowa zakupu korygująca', 2, 100, 1, 0, 1, 1, FALSE, FALSE, FALSE),
+    (97, 1002, 15, 'Paragon zakupu', 'Paragon zakupu', 2, 102, 1, 1, 1, 2, TRUE, TRUE, FALSE),
+    (98, 1002, 8, 'Samofakturowanie', 'Samofakturowanie', 2, 104, 1, 1, 3, 1, TRUE, TRUE, FALSE),
+    (99, 1002, 2, 'Samofakturowanie korygujące', 'Samofakturowanie korygujące', 2, 106, 1, 1, 3, 1, FALSE, FALSE, FALSE),
+    (100, 1001, 2, 'Faktura WDT korygująca', 'Faktura WDT korygująca', 1, 108, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (101, 1001, 7, 'Nota obciążeniowa', 'Nota obciążeniowa', 1, 110, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (102, 1001, 7, 'Nota obciążeniowa walutowa', 'Nota obciążeniowa', 1, 112, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (110, 1004, 6, 'Zamówienie od odbiorcy', 'Zamówienie od odbiorcy', 4, 114, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (120, 1004, 6, 'Oferta', 'Oferta', 4, 116, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (130, 1001, 1, 'Faktura VAT do zamówienia', 'Faktura VAT', 1, 118, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (140, 1001, 1, 'Faktura VAT do oferty', 'Faktura VAT', 1, 120, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (150, 1001, 2, 'Rachunek korygujący', 'Rachunek korygujący', 1, 122, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (160, 1001, 2, 'Paragon korygujący', 'Paragon korygujący', 1, 124, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (170, 1004, 5, 'Faktura proforma walutowa', 'Faktura proforma', 4, 126, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (180, 1004, 6, 'Zamówienie od odbiorcy walutowe', 'Zamówienie od odbiorcy', 4, 128, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (190, 1004, 6, 'Oferta walutowa', 'Oferta', 4, 130, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (200, 1001, 1, 'Faktura VAT walutowa do zamówienia', 'Faktura VAT', 1, 132, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (210, 1001, 1, 'Faktura VAT walutowa do oferty', 'Faktura VAT', 1, 134, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (220, 1001, 1, 'Faktura zaliczkowa walutowa', 'Faktura zaliczkowa', 1, 136, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (221, 1003, 10, 'WZ - wydanie zewnętrzne walutowe', 'WZ', 3, 138, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (222, 1003, 11, 'PZ - przyjęcie zewnętrzne walutowe', 'PZ', 3, 140, 1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (230, 1001, 1, 'Faktura końcowa walutowa', 'Faktura końcowa', 1, 142, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (234, 1001, 2, 'Faktura końcowa korygująca', 'Faktura końcowa korygująca', 1, 144, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (235, 1001, 2, 'Faktura końcowa walutowa korygująca', 'Faktura końcowa korygująca', 1, 146, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (236, 1001, 2, 'Faktura VAT marża walutowa korygująca', 'Faktura VAT marża korygująca', 1, 148, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (237, 1001, 1, 'Faktura VAT marża walutowa', 'Faktura VAT marża', 1, 150, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (238, 1001, 2, 'Faktura eksportowa korygująca', 'Faktura eksportowa korygująca', 1, 152, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (239, 1001, 3, 'Rachunek do oferty walutowej', 'Rachunek', 1, 154, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (240, 1001, 3, 'Rachunek do WZ', 'Rachunek', 1, 156, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (241, 1001, 3, 'Rachunek do zamówienia walutowego', 'Rachunek', 1, 158, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (242, 1001, 3, 'Rachunek do oferty', 'Rachunek', 1, 160, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (243, 1001, 3, 'Rachunek do zamówienia', 'Rachunek', 1, 162, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (244, 1004, 6, 'Oferta walutowa bez VAT', 'Oferta', 4, 164, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (245, 1004, 6, 'Zamówienie od odbiorcy walutowe bez VAT', 'Zamówienie od odbiorcy', 4, 166, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (246, 1004, 6, 'Oferta bez VAT', 'Oferta', 4, 168, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (247, 1004, 6, 'Zamówienie od odbiorcy bez VAT', 'Zamówienie od odbiorcy', 4, 170, -1, 0, NULL, NULL, TRUE, TRUE, FALSE),
+    (248, 1001, 2, 'Rachunek walutowy korygujący', 'Rachunek korygujący', 1, 172, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (249, 1001, 3, 'Rachunek walutowy', 'Rachunek', 1, 174, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (250, 1001, 2, 'Faktura VAT odwrotne obciążenie korygująca', 'Faktura VAT odwrotne obciążenie korygująca', 1, 176, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (251, 1001, 2, 'Faktura VAT marża korygująca', 'Faktura VAT marża korygująca', 1, 178, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (252, 1001, 2, 'Faktura zaliczkowa korygująca', 'Faktura zaliczkowa korygująca', 1, 180, -1, 0, NULL, NULL, FALSE, FALSE, FALSE),
+    (253, 1001, 2, 'Faktura zaliczkowa walutowa korygująca', 'Faktura zaliczkowa korygująca', 1, 182, -1, 0, NULL, NULL, FALSE, FALSE, FALSE),
+    (254, 1001, 2, 'Faktura VAT odwrotne obciążenie walutowa korygująca', 'Faktura VAT odwrotne obciążenie korygująca', 1, 184, -1, 1, NULL, NULL, FALSE, FALSE, FALSE),
+    (255, 1001, 1, 'Faktura VAT odwrotne obciążenie walutowa', 'Faktura VAT odwrotne obciążenie', 1, 186, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (256, 1003, 10, 'WZ - wydanie zewnętrzne bez VAT', 'WZ', 3, 188, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (257, 1003, 11, 'PZ - przyjęcie zewnętrzne bez VAT', 'PZ', 3, 190, 1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (258, 1003, 12, 'RW - rozchód wewnętrzny bez VAT', 'RW', 3, 192, -1, 1, NULL, NULL, TRUE, TRUE, FALSE),
+    (259, 1003, 13, 'PW - przychód wewnętrzny bez VAT', 'PW', 3, 194, 1, 1, NULL, NULL, TRUE, TRUE, FALSE);
+
+INSERT IGNORE INTO GRUPA (ID_GRUPA, IDENTYFIKATOR) VALUES
+    (1, 'Faktury'),
+    (2, 'Korekty'),
+    (3, 'Rachunki'),
+    (4, 'Paragony'),
+    (5, 'Proformy'),
+    (6, 'Zamówienia i oferty'),
+    (7, 'Noty'),
+    (8, 'Faktury RR i samofakturowanie'),
+    (9, 'Zamówienia do dostawców'),
+    (10, 'WZ'),
+    (11, 'PZ'),
+    (12, 'RW'),
+    (13, 'PW'),
+    (14, 'MM'),
+    (15, 'Dokumenty zakupu');
+
+-- The printout's columns in print order (19 GTIN and 20 PKOB as Faktura.UtworzGTIN and
+-- UtworzPKOB add them); WydrukDokument leaves out those a document does not use.
+INSERT IGNORE INTO WYDRUK (ID_WYDRUK, ID_DOKUMENT, NAZWA, TYTUL, SZEROKOSC, WIDOCZNOSC, PRIORYTET) VALUES
+    (1, 1, 'LP', 'Lp', 4, TRUE, 0),
+    (2, 1, 'NAZWA', 'Nazwa towaru lub usługi', 20, TRUE, 1),
+    (19, 1, 'GTIN', 'GTIN', 8, FALSE, 2),
+    (3, 1, 'KOD', 'Kod', 8, FALSE, 3),
+    (4, 1, 'EAN', 'Kod kreskowy', 10, FALSE, 4),
+    (5, 1, 'PKWIU', 'PKWiU / CN', 8, TRUE, 5),
+    (20, 1, 'PKOB', 'PKOB', 8, FALSE, 6),
+    (6, 1, 'GTU', 'GTU', 6, FALSE, 7),
+    (7, 1, 'PROCEDURA', 'Procedura', 6, FALSE, 8),
+    (8, 1, 'JM_IDENTYFIKATOR', 'JM', 5, TRUE, 9),
+    (9, 1, 'ILOSC', 'Ilość', 7, TRUE, 10),
+    (10, 1, 'CENA', 'Cena netto', 9, TRUE, 11),
+    (11, 1, 'CENA_BRUTTO', 'Cena brutto', 9, FALSE, 12),
+    (12, 1, 'RABAT', 'Rabat [%]', 6, TRUE, 13),
+    (13, 1, 'CENA_NETTO_RABAT', 'Cena netto po rabacie', 9, FALSE, 14),
+    (14, 1, 'CENA_BRUTTO_RABAT', 'Cena brutto po rabacie', 9, FALSE, 15),
+    (15, 1, 'WARTOSC_NETTO', 'Wartość netto', 10, TRUE, 16),
+    (16, 1, 'VAT_IDENTYFIKATOR', 'Stawka VAT', 6, TRUE, 17),
+    (17, 1, 'WARTOSC_VAT', 'Kwota VAT', 9, TRUE, 18),
+    (18, 1, 'WARTOSC_BRUTTO', 'Wartość brutto', 10, TRUE, 19);
+
+-- RodzajeRozrachunkow.
+INSERT IGNORE INTO ROZRACHUNKI_RODZAJ (ID_ROZRACHUNKI_RODZAJ, NAZWA) VALUES
+    (1, 'Wpłata gotówkowa'),
+    (2, 'Wypłata gotówkowa'),
+    (3, 'Przelew przychodzący'),
+    (4, 'Przelew wychodzący'),
+    (5, 'Opłacony dokument sprzedaży'),
+    (6, 'Opłacony dokument zakupu');
+
+-- Kind 1000 is the one EditorDokument.ZapiszKontrahenta gives the buyers it saves.
+INSERT IGNORE INTO KONTRAHENT_KATEGORIA (ID_KONTRAHENT_KATEGORIA, ID_KONTRAHENT_KATEGORIA_ID, IDENTYFIKATOR) VALUES
+    (1000, 0, 'Odbiorcy'),
+    (1001, 0, 'Dostawcy');
+
+-- EditorKartoteka and BrowserPozycje put new goods into "Towary" or "Usługi".
+INSERT IGNORE INTO KARTOTEKA_KATEGORIA (ID_KARTOTEKA_KATEGORIA, ID_KARTOTEKA_KATEGORIA_ID, IDENTYFIKATOR) VALUES
+    (1, 0, 'Towary'),
+    (2, 0, 'Usługi');
+
+-- The agricultural promotion funds (0.1% of the net value of the produce).
+INSERT IGNORE INTO FUNDUSZ (ID_FUNDUSZ, NAZWA, PROCENT, KWOTA) VALUES
+    (1, 'Fundusz Promocji Mleka', 0.1, NULL),
+    (2, 'Fundusz Promocji Mięsa Wieprzowego', 0.1, NULL),
+    (3, 'Fundusz Promocji Mięsa Wołowego', 0.1, NULL),
+    (4, 'Fundusz Promocji Mięsa Końskiego', 0.1, NULL),
+    (5, 'Fundusz Promocji Mięsa Owczego', 0.1, NULL),
+    (6, 'Fundusz Promocji Drobiu', 0.1, NULL),
+    (7, 'Fundusz Promocji Ryb', 0.1, NULL),
+    (8, 'Fundusz Promocji Owoców i Warzyw', 0.1, NULL),
+    (9, 'Fundusz Promocji Ziarna Zbóż i Przetworów Zbożowych', 0.1, NULL);
+
+INSERT IGNORE INTO MAGAZYN (ID_MAGAZYN, IDENTYFIKATOR, NAZWA) VALUES
+    (1, 'MG', 'Magazyn główny');
+
+INSERT IGNORE INTO JM (ID_JM, IDENTYFIKATOR, NAZWA) VALUES
+    (1, 'szt.', 'sztuka'),
+    (2, 'usł.', 'usługa'),
+    (3, 'godz.', 'godzina'),
+    (4, 'kpl.', 'komplet'),
+    (5, 'opak.', 'opakowanie'),
+    (6, 'kg', 'kilogram'),
+    (7, 't', 'tona'),
+    (8, 'm', 'metr'),
+    (9, 'mb', 'metr bieżący'),
+    (10, 'm2', 'metr kwadratowy'),
+    (11, 'm3', 'metr sześcienny'),
+    (12, 'l', 'litr'),
+    (13, 'km', 'kilometr');
+
+-- The domestic rates (KRAJ Polska, 23% the basic one) under the identifiers the code looks for:
+-- EditorPozycja (zw., np., o.o., the 0% wdt of EditorPozycja.WDT_VAT_IDENTYFIKATOR), KSeF export
+-- and import (0% kraj, 0% exp., np. I, np. II), Ksiegowanie; PTU is the fiscal printer's letter.
+INSERT IGNORE INTO VAT (ID_VAT, IDENTYFIKATOR, STAWKA, PTU, KRAJ, PODSTAWOWA) VALUES
+    (1, '23%', 23, 'A', 'Polska', TRUE),
+    (2, '8%', 8, 'B', 'Polska', FALSE),
+    (3, '5%', 5, 'C', 'Polska', FALSE),
+    (4, '0%', 0, 'D', 'Polska', FALSE),
+    (5, 'zw.', 0, 'E', 'Polska', FALSE),
+    (6, '0% kraj', 0, 'D', 'Polska', FALSE),
+    (7, '0% wdt', 0, 'D', 'Polska', FALSE),
+    (8, '0% exp.', 0, 'D', 'Polska', FALSE),
+    (9, 'np. I', 0, 'E', 'Polska', FALSE),
+    (10, 'np. II', 0, 'E', 'Polska', FALSE),
+    (11, 'o.o.', 0, 'E', 'Polska', FALSE);
+
+-- The payment forms of KSeF import ("Gotówka", "Przelew" are compared as written, e.g. by
+-- Allegro.cs); a deferred form (ZAPLACONO FALSE) leaves the document unpaid.
+INSERT IGNORE INTO PLATNOSC (ID_PLATNOSC, IDENTYFIKATOR, ZAPLACONO) VALUES
+    (1, 'Gotówka', TRUE),
+    (2, 'Przelew', FALSE),
+    (3, 'Karta', TRUE),
+    (4, 'Mobilna', TRUE),
+    (5, 'Bon', TRUE),
+    (6, 'Czek', FALSE),
+    (7, 'Kredyt', FALSE),
+    (8, 'Za pobraniem', FALSE),
+    (9, 'Kompensata', FALSE);
+
+-- Poland under the name the code looks for ("Polska") and the other EU member states.
+INSERT IGNORE INTO KRAJ (ID_KRAJ, NAZWA, SKROT, KRAJ_UE) VALUES
+    (1, 'Polska', 'PL', TRUE),
+    (2, 'Austria', 'AT', TRUE),
+    (3, 'Belgia', 'BE', TRUE),
+    (4, 'Bułgaria', 'BG', TRUE),
+    (5, 'Chorwacja', 'HR', TRUE),
+    (6, 'Cypr', 'CY', TRUE),
+    (7, 'Czechy', 'CZ', TRUE),
+    (8, 'Dania', 'DK', TRUE),
+    (9, 'Estonia', 'EE', TRUE),
+    (10, 'Finlandia', 'FI', TRUE),
+    (11, 'Francja', 'FR', TRUE),
+    (12, 'Grecja', 'GR', TRUE),
+    (13, 'Hiszpania', 'ES', TRUE),
+    (14, 'Irlandia', 'IE', TRUE),
+    (15, 'Litwa', 'LT', TRUE),
+    (16, 'Luksemburg', 'LU', TRUE),
+    (17, 'Łotwa', 'LV', TRUE),
+    (18, 'Malta', 'MT', TRUE),
+    (19, 'Niderlandy', 'NL', TRUE),
+    (20, 'Niemcy', 'DE', TRUE),
+    (21, 'Portugalia', 'PT', TRUE),
+    (22, 'Rumunia', 'RO', TRUE),
+    (23, 'Słowacja', 'SK', TRUE),
+    (24, 'Słowenia', 'SI', TRUE),
+    (25, 'Szwecja', 'SE', TRUE),
+    (26, 'Węgry', 'HU', TRUE),
+    (27, 'Włochy', 'IT', TRUE);
+
+-- The currencies of TalroVia.Faktura.Waluta that can be chosen, with its symbols; PLN is the
+-- domestic one (rate 1, left out of the currency field of a document).
+INSERT IGNORE INTO WALUTA (ID_WALUTA, NAZWA, IDENTYFIKATOR, SYMBOL, KURS, PRZELICZNIK, WALUTA_UZYTA) VALUES
+    (1, 'Polski złoty', 'PLN', 'zł', 1, 1, FALSE),
+    (2, 'Euro', 'EUR', '€', NULL, 1, FALSE),
+    (3, 'Dolar amerykański', 'USD', '$', NULL, 1, FALSE),
+    (4, 'Funt brytyjski', 'GBP', '£', NULL, 1, FALSE),
+    (5, 'Frank szwajcarski', 'CHF', 'CHF', NULL, 1, FALSE),
+    (6, 'Forint węgierski', 'HUF', 'HUF', NULL, 1, FALSE),
+    (7, 'Hrywna ukraińska', 'UAH', 'UAH', NULL, 1, FALSE),
+    (8, 'Jen japoński', 'JPY', '¥', NULL, 1, FALSE),
+    (9, 'Korona czeska', 'CZK', 'CZK', NULL, 1, FALSE),
+    (10, 'Korona duńska', 'DKK', 'DKK', NULL, 1, FALSE),
+    (11, 'Korona islandzka', 'ISK', 'ISK', NULL, 1, FALSE),
+    (12, 'Korona norweska', 'NOK', 'NOK', NULL, 1, FALSE),
+    (13, 'Korona szwedzka', 'SEK', 'SEK', NULL, 1, FALSE),
+    (14, 'Lej rumuński', 'RON', 'RON', NULL, 1, FALSE),
+    (15, 'Lew bułgarski', 'BGN', 'BGN', NULL, 1, FALSE);
+
+INSERT IGNORE INTO POWOD_KOREKTY (ID_POWOD_KOREKTY, UWAGI) VALUES
+    (1, 'Błąd w cenie'),
+    (2, 'Błąd w ilości'),
+    (3, 'Zwrot towaru'),
+    (4, 'Udzielenie rabatu'),
+    (5, 'Błędne dane nabywcy');
+
+-- DokumentKSeFRodzaj: the same twelve kinds for sale (1001), purchase (2001) and related (3001)
+-- invoices.
+INSERT IGNORE INTO _KSEF_DOCUMENT_TYPE (ID__KSEF_DOCUMENT_TYPE, IDENTIFIER, NAME) VALUES
+    (1001, 'Vat', 'Faktura podstawowa'),
+    (1002, 'Zal', 'Faktura zaliczkowa'),
+    (1003, 'Kor', 'Faktura korygująca'),
+    (1004, 'Roz', 'Faktura końcowa'),
+    (1005, 'Upr', 'Faktura uproszczona'),
+    (1006, 'KorZal', 'Faktura zaliczkowa korekta'),
+    (1007, 'KorRoz', 'Faktura końcowa korekta'),
+    (1008, 'VatPef', 'Faktura PEF'),
+    (1009, 'VatPefSp', 'Faktura PEF specjalizowana'),
+    (1010, 'KorPef', 'Faktura PEF korekta'),
+    (1011, 'VatRr', 'Faktura RR'),
+    (1012, 'KorVatRr', 'Faktura RR korekta'),
+    (2001, 'Vat', 'Faktura podstawowa'),
+    (2002, 'Zal', 'Faktura zaliczkowa'),
+    (2003, 'Kor', 'Faktura korygująca'),
+    (2004, 'Roz', 'Faktura końcowa'),
+    (2005, 'Upr', 'Faktura uproszczona'),
+    (2006, 'KorZal', 'Faktura zaliczkowa korekta'),
+    (2007, 'KorRoz', 'Faktura końcowa korekta'),
+    (2008, 'VatPef', 'Faktura PEF'),
+    (2009, 'VatPefSp', 'Faktura PEF specjalizowana'),
+    (2010, 'KorPef', 'Faktura PEF korekta'),
+    (2011, 'VatRr', 'Faktura RR'),
+    (2012, 'KorVatRr', 'Faktura RR korekta'),
+    (3001, 'Vat', 'Faktura podstawowa'),
+    (3002, 'Zal', 'Faktura zaliczkowa'),
+    (3003, 'Kor', 'Faktura korygująca'),
+    (3004, 'Roz', 'Faktura końcowa'),
+    (3005, 'Upr', 'Faktura uproszczona'),
+    (3006, 'KorZal', 'Faktura zaliczkowa korekta'),
+    (3007, 'KorRoz', 'Faktura końcowa korekta'),
+    (3008, 'VatPef', 'Faktura PEF'),
+    (3009, 'VatPefSp', 'Faktura PEF specjalizowana'),
+    (3010, 'KorPef', 'Faktura PEF korekta'),
+    (3011, 'VatRr', 'Faktura RR'),
+    (3012, 'KorVatRr', 'Faktura RR korekta');

@@ -1,0 +1,146 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Galnevex.Library;
+using Galnevex.WinForms;
+using TalroVia.Faktura;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The Faktura program (001) started through FormMain, in each edition, on the MariaDB that scripts/mariadb.sh starts.</summary>
+    public class FakturaStartTests
+    {
+        static IEnumerable<Control> All(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>Fills in and saves the company-data window of the first start when it is open.</summary>
+        static void FillCompanyData(ref string shown)
+        {
+            var form = Application.OpenForms.OfType<FormEditor>().FirstOrDefault(f => f.Visible);
+            if (form == null || shown != null)
+                return;
+            shown = form.GetType().FullName;
+            form.Editor["DaneFirmy.NazwaFirmy"].Value = "Firma Testowa";
+            form.Editor["DaneFirmy.Adres"].Value = "Prosta 1";
+            form.Editor["DaneFirmy.Kod"].Value = "00-001";
+            form.Editor["DaneFirmy.Miejscowosc"].Value = "Warszawa";
+            All(form).OfType<Button>().First(b => b.Text == form.Editor.ButtonText).PerformClick();
+        }
+
+        /// <summary>Starts the program on a fresh database; the first start asks for the company data.</summary>
+        static FormMain Start(Aplikacja edition, string db, out List<string> errors, out string shown)
+        {
+            FakturaDb.Prepare(db);
+            var main = new Faktura(edition);
+            License.Initialize();
+            Assert.False(License.IsLocked, "The trial of this machine has run out (" + Utils.TempPath + ").");
+            // The program's forms (FormEditorDaneFirmy, FormBrowserDokumenty ...) are found in its loaded assembly.
+            Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
+
+            string filled = null;
+            FormMain form = null;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) => FillCompanyData(ref filled);
+            timer.Start();
+            errors = Dialogs.Answer(DialogResult.OK, () =>
+            {
+                form = new FormMain(main);
+                form.Show();
+                Application.DoEvents();
+            });
+            timer.Stop();
+            shown = filled;
+            return form;
+        }
+
+        static void Stop(FormMain form)
+        {
+            form.Close();
+            form.Dispose();
+            File.Delete(Path.Combine(Utils.CurrentPath, "connection.xml"));
+        }
+
+        [Theory]
+        [InlineData(Aplikacja.FakturaVAT, "Faktura VAT", "Rejestr faktur|Należności|Kontrahenci|Towary i usługi|Rejestr VAT|KSeF|JPK|Zestawienia|Słowniki|Konfiguracja")]
+        [InlineData(Aplikacja.SprzedazMagazyn, "Sprzedaż i magazyn", "Dokumenty|Allegro|Rozrachunki|Kontrahenci|Towary i usługi|Inwentaryzacja|Rejestry VAT|KSeF|JPK|Zestawienia|Słowniki|Konfiguracja")]
+        public void FirstStartAsksForTheCompanyDataAndBuildsTheEditionsMenu(Aplikacja edition, string subtitle, string menu)
+        {
+            var form = Start(edition, "tests_faktura_start", out var errors, out var shown);
+            try
+            {
+                Assert.Empty(errors);
+                Assert.Equal("TalroVia.Faktura.WinForms.FormEditorDaneFirmy", shown);
+                Assert.Equal("Firma Testowa", Settings.ReadString("DaneFirmy", "NazwaFirmy", ""));
+                Assert.Equal("Pakiet Przedsiębiorcy " + subtitle, form.Text);
+                var items = form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().ToList();
+                Assert.Equal(menu.Split('|'), items.Select(i => i.Text));
+                var slowniki = items.Single(i => i.Text == "Słowniki").DropDownItems;
+                Assert.Equal(14, slowniki.OfType<ToolStripMenuItem>().Count());
+                Assert.Equal(3, slowniki.OfType<ToolStripSeparator>().Count());
+                var browser = All(form).OfType<FormBrowser>().Single();
+                Assert.Equal("TalroVia.Faktura.WinForms.FormBrowserDokumenty", browser.GetType().FullName);
+                Assert.True(browser.Visible);
+            }
+            finally
+            {
+                Stop(form);
+            }
+        }
+
+        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
+        {
+            foreach (var item in items.OfType<ToolStripMenuItem>())
+            {
+                if (item.DropDownItems.Count == 0)
+                    yield return item;
+                foreach (var entry in Entries(item.DropDownItems))
+                    yield return entry;
+            }
+        }
+
+        [Theory]
+        [InlineData(Aplikacja.FakturaVAT)]
+        [InlineData(Aplikacja.SprzedazMagazyn)]
+        public void EveryMenuEntryOpensItsWindowWithoutAnError(Aplikacja edition)
+        {
+            var form = Start(edition, "tests_faktura_menu", out var errors, out var shown);
+            var failures = new List<string>();
+            try
+            {
+                Assert.Empty(errors);
+                foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
+                {
+                    // A window of its own (a dictionary, the reports, the configuration) is closed
+                    // once it is shown; a list stays inside the main window.
+                    var closer = new Timer { Interval = 500 };
+                    closer.Tick += (s, e) =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                            if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
+                                f.Close();
+                    };
+                    closer.Start();
+                    var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
+                    closer.Stop();
+                    closer.Dispose();
+                    foreach (var text in texts)
+                        failures.Add(entry.Text + ": " + text);
+                }
+                Assert.True(failures.Count == 0, string.Join("\n", failures));
+            }
+            finally
+            {
+                Stop(form);
+            }
+        }
+    }
+}
