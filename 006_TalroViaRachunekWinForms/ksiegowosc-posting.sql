@@ -1,12 +1,15 @@
 -- Database of the accounting program that the Rachunek program posts bills into
--- (004_TalroVia/src/Rachunek/Ksiegowanie.cs), on MariaDB 10.11: only the tables and columns the
--- posting code reads and writes. Same conventions as rachunek.sql; runs again on a filled database.
+-- (004_TalroVia/src/Rachunek/Ksiegowanie.cs), and the Faktura program its documents
+-- (004_TalroVia/src/Faktura/Ksiegowanie.cs, with the VAT registers), on MariaDB 10.11: only the
+-- tables and columns the posting code reads and writes. Same conventions as rachunek.sql; runs
+-- again on a filled database.
 --   scripts/mariadb.sh ksiega ksiega ksiega
 --   mysql -h 127.0.0.1 -u ksiega -pksiega ksiega < 006_TalroViaRachunekWinForms/ksiegowosc-posting.sql
 -- The posting code finds this database by the company's NIP in _SETTING (PATH 'DaneFirmy.NIP') and
 -- reads there 'Program.Name' (KSIEGA.EXE or RYCZALT.EXE), 'Ksiega.Rodzaj' (0 monthly, else
 -- quarterly periods), 'Integracja.KolumnaPrzychod', 'Integracja.StawkaRyczaltu' and
--- 'Integracja.Zdarzenie'.
+-- 'Integracja.Zdarzenie'; Faktura's also 'Integracja.KolumnaRozchod', 'Integracja.ZdarzenieRozchod'
+-- and 'VAT.Rodzaj' (0 monthly, else quarterly VAT periods).
 
 SET NAMES utf8mb4 COLLATE utf8mb4_polish_ci;
 
@@ -20,7 +23,8 @@ CREATE TABLE IF NOT EXISTS _SETTING (
     KEY PATH (PATH)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
 
--- Settlement periods; a period with RODZAJ 1 is closed (Ksiegowanie.OkresZamkniety).
+-- Settlement periods; a period with RODZAJ 1 (income) or 2 (VAT, Faktura's posting) is closed
+-- (Ksiegowanie.OkresZamkniety, OkresDochodowyZamkniety, OkresVATZamkniety).
 CREATE TABLE IF NOT EXISTS OKRES (
     ID_OKRES BIGINT NOT NULL,
     RODZAJ INT,
@@ -31,7 +35,8 @@ CREATE TABLE IF NOT EXISTS OKRES (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
 
 -- Revenue and expense ledger (Ksiegowanie.ZaksiegujKsiega, WyksiegujKsiega); a posted bill is
--- the row with its ID_NAGLOWEK.
+-- the row with its ID_NAGLOWEK; ID_REJESTRVAT is the VAT register entry of a Faktura document
+-- (VATSPRZEDAZ for RODZAJ 1, VATZAKUPY for RODZAJ 2).
 CREATE TABLE IF NOT EXISTS KSIEGA (
     ID_KSIEGA BIGINT NOT NULL,
     ID_NAGLOWEK BIGINT,
@@ -56,9 +61,11 @@ CREATE TABLE IF NOT EXISTS KSIEGA (
     ZAPLACONO BOOLEAN,
     DATA_TERMIN DATETIME,
     OPIS MEDIUMTEXT,
+    UWAGI MEDIUMTEXT,
     ZRODLO_DOKUMENTU INT,
     RODZAJ INT,
     RODZAJ_ZDARZENIA INT,
+    ID_REJESTRVAT BIGINT,
     INWENTARYZACJA BOOLEAN,
     NIEUWZGLEDNIAJ_ZDROWOTNE BOOLEAN,
     PRIMARY KEY (ID_KSIEGA),
@@ -92,6 +99,7 @@ CREATE TABLE IF NOT EXISTS RYCZALT (
     DATA_TERMIN DATETIME,
     ZRODLO_DOKUMENTU INT,
     RODZAJ_WPISU INT,
+    ID_REJESTRVAT BIGINT,
     NIEUWZGLEDNIAJ_ZDROWOTNE BOOLEAN,
     PRIMARY KEY (ID_RYCZALT),
     KEY ID_NAGLOWEK (ID_NAGLOWEK)
@@ -105,4 +113,124 @@ CREATE TABLE IF NOT EXISTS _KSEF_DOCUMENT (
     DOWNLOADED BOOLEAN,
     PRIMARY KEY (ID__KSEF_DOCUMENT),
     KEY KSEF_NUMBER (KSEF_NUMBER)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Sales VAT register (Faktura's Ksiegowanie.ZaksiegujVATSprzedaz, WyksiegujVATSprzedaz): one entry
+-- per document, its amounts by rate; ID_VATSPRZEDAZ_RODZAJ is the document's main kind
+-- (Dokument.Glowny), RODZAJ_OO -1 for a domestic document, else 1 with services and 0 with goods
+-- only.
+CREATE TABLE IF NOT EXISTS VATSPRZEDAZ (
+    ID_VATSPRZEDAZ BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    ID_VATSPRZEDAZ_RODZAJ BIGINT,
+    LP INT,
+    DATA_WYSTAWIENIA DATETIME,
+    DATA_SPRZEDAZY DATETIME,
+    DATA_UJECIA DATETIME,
+    DATA_TERMIN DATETIME,
+    NUMER VARCHAR(255),
+    KSEF VARCHAR(255),
+    NIP VARCHAR(255),
+    FIRMA MEDIUMTEXT,
+    ADRES VARCHAR(255),
+    NETTO23 DECIMAL(19,4),
+    VAT23 DECIMAL(19,4),
+    BRUTTO23 DECIMAL(19,4),
+    NETTO8 DECIMAL(19,4),
+    VAT8 DECIMAL(19,4),
+    BRUTTO8 DECIMAL(19,4),
+    NETTO5 DECIMAL(19,4),
+    VAT5 DECIMAL(19,4),
+    BRUTTO5 DECIMAL(19,4),
+    KRAJOWA0 DECIMAL(19,4),
+    EKSPORT0 DECIMAL(19,4),
+    WDT DECIMAL(19,4),
+    WSU DECIMAL(19,4),
+    SPRZEDAZ_ZWOLNIONA DECIMAL(19,4),
+    ODWROTNE_OBCIAZENIE DECIMAL(19,4),
+    PODATEK_NALEZNY DECIMAL(19,4),
+    SPRZEDAZ_BRUTTO DECIMAL(19,4),
+    ART100 BOOLEAN,
+    SPLIT_PAYMENT BOOLEAN,
+    ZAPLACONO BOOLEAN,
+    JEST_WNT BOOLEAN,
+    JEST_VATOSS BOOLEAN,
+    JEST_KOREKTA_OSS BOOLEAN,
+    RODZAJ_OO INT,
+    OZNACZENIA_GTU INT,
+    OZNACZENIA_PROCEDUR INT,
+    OZNACZENIE_SPRZEDAZY VARCHAR(255),
+    PRIMARY KEY (ID_VATSPRZEDAZ),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Purchase VAT register (Faktura's Ksiegowanie.ZaksiegujVATZakupy, WyksiegujVATZakupy); the
+-- rates 23, 8 and 5 have entered (_WPISANE) and deducted columns.
+CREATE TABLE IF NOT EXISTS VATZAKUPY (
+    ID_VATZAKUPY BIGINT NOT NULL,
+    ID_NAGLOWEK BIGINT,
+    ID_VATZAKUPY_RODZAJ BIGINT,
+    LP INT,
+    DATA_WYSTAWIENIA DATETIME,
+    DATA_OTRZYMANIA DATETIME,
+    DATA_UJECIA DATETIME,
+    DATA_TERMIN DATETIME,
+    NUMER VARCHAR(255),
+    KSEF VARCHAR(255),
+    NIP VARCHAR(255),
+    FIRMA MEDIUMTEXT,
+    ADRES VARCHAR(255),
+    NETTO23_WPISANE DECIMAL(19,4),
+    VAT23_WPISANE DECIMAL(19,4),
+    BRUTTO23_WPISANE DECIMAL(19,4),
+    NETTO23 DECIMAL(19,4),
+    VAT23 DECIMAL(19,4),
+    BRUTTO23 DECIMAL(19,4),
+    NETTO8_WPISANE DECIMAL(19,4),
+    VAT8_WPISANE DECIMAL(19,4),
+    BRUTTO8_WPISANE DECIMAL(19,4),
+    NETTO8 DECIMAL(19,4),
+    VAT8 DECIMAL(19,4),
+    BRUTTO8 DECIMAL(19,4),
+    NETTO7 DECIMAL(19,4),
+    VAT7 DECIMAL(19,4),
+    BRUTTO7 DECIMAL(19,4),
+    NETTO5_WPISANE DECIMAL(19,4),
+    VAT5_WPISANE DECIMAL(19,4),
+    BRUTTO5_WPISANE DECIMAL(19,4),
+    NETTO5 DECIMAL(19,4),
+    VAT5 DECIMAL(19,4),
+    BRUTTO5 DECIMAL(19,4),
+    ZAKUPY0 DECIMAL(19,4),
+    WARTOSC_BRUTTO DECIMAL(19,4),
+    ODLICZENIE DECIMAL(19,4),
+    JEST_WNT BOOLEAN,
+    ZAPLACONO BOOLEAN,
+    SPLIT_PAYMENT BOOLEAN,
+    OZNACZENIE_ZAKUPU VARCHAR(255),
+    PRIMARY KEY (ID_VATZAKUPY),
+    KEY ID_NAGLOWEK (ID_NAGLOWEK)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- VAT rates of the accounting program; Faktura's posting adds the foreign rate of an OSS sale.
+CREATE TABLE IF NOT EXISTS STAWKA_VAT (
+    ID_STAWKA_VAT BIGINT NOT NULL,
+    IDENTYFIKATOR VARCHAR(255),
+    STAWKA DECIMAL(19,6),
+    KRAJ VARCHAR(255),
+    PODSTAWOWA BOOLEAN,
+    AKTYWNA BOOLEAN,
+    PRIMARY KEY (ID_STAWKA_VAT)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
+
+-- Amounts in EUR of an OSS sale by rate, one row per VATSPRZEDAZ entry and STAWKA_VAT rate.
+CREATE TABLE IF NOT EXISTS VAT_OSS (
+    ID_VAT_OSS BIGINT NOT NULL,
+    ID_VATSPRZEDAZ BIGINT,
+    ID_STAWKA_VAT BIGINT,
+    NETTO DECIMAL(19,4),
+    VAT DECIMAL(19,4),
+    BRUTTO DECIMAL(19,4),
+    PRIMARY KEY (ID_VAT_OSS),
+    KEY ID_VATSPRZEDAZ (ID_VATSPRZEDAZ)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;

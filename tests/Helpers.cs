@@ -43,6 +43,23 @@ namespace Tests
         static string RootOf([System.Runtime.CompilerServices.CallerFilePath] string file = "") =>
             Path.GetDirectoryName(Path.GetDirectoryName(file));
 
+        /// <summary>
+        /// Closes the database the program's classes have open, with the Settings cache of it, so
+        /// that the next test's database starts clean.
+        /// </summary>
+        public static void CloseProgramDataBase()
+        {
+            if (Galnevex.Library.DataBase.DataBaseDriver == null)
+                return;
+            if (Galnevex.Library.DataBase.Active)
+            {
+                Galnevex.Library.Settings.Close();
+                Galnevex.Library.DataBase.Close();
+            }
+            else
+                typeof(Galnevex.Library.Settings).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+
         /// <summary>Starts the server if needed and creates the database and its user.</summary>
         public static void Ensure(string database, string user, string password)
         {

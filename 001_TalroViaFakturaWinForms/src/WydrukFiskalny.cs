@@ -68,20 +68,23 @@ namespace TalroVia.Faktura.WinForms
 			{
 				wydruk = new Thermal();
 			}
+			// Advance and final documents print one line per VAT rate of their summary, and the
+			// receipt announces that many lines.
+			DataTable tableZestVAT = DataBase.Select("Z.*, V.PTU", "ZESTAWIENIE_VAT Z LEFT OUTER JOIN VAT V ON V.IDENTYFIKATOR = Z.VAT_IDENTYFIKATOR", "Z.RODZAJ = 1 AND Z.ID_NAGLOWEK = " + rowNaglowek["ID_NAGLOWEK"].ToString(), "", "", 0);
+			int liczbaLinii = (Dokument.Zaliczka(rowNaglowek["ID_DOKUMENT"]) || Dokument.Koncowa(rowNaglowek["ID_DOKUMENT"])) ? tableZestVAT.Rows.Count : tablePozycja.Rows.Count;
 			wydruk.Otworz();
 			if (Settings.ReadBool("DrukarkaFiskalna", "NumerySystemowe", false))
 			{
-				wydruk.Start(rowNaglowek["NUMER"].ToString(), rowNaglowek["PLATNIK_NIP"].ToString(), tablePozycja.Rows.Count);
+				wydruk.Start(rowNaglowek["NUMER"].ToString(), rowNaglowek["PLATNIK_NIP"].ToString(), liczbaLinii);
 			}
 			else
 			{
-				wydruk.Start("", rowNaglowek["PLATNIK_NIP"].ToString(), tablePozycja.Rows.Count);
+				wydruk.Start("", rowNaglowek["PLATNIK_NIP"].ToString(), liczbaLinii);
 			}
 			// Advance and final documents print one line per VAT rate from summary rows with
 			// RODZAJ = 1, numbered from 1, with quantity 1 and price equal to the gross value.
 			if (Dokument.Zaliczka(rowNaglowek["ID_DOKUMENT"]) || Dokument.Koncowa(rowNaglowek["ID_DOKUMENT"]))
 			{
-				DataTable tableZestVAT = DataBase.Select("Z.*, V.PTU", "ZESTAWIENIE_VAT Z LEFT OUTER JOIN VAT V ON V.IDENTYFIKATOR = Z.VAT_IDENTYFIKATOR", "Z.RODZAJ = 1 AND Z.ID_NAGLOWEK = " + rowNaglowek["ID_NAGLOWEK"].ToString(), "", "", 0);
 				int lp = 1;
 				foreach (DataRow rowZestVAT in tableZestVAT.Rows)
 				{

@@ -176,6 +176,7 @@ namespace Galnevex.Library
 
 		private void Execute(string sql)
 		{
+			lock (connection)
 			using (DbCommand command = CreateCommand(sql))
 			{
 				command.ExecuteNonQuery();
@@ -196,6 +197,8 @@ namespace Galnevex.Library
 		public override DataTable Select(string query)
 		{
 			DataTable dataTable = new DataTable(DataFunctions.TableName(query));
+			// Work started with Controller.Thread shares the one connection with the windows.
+			lock (connection)
 			using (DbCommand command = CreateCommand(ToDialect(query)))
 			using (DbDataReader reader = command.ExecuteReader())
 			{
@@ -385,7 +388,10 @@ namespace Galnevex.Library
 				}
 				if (columns.Count > 0)
 				{
-					command.ExecuteNonQuery();
+					lock (connection)
+					{
+						command.ExecuteNonQuery();
+					}
 				}
 			}
 			if (dataRow.RowState != DataRowState.Detached)

@@ -763,9 +763,10 @@ public class Editor : Base
                         }
                         break;
                 case EditorFieldType.Numeric:
-                    if (!editorField.IsNull && !long.TryParse(editorField.AsString, out _))
+                    // Amounts and prices too (EditorRozrachunki, EditorAllegro), not only whole numbers.
+                    if (!editorField.IsNull && !decimal.TryParse(editorField.AsString, out _))
                     {
-                        message = "Nieprawidłowy format liczby całkowitej w polu \"" + editorField.Caption.Trim() + "\".";
+                        message = "Nieprawidłowy format liczby rzeczywistej w polu \"" + editorField.Caption.Trim() + "\".";
                         columnName = editorField.ColumnName;
                         return false;
                     }
@@ -960,7 +961,9 @@ public class Editor : Base
                 }
                 else
                 {
-                    dataRow[editorField.ColumnName] = editorField.Value;
+                    // An amount shown as text ("1 234,50", as BrowserSplaty sets the totals) is
+                    // read as visible fields are, whatever the culture.
+                    dataRow[editorField.ColumnName] = editorField.Value is string && dataRow.Table.Columns[editorField.ColumnName].DataType == typeof(decimal) ? editorField.AsDecimal : editorField.Value;
                 }
             }
         }

@@ -173,7 +173,9 @@ namespace Galnevex.WinForms
 
             dataGridViewManager = new DataGridViewManager(browser, splitBottom.Panel1);
             dataGridViewManager.DataGridView.Dock = DockStyle.Fill;
-            dataGridViewManager.ViewManagerDataChange += manager => ShowCount();
+            // Again once the Open that bound the rows has ended: a browser's OpenGrid may set its
+            // sums after its base has bound them (BrowserRozrachunki).
+            dataGridViewManager.ViewManagerDataChange += manager => { ShowCount(); if (IsHandleCreated) BeginInvoke((Action)ShowCount); };
             dataGridViewManager.ViewManagerSelect += manager => AfterSelect();
 
             detailsListView = new ListView();

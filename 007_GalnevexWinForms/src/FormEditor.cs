@@ -23,6 +23,7 @@ namespace Galnevex.WinForms
         private bool posted;
         private bool closed;
         private bool refreshing;
+        private bool refreshingGrids;
 
         private readonly Dictionary<EditorField, Control> fieldControls = new Dictionary<EditorField, Control>();
         private readonly Dictionary<Control, EditorField> controlFields = new Dictionary<Control, EditorField>();
@@ -196,10 +197,23 @@ namespace Galnevex.WinForms
         /// </summary>
         private bool MakeChoice()
         {
+            // A record added in a grid of another editor's section knows its master before its
+            // choice is made (EditorSplata reads its document there), as Editor.Insert links it.
+            Galnevex.Library.View owner = Editor.OwnerView;
+            if (owner != null && owner.FilterId > 0 && !string.IsNullOrEmpty(owner.MasterTableName))
+            {
+                Editor[DataFunctions.Identity(owner.MasterTableName)].Value = owner.FilterId;
+            }
             Editor.CreateChoice();
             Choice choice = Editor.Choice;
-            if (choice == null || !choice.IsChoice)
+            if (choice == null)
             {
+                return true;
+            }
+            // Nothing to choose from: nothing is chosen, whatever was chosen last time.
+            if (!choice.IsChoice)
+            {
+                choice.Id = 0;
                 return true;
             }
             Editor.BeforeChoice();
@@ -573,6 +587,31 @@ namespace Galnevex.WinForms
             DataGridViewManager dataGridViewManager = new DataGridViewManager(grid, tabPage);
             dataGridViewManagers.Add(dataGridViewManager);
             dataGridViewGrids.Add(grid);
+            // A change made in a grid of the shown form (a document's item added or deleted) shows
+            // in the editor's fields and other grids, whose totals the editor has recomputed.
+            dataGridViewManager.ViewManagerDataChange += delegate
+            {
+                if (!Visible || refreshingGrids)
+                {
+                    return;
+                }
+                refreshingGrids = true;
+                try
+                {
+                    RefreshFields();
+                    foreach (Grid other in dataGridViewGrids)
+                    {
+                        if (other != grid)
+                        {
+                            other.Open();
+                        }
+                    }
+                }
+                finally
+                {
+                    refreshingGrids = false;
+                }
+            };
 
             int buttonTop = tabPage.ClientSize.Height - MarginTop - ButtonHeight;
             int left = MarginTop;

@@ -169,6 +169,10 @@ namespace Galnevex.WinForms
             {
                 OpenOption(main.DefaultOption);
             }
+            // Settings changed while the program runs are posted once ten seconds have passed.
+            var settingsTimer = new System.Windows.Forms.Timer { Interval = 10000 };
+            settingsTimer.Tick += (s, e) => Settings.Refresh(false);
+            settingsTimer.Start();
             return true;
         }
 

@@ -13,11 +13,7 @@ namespace Tests
         /// <summary>An empty database with faktura.sql loaded, and connection.xml beside the program pointing at it.</summary>
         public static void Prepare(string db)
         {
-            if (DataBase.DataBaseDriver != null && DataBase.Active)
-            {
-                Settings.Close();
-                DataBase.Close();
-            }
+            MariaDb.CloseProgramDataBase();
             MariaDb.Ensure(db, db, db);
             var tables = MariaDb.Scalar(db, db, db, "SELECT GROUP_CONCAT(TABLE_NAME) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + db + "'");
             if (tables is string names)

@@ -18,8 +18,7 @@ namespace Tests
                 "CREATE TABLE KONTRAHENT (ID_KONTRAHENT BIGINT PRIMARY KEY, NAZWA VARCHAR(100), KWOTA DECIMAL(19,4), AKTYWNY BOOLEAN);" +
                 "CREATE TABLE _SETTING (ID__SETTING BIGINT PRIMARY KEY, PATH VARCHAR(100), VAL MEDIUMTEXT, ID__USER INT);" +
                 "CREATE TABLE NAGLOWEK (ID_NAGLOWEK BIGINT PRIMARY KEY, DATA_SPRZEDAZY DATETIME, WARTOSC DECIMAL(19,4), ADRESAT_NAZWA VARCHAR(100), PLATNIK_NAZWA VARCHAR(100))");
-            if (DataBase.DataBaseDriver != null && DataBase.Active)
-                DataBase.Close();
+            MariaDb.CloseProgramDataBase();
             DataBase.DataBaseDriver = new DataBaseProviderMySQL();
             DataBase.Open(Connection);
             DataBase.CreateDataSet();

@@ -127,6 +127,11 @@ namespace TalroVia.Faktura
 				this.dokument["KWOTA_POZOSTALO_PLN"].Value = Galnevex.Library.Utils.ToCurrencyString(dokument["KWOTA_POZOSTALO_PLN"], 2);
 				this.dokument["KWOTA_ZAPLACONO"].Value = Galnevex.Library.Utils.ToCurrencyString(dokument["KWOTA_ZAPLACONO"], 2);
 				this.dokument["KWOTA_POZOSTALO"].Value = Galnevex.Library.Utils.ToCurrencyString(dokument["KWOTA_POZOSTALO"], 2);
+				// The settlement the payments made (Rozrachunki.PrzeliczSplaty) is kept when the
+				// editor saves the document.
+				this.dokument["ROZLICZONY"].Value = dokument["ROZLICZONY"];
+				this.dokument["DATA_ROZLICZENIA"].Value = dokument["DATA_ROZLICZENIA"];
+				this.dokument["DATA_REJESTR"].Value = dokument["DATA_REJESTR"];
 			}
 		}
 

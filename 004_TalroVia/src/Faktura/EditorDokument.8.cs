@@ -212,9 +212,9 @@ namespace TalroVia.Faktura
 
             #region Realizacja dokumentu
 
-            // In update mode the linked source documents selected in the owner view are closed as
+            // A document made from the ones selected in the owner view (InsertLink) closes them as
             // fulfilled.
-            if (base.EditorMode == EditorMode.Update)
+            if (base.EditorMode == EditorMode.InsertLink)
             {
                 // The kind of the linked source document decides whether deletion is offered and
                 // whether payment is filled in.

@@ -1465,8 +1465,8 @@ namespace TalroVia.Faktura
 					korygowana["JM_IDENTYFIKATOR"] = this["KOREKTA_JM_IDENTYFIKATOR"].Value;
 					korygowana["VAT_IDENTYFIKATOR"] = this["KOREKTA_VAT_IDENTYFIKATOR"].Value;
 					korygowana["VAT_STAWKA"] = this["KOREKTA_VAT_STAWKA"].Value;
-					korygowana["CENA"] = this["KOREKTA_CENA"].Value;
-					korygowana["CENA_BRUTTO"] = this["KOREKTA_CENA_BRUTTO"].Value;
+					korygowana["CENA"] = this["KOREKTA_CENA"].AsDecimal;
+					korygowana["CENA_BRUTTO"] = this["KOREKTA_CENA_BRUTTO"].AsDecimal;
 					korygowana["CENA_NETTO_RABAT"] = this["KOREKTA_CENA_NETTO_RABAT"].Value;
 					korygowana["CENA_BRUTTO_RABAT"] = this["KOREKTA_CENA_BRUTTO_RABAT"].Value;
 					korygowana["RABAT"] = this["KOREKTA_RABAT"].Value;

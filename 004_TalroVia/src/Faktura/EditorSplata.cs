@@ -300,7 +300,7 @@ namespace TalroVia.Faktura
             // The linked ledger row is overwritten on every save, so it always mirrors this
             // payment and is marked as fully settled.
             DataRow rozrachunki = DataBase.Update("ROZRACHUNKI", this["ID_ROZRACHUNKI"].AsLong);
-            rozrachunki["DATA"] = this["DATA_SPRZEDAZY"].AsDateTime;
+            rozrachunki["DATA"] = this["DATA"].AsDateTime;
             rozrachunki["NUMER"] = this["NUMER"].AsString;
             rozrachunki["TYTUL"] = this["NUMER"].AsString;
             // Złoty settlement stores rate and factor 1 because the ledger amounts are then

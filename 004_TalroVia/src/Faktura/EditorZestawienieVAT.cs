@@ -93,9 +93,9 @@ namespace TalroVia.Faktura
                         naglowek["SUMA_NETTO_PRZED"].Value = row["SUMA_NETTO"];
                         naglowek["SUMA_VAT_PRZED"].Value = row["SUMA_VAT"];
                         naglowek["SUMA_BRUTTO_PRZED"].Value = row["SUMA_BRUTTO"];
-                        naglowek["SUMA_NETTO_PLN_PRZED"].Value = row["SUMA_NETTO_PLN"];
-                        naglowek["SUMA_VAT_PLN_PRZED"].Value = row["SUMA_VAT_PLN"];
-                        naglowek["SUMA_BRUTTO_PLN_PRZED"].Value = row["SUMA_BRUTTO_PLN"];
+                        naglowek["SUMA_NETTO_PRZED_PLN"].Value = row["SUMA_NETTO_PLN"];
+                        naglowek["SUMA_VAT_PRZED_PLN"].Value = row["SUMA_VAT_PLN"];
+                        naglowek["SUMA_BRUTTO_PRZED_PLN"].Value = row["SUMA_BRUTTO_PLN"];
                     }
                     else if(Dokument.Korekta(naglowek["ID_DOKUMENT"].AsLong) && rodzaj == 2)
                     {

@@ -311,9 +311,9 @@ namespace TalroVia.Faktura
 			DateTime dateTime = Utils.ToDateTime(okres);
 			if (Utils.ToInt(Ksiegowanie.Konfiguracja("VAT", "Rodzaj")) != 0)
 			{
-				return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", dateTime.Year.ToString(), " AND KWARTAL = ", Utils.MonthToQuarter(dateTime.Month).ToString() }), "", "")) == 1;
+				return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", dateTime.Year.ToString(), " AND KWARTAL = ", Utils.MonthToQuarter(dateTime.Month).ToString() }), "", "")) == 2;
 			}
-			return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", dateTime.Year.ToString(), " AND MIESIAC = ", dateTime.Month.ToString() }), "", "")) == 1;
+			return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", dateTime.Year.ToString(), " AND MIESIAC = ", dateTime.Month.ToString() }), "", "")) == 2;
 		}
 
 		/// <summary>

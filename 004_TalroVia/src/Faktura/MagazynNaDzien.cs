@@ -242,14 +242,15 @@ namespace TalroVia.Faktura
             // placeholder Kartoteka (Id 0) from being finalised.
             bool zepsuteId = true;
 
-            for (int i = 0; i < zapytanie.Rows.Count; i++)
+            // One pass after the last row, over an empty row, closes the last item's group.
+            for (int i = 0; i <= zapytanie.Rows.Count; i++)
             {
-                DataRow row = zapytanie.Rows[i];
+                DataRow row = i < zapytanie.Rows.Count ? zapytanie.Rows[i] : zapytanie.NewRow();
 
                 int rodzaj = Utils.ToInt(row["RODZAJ"]);
 
                 // A group ends when the item ID changes. Its rows are startInd..i-1.
-                if (i == zapytanie.Rows.Count - 1 || Utils.ToLong(row["ID_KARTOTEKA"]) != kartoteka.Id)
+                if (i == zapytanie.Rows.Count || Utils.ToLong(row["ID_KARTOTEKA"]) != kartoteka.Id)
                 {
                     if (!zepsuteId)
                     {
@@ -318,6 +319,9 @@ namespace TalroVia.Faktura
                             }
                         }
                     }
+
+                    if (i == zapytanie.Rows.Count)
+                        break;
 
                     // The new item is added to the list before its values are filled in. Later
                     // rows fill it in through this same reference.

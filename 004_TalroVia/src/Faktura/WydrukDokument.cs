@@ -54,7 +54,7 @@ namespace TalroVia.Faktura
 
 		/// <summary>
 		/// Both names can be pulled from a single run. The file name is built from the title suffix
-		/// that CreatePrint adds. When no suffix is found, the dangling " - " before .pdf is
+		/// that CreatePrint adds. When no suffix is found, the dangling " - " at the end is
 		/// removed.
 		/// </summary>
 		protected override void Replace(out string fileName)
@@ -105,7 +105,11 @@ namespace TalroVia.Faktura
 				}
 			}
 			fileName = fileName.Replace("%RODZAJ_WYDRUKU%", r);
-			fileName = fileName.Replace(" - .pdf", ".pdf");
+			// The name comes without its extension (the caller adds ".pdf").
+			if (fileName.EndsWith(" - "))
+			{
+				fileName = fileName.Substring(0, fileName.Length - 3);
+			}
 			fileName = fileName.Trim();
 		}
 
