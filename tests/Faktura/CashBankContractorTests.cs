@@ -235,17 +235,35 @@ namespace Tests
                 }
             };
             timer.Start();
+            blad = null;
             try { return Dialogs.Answer(DialogResult.OK, action); }
-            finally { timer.Stop(); timer.Dispose(); }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+                if (blad != null)
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(blad).Throw();
+            }
         }
 
+        /// <summary>
+        /// An editor's form, filled in from its own message loop, so that a window its buttons
+        /// open is handled by the steps too.
+        /// </summary>
         static Func<Form, bool> Edytor<T>(Action<FormEditor> act) where T : Editor => f =>
         {
             if (!(f is FormEditor form) || !(form.Editor is T))
                 return false;
-            act(form);
+            form.BeginInvoke((Action)(() =>
+            {
+                try { act(form); }
+                catch (Exception e) { blad = blad ?? e; }
+            }));
             return true;
         };
+
+        /// <summary>The first failure of a step run from a form's message loop, thrown by Prowadz.</summary>
+        static Exception blad;
 
         static Func<Form, bool> Wybor(long id) => f =>
         {
@@ -263,7 +281,7 @@ namespace Tests
             if (!(f is FormBrowser form) || !form.IsDictionary)
                 return false;
             form.Browser.Id = Convert.ToInt64(form.Browser.DataTable.Rows.Cast<DataRow>().First(wiersz)[0]);
-            Kliknij(form, "Wybierz");
+            Kliknij(form, "&Wybierz");
             return true;
         };
 
@@ -315,7 +333,6 @@ namespace Tests
             string text = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
             File.Delete(plik);
-            File.AppendAllText("/tmp/h4/pdf.txt", text + "\n=========\n");
             return text.Split('\f').Where(p => p.Trim() != "").ToArray();
         }
 
@@ -478,7 +495,7 @@ namespace Tests
                 var podglady = new List<Grid>();
                 foreach (Grid grid in lista.Browser.Preview)
                     podglady.Add(grid);
-                Assert.Equal(new[] { "Wiertarka" }, podglady.OfType<BrowserCenniki>().Single().DataTable.Rows.Cast<DataRow>().Select(r => r["NAZWA"]));
+                Assert.Equal(new[] { "Wiertarka Wiertarka" }, podglady.OfType<BrowserCenniki>().Single().DataTable.Rows.Cast<DataRow>().Select(r => r["IDENTYFIKATOR"] + " " + r["NAZWA"]));
                 Assert.Equal(new[] { "Montaż" }, podglady.OfType<BrowserKontrahentPozycje>().Single().DataTable.Rows.Cast<DataRow>().Select(r => r["NAZWA"]));
 
                 // The balance confirmation, parts A and B: the open invoice on the company's side.

@@ -57,6 +57,7 @@ namespace Tests
             dokument.Insert();
             dokument["PLATNIK_NAZWA"].Value = "Nabywca Sp. z o.o.";
             dokument["PLATNIK_ADRES"].Value = "Długa 5";
+            dokument["PLATNIK_KOD"].Value = "09-400";
             dokument["PLATNIK_MIEJSCOWOSC"].Value = "Płock";
             dokument["PLATNOSC_IDENTYFIKATOR"].Value = "Gotówka";
             return dokument;
@@ -73,6 +74,9 @@ namespace Tests
             pozycja[dokument["WYLICZANIE"].AsInt == WyliczanieCen.OdNetto ? "CENA" : "CENA_BRUTTO"].Value = cena;
             pozycja["RABAT"].Value = rabat;
             pozycja.Commit();
+            // The items grid reloads after an insert, as its Dodaj does.
+            dokument.BrowserPozycje.Open();
+            dokument.BrowserPozycje.Id = pozycja.Id;
             return pozycja.Id;
         }
 
@@ -127,39 +131,55 @@ namespace Tests
         /// Runs an action that opens the program's windows: each window that comes up is handled
         /// by the first unused step that takes it (a step returns false to leave a window), the
         /// printout offered after a save is closed, and message boxes are answered. Returns the
-        /// messages shown.
+        /// messages shown. A step runs from the window's message queue, not from the timer's tick,
+        /// so that the windows it opens are handled too (Mono does not re-enter a busy timer).
         /// </summary>
         static List<string> Prowadz(DialogResult odpowiedz, Action action, params Func<Form, bool>[] kroki)
         {
             var uzyte = new HashSet<int>();
             var obsluzone = new HashSet<Form>();
+            Exception blad = null;
+            void Obsluz(Form form)
+            {
+                for (int i = 0; i < kroki.Length; i++)
+                {
+                    if (uzyte.Contains(i))
+                        continue;
+                    uzyte.Add(i);
+                    try
+                    {
+                        if (kroki[i](form))
+                            return;
+                    }
+                    catch (Exception ex)
+                    {
+                        blad = blad ?? ex;
+                        form.Close();
+                        return;
+                    }
+                    uzyte.Remove(i);
+                }
+                obsluzone.Remove(form);
+            }
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !obsluzone.Contains(f)).ToList())
                 {
+                    obsluzone.Add(form);
                     if (form is FormPrint)
-                    {
-                        obsluzone.Add(form);
                         form.Close();
-                        continue;
-                    }
-                    for (int i = 0; i < kroki.Length; i++)
-                    {
-                        if (uzyte.Contains(i))
-                            continue;
-                        uzyte.Add(i);
-                        obsluzone.Add(form);
-                        if (kroki[i](form))
-                            break;
-                        uzyte.Remove(i);
-                        obsluzone.Remove(form);
-                    }
+                    else
+                        form.BeginInvoke((Action)(() => Obsluz(form)));
                 }
             };
             timer.Start();
-            try { return Dialogs.Answer(odpowiedz, action); }
+            List<string> messages;
+            try { messages = Dialogs.Answer(odpowiedz, action); }
             finally { timer.Stop(); timer.Dispose(); }
+            if (blad != null)
+                throw new Exception("A step failed", blad);
+            return messages;
         }
 
         static Func<Form, bool> Krok<T>(Action<T> act) where T : Form => f =>
@@ -224,6 +244,7 @@ namespace Tests
                         dokument = f;
                         f.Editor["PLATNIK_NAZWA"].Value = "Nabywca Sp. z o.o.";
                         f.Editor["PLATNIK_ADRES"].Value = "Długa 5";
+                        f.Editor["PLATNIK_KOD"].Value = "09-400";
                         f.Editor["PLATNIK_MIEJSCOWOSC"].Value = "Płock";
                         f.Editor["PLATNOSC_IDENTYFIKATOR"].Value = "Przelew";
                         f.Editor["DNI_TERMIN"].Value = 14;
@@ -324,7 +345,7 @@ namespace Tests
                         Zapisz(f);
                     }));
                 Assert.Empty(messages);
-                Assert.IsType<FormEditorDokument>(korekta);
+                Assert.IsType<FormEditorDokumentKoryguj>(korekta);
                 long id = korekta.Editor.Id;
                 var naglowek = Naglowek(id);
                 Assert.Equal(TalroVia.Faktura.Dokument.DokumentSprzedazFakturaKorekta, Convert.ToInt32(naglowek["ID_DOKUMENT"]));
@@ -337,13 +358,14 @@ namespace Tests
                 Assert.Equal(new[] { -90.45m, -111.25m }, new[] { "SUMA_NETTO", "SUMA_BRUTTO" }.Select(c => Kwota(id, c)));
                 Assert.Equal(4L, DataFunctions.Count("POZYCJA", "ID_NAGLOWEK = " + id));
 
-                // Realizuj: the proforma becomes a paid invoice with the next invoice number.
+                // Realizuj: the proforma becomes a paid invoice with the next invoice number; the
+                // program asks whether the proforma is to be deleted (no).
                 lista.Browser.Id = proforma.Id;
                 FormEditor realizacja = null;
-                messages = Prowadz(DialogResult.OK, () => Opcja(lista, "Realizuj"),
+                messages = Prowadz(DialogResult.No, () => Opcja(lista, "Realizuj"),
                     Krok<FormChoice>(f => Wybierz(f, TalroVia.Faktura.Dokument.DokumentSprzedazFaktura)),
                     Edytor<EditorDokumentRealizuj>(f => { realizacja = f; Zapisz(f); }));
-                Assert.Empty(messages);
+                Assert.Equal(new[] { "Czy chcesz usunąć realizowany dokument?" }, messages);
                 id = realizacja.Editor.Id;
                 naglowek = Naglowek(id);
                 Assert.Equal(TalroVia.Faktura.Dokument.DokumentSprzedazFaktura, Convert.ToInt32(naglowek["ID_DOKUMENT"]));
@@ -402,6 +424,7 @@ namespace Tests
                         var z = (EditorDokument)f.Editor;
                         z["PLATNIK_NAZWA"].Value = "Nabywca Sp. z o.o.";
                         z["PLATNIK_ADRES"].Value = "Długa 5";
+                        z["PLATNIK_KOD"].Value = "09-400";
                         z["PLATNIK_MIEJSCOWOSC"].Value = "Płock";
                         z["PLATNOSC_IDENTYFIKATOR"].Value = "Przelew";
                         Pozycja(z, "Krzesło", 4, 250, "23%");
@@ -437,6 +460,7 @@ namespace Tests
 
                 // Realised again: the program asks first, and no answers no.
                 long dokumenty = DataFunctions.Count("NAGLOWEK", "");
+                lista.Browser.Id = idZamowienia;
                 messages = Prowadz(DialogResult.No, () => Opcja(lista, "Realizuj"),
                     Krok<FormChoice>(f => Wybierz(f, TalroVia.Faktura.Dokument.DokumentSprzedazFaktura)));
                 Assert.Equal(new[] { "Ten dokument został już zrealizowany. Czy mimo to chcesz go realizować ponownie?" }, messages);
@@ -497,9 +521,11 @@ namespace Tests
                 var browser = new BrowserDokumenty();
                 browser.Open();
                 browser.Id = faktura.Id;
-                browser.SelectedRows.Add(browser.Row);
+                browser.SelectedRows.Add(browser.DataTable.Rows.Cast<DataRow>().Single(r => Convert.ToInt64(r["ID_NAGLOWEK"]) == faktura.Id));
                 var korekta = new EditorDokumentKoryguj { OwnerView = browser, IdLink = faktura.Id };
                 korekta.CreateChoice();
+                // The only correction kind of an invoice is taken without asking, as the list does.
+                korekta.Choice.Id = korekta.Choice.OneChoiceId;
                 korekta.InsertLink(faktura.Id);
                 korekta["POWOD_KOREKTY"].Value = "Błąd w cenie";
                 korekta["TYP_KOREKTY"].Value = 2;

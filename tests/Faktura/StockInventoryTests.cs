@@ -60,9 +60,20 @@ namespace Tests
             return page;
         }
 
-        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
+        /// <summary>An item of the list's tool bar or menu, clicked as the user clicks it.</summary>
         static void Kliknij(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
+            All(form).OfType<ToolStrip>().SelectMany(t => Pozycje(t.Items)).First(i => i.Text == text).PerformClick();
+
+        static IEnumerable<ToolStripItem> Pozycje(ToolStripItemCollection items)
+        {
+            foreach (ToolStripItem item in items)
+            {
+                yield return item;
+                if (item is ToolStripDropDownItem dropDown)
+                    foreach (ToolStripItem sub in Pozycje(dropDown.DropDownItems))
+                        yield return sub;
+            }
+        }
 
         /// <summary>The item of the choice window, picked as the user picks it.</summary>
         static void Wybierz(Form form, long id)
@@ -76,51 +87,59 @@ namespace Tests
         /// Runs an action that opens the program's windows: each window that comes up is handled
         /// by the first unused step that takes it (a step returns false to leave a window), the
         /// printout offered after a save is closed, and message boxes are answered. Returns the
-        /// messages shown.
+        /// messages shown. A step runs from the window's message queue, not from the timer's tick,
+        /// so that the windows it opens are handled too (Mono does not re-enter a busy timer).
         /// </summary>
-        static List<string> Prowadz(Action action, params Func<Form, bool>[] kroki)
+        static List<string> Prowadz(Action action, params Func<Form, bool>[] kroki) => Prowadz(DialogResult.OK, action, kroki);
+
+        /// <summary>As above, the message boxes answered with the answer.</summary>
+        static List<string> Prowadz(DialogResult odpowiedz, Action action, params Func<Form, bool>[] kroki)
         {
             var uzyte = new HashSet<int>();
             var obsluzone = new HashSet<Form>();
             Exception blad = null;
+            void Obsluz(Form form)
+            {
+                for (int i = 0; i < kroki.Length; i++)
+                {
+                    if (uzyte.Contains(i))
+                        continue;
+                    uzyte.Add(i);
+                    try
+                    {
+                        if (kroki[i](form))
+                            return;
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed step leaves its window: it is closed so that the action ends and the failure is reported.
+                        blad = blad ?? ex;
+                        if (form is FormEditor editor)
+                            typeof(FormEditor).GetField("closed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(editor, true);
+                        form.Close();
+                        return;
+                    }
+                    uzyte.Remove(i);
+                }
+                obsluzone.Remove(form);
+            }
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) // DEBUG
+                    File.AppendAllText("/tmp/h6/log.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " " + f.GetType().Name + " " + f.Text + " " + (f.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm" ? (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) : "") + "\n");
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !obsluzone.Contains(f)).ToList())
                 {
+                    obsluzone.Add(form);
                     if (form is FormPrint)
-                    {
-                        obsluzone.Add(form);
                         form.Close();
-                        continue;
-                    }
-                    for (int i = 0; i < kroki.Length; i++)
-                    {
-                        if (uzyte.Contains(i))
-                            continue;
-                        uzyte.Add(i);
-                        obsluzone.Add(form);
-                        bool wziety;
-                        try { wziety = kroki[i](form); }
-                        catch (Exception ex)
-                        {
-                            // A failed step leaves its window: it is closed so that the action ends and the failure is reported.
-                            blad = blad ?? ex;
-                            if (form is FormEditor editor)
-                                typeof(FormEditor).GetField("closed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(editor, true);
-                            form.Close();
-                            break;
-                        }
-                        if (wziety)
-                            break;
-                        uzyte.Remove(i);
-                        obsluzone.Remove(form);
-                    }
+                    else
+                        form.BeginInvoke((Action)(() => Obsluz(form)));
                 }
             };
             timer.Start();
             List<string> messages;
-            try { messages = Dialogs.Answer(DialogResult.OK, action); }
+            try { messages = Dialogs.Answer(odpowiedz, action); }
             finally { timer.Stop(); timer.Dispose(); }
             if (blad != null)
                 throw new Exception("A step failed; messages: " + string.Join(" | ", messages), blad);
@@ -145,11 +164,23 @@ namespace Tests
         };
 
         /// <summary>A step for a list opened for picking: the record of the id is picked.</summary>
-        static Func<Form, bool> Wybor(long id) => Krok<FormBrowser>(f =>
+        static Func<Form, bool> Wybor(long id) => f =>
         {
-            f.Browser.Id = id;
-            Kliknij(f, "&Wybierz");
-        });
+            if (!(f is FormBrowser form) || !form.IsDictionary || form.Browser is BrowserKontrahenci)
+                return false;
+            form.Browser.Id = id;
+            Kliknij((Control)form, "&Wybierz");
+            return true;
+        };
+
+        /// <summary>A step for the contractors list that a new document opens for picking: closed with nothing picked.</summary>
+        static Func<Form, bool> BezKontrahenta() => f =>
+        {
+            if (!(f is FormBrowser form) || !(form.Browser is BrowserKontrahenci))
+                return false;
+            Kliknij((Control)form, "Anuluj");
+            return true;
+        };
 
         /// <summary>A list of the program as the main window makes it, shown.</summary>
         static FormBrowser Lista(Type type)
@@ -295,7 +326,7 @@ namespace Tests
             {
                 // A new card from the list; the same identifier again is refused while the setting forbids it.
                 Settings.WriteBool("Ogolne", "KartotekaNiePozwalajIdentyfikator", true);
-                var messages = Prowadz(() => { Kliknij(lista, "Dodaj"); Kliknij(lista, "Dodaj"); },
+                var messages = Prowadz(DialogResult.No, () => { Kliknij(lista, "Dodaj"); Kliknij(lista, "Dodaj"); },
                     Edytor<EditorKartoteka>(f =>
                     {
                         f.Editor["IDENTYFIKATOR"].Value = "Kabel HDMI";
@@ -312,7 +343,7 @@ namespace Tests
                         Zapisz(f);
                         Kliknij(f, "Anuluj");
                     }));
-                Assert.Equal(new[] { "W bazie danych znajduje się już towar lub usługa o identyfikatorze \"Kabel HDMI\"." }, messages);
+                Assert.Equal(new[] { "W bazie danych znajduje się już towar lub usługa o identyfikatorze \"Kabel HDMI\".", "Czy zapisać wprowadzone zmiany?" }, messages);
                 DataRow karta = DataBase.TopSelect("*", "KARTOTEKA", "IDENTYFIKATOR = 'Kabel HDMI'");
                 long id = Convert.ToInt64(karta["ID_KARTOTEKA"]);
                 Assert.Equal(1L, DataFunctions.Count("KARTOTEKA", "IDENTYFIKATOR = 'Kabel HDMI'"));
@@ -344,9 +375,9 @@ namespace Tests
                     Assert.Contains(expected, etykiety);
 
                 // Stock on a day, from the list's option.
-                FormBrowser stany = null;
-                messages = Prowadz(() => Kliknij(lista, "Stany na dzień..."), Krok<FormBrowser>(f => stany = f));
+                messages = Prowadz(() => Kliknij(lista, "Stany na dzień..."));
                 Assert.Empty(messages);
+                var stany = Application.OpenForms.OfType<FormBrowser>().Single(f => f.Browser is TalroVia.Classes.Faktura.BrowserStanyNaDzien);
                 try
                 {
                     DataRow wiersz = stany.Browser.DataTable.Rows.Cast<DataRow>().Single(r => Convert.ToInt64(r["ID_KARTOTEKA"]) == id);
@@ -385,8 +416,14 @@ namespace Tests
                         Zapisz(f);
                     }
                 }
+                // The document and the line open a list for picking (the contractor, the goods) once
+                // shown; each waits for its list to be handled first.
+                int wybrane = 0;
+                Func<Form, bool> Wybrany(Func<Form, bool> krok) => f => krok(f) && ++wybrane > 0;
+                Func<Form, bool> Po(int n, Func<Form, bool> krok) => f => wybrane >= n && krok(f);
                 void Dokument(FormEditor f)
                 {
+                    f.Editor["PLATNIK_NAZWA"].Value = "Hurtownia Kabli";
                     Kliknij(Zakladka(f, "Pozycje"), "Dodaj");
                     Zapisz(f);
                 }
@@ -401,9 +438,9 @@ namespace Tests
                 // A receipt of 10 at 12.00, then an issue: 12 is more than there is and asks first, declined; 3 is issued.
                 var messages = Prowadz(() => { Kliknij(lista, "Dodaj"); Kliknij(lista, "Dodaj"); },
                     Krok<FormChoice>(f => Wybierz(f, TalroVia.Faktura.Dokument.DokumentMagazynPZ)), Numeracja(),
-                    Edytor<EditorDokument>(Dokument), Edytor<EditorPozycja>(Linia),
+                    Po(1, Edytor<EditorDokument>(Dokument)), Wybrany(BezKontrahenta()), Po(2, Edytor<EditorPozycja>(Linia)), Wybrany(Wybor(towar)),
                     Krok<FormChoice>(f => Wybierz(f, TalroVia.Faktura.Dokument.DokumentMagazynWZ)), Numeracja(),
-                    Edytor<EditorDokument>(Dokument), Edytor<EditorPozycja>(Linia));
+                    Po(3, Edytor<EditorDokument>(Dokument)), Wybrany(BezKontrahenta()), Po(4, Edytor<EditorPozycja>(Linia)), Wybrany(Wybor(towar)));
                 Assert.Equal(new[] { "Uwaga! Wprowadzona ilość spowoduje przekroczenie dostępnego stanu magazynowego. Czy na pewno chcesz dodać towar lub usługę?" }, messages);
                 Assert.Equal(7m, Stan(towar));
 

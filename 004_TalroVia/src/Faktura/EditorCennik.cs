@@ -32,6 +32,9 @@ namespace TalroVia.Faktura
             {
                 this["ID_KARTOTEKA"].Value = browser.Row["ID_KARTOTEKA"];
                 this["ID_VAT"].Value = browser.Row["ID_VAT"];
+                this["IDENTYFIKATOR"].Value = browser.Row["IDENTYFIKATOR"];
+                this["EAN"].Value = browser.Row["EAN"];
+                this["KOD"].Value = browser.Row["KOD"];
             }
             else
                 Abort("");
