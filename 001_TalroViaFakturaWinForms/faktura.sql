@@ -835,7 +835,7 @@ CREATE TABLE IF NOT EXISTS INWENTARYZACJA_NAGLOWEK (
     RODZAJ VARCHAR(255),
     RODZAJ_CEN INT,
     ROZNICA DECIMAL(19,4),
-    SORTOWANIE INT,
+    SORTOWANIE VARCHAR(255),
     SPOSOB VARCHAR(255),
     UKRYJ_ZEROWE BOOLEAN,
     WARTOSC_KSIEGOWA DECIMAL(19,4),
@@ -847,8 +847,9 @@ CREATE TABLE IF NOT EXISTS INWENTARYZACJA_NAGLOWEK (
 
 -- Lines of a stock-taking (BrowserInwentaryzacjaPozycja, EditorInwentaryzacjaPozycja). INDEKS
 -- is unique: the header's id times 2^32 plus the item's (Faktura.UtworzIndeksInwentaryzacji).
+-- The id counts itself for the lines that EditorInwentaryzacja.PrzepiszKartoteki inserts in one statement.
 CREATE TABLE IF NOT EXISTS INWENTARYZACJA_POZYCJA (
-    ID_INWENTARYZACJA_POZYCJA BIGINT NOT NULL,
+    ID_INWENTARYZACJA_POZYCJA BIGINT NOT NULL AUTO_INCREMENT,
     ID_INWENTARYZACJA_NAGLOWEK BIGINT,
     ID_KARTOTEKA BIGINT,
     ID_POZYCJA BIGINT,

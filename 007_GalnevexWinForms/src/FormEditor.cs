@@ -227,7 +227,8 @@ namespace Galnevex.WinForms
             {
                 using (FormChoice formChoice = new FormChoice(choice))
                 {
-                    if (formChoice.Choose() == 0)
+                    // Id 0 may be a real choice (a stock-take at price 1), so the answer decides.
+                    if (formChoice.ShowDialog() != DialogResult.OK)
                     {
                         return false;
                     }
@@ -646,7 +647,12 @@ namespace Galnevex.WinForms
                 }
                 else
                 {
-                    left = AddGridButton(tabPage, left, buttonTop, option.Caption, option.ImageFileName, option, new EventHandler(dataGridViewManager.OptionClick));
+                    // An option may change the editor's fields (a JPK form's totals after "Wczytaj").
+                    left = AddGridButton(tabPage, left, buttonTop, option.Caption, option.ImageFileName, option, delegate (object sender, EventArgs e)
+                    {
+                        dataGridViewManager.OptionClick(sender, e);
+                        RefreshFields();
+                    });
                 }
             }
 

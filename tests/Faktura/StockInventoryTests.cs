@@ -126,8 +126,6 @@ namespace Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) // DEBUG
-                    File.AppendAllText("/tmp/h6/log.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " " + f.GetType().Name + " " + f.Text + " " + (f.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm" ? (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) : "") + "\n");
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !obsluzone.Contains(f)).ToList())
                 {
                     obsluzone.Add(form);
@@ -424,6 +422,9 @@ namespace Tests
                 void Dokument(FormEditor f)
                 {
                     f.Editor["PLATNIK_NAZWA"].Value = "Hurtownia Kabli";
+                    f.Editor["PLATNIK_ADRES"].Value = "Długa 5";
+                    f.Editor["PLATNIK_KOD"].Value = "09-400";
+                    f.Editor["PLATNIK_MIEJSCOWOSC"].Value = "Płock";
                     Kliknij(Zakladka(f, "Pozycje"), "Dodaj");
                     Zapisz(f);
                 }
@@ -446,11 +447,12 @@ namespace Tests
 
                 // Both are in the warehouse documents list, and the issue prints.
                 lista.Browser.Open();
-                var numery = lista.Browser.DataTable.Rows.Cast<DataRow>().ToDictionary(r => r["NUMER"].ToString(), r => Convert.ToInt64(r["ID_NAGLOWEK"]));
-                Assert.Equal(new[] { "PZ 1 / " + DateTime.Now.Year, "WZ 1 / " + DateTime.Now.Year }, numery.Keys.OrderBy(k => k));
-                lista.Browser.Id = numery["WZ 1 / " + DateTime.Now.Year];
+                var wiersze = lista.Browser.DataTable.Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt32(r["ID_DOKUMENT"]));
+                Assert.Equal(new[] { TalroVia.Faktura.Dokument.DokumentMagazynWZ, TalroVia.Faktura.Dokument.DokumentMagazynPZ }, wiersze.Keys.OrderBy(k => k));
+                Assert.All(wiersze.Values, r => Assert.Equal("1 / " + DateTime.Now.Year, r["NUMER"]));
+                lista.Browser.Id = Convert.ToInt64(wiersze[TalroVia.Faktura.Dokument.DokumentMagazynWZ]["ID_NAGLOWEK"]);
                 string text = Pdf(lista.Browser, "Dokument magazynowy");
-                foreach (string expected in new[] { "WZ 1 / " + DateTime.Now.Year, "Kabel HDMI", "Firma Testowa" })
+                foreach (string expected in new[] { "WZ nr 1 / " + DateTime.Now.Year, "Hurtownia Kabli", "Kabel HDMI", "Firma Testowa" })
                     Assert.Contains(expected, text);
             }
             finally
