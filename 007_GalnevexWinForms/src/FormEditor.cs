@@ -251,6 +251,20 @@ namespace Galnevex.WinForms
             posted = false;
             closed = false;
             CreateForm();
+            // A form that stacks more tab controls below the first (FormEditorInwentaryzacja) is
+            // made tall enough for them; its Resize handler then lays them out.
+            int bottom = 0;
+            foreach (Control control in Controls)
+            {
+                if (control is TabControl)
+                {
+                    bottom = Math.Max(bottom, control.Bottom);
+                }
+            }
+            if (bottom + 8 + ButtonsHeight > ClientSize.Height)
+            {
+                ClientSize = new Size(ClientSize.Width, bottom + 8 + ButtonsHeight);
+            }
             ShowDialog();
             // Disposing destroys the handle, which subclasses watch (HandleDestroyed) to act after
             // the editor has gone.
@@ -292,6 +306,9 @@ namespace Galnevex.WinForms
             {
                 ClientSize = new Size(Schemas.Scale(Editor.Width), Schemas.Scale(Editor.Height));
             }
+            // A set size narrower than the captions (JPK_V7's long ones) still leaves the fields
+            // their room; the captions are cut.
+            labelWidth = Math.Min(labelWidth, ClientSize.Width - (pageWidth + 24 - labelWidth));
             if (Editor.Resize)
             {
                 FormBorderStyle = FormBorderStyle.Sizable;
@@ -316,6 +333,8 @@ namespace Galnevex.WinForms
                 }
                 else
                 {
+                    // A page with more fields than the form's height (JPK_V7's) scrolls.
+                    tabPage.AutoScroll = true;
                     CreateFields(tabPage, section, labelWidth);
                 }
             }
@@ -455,6 +474,7 @@ namespace Galnevex.WinForms
                 label.Name = "Label_" + field.ColumnName;
                 label.Text = field.Caption == null ? "" : field.Caption.Trim();
                 label.UseMnemonic = false;
+                label.AutoEllipsis = true;
                 label.TextAlign = ContentAlignment.MiddleLeft;
                 int labelHeight = Math.Max(TextBoxHeight, TextRenderer.MeasureText(label.Text, Font).Height + 2);
                 // As wide as its own caption, so that a label brought to the front does not cover
