@@ -541,7 +541,8 @@ namespace Galnevex.WinForms
                     dateTimePicker.Format = DateTimePickerFormat.Custom;
                     dateTimePicker.CustomFormat = field.EditorFieldType == EditorFieldType.Date ? "yyyy-MM-dd" : field.EditorFieldType == EditorFieldType.Time ? "HH:mm" : "yyyy-MM-dd HH:mm";
                     dateTimePicker.ShowUpDown = field.EditorFieldType == EditorFieldType.Time;
-                    dateTimePicker.ShowCheckBox = !field.Requiered;
+                    // A required date still empty shows so (unticked) rather than a date it lacks.
+                    dateTimePicker.ShowCheckBox = !field.Requiered || field.IsNull;
                     dateTimePicker.ValueChanged += new EventHandler(ControlChanged);
                     // Mono's picker raises no ValueChanged when its check box is ticked or cleared.
                     dateTimePicker.MouseUp += new MouseEventHandler(ControlChanged);
