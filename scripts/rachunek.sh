@@ -42,6 +42,8 @@ cat > "$OUT/connection.xml" <<XML
 </ConnectionConfig>
 XML
 export MONO_IOMAP=all
+# Polish numbers and dates, as under the Polish Windows the programs are made for.
+export LC_ALL=pl_PL.UTF-8
 if [ -n "$DISPLAY" ]; then
     exec mono "$OUT/Rachunek.exe"
 else
