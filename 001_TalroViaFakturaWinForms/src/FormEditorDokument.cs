@@ -925,7 +925,9 @@ namespace TalroVia.Faktura.WinForms
         var rows = new Collection<DataRow>();
         printItem.Rows = rows;
         rows.Add(Editor.DataRow);
-        new FormPrint(printItem).Open();
+        // The print window opens when the configuration asks for it after saving.
+        if (Settings.ReadBool("Wydruk", "AutomatyczniePoZapisie", true))
+          new FormPrint(printItem).Open();
         // Other documents are printed first. Fiscalisation follows only when the printer support
         // and the offer setting are both enabled and the document type qualifies.
         if (Settings.ReadBool("DrukarkaFiskalna", "Obsluga", false)

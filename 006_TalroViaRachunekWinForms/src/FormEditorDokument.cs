@@ -775,7 +775,9 @@ namespace TalroVia.Rachunek.WinForms
                 rows.Add(this.Editor.DataRow);
 
                 Galnevex.WinForms.FormPrint printForm = new Galnevex.WinForms.FormPrint(printItem);
-                ((FormEditor)printForm).Open();
+                // The print window opens when the configuration asks for it after saving.
+                if (Settings.ReadBool("Wydruk", "AutomatyczniePoZapisie", true))
+                    ((FormEditor)printForm).Open();
             }
         }
         

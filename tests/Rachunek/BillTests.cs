@@ -110,16 +110,22 @@ namespace Tests
         /// form: the steps run when the document form is shown, then "Zapisz" is clicked; the
         /// printout offered after the save is closed. Returns the new id and the messages shown.
         /// </summary>
-        static long Wstaw(EditorDokument editor, Action<EditorDokument> steps, out List<string> messages)
+        static long Wstaw(EditorDokument editor, Action<EditorDokument> steps, out List<string> messages) => Wstaw(editor, steps, out messages, out _);
+
+        static long Wstaw(EditorDokument editor, Action<EditorDokument> steps, out List<string> messages, out int printouts)
         {
             string done = null;
+            int printed = 0;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (FormEditor form in Application.OpenForms.OfType<FormEditor>().Where(f => f.Visible).ToList())
                 {
                     if (form is FormPrint)
+                    {
+                        printed++;
                         form.Close();
+                    }
                     else if (done == null)
                     {
                         done = form.GetType().Name;
@@ -132,6 +138,7 @@ namespace Tests
             timer.Start();
             try { messages = Dialogs.Answer(DialogResult.OK, () => id = Controller.Insert(editor)); }
             finally { timer.Stop(); timer.Dispose(); }
+            printouts = printed;
             Assert.True(done == null || done == "Form" + editor.GetType().Name, done);
             return id;
         }
@@ -260,6 +267,25 @@ namespace Tests
                 // Yearly: the highest counter of the year, whatever its month, plus one.
                 Numeracja(RodzajNumeracji.Roczna, "");
                 Assert.Equal("13 / " + Rok, Numer(innyMiesiac));
+            }
+            finally { Close(); }
+        }
+
+        [Fact]
+        public void ThePrintWindowFollowsASavedBillOnlyWhenTheConfigurationAsksForIt()
+        {
+            Open();
+            try
+            {
+                Numeracja(RodzajNumeracji.Roczna, "7 / " + Rok);
+                var pierwsza = Rachunek(TalroVia.Rachunek.Dokument.RachunekProforma);
+                var druga = Rachunek(TalroVia.Rachunek.Dokument.RachunekProforma);
+
+                Wstaw(new EditorDokumentRealizuj { IdLink = pierwsza.Id }, r => { }, out _, out int printouts);
+                Assert.Equal(1, printouts);
+                Settings.WriteBool("Wydruk", "AutomatyczniePoZapisie", false);
+                Assert.NotEqual(0L, Wstaw(new EditorDokumentRealizuj { IdLink = druga.Id }, r => { }, out _, out printouts));
+                Assert.Equal(0, printouts);
             }
             finally { Close(); }
         }
