@@ -565,6 +565,7 @@ namespace TalroVia.Rachunek.WinForms
             this.MoveControl("DATA_SPRZEDAZY", leftThird, firstColumnWidth);
             this.MoveControl("MIEJSCE_WYSTAWIENIA", leftThird, firstColumnWidth);
             this.MoveControl("POWOD_KOREKTY", leftThird, firstColumnWidth);
+            this.MoveControl("TYP_KOREKTY", leftThird, firstColumnWidth);
             this.MoveControl("OSOBA_WYSTAWIAJACA", leftThird, firstColumnWidth);
             this.MoveControl("DNI_TERMIN", leftThird, firstColumnWidth);
             this.MoveControl("DATA_TERMIN", leftThird, firstColumnWidth);

@@ -936,14 +936,21 @@ namespace Galnevex.WinForms
             lastButton = button;
         }
 
-        /// <summary>Sets Left and Width of the named control; a name not on the form is ignored.</summary>
+        /// <summary>Sets Left and Width of the named control; a name not on the form is ignored.
+        /// A field's "..." button moves along, at the right end of the given width.</summary>
         protected void MoveControl(string name, int left, int width)
         {
             Control control = GetControl(name);
             if (control != null)
             {
+                Control button = GetControl("Button_" + name, typeof(Button));
+                bool hasButton = button != null && button.Parent == control.Parent && button.Text == "...";
                 control.Left = left;
-                control.Width = width;
+                control.Width = hasButton ? width - ButtonWidth - 4 : width;
+                if (hasButton)
+                {
+                    button.Left = left + width - ButtonWidth;
+                }
             }
         }
 

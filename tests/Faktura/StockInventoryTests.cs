@@ -504,12 +504,20 @@ namespace Tests
                 Assert.Equal(320m, Convert.ToDecimal(naglowek["WARTOSC_SPISANA"]));
                 Assert.Equal(-40m, Convert.ToDecimal(naglowek["ROZNICA"]));
 
-                // Closed from the list, it sets the stock.
+                // Closed from the list, it sets the stock; the recount takes stock-takings from
+                // before its own second (MagazynNaDzien: DATA < now), as a user's pace gives.
+                System.Threading.Thread.Sleep(1100);
                 lista.Browser.Open();
                 lista.Browser.Id = id;
                 messages = Prowadz(() => Kliknij(lista, "Zamknij inwentaryzację"));
                 Assert.Empty(messages);
                 Assert.True(Utils.ToBool(DataBase.SimpleSelect("ZAMKNIETA", "INWENTARYZACJA_NAGLOWEK", "ID_INWENTARYZACJA_NAGLOWEK = " + id)));
+                // The stock is recounted on the program's worker thread (Controller.Thread).
+                for (int i = 0; i < 50 && Stan(mysz) != 3m; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
                 Assert.Equal(3m, Stan(mysz));
                 Assert.Equal(10m, Stan(kabel));
 
