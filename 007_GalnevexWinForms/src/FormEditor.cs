@@ -637,6 +637,7 @@ namespace Galnevex.WinForms
 
             int buttonTop = tabPage.ClientSize.Height - MarginTop - ButtonHeight;
             int left = MarginTop;
+            Action refreshSums = null;
             if (grid.IsInsert)
             {
                 left = AddGridButton(tabPage, left, buttonTop, "Dodaj", "insert.png", null, new EventHandler(dataGridViewManager.InsertClick));
@@ -673,6 +674,7 @@ namespace Galnevex.WinForms
                     {
                         dataGridViewManager.OptionClick(sender, e);
                         RefreshFields();
+                        refreshSums?.Invoke();
                     });
                 }
             }
@@ -685,7 +687,7 @@ namespace Galnevex.WinForms
                 sumsLabel.SetBounds(left, buttonTop, tabPage.ClientSize.Width - MarginTop - left, ButtonHeight);
                 sumsLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 tabPage.Controls.Add(sumsLabel);
-                dataGridViewManager.ViewManagerDataChange += delegate
+                refreshSums = delegate
                 {
                     string sums = "";
                     foreach (GridSum gridSum in grid.GridSums)
@@ -694,6 +696,7 @@ namespace Galnevex.WinForms
                     }
                     sumsLabel.Text = sums;
                 };
+                dataGridViewManager.ViewManagerDataChange += delegate { refreshSums(); };
             }
 
             DataGridView dataGridView = dataGridViewManager.DataGridView;
