@@ -196,7 +196,7 @@ namespace Tests
 
                 BrowserRejestrVAT sales = Register(true, 2026, 3, false);
                 Assert.Equal(new[] { d.march1, d.march2 }, sales.DataTable.Rows.Cast<DataRow>().OrderBy(r => Utils.ToInt(r["LP"])).Select(r => Utils.ToLong(r["ID_NAGLOWEK"])));
-                Assert.Equal(new[] { 1, 2 }, DataBase.Select("LP", "NAGLOWEK", "ID_NAGLOWEK IN (" + d.march1 + ", " + d.march2 + ")", "ID_NAGLOWEK", "").Rows.Cast<DataRow>().Select(r => Utils.ToInt(r["LP"])));
+                Assert.Equal(new[] { 1, 2 }, new[] { d.march1, d.march2 }.Select(id => Utils.ToInt(DataBase.SimpleSelect("LP", "NAGLOWEK", "ID_NAGLOWEK = " + id))));
                 Assert.True(sales["N1"].Visible && sales["N2"].Visible && !sales["N3"].Visible);
 
                 BrowserRejestrVAT purchases = Register(false, 2026, 3, false);

@@ -163,7 +163,7 @@ namespace Tests
                 Bill(new DateTime(2026, 3, 25), new DateTime(2026, 3, 25), "gotówka", ("Nie wybrany", 1, 10));
                 string file = Path.Combine(Path.GetTempPath(), "tests_jpk.xml");
 
-                new JPKFA4().Create(DataBase.Select("*", "NAGLOWEK", DataFunctions.In("ID_NAGLOWEK", new System.Collections.ObjectModel.Collection<long> { first, second }), "ID_NAGLOWEK", "", 0, 0).Rows.Cast<DataRow>().ToCollection(), file);
+                new JPKFA4().Create(DataBase.Select("*", "NAGLOWEK", DataFunctions.In("ID_NAGLOWEK", new System.Collections.ObjectModel.Collection<long> { first, second }), "DATA_WYSTAWIENIA", "", 0, 0).Rows.Cast<DataRow>().ToCollection(), file);
 
                 XElement jpk = XDocument.Load(file).Root;
                 Assert.Equal(Tns + "JPK", jpk.Name);
