@@ -330,7 +330,7 @@ namespace Tests
                 BrowserJPK list = new BrowserJPK();
                 list.Open();
                 Assert.Equal(new[] { (fa.Id, KodFormularza.JPK_FA_4), (farr.Id, KodFormularza.JPK_FA_RR_1), (mag.Id, KodFormularza.JPK_MAG_1), (v7.Id, KodFormularza.JPK_V7M_3) },
-                    list.DataTable.Rows.Cast<DataRow>().Select(r => (Utils.ToLong(r["ID__JPK_REGISTER"]), Utils.ToInt(r["FORM_CODE"]))).OrderBy(r => r.Item1));
+                    list.DataTable.Rows.Cast<DataRow>().Select(r => (Utils.ToLong(r["ID__JPK_REGISTER"]), Utils.ToInt(r["FORM_CODE"]))).OrderBy(r => r.Item2));
                 Assert.Equal("2026 / 03", DataBase.SimpleSelect("PERIOD", "_JPK_REGISTER", "ID__JPK_REGISTER = " + v7.Id, "", "").ToString());
 
                 Assert.Equal(("JPK_FA (4)", Header(d.march1)["NUMER"] + "|" + Header(d.march2)["NUMER"]),
