@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -97,5 +100,80 @@ namespace Tests
 
         public static object Call(object o, string name, params object[] args) =>
             o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).Invoke(o, args);
+    }
+
+    /// <summary>
+    /// A one-message SMTP receiver on a free local port: answers as a server without
+    /// authentication and keeps what it was sent.
+    /// </summary>
+    class SmtpSink
+    {
+        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly System.Threading.Thread thread;
+        public readonly List<string> Recipients = new List<string>();
+        public string Data;
+
+        public SmtpSink()
+        {
+            listener.Start();
+            thread = new System.Threading.Thread(Serve) { IsBackground = true };
+            thread.Start();
+        }
+
+        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+        void Serve()
+        {
+            using (TcpClient client = listener.AcceptTcpClient())
+            using (NetworkStream stream = client.GetStream())
+            {
+                StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                StreamWriter writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+                writer.WriteLine("220 localhost");
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    string command = line.ToUpperInvariant();
+                    if (command.StartsWith("EHLO"))
+                        writer.WriteLine("250 localhost");
+                    else if (command.StartsWith("RCPT TO:"))
+                    {
+                        Recipients.Add(line.Substring(8).Trim('<', '>', ' '));
+                        writer.WriteLine("250 OK");
+                    }
+                    else if (command == "DATA")
+                    {
+                        writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
+                        StringBuilder data = new StringBuilder();
+                        while ((line = reader.ReadLine()) != null && line != ".")
+                            data.AppendLine(line);
+                        Data = data.ToString();
+                        writer.WriteLine("250 OK");
+                    }
+                    else if (command == "QUIT")
+                    {
+                        writer.WriteLine("221 Bye");
+                        break;
+                    }
+                    else
+                        writer.WriteLine("250 OK");
+                }
+            }
+            listener.Stop();
+        }
+
+        public void Wait() => thread.Join(10000);
+
+        /// <summary>The PDF attached to the message, written to a file.</summary>
+        public string Attachment()
+        {
+            string[] lines = Data.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+            int start = Array.FindIndex(lines, l => l.ToLowerInvariant().StartsWith("content-type: application/pdf"));
+            start = Array.IndexOf(lines, "", start) + 1;
+            string attachment = string.Concat(lines.Skip(start).TakeWhile(l => l.Length > 0 && !l.StartsWith("--")));
+            string fileName = Path.Combine(Path.GetTempPath(), "h-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(fileName, Convert.FromBase64String(attachment));
+            return fileName;
+        }
     }
 }

@@ -4,8 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -316,69 +314,6 @@ namespace Tests
             {
                 Close();
             }
-        }
-
-        /// <summary>
-        /// A one-message SMTP receiver on a free local port: answers as a server without
-        /// authentication and keeps what it was sent.
-        /// </summary>
-        class SmtpSink
-        {
-            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            readonly Thread thread;
-            public readonly List<string> Recipients = new List<string>();
-            public string Data;
-
-            public SmtpSink()
-            {
-                listener.Start();
-                thread = new Thread(Serve) { IsBackground = true };
-                thread.Start();
-            }
-
-            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
-
-            void Serve()
-            {
-                using (TcpClient client = listener.AcceptTcpClient())
-                using (NetworkStream stream = client.GetStream())
-                {
-                    StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-                    StreamWriter writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
-                    writer.WriteLine("220 localhost");
-                    string line;
-                    while ((line = reader.ReadLine()) != null)
-                    {
-                        string command = line.ToUpperInvariant();
-                        if (command.StartsWith("EHLO"))
-                            writer.WriteLine("250 localhost");
-                        else if (command.StartsWith("RCPT TO:"))
-                        {
-                            Recipients.Add(line.Substring(8).Trim('<', '>', ' '));
-                            writer.WriteLine("250 OK");
-                        }
-                        else if (command == "DATA")
-                        {
-                            writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
-                            StringBuilder data = new StringBuilder();
-                            while ((line = reader.ReadLine()) != null && line != ".")
-                                data.AppendLine(line);
-                            Data = data.ToString();
-                            writer.WriteLine("250 OK");
-                        }
-                        else if (command == "QUIT")
-                        {
-                            writer.WriteLine("221 Bye");
-                            break;
-                        }
-                        else
-                            writer.WriteLine("250 OK");
-                    }
-                }
-                listener.Stop();
-            }
-
-            public void Wait() => thread.Join(10000);
         }
 
         [Fact]
