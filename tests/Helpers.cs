@@ -176,4 +176,58 @@ namespace Tests
             return fileName;
         }
     }
+
+    /// <summary>Driving the program's windows: their controls, their forms run step by step, fields set as typed.</summary>
+    static class Forms
+    {
+        public static IEnumerable<Control> All(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>
+        /// Runs the call (Controller.Insert or Update, which show the program's form for the
+        /// editor); once the form shows, each step runs and "Zapisz" is clicked after it. Returns
+        /// the messages shown. A form still open after the steps is closed unsaved.
+        /// </summary>
+        public static List<string> Formularz(Action call, params Action[] steps)
+        {
+            bool done = false;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Galnevex.WinForms.FormEditor form = Application.OpenForms.OfType<Galnevex.WinForms.FormEditor>().FirstOrDefault(f => f.Visible);
+                if (done || form == null)
+                    return;
+                done = true;
+                foreach (Action step in steps)
+                {
+                    step();
+                    All(form).OfType<Button>().First(b => b.Text == (form.Editor.ButtonText ?? "&Zapisz")).PerformClick();
+                }
+                if (!form.IsDisposed && form.Visible)
+                {
+                    typeof(Galnevex.WinForms.FormEditor).GetField("closed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, true);
+                    form.Close();
+                }
+            };
+            timer.Start();
+            try { return Dialogs.Answer(DialogResult.OK, call); }
+            finally { timer.Stop(); timer.Dispose(); }
+        }
+
+        /// <summary>Sets fields as typed, without the online look-ups their changes start.</summary>
+        public static void Wpisz(Galnevex.Library.Editor editor, params (string Column, object Value)[] values)
+        {
+            editor.LockNotify();
+            foreach (var v in values)
+                editor[v.Column].Value = v.Value;
+            editor.UnlockNotify();
+        }
+    }
 }

@@ -6,22 +6,13 @@ using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Faktura;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
     /// <summary>The Faktura program (001) started through FormMain, in each edition, on the MariaDB that scripts/mariadb.sh starts.</summary>
     public class FakturaStartTests
     {
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
         /// <summary>Fills in and saves the company-data window of the first start when it is open.</summary>
         static void FillCompanyData(ref string shown)
         {

@@ -12,6 +12,7 @@ using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Faktura;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -99,16 +100,6 @@ namespace Tests
         }
 
         static DataRow Naglowek(long id) => DataBase.TopSelect("*", "NAGLOWEK", "ID_NAGLOWEK = " + id);
-
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
 
         static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text && b.Visible).PerformClick();
 

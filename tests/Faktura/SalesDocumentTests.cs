@@ -8,6 +8,7 @@ using Galnevex.WinForms;
 using TalroVia.Faktura;
 using TalroVia.Faktura.WinForms;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -90,16 +91,6 @@ namespace Tests
             string p = pln ? "_PLN" : "";
             return DataBase.Select("*", "ZESTAWIENIE_VAT", "RODZAJ = 1 AND ID_NAGLOWEK = " + id, "", "").Rows.Cast<DataRow>()
                 .ToDictionary(r => (string)r["VAT_IDENTYFIKATOR"], r => new[] { Convert.ToDecimal(r["WARTOSC_NETTO" + p]), Convert.ToDecimal(r["WARTOSC_VAT" + p]), Convert.ToDecimal(r["WARTOSC_BRUTTO" + p]) });
-        }
-
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
         }
 
         static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();

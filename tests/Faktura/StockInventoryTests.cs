@@ -10,6 +10,7 @@ using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Faktura;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -35,16 +36,6 @@ namespace Tests
             Controller.IController = new FormController();
             Settings.Close();
             DataBase.Close();
-        }
-
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
         }
 
         static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();

@@ -8,6 +8,7 @@ using Galnevex.WinForms;
 using TalroVia.Rachunek;
 using TalroVia.Rachunek.WinForms;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -94,16 +95,6 @@ namespace Tests
         }
 
         static DataRow Naglowek(long id) => DataBase.TopSelect("*", "NAGLOWEK", "ID_NAGLOWEK = " + id);
-
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
 
         /// <summary>
         /// Inserts through the Controller, as a document list's option does, with the program's

@@ -10,6 +10,7 @@ using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Rachunek;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -31,56 +32,6 @@ namespace Tests
         {
             Settings.Close();
             DataBase.Close();
-        }
-
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
-        /// <summary>
-        /// Runs the call (Controller.Insert or Update, which show the program's form for the
-        /// editor); once the form shows, each step runs and "Zapisz" is clicked after it. Returns
-        /// the messages shown. A form still open after the steps is closed unsaved.
-        /// </summary>
-        static List<string> Formularz(Action call, params Action[] steps)
-        {
-            bool done = false;
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                FormEditor form = Application.OpenForms.OfType<FormEditor>().FirstOrDefault(f => f.Visible);
-                if (done || form == null)
-                    return;
-                done = true;
-                foreach (Action step in steps)
-                {
-                    step();
-                    All(form).OfType<Button>().First(b => b.Text == (form.Editor.ButtonText ?? "&Zapisz")).PerformClick();
-                }
-                if (!form.IsDisposed && form.Visible)
-                {
-                    typeof(FormEditor).GetField("closed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, true);
-                    form.Close();
-                }
-            };
-            timer.Start();
-            try { return Dialogs.Answer(DialogResult.OK, call); }
-            finally { timer.Stop(); timer.Dispose(); }
-        }
-
-        /// <summary>Sets fields as typed, without the online look-ups their changes start.</summary>
-        static void Wpisz(Editor editor, params (string Column, object Value)[] values)
-        {
-            editor.LockNotify();
-            foreach (var v in values)
-                editor[v.Column].Value = v.Value;
-            editor.UnlockNotify();
         }
 
         static string[] Kolumna(Galnevex.Library.View view, string column) =>

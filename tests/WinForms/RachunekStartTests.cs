@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -12,16 +13,6 @@ namespace Tests
     public class RachunekStartTests
     {
         const string Db = "tests_rachunek";
-
-        static IEnumerable<Control> All(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
 
         /// <summary>Fills in and saves the company-data window of the first start when it is open.</summary>
         static void FillCompanyData(ref string shown)
