@@ -229,5 +229,74 @@ namespace Tests
                 editor[v.Column].Value = v.Value;
             editor.UnlockNotify();
         }
+
+        /// <summary>
+        /// Runs an action that opens the program's windows: each window that comes up is handled
+        /// by the first unused step that takes it (a step returns false to leave a window), the
+        /// printout offered after a save is closed, and message boxes are answered. Returns the
+        /// messages shown. A step runs from the window's message queue, not from the timer's tick,
+        /// so that the windows it opens are handled too (Mono does not re-enter a busy timer).
+        /// </summary>
+        public static List<string> Prowadz(Action action, params Func<Form, bool>[] kroki) => Prowadz(DialogResult.OK, action, kroki);
+
+        /// <summary>As above, the message boxes answered with the answer.</summary>
+        public static List<string> Prowadz(DialogResult odpowiedz, Action action, params Func<Form, bool>[] kroki)
+        {
+            var uzyte = new HashSet<int>();
+            var obsluzone = new HashSet<Form>();
+            Exception blad = null;
+            void Obsluz(Form form)
+            {
+                for (int i = 0; i < kroki.Length; i++)
+                {
+                    if (uzyte.Contains(i))
+                        continue;
+                    uzyte.Add(i);
+                    try
+                    {
+                        if (kroki[i](form))
+                            return;
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed step leaves its window: it is closed so that the action ends and the failure is reported.
+                        blad = blad ?? ex;
+                        if (form is Galnevex.WinForms.FormEditor editor)
+                            typeof(Galnevex.WinForms.FormEditor).GetField("closed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(editor, true);
+                        form.Close();
+                        return;
+                    }
+                    uzyte.Remove(i);
+                }
+                obsluzone.Remove(form);
+            }
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !obsluzone.Contains(f)).ToList())
+                {
+                    obsluzone.Add(form);
+                    if (form is Galnevex.WinForms.FormPrint)
+                        form.Close();
+                    else
+                        form.BeginInvoke((Action)(() => Obsluz(form)));
+                }
+            };
+            timer.Start();
+            List<string> messages;
+            try { messages = Dialogs.Answer(odpowiedz, action); }
+            finally { timer.Stop(); timer.Dispose(); }
+            if (blad != null)
+                throw new Exception("A step failed; messages: " + string.Join(" | ", messages), blad);
+            return messages;
+        }
+
+        public static Func<Form, bool> Krok<T>(Action<T> act) where T : Form => f =>
+        {
+            if (!(f is T t))
+                return false;
+            act(t);
+            return true;
+        };
     }
 }

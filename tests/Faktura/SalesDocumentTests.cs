@@ -118,69 +118,6 @@ namespace Tests
             Kliknij(form, "&Wybierz");
         }
 
-        /// <summary>
-        /// Runs an action that opens the program's windows: each window that comes up is handled
-        /// by the first unused step that takes it (a step returns false to leave a window), the
-        /// printout offered after a save is closed, and message boxes are answered. Returns the
-        /// messages shown. A step runs from the window's message queue, not from the timer's tick,
-        /// so that the windows it opens are handled too (Mono does not re-enter a busy timer).
-        /// </summary>
-        static List<string> Prowadz(DialogResult odpowiedz, Action action, params Func<Form, bool>[] kroki)
-        {
-            var uzyte = new HashSet<int>();
-            var obsluzone = new HashSet<Form>();
-            Exception blad = null;
-            void Obsluz(Form form)
-            {
-                for (int i = 0; i < kroki.Length; i++)
-                {
-                    if (uzyte.Contains(i))
-                        continue;
-                    uzyte.Add(i);
-                    try
-                    {
-                        if (kroki[i](form))
-                            return;
-                    }
-                    catch (Exception ex)
-                    {
-                        blad = blad ?? ex;
-                        form.Close();
-                        return;
-                    }
-                    uzyte.Remove(i);
-                }
-                obsluzone.Remove(form);
-            }
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !obsluzone.Contains(f)).ToList())
-                {
-                    obsluzone.Add(form);
-                    if (form is FormPrint)
-                        form.Close();
-                    else
-                        form.BeginInvoke((Action)(() => Obsluz(form)));
-                }
-            };
-            timer.Start();
-            List<string> messages;
-            try { messages = Dialogs.Answer(odpowiedz, action); }
-            finally { timer.Stop(); timer.Dispose(); }
-            if (blad != null)
-                throw new Exception("A step failed", blad);
-            return messages;
-        }
-
-        static Func<Form, bool> Krok<T>(Action<T> act) where T : Form => f =>
-        {
-            if (!(f is T t))
-                return false;
-            act(t);
-            return true;
-        };
-
         /// <summary>A step for the form of an editor of the type, taken once gotowy (when given) says so.</summary>
         static Func<Form, bool> Edytor<T>(Action<FormEditor> act, Func<bool> gotowy = null) where T : Editor => f =>
         {
