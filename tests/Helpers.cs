@@ -63,6 +63,33 @@ namespace Tests
                 typeof(Galnevex.Library.Settings).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
+        /// <summary>An empty database with the schema script loaded, and connection.xml beside the program pointing at it.</summary>
+        public static void Prepare(string db, string schema)
+        {
+            CloseProgramDataBase();
+            Ensure(db, db, db);
+            var tables = Scalar(db, db, db, "SELECT GROUP_CONCAT(TABLE_NAME) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + db + "'");
+            if (tables is string names)
+                Command(db, db, db, "DROP TABLE " + string.Join(", ", names.Split(',').Select(n => "`" + n + "`")));
+            var p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < {1}\"", db, schema))
+            { WorkingDirectory = Root, UseShellExecute = false });
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
+            File.WriteAllText(Path.Combine(Galnevex.Library.Utils.CurrentPath, "connection.xml"), string.Format(
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ConnectionConfig>\n  <Method>Remote</Method>\n  <Remote>\n    <Server>127.0.0.1</Server>\n" +
+                "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", db));
+        }
+
+        /// <summary>The test company's data, as the first start asks for it.</summary>
+        public static void CompanyData()
+        {
+            Galnevex.Library.Settings.WriteString("DaneFirmy", "NazwaFirmy", "Firma Testowa");
+            Galnevex.Library.Settings.WriteString("DaneFirmy", "NIP", "5260250274");
+            Galnevex.Library.Settings.WriteString("DaneFirmy", "Adres", "Prosta 1");
+            Galnevex.Library.Settings.WriteString("DaneFirmy", "Kod", "00-001");
+            Galnevex.Library.Settings.WriteString("DaneFirmy", "Miejscowosc", "Warszawa");
+        }
+
         /// <summary>Starts the server if needed and creates the database and its user.</summary>
         public static void Ensure(string database, string user, string password)
         {
