@@ -326,4 +326,31 @@ namespace Tests
             return true;
         };
     }
+
+    /// <summary>
+    /// The program's controller, except that the save box answers with Path and keeps the name
+    /// proposed, and the open box answers with OpenPath when one is given.
+    /// </summary>
+    class SaveAs : Galnevex.Library.IController
+    {
+        readonly Galnevex.WinForms.FormController form = new Galnevex.WinForms.FormController();
+        public string Path;
+        public string OpenPath;
+        public string Proposed;
+        public Galnevex.Library.Result Show(string message, Galnevex.Library.MessageType type) => form.Show(message, type);
+        public Galnevex.Library.Result Input(string text, out object output, object value = null) => form.Input(text, out output, value);
+        public string SaveFileBox(string title, string filter, string defaultExt, string fileName = "") { Proposed = fileName; return Path; }
+        public string OpenFileBox(string title, string filter, string defaultExt, string fileName = "") => OpenPath ?? form.OpenFileBox(title, filter, defaultExt, fileName);
+        public long Insert(Galnevex.Library.Editor editor) => form.Insert(editor);
+        public bool Open(Galnevex.Library.Editor editor) => form.Open(editor);
+        public bool Update(Galnevex.Library.Editor editor, long id) => form.Update(editor, id);
+        public long Choice(Galnevex.Library.Choice choice) => form.Choice(choice);
+        public void Reports(Galnevex.Library.Reports reports) => form.Reports(reports);
+        public bool BrowserOpen(Galnevex.Library.Browser browser, bool isDialog) => form.BrowserOpen(browser, isDialog);
+        public bool ViewOpen(Galnevex.Library.View view, bool isDialog) => form.ViewOpen(view, isDialog);
+        public void WebBrowser(string url) => form.WebBrowser(url);
+        public void WebBrowser2(string url) => form.WebBrowser2(url);
+        public void GoToWebsite(string url) => form.GoToWebsite(url);
+        public void Thread(System.Threading.ThreadStart thread) => form.Thread(thread);
+    }
 }

@@ -41,29 +41,6 @@ namespace Tests
             DataBase.Close();
         }
 
-        /// <summary>The program's controller, except that the file boxes answer with the paths given.</summary>
-        class Files : IController
-        {
-            readonly FormController form = new FormController();
-            public string OpenPath;
-            public string SavePath;
-            public Result Show(string message, MessageType type) => form.Show(message, type);
-            public Result Input(string text, out object output, object value = null) => form.Input(text, out output, value);
-            public string SaveFileBox(string title, string filter, string defaultExt, string fileName = "") => SavePath;
-            public string OpenFileBox(string title, string filter, string defaultExt, string fileName = "") => OpenPath;
-            public long Insert(Editor editor) => form.Insert(editor);
-            public bool Open(Editor editor) => form.Open(editor);
-            public bool Update(Editor editor, long id) => form.Update(editor, id);
-            public long Choice(Choice choice) => form.Choice(choice);
-            public void Reports(Reports reports) => form.Reports(reports);
-            public bool BrowserOpen(Browser browser, bool isDialog) => form.BrowserOpen(browser, isDialog);
-            public bool ViewOpen(Galnevex.Library.View view, bool isDialog) => form.ViewOpen(view, isDialog);
-            public void WebBrowser(string url) => form.WebBrowser(url);
-            public void WebBrowser2(string url) => form.WebBrowser2(url);
-            public void GoToWebsite(string url) => form.GoToWebsite(url);
-            public void Thread(System.Threading.ThreadStart thread) => form.Thread(thread);
-        }
-
         #region Program's data
 
         static long Kontrahent(string nazwa, string nip, string konto) => Convert.ToInt64(DataBase.Insert("KONTRAHENT", r =>
@@ -314,7 +291,7 @@ namespace Tests
         static string[] Pdf(PrintItem item)
         {
             string plik = Path.Combine(Path.GetTempPath(), "h4-" + Guid.NewGuid().ToString("N") + ".pdf");
-            Controller.IController = new Files { SavePath = plik };
+            Controller.IController = new SaveAs { Path = plik };
             var messages = Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null));
             Controller.IController = new FormController();
             Assert.Empty(messages);
@@ -376,7 +353,7 @@ namespace Tests
 
                 // "Import wyciągu": the payment in comes from the buyer's account, the one out from
                 // an account of no contractor.
-                Controller.IController = new Files { OpenPath = plik };
+                Controller.IController = new SaveAs { OpenPath = plik };
                 messages = Prowadz(() => Opcja(lista, "Import wyciągu"));
                 Controller.IController = new FormController();
                 Assert.Empty(messages);

@@ -22,29 +22,6 @@ namespace Tests
     {
         const string Db = "tests_print_report";
 
-        /// <summary>The program's controller, except that the save box answers with a path and keeps the name proposed.</summary>
-        class SaveAs : IController
-        {
-            readonly FormController form = new FormController();
-            public string Path;
-            public string Proposed;
-            public Result Show(string message, MessageType type) => form.Show(message, type);
-            public Result Input(string text, out object output, object value = null) => form.Input(text, out output, value);
-            public string SaveFileBox(string title, string filter, string defaultExt, string fileName = "") { Proposed = fileName; return Path; }
-            public string OpenFileBox(string title, string filter, string defaultExt, string fileName = "") => form.OpenFileBox(title, filter, defaultExt, fileName);
-            public long Insert(Editor editor) => form.Insert(editor);
-            public bool Open(Editor editor) => form.Open(editor);
-            public bool Update(Editor editor, long id) => form.Update(editor, id);
-            public long Choice(Choice choice) => form.Choice(choice);
-            public void Reports(Reports reports) => form.Reports(reports);
-            public bool BrowserOpen(Browser browser, bool isDialog) => form.BrowserOpen(browser, isDialog);
-            public bool ViewOpen(Galnevex.Library.View view, bool isDialog) => form.ViewOpen(view, isDialog);
-            public void WebBrowser(string url) => form.WebBrowser(url);
-            public void WebBrowser2(string url) => form.WebBrowser2(url);
-            public void GoToWebsite(string url) => form.GoToWebsite(url);
-            public void Thread(ThreadStart thread) => form.Thread(thread);
-        }
-
         /// <summary>A fresh database opened as the program opens it, with its licence read.</summary>
         static void Open()
         {
