@@ -353,4 +353,27 @@ namespace Tests
         public void GoToWebsite(string url) => form.GoToWebsite(url);
         public void Thread(System.Threading.ThreadStart thread) => form.Thread(thread);
     }
+    /// <summary>
+    /// The stand-in of the outside services (stubs/Services), started once on a free port for the tests that need it,
+    /// with TALROVIA_SERVICES pointing the program's classes at it.
+    /// </summary>
+    static class OutsideServices
+    {
+        static Services.Server server;
+
+        public static string Start()
+        {
+            if (server == null)
+            {
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                int port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                server = new Services.Server(port);
+                server.Start();
+            }
+            Environment.SetEnvironmentVariable("TALROVIA_SERVICES", server.Address);
+            return server.Address;
+        }
+    }
 }

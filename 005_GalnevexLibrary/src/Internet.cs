@@ -45,6 +45,25 @@ namespace Galnevex.Library
 			}
 		}
 
+		/// <summary>
+		/// The address a request goes to. With the environment variable TALROVIA_SERVICES set to the base address of
+		/// the stand-in of the outside services (stubs/Services), http(s)://host/path?query goes to
+		/// base/host/path?query; unset, or for an address on the stand-in itself, the address is kept.
+		/// </summary>
+		public static string Address(string URI)
+		{
+			string services = Environment.GetEnvironmentVariable("TALROVIA_SERVICES");
+
+			int start = URI?.IndexOf("://") ?? -1;
+
+			if(string.IsNullOrEmpty(services) || start < 0 || URI.StartsWith(services))
+			{
+				return URI;
+			}
+
+			return services.TrimEnd('/') + "/" + URI.Substring(start + 3);
+		}
+
 		#endregion
 
 		#region Properties
@@ -101,7 +120,7 @@ namespace Galnevex.Library
                 {
                 }
 
-				HttpWebRequest rqs = (HttpWebRequest)WebRequest.Create(URI);
+				HttpWebRequest rqs = (HttpWebRequest)WebRequest.Create(Address(URI));
 
 				// Plain GETs get a 10 s limit; the two listed URL prefixes keep the default
 				// timeout.
@@ -182,7 +201,7 @@ namespace Galnevex.Library
                 {
                 }
 
-				HttpWebRequest rqs = (HttpWebRequest)WebRequest.Create(URI);
+				HttpWebRequest rqs = (HttpWebRequest)WebRequest.Create(Address(URI));
 
 				// Only POSTs whose URL starts with the license address get the 10 s limit; all
 				// others keep the default.

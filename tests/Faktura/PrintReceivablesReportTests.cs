@@ -395,7 +395,10 @@ namespace Tests
                 Assert.Contains("na kwotę 146,00 zł (słownie: sto czterdzieści sześć złotych 00/100)", wezwanie.Text);
                 PrintItem nota = PrintOf(lista.Browser, "Nota odsetkowa", id);
                 Parameters(nota, ("NotaOdsetkowa.RodzajOdsetek", EditorFieldType.Integer, (int)WydrukNotaOdsetkowaRodzajOdsetek.Handlowe));
-                Assert.Contains("Ilość dni zwłoki: 23", SaveToPdf(nota).Text);
+                // The delay runs from the due date moved past a weekend or holiday.
+                DateTime termin = DateTime.Today.AddDays(-23);
+                while (Utils.IsFreeDay(termin)) termin = termin.AddDays(1);
+                Assert.Contains("Ilość dni zwłoki: " + (DateTime.Today - termin).Days, SaveToPdf(nota).Text);
 
                 // The rest in cash: the first cash receipt asks for its numbering; more than is left is refused.
                 Controller.IController = new FormController();
