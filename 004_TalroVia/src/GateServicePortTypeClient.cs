@@ -168,7 +168,7 @@ namespace TalroVia
 				System.ServiceModel.Channels.TextMessageEncodingBindingElement textBindingElement = new System.ServiceModel.Channels.TextMessageEncodingBindingElement();
 				textBindingElement.MessageVersion = System.ServiceModel.Channels.MessageVersion.CreateVersion(System.ServiceModel.EnvelopeVersion.Soap12, System.ServiceModel.Channels.AddressingVersion.None);
 				result.Elements.Add(textBindingElement);
-				System.ServiceModel.Channels.HttpsTransportBindingElement httpsBindingElement = new System.ServiceModel.Channels.HttpsTransportBindingElement();
+				System.ServiceModel.Channels.HttpTransportBindingElement httpsBindingElement = GetEndpointAddress(endpointConfiguration).Uri.Scheme == "https" ? new System.ServiceModel.Channels.HttpsTransportBindingElement() : new System.ServiceModel.Channels.HttpTransportBindingElement();
 				httpsBindingElement.AllowCookies = true;
 				httpsBindingElement.MaxBufferSize = int.MaxValue;
 				httpsBindingElement.MaxReceivedMessageSize = int.MaxValue;
@@ -195,11 +195,11 @@ namespace TalroVia
 		{
 			if ((endpointConfiguration == EndpointConfiguration.GateServiceSOAP12port))
 			{
-				return new System.ServiceModel.EndpointAddress("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/");
+				return new System.ServiceModel.EndpointAddress(Galnevex.Library.Internet.Address("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/"));
 			}
 			if ((endpointConfiguration == EndpointConfiguration.GateServiceSOAP11port))
 			{
-				return new System.ServiceModel.EndpointAddress("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/");
+				return new System.ServiceModel.EndpointAddress(Galnevex.Library.Internet.Address("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/"));
 			}
 			throw new System.InvalidOperationException(string.Format("Nie znaleziono punktu końcowego o nazwie \'{0}\'.", endpointConfiguration));
 		}
