@@ -540,8 +540,8 @@ namespace TalroVia
         }
 
         /// <summary>
-        /// Returns null, not "", for codes that have no case here, such as JPK_MAG_1, JPK_V7M_3 and
-        /// JPK_V7K_3. Callers that build strings from the result then get an empty part.
+        /// Returns null, not "", for codes that have no case here. Callers that build strings from
+        /// the result then get an empty part.
         /// </summary>
         public static string NazwaFormularza(int kodFormularza)
         {
@@ -557,6 +557,8 @@ namespace TalroVia
                     return "JPK_FA (4)";
                 case JPK_FA_RR_1:
                     return "JPK_FA_RR (1)";
+                case JPK_MAG_1:
+                    return "JPK_MAG (1)";
                 case JPK_VAT_1:
                     return "JPK_VAT (1)";
                 case JPK_VAT_2:
@@ -571,6 +573,10 @@ namespace TalroVia
                     return "JPK_V7M (2)";
                 case JPK_V7K_2:
                     return "JPK_V7K (2)";
+                case JPK_V7M_3:
+                    return "JPK_V7M (3)";
+                case JPK_V7K_3:
+                    return "JPK_V7K (3)";
                 case PIT_11_23:
                     return "PIT-11 (23)";
                 case PIT_11_24:

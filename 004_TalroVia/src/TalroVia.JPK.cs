@@ -185,6 +185,8 @@ namespace TalroVia
             Stream stream = Internet.Post(JPK_URI + "/api/Storage/InitUploadSigned", initUploadSigned, "application/xml");
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(InitUploadResponse));
             initUploadResponse = serializer.ReadObject(stream) as InitUploadResponse;
+            // Under Mono a response keeps its connection until closed, and a host gets two.
+            stream.Close();
         }
         /// <summary>
         /// Sends the same encrypted bytes to every target the gateway listed, using that target's
@@ -199,7 +201,7 @@ namespace TalroVia
                 {
                     headers.Add(headerList.Key, headerList.Value);
                 }
-                Internet.Request(fileToUpload.Url, fileToUpload.Method, aes, headers);
+                Internet.Request(fileToUpload.Url, fileToUpload.Method, aes, headers)?.Close();
             }
         }
         /// <summary>
@@ -220,7 +222,7 @@ namespace TalroVia
             ser.WriteObject(stream1, finishUploadRequest);
             // Rewinds the stream so Post sends the serialised JSON starting from its first byte.
             stream1.Position = 0;
-            Internet.Post(JPK_URI + "/api/Storage/FinishUpload", stream1, "application/json");
+            Internet.Post(JPK_URI + "/api/Storage/FinishUpload", stream1, "application/json")?.Close();
         }
         /// <summary>
         /// Status is queried right after finishing, so it may still describe processing. DATE_SEND

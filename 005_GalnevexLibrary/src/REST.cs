@@ -329,7 +329,9 @@ namespace Galnevex.Library
                 };
                 DataContractJsonSerializer json = new DataContractJsonSerializer(type, settings);
                 
-                return json.ReadObject(stream);
+                // Closed after reading: under Mono a response keeps its connection until closed.
+                using (stream)
+                    return json.ReadObject(stream);
             }
             return type.GetConstructor(new Type[] {}).Invoke(null);
         }
