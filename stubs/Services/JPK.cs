@@ -90,7 +90,7 @@ namespace Services
             XElement zapowiedz = XElement.Parse(initUpload.OuterXml);
             XElement dokument = zapowiedz.Descendants().FirstOrDefault(e => e.Name.LocalName == "Document");
             XElement plik = dokument?.Descendants().FirstOrDefault(e => e.Name.LocalName == "FileSignature");
-            if (plik == null || Wartosc(dokument, "HashValue") == "" || !long.TryParse(Wartosc(plik, "ContentLength"), out long rozmiar))
+            if (plik == null || Wartosc(dokument, "FormCode") == "" || Wartosc(dokument, "HashValue") == "" || !long.TryParse(Wartosc(plik, "ContentLength"), out long rozmiar))
             {
                 Blad(call, 400, 409, "Dokument zawiera niewłaściwą ilość i/lub rodzaj elementów.");
                 return;
