@@ -8,6 +8,7 @@
 // id, the form, the taxpayer and the declaration's hash; a refused declaration keeps its status; 300 for an unknown id.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -44,7 +45,8 @@ namespace Services
                 call.Answer(404, "text/plain", "Unknown path " + call.Path);
                 return;
             }
-            XDocument koperta = XDocument.Parse(call.Text);
+            // The client's message may begin with a byte order mark, which loading from the bytes takes.
+            XDocument koperta = XDocument.Load(new MemoryStream(call.Body));
             XNamespace soap = koperta.Root.Name.Namespace;
             XElement zadanie = koperta.Root.Elements(soap + "Body").Elements().FirstOrDefault();
             XElement odpowiedz;
@@ -79,7 +81,7 @@ namespace Services
             string dokument = (string)zadanie.Element(XName.Get("document", Xsd)) ?? "";
             try
             {
-                return Encoding.UTF8.GetString(Convert.FromBase64String(dokument));
+                return new StreamReader(new MemoryStream(Convert.FromBase64String(dokument)), Encoding.UTF8, true).ReadToEnd();
             }
             catch (FormatException)
             {
