@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
+using System.Data.SQLite;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -15,9 +16,7 @@ namespace ConnectionConfig
 
     /// <summary>
     /// Wraps one open connection to an Access, SQLite, MySQL or cloud store and copies its tables
-    /// and rows into another instance. Only Access, MySQL and Cloud get a connection or commands;
-    /// for SQLite, Connect leaves no connection of its own, so Open fails and Connect returns
-    /// false.
+    /// and rows into another instance.
     /// </summary>
     public class DataBase
     {
@@ -101,6 +100,7 @@ namespace ConnectionConfig
                             System.IO.File.Delete(database);
                         }
                     }
+                    connection = new SQLiteConnection("Data Source=" + database + "; Version=3", true);
                 }
                 else if (engine == DataBaseEngine.MySQL)
                 {
@@ -191,8 +191,7 @@ namespace ConnectionConfig
         }
 
         /// <summary>
-        /// Builds a command for the current engine; for SQLite CreateCommand returns null, so this
-        /// throws on the property set.
+        /// Builds a command for the current engine.
         /// </summary>
         private IDbCommand SQL(string sql)
         {
@@ -239,6 +238,10 @@ namespace ConnectionConfig
             else if (engine == DataBaseEngine.MySQL || engine == DataBaseEngine.Cloud)
             {
                 command = new MySqlCommand();
+            }
+            else if (engine == DataBaseEngine.SQLite)
+            {
+                command = new SQLiteCommand();
             }
             else
             {
