@@ -552,6 +552,11 @@ namespace ConnectionConfig
                                 MySqlCommand mySqlCommand = command as MySqlCommand;
                                 mySqlCommand.Parameters.AddWithValue("@" + dataColumn.ColumnName, row[dataColumn.ColumnName]);
                             }
+                            else if (destDataBase.engine == DataBaseEngine.SQLite)
+                            {
+                                SQLiteCommand sqliteCommand = command as SQLiteCommand;
+                                sqliteCommand.Parameters.AddWithValue("@" + dataColumn.ColumnName, row[dataColumn.ColumnName]);
+                            }
 
                             if (!first)
                             {
