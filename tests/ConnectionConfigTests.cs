@@ -1,5 +1,7 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using ConnectionConfig;
 using Xunit;
@@ -81,6 +83,70 @@ namespace Tests
 
             Assert.Equal(2L, Convert.ToInt64(MariaDb.Scalar("tests_ccdst", "tests_ccdst", "cel", "SELECT COUNT(*) FROM KONTRAHENT")));
             Assert.Equal("Łódzka Spółka", MariaDb.Scalar("tests_ccdst", "tests_ccdst", "cel", "SELECT NAZWA FROM KONTRAHENT WHERE KWOTA = 10.5"));
+        }
+
+        [Fact]
+        public void TransfersSQLiteFileIntoEmptyServerDatabase()
+        {
+            MariaDb.Ensure("sq_transfer", "sq_transfer", "sq_haslo");
+            MariaDb.Command("sq_transfer", "sq_transfer", "sq_haslo", "DROP TABLE IF EXISTS KONTRAHENT, DOKUMENT");
+            string file = Path.Combine(Path.GetTempPath(), "sq" + Guid.NewGuid().ToString("N") + ".db");
+            using (var c = new SQLiteConnection("Data Source=" + file + "; Version=3", true))
+            {
+                c.Open();
+                using (var cmd = new SQLiteCommand("CREATE TABLE KONTRAHENT (ID INTEGER PRIMARY KEY AUTOINCREMENT, NAZWA TEXT, MIASTO VARCHAR(50), SALDO NUMERIC, DODANY DATETIME);" +
+                    "INSERT INTO KONTRAHENT (NAZWA, MIASTO, SALDO, DODANY) VALUES ('Zakład „Dąb” Żółć', 'Łódź', 1234.56, '2024-03-15 10:30:00'), ('Śnieżka', NULL, -17.05, NULL);" +
+                    "CREATE TABLE DOKUMENT (NUMER TEXT, KWOTA NUMERIC, ILOSC INTEGER, DATA DATETIME, UWAGI TEXT);" +
+                    "INSERT INTO DOKUMENT VALUES ('FV/1/2024', 0.01, 3000000000, '2024-02-29 00:00:00', 'Zwrot — gęś'), ('FV/2/2024', 150, NULL, '2024-12-24 08:15:00', NULL);", c))
+                    cmd.ExecuteNonQuery();
+            }
+            var form = new FormMain();
+            form.Show();
+            Fill(form, "sq_transfer", "sq_transfer", "sq_haslo");
+            var texts = Forms.Prowadz(DialogResult.Yes, () => Private.Call(form, "buttonTest_Click", null, EventArgs.Empty), f =>
+            {
+                if (f.Text != "Wskaż plik źródłowej bazy danych")
+                    return false;
+                var dialog = (OpenFileDialog)Private.Get(form, "openFileDialog");
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text = file;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                return true;
+            });
+            form.Close();
+
+            Assert.Equal("Baza danych została skopiowana.", texts[texts.Count - 1]);
+            Assert.Equal("1|Zakład „Dąb” Żółć|Łódź|1234.560000000|2024-03-15 10:30:00;2|Śnieżka|-|-17.050000000|-", MariaDb.Scalar("sq_transfer", "sq_transfer", "sq_haslo",
+                "SELECT GROUP_CONCAT(CONCAT_WS('|', ID, NAZWA, IFNULL(MIASTO, '-'), SALDO, IFNULL(DODANY, '-')) ORDER BY ID SEPARATOR ';') FROM KONTRAHENT"));
+            Assert.Equal("FV/1/2024|0.010000000|3000000000|2024-02-29 00:00:00|Zwrot — gęś;FV/2/2024|150.000000000|-|2024-12-24 08:15:00|-", MariaDb.Scalar("sq_transfer", "sq_transfer", "sq_haslo",
+                "SELECT GROUP_CONCAT(CONCAT_WS('|', NUMER, KWOTA, IFNULL(ILOSC, '-'), DATA, IFNULL(UWAGI, '-')) ORDER BY NUMER SEPARATOR ';') FROM DOKUMENT"));
+        }
+
+        [Fact]
+        public void DumpsServerDatabaseIntoSQLiteFile()
+        {
+            MariaDb.Ensure("sq_dump", "sq_dump", "sq_haslo");
+            MariaDb.Command("sq_dump", "sq_dump", "sq_haslo", "DROP TABLE IF EXISTS KONTRAHENT, DOKUMENT; CREATE TABLE KONTRAHENT (ID BIGINT PRIMARY KEY, NAZWA VARCHAR(100), SALDO DECIMAL(19,6), AKTYWNY BOOLEAN, DODANY DATETIME);" +
+                "INSERT INTO KONTRAHENT VALUES (1, 'Łódzka Spółka', 1234.56, TRUE, '2024-03-15 10:30:00'), (2, 'Żabka', NULL, FALSE, NULL);" +
+                "CREATE TABLE DOKUMENT (NUMER VARCHAR(20), KWOTA DECIMAL(19,2), DATA DATETIME); INSERT INTO DOKUMENT VALUES ('FV/1/2024', 0.01, '2024-02-29 00:00:00')");
+            string old = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sq" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                File.WriteAllText("connection.xml", "<ConnectionConfig><Method>Remote</Method><Remote><Server>127.0.0.1</Server><Port>3306</Port>" +
+                    "<Database>sq_dump</Database><Uid>sq_dump</Uid><Pwd>sq_haslo</Pwd></Remote></ConnectionConfig>");
+                int result = -2;
+                var texts = Dialogs.Answer(DialogResult.OK, () => result = new DumpToFile("dump.db").Start());
+                Assert.Equal(0, result);
+                Assert.Equal(new[] { "Baza danych została skopiowana." }, texts);
+                string file = Path.GetFullPath("dump.db");
+                Assert.Equal("1|Łódzka Spółka|1234.56|1|2024-03-15 10:30:00;2|Żabka|-|0|-", ImportExportTests.Scalar(file,
+                    "SELECT GROUP_CONCAT(ID || '|' || NAZWA || '|' || IFNULL(SALDO, '-') || '|' || AKTYWNY || '|' || IFNULL(DODANY, '-'), ';') FROM (SELECT * FROM KONTRAHENT ORDER BY ID)"));
+                Assert.Equal("FV/1/2024|0.01|2024-02-29 00:00:00", ImportExportTests.Scalar(file, "SELECT NUMER || '|' || KWOTA || '|' || DATA FROM DOKUMENT"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = old;
+            }
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Tests
             return (int)main.Invoke(null, new object[] { args });
         }
 
-        static object Scalar(string file, string sql)
+        internal static object Scalar(string file, string sql)
         {
             using (var c = new SQLiteConnection("Data Source=" + file + "; Version=3", true))
             {
