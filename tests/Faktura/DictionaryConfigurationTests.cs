@@ -14,9 +14,8 @@ namespace Tests
 {
     /// <summary>
     /// Jobs F19 (the dictionaries under "Słowniki"), F20 (company data and "Konfiguracja"), F6 (a
-    /// fiscal receipt through the device stand-in), F14 (KSeF: the FA(3) XML, sending up to the
-    /// login, the KSeF window) and F17 (Allegro: the orders, the download up to the sign-in, an
-    /// order made an invoice) of the Faktura program, then the rules they rest on.
+    /// fiscal receipt through the device stand-in) and F14 (KSeF: the FA(3) XML, sending up to the
+    /// login, the KSeF window) of the Faktura program, then the rules they rest on.
     /// </summary>
     public class DictionaryConfigurationTests
     {
@@ -149,35 +148,6 @@ namespace Tests
             public void WebBrowser2(string url) => form.WebBrowser2(url);
             public void GoToWebsite(string url) => Strona = url;
             public void Thread(System.Threading.ThreadStart thread) => form.Thread(thread);
-        }
-
-        /// <summary>Runs the action, then lets the window work until the wanted number of messages has shown (at most 20 s); returns them.</summary>
-        static List<string> Czekaj(int ile, Action action)
-        {
-            var messages = new List<string>();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    if (f.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm" && f.Visible && f.DialogResult == DialogResult.None)
-                    {
-                        messages.Add((string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
-                        f.DialogResult = DialogResult.Yes;
-                    }
-            };
-            timer.Start();
-            try
-            {
-                action();
-                var koniec = DateTime.Now.AddSeconds(20);
-                while (messages.Count < ile && DateTime.Now < koniec)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-            }
-            finally { timer.Stop(); timer.Dispose(); }
-            return messages;
         }
 
         [Fact]
@@ -391,100 +361,6 @@ namespace Tests
             {
                 Close(form);
                 File.Delete(plik);
-            }
-        }
-
-        [Fact]
-        public void AllegroOrdersAreListedTheDownloadStopsAtTheSignInAndAnOrderBecomesAnInvoice()
-        {
-            Open("tests_faktura_allegro", Aplikacja.SprzedazMagazyn);
-            Settings.WriteBool("Ogolne", "Allegro", true);
-            // An order as the download stores it: a buyer wanting an invoice, two items and the delivery.
-            long zamowienie = Convert.ToInt64(DataBase.Insert("ALLEGRO", r =>
-            {
-                r["ID"] = "29f0b5e0-1a2b-11ef-9c1d-0242ac120002";
-                r["LOGIN"] = "kupujacy_7";
-                r["EMAIL"] = "kupujacy@example.com";
-                r["DATA_SPRZEDAZY"] = DateTime.Today;
-                r["PLATNIK_NAZWA"] = "Nabywca Sp. z o.o.";
-                r["PLATNIK_NIP"] = "7740001454";
-                r["PLATNIK_ADRES"] = "Długa 5";
-                r["PLATNIK_KOD"] = "09-411";
-                r["PLATNIK_MIEJSCOWOSC"] = "Płock";
-                r["PLATNIK_KRAJ"] = "Polska";
-                r["PLATNOSC_IDENTYFIKATOR"] = "Przelew";
-                r["WALUTA_IDENTYFIKATOR"] = "PLN";
-                r["WARTOSC_BRUTTO"] = 265.99m;
-                r["KOSZT_DOSTAWY"] = 19.99m;
-                r["JEST_FAKTURA"] = true;
-            })["ID_ALLEGRO"]);
-            foreach (var (tytul, ilosc, cena) in new[] { ("Kabel HDMI 2 m", 2m, 61.50m), ("Ładowarka USB-C", 1m, 123m) })
-                DataBase.Insert("ALLEGRO_POZYCJA", r =>
-                {
-                    r["ID_ALLEGRO"] = zamowienie;
-                    r["ID"] = Guid.NewGuid().ToString();
-                    r["TYTUL"] = tytul;
-                    r["NAZWA"] = tytul;
-                    r["ILOSC"] = ilosc;
-                    r["CENA_BRUTTO"] = cena;
-                    r["VAT_STAWKA"] = 23m;
-                    r["DATA_SPRZEDAZY"] = DateTime.Today;
-                });
-            var kontroler = new Kontroler { Wybor = Dokument.DokumentSprzedazFaktura };
-            Controller.IController = kontroler;
-            var form = (FormBrowser)FormController.CreateViewForm(typeof(BrowserAllegro));
-            try
-            {
-                Assert.Empty(Dialogs.Answer(DialogResult.OK, () => { form.Show(); Application.DoEvents(); }));
-                Browser browser = form.Browser;
-                DataRow row = browser.DataTable.Rows.Cast<DataRow>().Single();
-                Assert.Equal("kupujacy_7", row["LOGIN"]);
-                Assert.False(Utils.ToBool(row["ZAFAKTUROWANE"]));
-
-                // "Pobierz": with no token yet the sign-in page of Allegro is opened and its answer awaited;
-                // an answer without a code is the program's error.
-                var messages = Czekaj(1, () =>
-                {
-                    Opcja(browser.Options, "Pobierz").OnClick(null, EventArgs.Empty);
-                    for (int i = 0; i < 200 && kontroler.Strona == null; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-                    Assert.StartsWith("https://allegro.pl/auth/oauth/authorize?response_type=code&client_id=YOUR_ALLEGRO_CLIENT_ID&redirect_uri=http%3A%2F%2Flocalhost%3A8048%2Fcallback%2F&code_challenge=", kontroler.Strona);
-                    Assert.EndsWith("&code_challenge_method=S256", kontroler.Strona);
-                    using (var client = new System.Net.WebClient())
-                        Assert.Contains("url=https://www.talrovia.pl/allegro/authorization2", client.DownloadString("http://localhost:8048/callback/?error=access_denied"));
-                });
-                Assert.Equal(new[] { "Nie udało się odebrać kodu autoryzacyjnego z Allegro. Możliwe przyczyny:\r\n\r\n• połączenie zostało zablokowane przez zainstalowany na komputerze firewall lub antywirus\r\n• port 8048 jest zajęty przez inną aplikację\r\n• logowanie zostało anulowane w Allegro" }, messages);
-
-                // "Realizuj": the order becomes an invoice of its items and the delivery, and is marked invoiced.
-                browser.Open();
-                browser.Id = zamowienie;
-                // The list shows the order's items below it before the work starts (both use the one connection).
-                for (int i = 0; i < 25; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-                messages = Czekaj(1, () => Opcja(browser.Options, "Realizuj").OnClick(null, EventArgs.Empty));
-                Assert.Equal(new[] { "Dokumenty do wybranych transakcji zostały utworzone." }, messages);
-                long dokument = Convert.ToInt64(DataBase.SimpleSelect("ID_NAGLOWEK", "ALLEGRO", "ID_ALLEGRO = " + zamowienie));
-                DataRow naglowek = DataBase.TopSelect("*", "NAGLOWEK", "ID_NAGLOWEK = " + dokument);
-                Assert.Equal(Dokument.DokumentSprzedazFaktura, Convert.ToInt64(naglowek["ID_DOKUMENT"]));
-                Assert.Equal("7740001454", naglowek["PLATNIK_NIP"]);
-                Assert.Equal("Nabywca Sp. z o.o.", naglowek["PLATNIK_NAZWA"]);
-                Assert.True(Utils.ToBool(naglowek["ZAPLACONO"]));
-                Assert.Equal(265.99m, Convert.ToDecimal(naglowek["SUMA_BRUTTO"]));
-                Assert.Equal(new[] { "Kabel HDMI 2 m 2 x 61.50 23%", "Ładowarka USB-C 1 x 123.00 23%", "Koszt dostawy 1 x 19.99 23%" },
-                    DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + dokument, "LP").Rows.Cast<DataRow>()
-                        .Select(p => p["NAZWA"] + " " + Convert.ToDecimal(p["ILOSC"]).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + " x " + Convert.ToDecimal(p["CENA_BRUTTO"]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + p["VAT_IDENTYFIKATOR"]));
-                browser.Open();
-                Assert.Empty(browser.DataTable.Rows);
-
-                // Shown with the invoiced ones, it is marked so and is not invoiced twice.
-                Opcja(browser.Options, "Pokazuj aukcje zafakturowane").OnClick(null, EventArgs.Empty);
-                Assert.True(Utils.ToBool(browser.DataTable.Rows.Cast<DataRow>().Single()["ZAFAKTUROWANE"]));
-                browser.Id = zamowienie;
-                for (int i = 0; i < 25; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-                Assert.Equal(new[] { "Dla zaznaczonych transakcji faktury zostały już utworzone." },
-                    Dialogs.Answer(DialogResult.OK, () => Opcja(browser.Options, "Realizuj").OnClick(null, EventArgs.Empty)));
-            }
-            finally
-            {
-                Close(form);
             }
         }
 

@@ -227,7 +227,7 @@ namespace TalroVia.Faktura
                     var contextTask = listener.GetContextAsync();
 
                     GenerujPKCE(out string verifier, out string challenge);
-                    Controller.GoToWebsite("https://allegro.pl/auth/oauth/authorize?" +
+                    Controller.GoToWebsite(Internet.Address("https://allegro.pl/auth/oauth/authorize?") +
                     "response_type=code" +
                     "&client_id=" + clientId +
                     "&redirect_uri=" + Uri.EscapeDataString(redirectUri) +
@@ -261,7 +261,7 @@ namespace TalroVia.Faktura
                         responseUrl = "https://www.talrovia.pl/allegro/authorization2";
                     }
 
-                    byte[] buffer = Encoding.UTF8.GetBytes("<html><head><meta http-equiv=\"refresh\" content=\"0; url=" + responseUrl + "\" /></head><body></body></html>");
+                    byte[] buffer = Encoding.UTF8.GetBytes("<html><head><meta http-equiv=\"refresh\" content=\"0; url=" + Internet.Address(responseUrl) + "\" /></head><body></body></html>");
                     response.ContentType = "text/html; charset=utf-8";
                     response.ContentLength64 = buffer.Length;
                     response.OutputStream.Write(buffer, 0, buffer.Length);
