@@ -1308,8 +1308,8 @@ INSERT IGNORE INTO VAT (ID_VAT, IDENTYFIKATOR, STAWKA, PTU, KRAJ, PODSTAWOWA) VA
     (10, 'np. II', 0, 'E', 'Polska', FALSE),
     (11, 'o.o.', 0, 'E', 'Polska', FALSE);
 
--- The payment forms of KSeF import ("Gotówka", "Przelew" are compared as written, e.g. by
--- Allegro.cs); a deferred form (ZAPLACONO FALSE) leaves the document unpaid.
+-- The payment forms of KSeF import ("Gotówka", "Przelew", "Pobranie" are compared as written,
+-- e.g. by Allegro.cs); a deferred form (ZAPLACONO FALSE) leaves the document unpaid.
 INSERT IGNORE INTO PLATNOSC (ID_PLATNOSC, IDENTYFIKATOR, ZAPLACONO) VALUES
     (1, 'Gotówka', TRUE),
     (2, 'Przelew', FALSE),
@@ -1318,7 +1318,7 @@ INSERT IGNORE INTO PLATNOSC (ID_PLATNOSC, IDENTYFIKATOR, ZAPLACONO) VALUES
     (5, 'Bon', TRUE),
     (6, 'Czek', FALSE),
     (7, 'Kredyt', FALSE),
-    (8, 'Za pobraniem', FALSE),
+    (8, 'Pobranie', FALSE),
     (9, 'Kompensata', FALSE);
 
 -- Poland under the name the code looks for ("Polska") and the other EU member states.

@@ -126,12 +126,13 @@ namespace Tests
                 // "Realizuj" on two of them: an invoice each, for the buyer, of the items and the delivery.
                 string zaznaczone = Zaznacz(form, "rowerzysta_krk", "zielony_dom");
                 Assert.Equal("Dokumenty do wybranych transakcji zostały utworzone.", przegladarka.Kliknij(browser, "Realizuj"));
-                var dokumenty = DataBase.Select("A.LOGIN, N.*", "ALLEGRO A INNER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = A.ID_NAGLOWEK", "A.ID_ALLEGRO IN (" + zaznaczone + ")", "A.LOGIN").Rows.Cast<DataRow>().ToList();
+                // The payment form is one of the dictionary's.
+                var dokumenty = DataBase.Select("A.LOGIN, P.IDENTYFIKATOR AS PLATNOSC, N.*", "(ALLEGRO A INNER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = A.ID_NAGLOWEK) LEFT OUTER JOIN PLATNOSC P ON P.IDENTYFIKATOR = N.PLATNOSC_IDENTYFIKATOR", "A.ID_ALLEGRO IN (" + zaznaczone + ")", "A.LOGIN").Rows.Cast<DataRow>().ToList();
                 Assert.Equal(new[]
                 {
-                    "rowerzysta_krk: 2 Marek Wiśniewski  Długa 14/3 31-147 Kraków 121.79 paid",
-                    "zielony_dom: 2 Zielony Dom Sp. z o.o. 7743129054 Ogrodowa 8 61-821 Poznań 141.49 unpaid",
-                }, dokumenty.Select(n => string.Format(CultureInfo.InvariantCulture, "{0}: {1} {2} {3} {4} {5} {6} {7:0.00} {8}", n["LOGIN"], n["ID_DOKUMENT"], n["PLATNIK_NAZWA"], n["PLATNIK_NIP"], n["PLATNIK_ADRES"], n["PLATNIK_KOD"], n["PLATNIK_MIEJSCOWOSC"], n["SUMA_BRUTTO"], Utils.ToBool(n["ZAPLACONO"]) ? "paid" : "unpaid")));
+                    "rowerzysta_krk: 2 Marek Wiśniewski  Długa 14/3 31-147 Kraków 121.79 Przelew paid",
+                    "zielony_dom: 2 Zielony Dom Sp. z o.o. 7743129054 Ogrodowa 8 61-821 Poznań 141.49 Pobranie unpaid",
+                }, dokumenty.Select(n => string.Format(CultureInfo.InvariantCulture, "{0}: {1} {2} {3} {4} {5} {6} {7:0.00} {8} {9}", n["LOGIN"], n["ID_DOKUMENT"], n["PLATNIK_NAZWA"], n["PLATNIK_NIP"], n["PLATNIK_ADRES"], n["PLATNIK_KOD"], n["PLATNIK_MIEJSCOWOSC"], n["SUMA_BRUTTO"], n["PLATNOSC"], Utils.ToBool(n["ZAPLACONO"]) ? "paid" : "unpaid")));
                 Assert.Equal(new[] { "Doniczka ceramiczna 20 cm 3 x 34.50 23%", "Nasiona bazylii, 2 g 4 x 4.50 8%", "Koszt dostawy 1 x 19.99 23%" },
                     DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + dokumenty[1]["ID_NAGLOWEK"], "LP").Rows.Cast<DataRow>()
                         .Select(p => string.Format(CultureInfo.InvariantCulture, "{0} {1:0.##} x {2:0.00} {3}", p["NAZWA"], p["ILOSC"], p["CENA_BRUTTO"], p["VAT_IDENTYFIKATOR"])));
