@@ -1,0 +1,20 @@
+using Galnevex.WinForms;
+using System;
+using System.Windows.Forms;
+
+namespace TalroVia.KadryPlace.WinForms
+{
+  static class Program
+  {
+    /// <summary>
+    /// Główny punkt wejścia dla aplikacji.
+    /// </summary>
+    [STAThread]
+    static void Main(string[] args)
+    {
+      Application.EnableVisualStyles();
+      Application.SetCompatibleTextRenderingDefault(false);
+      Application.Run(new FormMain(new KadryPlace()));
+    }
+  }
+}
