@@ -2,7 +2,8 @@
 # PROJECT into OUT when its sources are newer than OUT/EXE, starts the server with DB and its user
 # USER/PASS (scripts/mariadb.sh), loads SCHEMA when its table TABLE (default NAGLOWEK) is missing,
 # writes connection.xml beside the program (as ConnectionConfig writes it, method Remote) and runs
-# it under Mono with the script's remaining arguments, on a virtual display unless DISPLAY is set.
+# it under Mono in its folder, as an installed program starts, with the script's remaining
+# arguments, on a virtual display unless DISPLAY is set.
 PORT=${MARIADB_PORT:-3306}
 if [ ! -f "$OUT/$EXE" ] || [ -n "$(find $PROJECT 004_TalroVia 005_GalnevexLibrary 007_GalnevexWinForms -newer "$OUT/$EXE" \( -name '*.cs' -o -name '*.csproj' -o -name '*.resources' \) -not -path '*/obj/*' -not -path '*/bin/*' | head -1)" ]; then
     dotnet build $PROJECT -o "$OUT" ${OBJROOT:+-p:ObjRoot=$OBJROOT}
@@ -36,8 +37,9 @@ XML
 export MONO_IOMAP=all
 # Polish numbers and dates, as under the Polish Windows the programs are made for.
 export LC_ALL=pl_PL.UTF-8
+cd "$OUT"
 if [ -n "$DISPLAY" ]; then
-    exec mono "$OUT/$EXE" "$@"
+    exec mono "$EXE" "$@"
 else
-    exec xvfb-run -a -s "-screen 0 1280x1024x24" mono "$OUT/$EXE" "$@"
+    exec xvfb-run -a -s "-screen 0 1280x1024x24" mono "$EXE" "$@"
 fi

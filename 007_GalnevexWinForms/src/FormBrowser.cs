@@ -215,9 +215,15 @@ namespace Galnevex.WinForms
                 previewTimer.Tick += (s, e) =>
                 {
                     previewTimer.Stop();
-                    if (!IsDisposed)
+                    // Without a current row the previews have no record to show: they are emptied,
+                    // not opened for id 0 (a preview built as XML has no document then).
+                    if (!IsDisposed && browser.Id > 0)
                     {
                         browser.Preview.Refresh(browser.Id);
+                    }
+                    else if (!IsDisposed)
+                    {
+                        previewManagers.ForEach(previewManager => previewManager.DataGridView.DataSource = null);
                     }
                 };
             }
