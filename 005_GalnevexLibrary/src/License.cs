@@ -116,11 +116,12 @@ namespace Galnevex.Library
             }
 
             buffer = File.ReadAllBytes(fileName);
+            bool clockSetBack = DateTime.Now < LastRun;
             LastRun = DateTime.Now;
 
             if (IsTrial)
             {
-                if (LastRun > FirstRun.AddDays(TrialDays) || DateTime.Now < LastRun)
+                if (LastRun > FirstRun.AddDays(TrialDays) || clockSetBack)
                 {
                     IsLocked = true;
                 }

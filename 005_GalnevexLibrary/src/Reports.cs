@@ -708,9 +708,8 @@ namespace Galnevex.Library
 						endDate = DateTime.Now;
 						break;
 					case 5:
-						// Monday-based week. On Sunday DayOfWeek is 0, so this yields the
-						// following Monday rather than the preceding one.
-						beginDate = DateTime.Now.AddDays(-(int)DateTime.Now.DayOfWeek + 1);
+						// Monday-based week; Sunday (DayOfWeek 0) is its seventh day.
+						beginDate = DateTime.Now.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7));
 						endDate = beginDate.AddDays(6);
 						break;
 					case 6:
@@ -729,9 +728,8 @@ namespace Galnevex.Library
 						endDate = new DateTime(DateTime.Now.Year , 12 , 31);
 						break;
 					case 9:
-						// Steps back to the Sunday before today and then six more days, giving the
-						// previous week from Monday to Sunday.
-						beginDate = DateTime.Now.AddDays(-(int)DateTime.Now.DayOfWeek).AddDays(-6);
+						// The Monday-to-Sunday week before the current one.
+						beginDate = DateTime.Now.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7) - 7);
 						endDate = beginDate.AddDays(6);
 						break;
 					case 10:
