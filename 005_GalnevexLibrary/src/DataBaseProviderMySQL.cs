@@ -204,6 +204,22 @@ namespace Galnevex.Library
 			{
 				dataTable.Load(reader);
 			}
+			// Access hands money over without the trailing zeros of the column's scale (540, not
+			// 540.0000), and the program shows some numbers as they come.
+			foreach (DataColumn dataColumn in dataTable.Columns)
+			{
+				if (dataColumn.DataType == typeof(decimal))
+				{
+					foreach (DataRow dataRow in dataTable.Rows)
+					{
+						if (!dataRow.IsNull(dataColumn))
+						{
+							dataRow[dataColumn] = (decimal)dataRow[dataColumn] / 1.0000000000000000000000000000m;
+						}
+					}
+				}
+			}
+			dataTable.AcceptChanges();
 			return AllowNulls(dataTable);
 		}
 
