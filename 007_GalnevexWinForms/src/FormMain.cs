@@ -169,9 +169,10 @@ namespace Galnevex.WinForms
             {
                 OpenOption(main.DefaultOption);
             }
-            // Settings changed while the program runs are posted once ten seconds have passed.
+            // Settings changed while the program runs are posted once ten seconds have passed, but
+            // not into an editor's open transaction, whose cancel would take them back.
             var settingsTimer = new System.Windows.Forms.Timer { Interval = 10000 };
-            settingsTimer.Tick += (s, e) => Settings.Refresh(false);
+            settingsTimer.Tick += (s, e) => { if (!DataBase.IsTransaction()) Settings.Refresh(false); };
             settingsTimer.Start();
             return true;
         }
