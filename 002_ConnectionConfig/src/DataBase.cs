@@ -29,6 +29,16 @@ namespace ConnectionConfig
         private ProgressDelegage progressDelegate;
 
         /// <summary>
+        /// As Galnevex.Library.Internet.Address: with TALROVIA_SERVICES set to the base address of the stand-in of the
+        /// outside services (stubs/Services), https://host/path goes to base/host/path; unset, the address is kept.
+        /// </summary>
+        private static string Address(string uri)
+        {
+            string services = Environment.GetEnvironmentVariable("TALROVIA_SERVICES");
+            return string.IsNullOrEmpty(services) ? uri : services.TrimEnd('/') + "/" + uri.Substring(uri.IndexOf("://") + 3);
+        }
+
+        /// <summary>
         /// Opens and closes an ACE OLE DB connection to the file and reports whether that worked;
         /// any exception, including a missing provider, yields false.
         /// </summary>
@@ -84,7 +94,7 @@ namespace ConnectionConfig
                         {
                             //Jeżeli nie istneje tworzymy bazę z pobranego pliku blank.mdb
                             WebClient WebClient = new WebClient();
-                            WebClient.DownloadFile("https://www.vendor.example/update/bazy-danych/blank.mdb", database);
+                            WebClient.DownloadFile(Address("https://www.vendor.example/update/bazy-danych/blank.mdb"), database);
                         }
                     }
                     // The ODBC Access driver needs an existing .mdb, so the file must be present
@@ -113,7 +123,7 @@ namespace ConnectionConfig
                     WebClient wc = new WebClient();
                     // Credentials are escaped for the query string; a null login or password is
                     // sent as empty.
-                    var json = JsonNode.Parse(wc.DownloadString("https://www.vendor.example/webservices/sqlaccess?login=" + Uri.EscapeDataString(username ?? "") + "&password=" + Uri.EscapeDataString(password ?? "")));
+                    var json = JsonNode.Parse(wc.DownloadString(Address("https://www.vendor.example/webservices/sqlaccess?login=" + Uri.EscapeDataString(username ?? "") + "&password=" + Uri.EscapeDataString(password ?? ""))));
                     // The service reports success with Status "0"; any other value, or a missing
                     // Status field (which throws), ends in a false return.
                     if (json["Status"].ToString()=="0")

@@ -278,7 +278,7 @@ namespace TalroVia
                     try
                     {
                         XmlReaderSettings r = new XmlReaderSettings();
-                        r.Schemas.Add(fileName, uri);
+                        r.Schemas.Add(fileName, Internet.Address(uri));
                         r.ValidationType = ValidationType.Schema;
                         XmlReader reader = XmlReader.Create(this["XML"].AsStream, r);
                         XmlDocument xml = new XmlDocument();

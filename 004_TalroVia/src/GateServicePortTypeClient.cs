@@ -195,11 +195,11 @@ namespace TalroVia
 		{
 			if ((endpointConfiguration == EndpointConfiguration.GateServiceSOAP12port))
 			{
-				return new System.ServiceModel.EndpointAddress("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/");
+				return new System.ServiceModel.EndpointAddress(Galnevex.Library.Internet.Address("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/"));
 			}
 			if ((endpointConfiguration == EndpointConfiguration.GateServiceSOAP11port))
 			{
-				return new System.ServiceModel.EndpointAddress("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/");
+				return new System.ServiceModel.EndpointAddress(Galnevex.Library.Internet.Address("https://bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/"));
 			}
 			throw new System.InvalidOperationException(string.Format("Nie znaleziono punktu końcowego o nazwie \'{0}\'.", endpointConfiguration));
 		}

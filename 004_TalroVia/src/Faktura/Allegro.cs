@@ -227,7 +227,7 @@ namespace TalroVia.Faktura
                     var contextTask = listener.GetContextAsync();
 
                     GenerujPKCE(out string verifier, out string challenge);
-                    Controller.GoToWebsite("https://allegro.pl/auth/oauth/authorize?" +
+                    Controller.GoToWebsite(Internet.Address("https://allegro.pl/auth/oauth/authorize?") +
                     "response_type=code" +
                     "&client_id=" + clientId +
                     "&redirect_uri=" + Uri.EscapeDataString(redirectUri) +
