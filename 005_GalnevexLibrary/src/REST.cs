@@ -263,8 +263,8 @@ namespace Galnevex.Library
                 {
                     Currency = rate.ChildNodes[0].ChildNodes[0].Value,
                     Code = rate.ChildNodes[1].ChildNodes[0].Value,
-                    Ask = Utils.ToDecimal(rate.ChildNodes[2].ChildNodes[0].Value),
-                    Bid = Utils.ToDecimal(rate.ChildNodes[3].ChildNodes[0].Value)
+                    Bid = Utils.ToDecimal(rate.ChildNodes[2].ChildNodes[0].Value),
+                    Ask = Utils.ToDecimal(rate.ChildNodes[3].ChildNodes[0].Value)
                 };
                 result.rates.Add(rateClass);
             }
