@@ -61,6 +61,10 @@ namespace Galnevex.Library
 				return URI;
 			}
 
+			// All hosts share the stand-in's one address, and with it the two connections a host gets; a response
+			// stream a caller leaves open would hold one until collected, so the stand-in gets as many as are asked.
+			ServicePointManager.FindServicePoint(new Uri(services)).ConnectionLimit = int.MaxValue;
+
 			return services.TrimEnd('/') + "/" + URI.Substring(start + 3);
 		}
 
