@@ -147,5 +147,194 @@ namespace Tests
                 lista.Dispose();
             }
         }
+
+        [Fact]
+        public void NbpRateOfTheDateGoesIntoTheCurrenciesACurrencyInvoiceAndItsPayment()
+        {
+            Open("svc_nbp", Aplikacja.FakturaVAT);
+            Settings.WriteString("DaneFirmy", "Konto1", "60 1111 2224 4355 4582 2842 0119");
+
+            // "Waluty...": the rates of the last table on or before the day the list shows.
+            Settings.WriteDate("Waluty", "Data", new DateTime(2025, 6, 8));
+            var waluty = Lista(typeof(BrowserWaluty));
+            waluty.Close();
+            waluty.Dispose();
+            Assert.Equal(4.2655m, Utils.ToDecimal(DataBase.SimpleSelect("KURS", "WALUTA", "IDENTYFIKATOR = 'EUR'")));
+
+            // A currency invoice: a day before the first table gets the program's warning, a later one its table.
+            var numeracja = new EditorWyborNumeracji();
+            numeracja.Update(TalroVia.Faktura.Dokument.DokumentSprzedazFakturaWalutowa);
+            numeracja["NUMERACJA"].Value = RodzajNumeracji.Roczna;
+            numeracja["NUMER"].Value = "1 / 2025";
+            numeracja["WYLICZANIE"].Value = WyliczanieCen.OdNetto;
+            numeracja.Commit();
+            var faktura = new EditorDokument();
+            faktura.CreateChoice();
+            faktura.Choice.Id = TalroVia.Faktura.Dokument.DokumentSprzedazFakturaWalutowa;
+            faktura.Insert();
+            Wpisz(faktura, ("PLATNIK_NAZWA", "Rheinwerk Maschinenbau GmbH"), ("PLATNIK_ADRES", "Hafenstraße 4"), ("PLATNIK_KOD", "50667"), ("PLATNIK_MIEJSCOWOSC", "Köln"),
+                ("DATA_WYSTAWIENIA", new DateTime(2025, 6, 4)), ("DATA_SPRZEDAZY", new DateTime(2025, 6, 4)));
+            faktura["PLATNOSC_IDENTYFIKATOR"].Value = "Przelew";
+            faktura["DNI_TERMIN"].Value = 14;
+            var messages = Dialogs.Answer(DialogResult.OK, () => faktura["WALUTA_DATA"].Value = new DateTime(2024, 12, 20));
+            Assert.Equal(new[] { "Nie udało pobrać się kursu walutowego. Zweryfikuj czy kurs przelicznikowy jest prawidłowy." }, messages);
+            faktura["WALUTA_DATA"].Value = new DateTime(2025, 6, 3);
+            var pozycja = new EditorPozycja { OwnerView = faktura.BrowserPozycje };
+            pozycja.Insert();
+            pozycja["NAZWA"].Value = "Licencja";
+            pozycja["ILOSC"].Value = 1m;
+            pozycja["VAT_IDENTYFIKATOR"].Value = "23%";
+            pozycja["CENA"].Value = 100m;
+            pozycja.Commit();
+            faktura.BrowserPozycje.Open();
+            faktura.Commit();
+            DataRow naglowek = DataBase.TopSelect("*", "NAGLOWEK", "ID_NAGLOWEK = " + faktura.Id);
+            Assert.Equal((4.268m, "106/A/NBP/2025", new DateTime(2025, 6, 3)), (Utils.ToDecimal(naglowek["WALUTA_KURS"]), naglowek["WALUTA_TABELA"].ToString(), Utils.ToDate(naglowek["WALUTA_DATA"])));
+
+            // Its payment (in the list of receivables, overdue) on a Monday takes the table of the Friday before.
+            var lista = Lista(typeof(BrowserWszystkieNaleznosciZobowiazania));
+            try
+            {
+                lista.Browser.Id = faktura.Id;
+                messages = Prowadz(() => Opcja(lista, "Rozlicz"),
+                    Edytor<EditorDokumentRozlicz>(f =>
+                    {
+                        Kliknij(f, "Dodaj");
+                        Kliknij(f, f.Editor.ButtonText);
+                    }),
+                    Krok<FormChoice>(f =>
+                    {
+                        var tree = All(f).OfType<TreeView>().Single();
+                        tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).First(n => n.Tag is DataFieldListItem item && item.Id == RodzajeRozrachunkow.BP);
+                        Kliknij(f, "&Wybierz");
+                    }),
+                    Edytor<EditorSplata>(f =>
+                    {
+                        f.Editor["DATA"].Value = new DateTime(2025, 6, 9);
+                        Kliknij(f, f.Editor.ButtonText);
+                    }));
+                Assert.Empty(messages);
+                DataRow splata = DataBase.TopSelect("*", "SPLATA", "ID_NAGLOWEK = " + faktura.Id);
+                Assert.Equal((4.2655m, "109/A/NBP/2025", new DateTime(2025, 6, 6)), (Utils.ToDecimal(splata["WALUTA_KURS"]), splata["WALUTA_TABELA"].ToString(), Utils.ToDate(splata["WALUTA_DATA"])));
+            }
+            finally
+            {
+                lista.Close();
+                lista.Dispose();
+            }
+        }
+
+        [Fact]
+        public void DocumentMailedByTheVendorsRelayArrivesWithItsPdf()
+        {
+            RachunekDb.Open("svc_mail");
+            OutsideServices.Start();
+            var sink = new SmtpSink();
+            Environment.SetEnvironmentVariable("TALROVIA_SERVICES_SMTP", "127.0.0.1:" + sink.Port);
+            Settings.WriteString("DaneFirmy", "Email", "biuro@firma.example");
+            long id = Convert.ToInt64(DataBase.Insert("NAGLOWEK", r =>
+            {
+                r["ID_DOKUMENT"] = 1;
+                r["NUMER"] = "1/2025";
+                r["DATA_WYSTAWIENIA"] = r["DATA_SPRZEDAZY"] = r["DATA_TERMIN"] = new DateTime(2025, 6, 2);
+                r["PLATNIK_NAZWA"] = "Jan Kowalski Usługi Remontowe";
+                r["ADRESAT_EMAIL"] = "jan.kowalski@remonty.example";
+                r["PLATNOSC_IDENTYFIKATOR"] = "przelew";
+                r["WALUTA_IDENTYFIKATOR"] = "PLN";
+                r["WALUTA_SYMBOL"] = "zł";
+                r["WALUTA_KURS"] = 1;
+                r["MNOZNIK"] = -1;
+                r["WARTOSC"] = r["WARTOSC_WALUTA"] = 150m;
+            })["ID_NAGLOWEK"]);
+            DataBase.Insert("POZYCJA", r =>
+            {
+                r["ID_NAGLOWEK"] = id;
+                r["LP"] = 1;
+                r["MNOZNIK"] = -1;
+                r["NAZWA"] = "Przegląd instalacji";
+                r["ILOSC"] = 1m;
+                r["CENA"] = r["CENA_WALUTA"] = r["WARTOSC"] = r["WARTOSC_WALUTA"] = 150m;
+                r["ROZNICOWA"] = false;
+            });
+            var browser = new TalroVia.Rachunek.BrowserDokumenty();
+            browser.Open();
+            PrintItem rachunek = browser.PrintItems.Cast<PrintItem>().First(i => i.Title == "Rachunek");
+            rachunek.Rows = new System.Collections.ObjectModel.Collection<DataRow>(browser.DataTable.Rows.Cast<DataRow>().Where(r => Convert.ToInt64(r["ID_NAGLOWEK"]) == id).ToList());
+
+            // "Wyślij" with the relay out of reach gets the program's message; then it goes.
+            bool sent = false;
+            Environment.SetEnvironmentVariable("TALROVIA_SERVICES", "http://127.0.0.1:9");
+            var messages = Prowadz(() => sent = FormSendMail.OpenSendMail(rachunek), Krok<FormEditor>(f =>
+            {
+                ((Button)Private.Get(f, "buttonSave")).PerformClick();
+                OutsideServices.Start();
+                ((Button)Private.Get(f, "buttonSave")).PerformClick();
+            }));
+            sink.Wait();
+            Assert.True(sent);
+            Assert.Equal(new[] { "Wystąpił błąd podczas przetwarzania żądania lub usługa chwilowo niedostępna." }, messages);
+            Assert.Equal(new[] { "jan.kowalski@remonty.example" }, sink.Recipients);
+            Assert.Contains("filename=\"Rachunek nr 1_2025.pdf\"", sink.Data);
+            string pdf = sink.Attachment();
+            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(pdf), 0, 4));
+            File.Delete(pdf);
+        }
+
+        [Fact]
+        public void CloudConnectionComesFromTheBrokerForItsLoginAndIsSaved()
+        {
+            MariaDb.Ensure("svc_chmura", "svc_chmura", "svc_chmura_haslo");
+            OutsideServices.Start();
+            string old = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "svc" + Guid.NewGuid().ToString("N"))).FullName;
+            var form = new ConnectionConfig.FormMain();
+            try
+            {
+                form.Show();
+                ((RadioButton)Private.Get(form, "radioButtonSrcCloud")).Checked = true;
+                ((TextBox)Private.Get(form, "textBoxSrcCloudLogin")).Text = "biuro@saldo.example";
+                ((TextBox)Private.Get(form, "textBoxSrcCloudPasswd")).Text = "Chmura-2025";
+                var texts = Dialogs.Answer(DialogResult.OK, () => Private.Call(form, "buttonSave_Click", null, EventArgs.Empty));
+                Assert.Equal(new[] { "Nie można nawiązać połączenia z bazą danych dla zadanych parametrów." }, texts);
+                Assert.False(File.Exists("connection.xml"));
+
+                ((TextBox)Private.Get(form, "textBoxSrcCloudPasswd")).Text = "Chmura-2026";
+                texts = Dialogs.Answer(DialogResult.OK, () => Private.Call(form, "buttonSave_Click", null, EventArgs.Empty));
+                Assert.Equal(new[] { "Dane konfiguracyjne zostały zapisane." }, texts);
+                string xml = File.ReadAllText("connection.xml");
+                Assert.Contains("<Method>Cloud</Method>", xml);
+                Assert.Contains("<Login>biuro@saldo.example</Login>", xml);
+
+                // The programs read it so: the broker gives them the server database.
+                MariaDb.CloseProgramDataBase();
+                File.Copy("connection.xml", Path.Combine(Utils.CurrentPath, "connection.xml"), true);
+                DataBaseManager.DetectDataBaseEngine();
+                Assert.Equal("Server=127.0.0.1;Port=3306;Database=svc_chmura;Uid=svc_chmura;Pwd=svc_chmura_haslo", DataBaseManager.SingleDataBaseName);
+            }
+            finally
+            {
+                form.Close();
+                File.Delete(Path.Combine(Utils.CurrentPath, "connection.xml"));
+                Environment.CurrentDirectory = old;
+            }
+        }
+
+        [Fact]
+        public void RegisteringAnyKeyIsRefusedAndTheTrialGoesOn()
+        {
+            new TalroVia.Rachunek.Rachunek();
+            License.Initialize();
+            Assert.True(License.IsTrial && !License.IsLocked, "The trial of this machine has run out (" + Utils.TempPath + ").");
+            DateTime poczatek = License.FirstRun;
+            OutsideServices.Start();
+
+            var rejestracja = new RegisterApplication();
+            var messages = Formularz(() => Controller.Open(rejestracja), () => rejestracja["Code"].Value = "1234-5678-9012-3456-7890");
+            Assert.Equal(new[] { "Niepoprawny klucz aktywacyjny." }, messages);
+            Assert.True(License.IsTrial && !License.IsRegister && !License.IsLocked);
+            License.Initialize();
+            Assert.True(License.IsTrial && !License.IsRegister);
+            Assert.Equal(poczatek, License.FirstRun);
+        }
     }
 }
