@@ -544,9 +544,10 @@ namespace Galnevex.WinForms
                     // A required date still empty shows so (unticked) rather than a date it lacks.
                     dateTimePicker.ShowCheckBox = !field.Requiered || field.IsNull;
                     dateTimePicker.ValueChanged += new EventHandler(ControlChanged);
-                    // Mono's picker raises no ValueChanged when its check box is ticked or cleared.
-                    dateTimePicker.MouseUp += new MouseEventHandler(ControlChanged);
-                    dateTimePicker.KeyUp += new KeyEventHandler(ControlChanged);
+                    // Mono's picker raises no ValueChanged when its check box is ticked or cleared: a click or a key
+                    // that changed the tick is stored; one that did not changes nothing.
+                    dateTimePicker.MouseUp += (s, e) => { if (dateTimePicker.Checked == field.IsNull) ControlChanged(s, e); };
+                    dateTimePicker.KeyUp += (s, e) => { if (dateTimePicker.Checked == field.IsNull) ControlChanged(s, e); };
                     return dateTimePicker;
                 case EditorFieldType.Boolean:
                     CheckBox checkBox = new CheckBox();

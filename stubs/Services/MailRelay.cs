@@ -56,7 +56,7 @@ namespace Services
                 if (Value("Confirm") == "1")
                     message.Headers.Add("Disposition-Notification-To", Value("From"));
                 message.Subject = Value("Subject");
-                message.SubjectEncoding = message.BodyEncoding = Encoding.UTF8;
+                message.SubjectEncoding = message.BodyEncoding = new UTF8Encoding(false);
                 message.Body = Encoding.UTF8.GetString(Convert.FromBase64String(Value("Content")));
                 if (Value("Attachment") != "")
                 {
