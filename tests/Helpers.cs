@@ -67,6 +67,8 @@ namespace Tests
         public static void Prepare(string db, string schema)
         {
             CloseProgramDataBase();
+            // The earlier tests' databases keep no idle connections, so the server's limit is not reached.
+            MySql.Data.MySqlClient.MySqlConnection.ClearAllPools();
             Ensure(db, db, db);
             var tables = Scalar(db, db, db, "SELECT GROUP_CONCAT(TABLE_NAME) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + db + "'");
             if (tables is string names)
@@ -374,6 +376,13 @@ namespace Tests
             }
             Environment.SetEnvironmentVariable("TALROVIA_SERVICES", server.Address);
             return server.Address;
+        }
+
+        /// <summary>The next tests run without the stand-in, as a machine without the outside parties.</summary>
+        public static void Stop()
+        {
+            Environment.SetEnvironmentVariable("TALROVIA_SERVICES", null);
+            Environment.SetEnvironmentVariable("TALROVIA_SERVICES_SMTP", null);
         }
     }
 }

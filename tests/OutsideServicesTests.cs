@@ -22,8 +22,7 @@ namespace Tests
         /// <summary>The other tests run without the stand-in, as a machine without the outside parties.</summary>
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("TALROVIA_SERVICES", null);
-            Environment.SetEnvironmentVariable("TALROVIA_SERVICES_SMTP", null);
+            OutsideServices.Stop();
             Controller.IController = new FormController();
             if (DataBase.Active)
             {

@@ -18,8 +18,10 @@ namespace Tests
     /// Job F17 of Faktura (SprzedazMagazyn): Allegro orders, downloaded from the marketplace's stand-in after the sign-in,
     /// made sales documents; then a sign-in refused.
     /// </summary>
-    public class AllegroTests
+    public class AllegroTests : IDisposable
     {
+        public void Dispose() => OutsideServices.Stop();
+
         /// <summary>
         /// The program's controller, except that a web page is fetched, its redirects followed, as the system's browser
         /// would do it beside the program (or, with Odmowa, the marketplace sends it back refused), a choice takes the

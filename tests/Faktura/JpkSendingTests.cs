@@ -19,8 +19,10 @@ namespace Tests
     /// the stand-in of the ministry's gateway (stubs/Services/JPK.cs), its status refreshed with "Odśwież" and its UPO
     /// printed (WydrukUPO).
     /// </summary>
-    public class JpkSendingTests
+    public class JpkSendingTests : IDisposable
     {
+        public void Dispose() => OutsideServices.Stop();
+
         const string Podmiot = "Test Podpisu TalroVia";
 
         /// <summary>

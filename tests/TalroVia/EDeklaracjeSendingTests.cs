@@ -14,8 +14,10 @@ namespace Tests
     /// (BrowserEdeklaracje) and the UPO printed. The register is the Faktura database's, the declarations' XML is
     /// written here as the KadryPlace forms write it.
     /// </summary>
-    public class EDeklaracjeSendingTests
+    public class EDeklaracjeSendingTests : IDisposable
     {
+        public void Dispose() => OutsideServices.Stop();
+
         const string Naglowek = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n";
 
         /// <summary>PIT-4R of a payer who is a natural person, for 2025.</summary>
