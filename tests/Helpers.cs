@@ -63,7 +63,10 @@ namespace Tests
                 typeof(Galnevex.Library.Settings).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
-        /// <summary>An empty database with the schema script loaded, and connection.xml beside the program pointing at it.</summary>
+        /// <summary>
+        /// An empty database with the schema script loaded (none when null: the program makes its
+        /// schema), and connection.xml beside the program pointing at it.
+        /// </summary>
         public static void Prepare(string db, string schema)
         {
             CloseProgramDataBase();
@@ -71,10 +74,13 @@ namespace Tests
             var tables = Scalar(db, db, db, "SELECT GROUP_CONCAT(TABLE_NAME) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + db + "'");
             if (tables is string names)
                 Command(db, db, db, "DROP TABLE " + string.Join(", ", names.Split(',').Select(n => "`" + n + "`")));
-            var p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < {1}\"", db, schema))
-            { WorkingDirectory = Root, UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
+            if (schema != null)
+            {
+                var p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < {1}\"", db, schema))
+                { WorkingDirectory = Root, UseShellExecute = false });
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+            }
             File.WriteAllText(Path.Combine(Galnevex.Library.Utils.CurrentPath, "connection.xml"), string.Format(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ConnectionConfig>\n  <Method>Remote</Method>\n  <Remote>\n    <Server>127.0.0.1</Server>\n" +
                 "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", db));

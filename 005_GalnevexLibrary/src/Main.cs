@@ -36,7 +36,16 @@ namespace Galnevex.Library
         {
             // Sprawdza lastVersion zapisaną podczas poprzedniego połączenia
 
-            lastVersion = Settings.ReadInt("DataBase", "Version", Utils.Version);
+            // A new, empty database has no settings table yet: the program's reorganization makes it.
+
+            try
+            {
+                lastVersion = Settings.ReadInt("DataBase", "Version", Utils.Version);
+            }
+            catch (Exception)
+            {
+                lastVersion = Utils.Version;
+            }
 
             DataBaseReorganization();
             DataBase.CreateDataSet();

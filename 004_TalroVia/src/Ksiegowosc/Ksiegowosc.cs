@@ -113,14 +113,13 @@ namespace TalroVia.Ksiegowosc
 			Reorganization("ALTER TABLE KSIEGA ADD ID_KONTRAHENT INT");
 			Reorganization("ALTER TABLE VATSPRZEDAZ ADD ID_KONTRAHENT INT");
 			Reorganization("ALTER TABLE VATZAKUPY ADD ID_KONTRAHENT INT");
-			// Every existing period is marked closed.
-			Reorganization("UPDATE OKRES SET ZAMKNIETY = TRUE");
-			Reorganization("ALTER TABLE ZUS ADD ROK INTEGER");
-			// Each new column is added before its backfill, so the UPDATE has a column to write
-			// to; ROK and MIESIAC are taken from DATA_OD.
-			Reorganization("UPDATE ZUS SET ROK = YEAR(DATA_OD)");
-			Reorganization("ALTER TABLE ZUS ADD MIESIAC INTEGER");
-			Reorganization("UPDATE ZUS SET MIESIAC = MONTH(DATA_OD)");
+			// When the ZAMKNIETY column is new, every existing period is marked closed.
+			Reorganization(() => { DataBase.Command("ALTER TABLE OKRES ADD ZAMKNIETY YESNO"); DataBase.Command("UPDATE OKRES SET ZAMKNIETY = TRUE"); });
+			// Each new column is backfilled only when it was just added (the ALTER fails once it
+			// exists), so a later start keeps the values written since; ROK and MIESIAC are taken
+			// from DATA_OD.
+			Reorganization(() => { DataBase.Command("ALTER TABLE ZUS ADD ROK INTEGER"); DataBase.Command("UPDATE ZUS SET ROK = YEAR(DATA_OD)"); });
+			Reorganization(() => { DataBase.Command("ALTER TABLE ZUS ADD MIESIAC INTEGER"); DataBase.Command("UPDATE ZUS SET MIESIAC = MONTH(DATA_OD)"); });
 			Reorganization("ALTER TABLE ZUS ADD ZAPLACONE YESNO");
 			Reorganization("ALTER TABLE ZUS ADD DATA DATETIME");
 			Reorganization("ALTER TABLE PODATEK_DOCHODOWY ADD ROK INTEGER");
