@@ -1,6 +1,6 @@
 # The part that scripts/rachunek.sh and scripts/faktura.sh share, read by them with ".": builds
 # the program of PROJECT into OUT when its sources are newer than OUT/EXE, starts the server with
-# DB and its user USER/PASS (scripts/mariadb.sh), loads SCHEMA when its tables are missing, writes
+# DB and its user USER/PASS (scripts/mariadb.sh), loads SCHEMA (if any) when its tables are missing, writes
 # connection.xml beside the program (as ConnectionConfig writes it, method Remote) and runs it
 # under Mono with the script's remaining arguments, on a virtual display unless DISPLAY is set.
 PORT=${MARIADB_PORT:-3306}
@@ -9,7 +9,7 @@ if [ ! -f "$OUT/$EXE" ] || [ -n "$(find $PROJECT 004_TalroVia 005_GalnevexLibrar
 fi
 scripts/mariadb.sh "$DB" "$USER" "$PASS"
 MYSQL="mysql -h 127.0.0.1 -P $PORT -u $USER -p$PASS $DB"
-if [ -z "$($MYSQL -N -e "SHOW TABLES LIKE 'NAGLOWEK'")" ]; then
+if [ -n "$SCHEMA" ] && [ -z "$($MYSQL -N -e "SHOW TABLES LIKE 'NAGLOWEK'")" ]; then
     $MYSQL < "$SCHEMA"
 fi
 cat > "$OUT/connection.xml" <<XML
