@@ -128,7 +128,7 @@ namespace Galnevex.Library
                         for (int i2 = 0; i2 < gridSums.Count; i2++)
                         {
                             string filter2 = DataFunctions.And(DataFunctions.Bracket(where), DataFunctions.Bracket(gridSums[i2].Where));
-                            if ((filter1 == filter2) && (!gridSums[i2].Flag))
+                            if ((filter1 == filter2) && (!gridSums[i2].Flag) && (gridSums[i2].ColumnName != string.Empty))
                             {
                                 if (columns.Length > 0)
                                 {
@@ -143,14 +143,15 @@ namespace Galnevex.Library
                         if (columns.Length > 0)
                         {
                             DataRow dataRow = DataBase.TopSelect(columns, DataFunctions.TableName(tableName), filter1, "", "");
-                            // Fills every sum that has the same filter, including ones already
-                            // flagged in this pass. The select list is built from unflagged ones
-                            // only, but sums that share a filter are grouped and flagged together,
-                            // so a matching sum is always present as a column.
+                            // Fills every sum with a column that has the same filter, including
+                            // ones already flagged in this pass. The select list is built from
+                            // unflagged ones only, but sums that share a filter are grouped and
+                            // flagged together, so a matching sum is always present as a column;
+                            // a sum without a column is left to its view (e.g. a balance).
                             for (int i3 = 0; i3 < gridSums.Count; i3++)
                             {
                                 string filter3 = DataFunctions.And(DataFunctions.Bracket(where), DataFunctions.Bracket(gridSums[i3].Where));
-                                if (filter1 == filter3)
+                                if ((filter1 == filter3) && (gridSums[i3].ColumnName != string.Empty))
                                 {
                                     gridSums[i3].Value = Utils.ToDecimal(dataRow["SUM" + i3]);
                                     gridSums[i3].Flag = true;

@@ -1,6 +1,12 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Galnevex.Library;
+using Galnevex.WinForms;
+using TalroVia.Ksiegowosc;
 using Xunit;
+using static Tests.Forms;
 
 namespace Tests
 {
@@ -30,6 +36,76 @@ namespace Tests
             Assert.Equal(0, System.Convert.ToInt32(MariaDb.Scalar(Db, Db, Db, "SELECT ZAMKNIETY FROM OKRES")));
             Settings.Close();
             DataBase.Close();
+        }
+    
+        /// <summary>The program started through FormMain on a new database, in the variant; the messages shown on the way.</summary>
+        static FormMain Start(Aplikacja variant, string db, out List<string> messages)
+        {
+            MariaDb.Prepare(db, null);
+            var main = new Ksiegowosc(variant);
+            License.Initialize();
+            Assert.False(License.IsLocked, "The trial of this machine has run out (" + Utils.TempPath + ").");
+            FormMain form = null;
+            messages = Dialogs.Answer(DialogResult.OK, () =>
+            {
+                form = new FormMain(main);
+                form.Show();
+                Application.DoEvents();
+            });
+            return form;
+        }
+
+        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
+        {
+            foreach (var item in items.OfType<ToolStripMenuItem>())
+            {
+                if (item.DropDownItems.Count == 0)
+                    yield return item;
+                foreach (var entry in Entries(item.DropDownItems))
+                    yield return entry;
+            }
+        }
+
+        [Theory]
+        [InlineData(Aplikacja.Ksiega, "Księga")]
+        [InlineData(Aplikacja.Ryczalt, "Ryczałt")]
+        [InlineData(Aplikacja.MalaKsiegowosc, "Mała Księgowość")]
+        [InlineData(Aplikacja.PelnaRachunkowosc, "Pełna Rachunkowość")]
+        public void EachVariantStartsWithTheMenuAndTheBookAndEveryEntryOpens(Aplikacja variant, string subtitle)
+        {
+            var form = Start(variant, "ks_menu", out var messages);
+            var failures = new List<string>(messages);
+            try
+            {
+                Assert.Equal("Pakiet Przedsiębiorcy " + subtitle, form.Text);
+                Assert.Equal("Księga|Ryczałt|Rejestry VAT|Kasa i bank|Kilometrówka|Dokumenty|Kontrahenci|Składniki majątku|KSeF|Podatki|Zestawienia|Słowniki|Konfiguracja",
+                    string.Join("|", form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Select(i => i.Text)));
+                Assert.Equal("Księga", All(form).OfType<FormBrowser>().Single(b => b.Visible).Browser.Title);
+                foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
+                {
+                    // A window of its own (a dictionary, the reports, the configuration) is closed
+                    // once it is shown; a list stays inside the main window.
+                    var closer = new Timer { Interval = 500 };
+                    closer.Tick += (s, e) =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                            if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
+                                f.Close();
+                    };
+                    closer.Start();
+                    var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
+                    closer.Stop();
+                    closer.Dispose();
+                    failures.AddRange(texts.Select(t => entry.Text + ": " + t));
+                }
+                Assert.True(failures.Count == 0, string.Join("\n", failures));
+            }
+            finally
+            {
+                form.Close();
+                form.Dispose();
+                File.Delete(Path.Combine(Utils.CurrentPath, "connection.xml"));
+            }
         }
     }
 }
