@@ -423,26 +423,19 @@ namespace Tests
         }
 
         /// <summary>
-        /// The accounting program's database (ksiegowosc-posting.sql) with the company's NIP,
-        /// handed to Ksiegowanie as its connection: the code opens it itself only from an Access
-        /// file found by Ksiegowanie.Detekcja.
+        /// The Ksiegowosc program's database (made before the documents' database is opened) with
+        /// the periods given (year, month, kind) closed.
         /// </summary>
-        static void ConnectAccounting(string program, params (int year, int month, int kind)[] closed)
-        {
-            MariaDb.Ensure(Ksiega, Ksiega, Ksiega);
-            foreach (string table in new[] { "_SETTING", "OKRES", "KSIEGA", "RYCZALT", "_KSEF_DOCUMENT", "VATSPRZEDAZ", "VATZAKUPY", "STAWKA_VAT", "VAT_OSS" })
-                MariaDb.Command(Ksiega, Ksiega, Ksiega, "DROP TABLE IF EXISTS " + table);
-            Process p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < 006_TalroViaRachunekWinForms/ksiegowosc-posting.sql\"", Ksiega))
-            { WorkingDirectory = MariaDb.Root, UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
-            MariaDb.Command(Ksiega, Ksiega, Ksiega, "INSERT INTO _SETTING (ID__SETTING, PATH, VAL) VALUES (1, 'DaneFirmy.NIP', '526-025-02-74'), " +
-                "(2, 'Program.Name', '" + program + "'), (3, 'Ksiega.Rodzaj', '0'), (4, 'VAT.Rodzaj', '0'), (5, 'Integracja.KolumnaPrzychod', '7'), (6, 'Integracja.KolumnaRozchod', '10'), (7, 'Integracja.StawkaRyczaltu', '8,5%')");
-            int id = 1;
-            foreach (var period in closed)
-                MariaDb.Command(Ksiega, Ksiega, Ksiega, string.Format("INSERT INTO OKRES (ID_OKRES, RODZAJ, ROK, MIESIAC, KWARTAL) VALUES ({0}, {3}, {1}, {2}, {4})", id++, period.year, period.month, period.kind, (period.month + 2) / 3));
+        static string MakeAccounting(params (int year, int month, int kind)[] closed) =>
+            KsiegowoscDb.Make(Ksiega, new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.KolumnaRozchod", "10"), ("Integracja.StawkaRyczaltu", "8,5%") },
+                closed.Select(c => (c.kind, c.year, c.month)).ToArray());
 
-            string connection = string.Format("Server=127.0.0.1;Port=3306;Database={0};Uid={0};Pwd={0}", Ksiega);
+        /// <summary>
+        /// The accounting database handed to Ksiegowanie as its connection: the code opens it
+        /// itself only from an Access file found by Ksiegowanie.Detekcja.
+        /// </summary>
+        static void ConnectAccounting(string program, string connection)
+        {
             Settings.WriteBool("Ksiegowanie", "Integracja", true);
             Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", program == "KSIEGA.EXE" ? ProgramyKsiegowe.Ksiega : ProgramyKsiegowe.Ryczalt);
             Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
@@ -489,13 +482,14 @@ namespace Tests
         [Fact]
         public void PostingADocumentWritesItsVatRegisterAndBookEntriesAndUnpostingRemovesThem()
         {
+            string accounting = MakeAccounting();
             Run("tests_fposting", Aplikacja.SprzedazMagazyn, new long[] { Dokument.DokumentSprzedazFaktura }, () =>
             {
                 try
                 {
                     long sale = Document(Dokument.DokumentSprzedazFaktura, new DateTime(2026, 4, 10), null, "Odbiorca", "5260250274", ("Usługa", 1, 100, "23%"), ("Książka", 2, 25, "8%"));
                     long purchase = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 4, 12), "FZ/9/04", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
-                    ConnectAccounting("KSIEGA.EXE");
+                    ConnectAccounting("KSIEGA.EXE", accounting);
 
                     Assert.Equal(new[] { "Dokument został zaksięgowany." }, Post(sale));
                     Assert.Equal(new[] { "Dokument został zaksięgowany." }, Post(purchase));
@@ -533,13 +527,14 @@ namespace Tests
         [Fact]
         public void PurchaseCostsAreNetForAVatPayerAndClosedVatPeriodsRefuse()
         {
+            string accounting = MakeAccounting((2026, 3, 2));
             Run("tests_fposting_rules", Aplikacja.SprzedazMagazyn, new long[0], () =>
             {
                 try
                 {
                     long march = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 3, 12), "FZ/1/03", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
                     long april = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 4, 12), "FZ/2/04", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
-                    ConnectAccounting("KSIEGA.EXE", (2026, 3, 2));
+                    ConnectAccounting("KSIEGA.EXE", accounting);
 
                     Assert.Equal(KsiegowanieStatusOperacji.OkresZamkniety, Ksiegowanie.Zaksieguj(march));
                     Assert.Null(Accounting.TopSelect("*", "VATZAKUPY", "ID_NAGLOWEK = " + march));

@@ -218,24 +218,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// The accounting program's database (ksiegowosc-posting.sql) with the company's NIP, opened
+        /// The Ksiegowosc program's database (made before the bills' database is opened), opened
         /// as Ksiegowanie's connection: the code opens it itself only from an Access file.
         /// </summary>
-        static void ConnectAccounting(string program, bool closedMonth = false)
-        {
-            MariaDb.Ensure(Ksiega, Ksiega, Ksiega);
-            foreach (string table in new[] { "_SETTING", "OKRES", "KSIEGA", "RYCZALT", "_KSEF_DOCUMENT" })
-                MariaDb.Command(Ksiega, Ksiega, Ksiega, "DROP TABLE IF EXISTS " + table);
-            Process p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < 006_TalroViaRachunekWinForms/ksiegowosc-posting.sql\"", Ksiega))
-            { WorkingDirectory = MariaDb.Root, UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
-            MariaDb.Command(Ksiega, Ksiega, Ksiega, "INSERT INTO _SETTING (ID__SETTING, PATH, VAL) VALUES (1, 'DaneFirmy.NIP', '526-025-02-74'), " +
-                "(2, 'Program.Name', '" + program + "'), (3, 'Ksiega.Rodzaj', '0'), (4, 'Integracja.KolumnaPrzychod', '7'), (5, 'Integracja.StawkaRyczaltu', '8,5%')");
-            if (closedMonth)
-                MariaDb.Command(Ksiega, Ksiega, Ksiega, "INSERT INTO OKRES (ID_OKRES, RODZAJ, ROK, MIESIAC, KWARTAL) VALUES (1, 1, 2026, 4, 2)");
+        static string MakeAccounting(bool closedMonth = false) =>
+            KsiegowoscDb.Make(Ksiega, new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.StawkaRyczaltu", "8,5%") },
+                closedMonth ? new[] { (TalroVia.Ksiegowosc.Okresy.PodatekDochodowy, 2026, 4) } : new (int, int, int)[0]);
 
-            string connection = string.Format("Server=127.0.0.1;Port=3306;Database={0};Uid={0};Pwd={0}", Ksiega);
+        static void ConnectAccounting(string program, string connection)
+        {
             Settings.WriteBool("Ksiegowanie", "Integracja", true);
             Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", program == "KSIEGA.EXE" ? ProgramyKsiegowe.Ksiega : ProgramyKsiegowe.Ryczalt);
             Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
@@ -255,11 +246,12 @@ namespace Tests
         [Fact]
         public void PostingABillWritesItIntoTheBookAndUnpostingRemovesIt()
         {
+            string accounting = MakeAccounting();
             Open("tests_posting");
             try
             {
                 long id = Bill(new DateTime(2026, 4, 10), new DateTime(2026, 4, 24), "przelew", ("Usługa doradcza", 2, 150), ("Dojazd", 1, 40));
-                ConnectAccounting("KSIEGA.EXE");
+                ConnectAccounting("KSIEGA.EXE", accounting);
 
                 Assert.Equal(KsiegowanieStatusOperacji.Zaksiegowano, Ksiegowanie.Zaksieguj(id));
 
@@ -290,13 +282,14 @@ namespace Tests
         [Fact]
         public void FlatRatePostingSumsPerRateAndClosedPeriodsRefuse()
         {
+            string accounting = MakeAccounting(closedMonth: true);
             Open("tests_posting_rules");
             try
             {
                 long april = Bill(new DateTime(2026, 4, 10), new DateTime(2026, 4, 10), "gotówka", ("Usługa", 1, 100));
                 long may = Bill(new DateTime(2026, 5, 10), new DateTime(2026, 5, 10), "gotówka", ("Usługa", 2, 100), ("Najem", 1, 50));
                 DataBase.Command("UPDATE POZYCJA SET RYCZALT_KOLUMNA = " + TalroVia.Ksiegowosc.StawkaRyczaltu.Stawka30 + " WHERE NAZWA = 'Najem'");
-                ConnectAccounting("RYCZALT.EXE", closedMonth: true);
+                ConnectAccounting("RYCZALT.EXE", accounting);
 
                 Assert.Equal(KsiegowanieStatusOperacji.OkresZamkniety, Ksiegowanie.Zaksieguj(april));
                 Assert.Null(Ksiegowanie.ksiegowosc.TopSelect("*", "RYCZALT", "ID_NAGLOWEK = " + april));
