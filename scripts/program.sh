@@ -1,6 +1,6 @@
 # The part that the programs' start scripts share, read by them with ".": builds the program of
 # PROJECT into OUT when its sources are newer than OUT/EXE, starts the server with DB and its user
-# USER/PASS (scripts/mariadb.sh), loads SCHEMA when its table TABLE (default NAGLOWEK) is missing,
+# USER/PASS (scripts/mariadb.sh), loads SCHEMA (if any) when its table TABLE (default NAGLOWEK) is missing,
 # writes connection.xml beside the program (as ConnectionConfig writes it, method Remote) and runs
 # it under Mono in its folder, as an installed program starts, with the script's remaining
 # arguments, on a virtual display unless DISPLAY is set.
@@ -10,7 +10,7 @@ if [ ! -f "$OUT/$EXE" ] || [ -n "$(find $PROJECT 004_TalroVia 005_GalnevexLibrar
 fi
 scripts/mariadb.sh "$DB" "$USER" "$PASS"
 MYSQL="mysql -h 127.0.0.1 -P $PORT -u $USER -p$PASS $DB"
-if [ -z "$($MYSQL -N -e "SHOW TABLES LIKE '${TABLE:-NAGLOWEK}'")" ]; then
+if [ -n "$SCHEMA" ] && [ -z "$($MYSQL -N -e "SHOW TABLES LIKE '${TABLE:-NAGLOWEK}'")" ]; then
     $MYSQL < "$SCHEMA"
 fi
 cat > "$OUT/connection.xml" <<XML
