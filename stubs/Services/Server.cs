@@ -50,7 +50,8 @@ namespace Services
                     try
                     {
                         HttpListenerContext context = listener.GetContext();
-                        ThreadPool.QueueUserWorkItem(_ => Serve(context));
+                        // A thread of its own: a busy thread pool of the process that hosts it (the tests) holds no answer back.
+                        new Thread(() => Serve(context)) { IsBackground = true }.Start();
                     }
                     catch (Exception)
                     {
