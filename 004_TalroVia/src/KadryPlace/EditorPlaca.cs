@@ -209,7 +209,7 @@ namespace TalroVia.KadryPlace
       AddDataField( "Inne potrącenia [zł]", "INNE", EditorFieldType.Double, false );
       
       AddSeparator( "Wypłata" );
-      AddDataField( "Zapłacono", "ZAPLACONO", EditorFieldType.Currency, false );
+      AddDataField( "Zapłacono", "ZAPLACONO", EditorFieldType.Boolean, false );
       AddDataField( "Data wypłaty", "DATA", EditorFieldType.Date, false );
 
       AddSeparator( "Podsumowanie" );
