@@ -138,9 +138,9 @@ namespace TalroVia.KadryPlace
                 sql.AppendLine("LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = O.ID_UMOWA)");
                 sql.AppendLine("LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = O.ID_MIESIAC)");
                 sql.AppendLine("WHERE");
-                sql.AppendLine($"O.ID_UMOWA = {Utils.ToInt(dane["ID_UMOWA"])}");
+                sql.AppendLine($"O.ID_UMOWA = {Utils.ToLong(dane["ID_UMOWA"])}");
                 sql.AppendLine("AND");
-                sql.AppendLine($"O.ID_MIESIAC = {Utils.ToInt(dane["ID_MIESIAC"])}");
+                sql.AppendLine($"O.ID_MIESIAC = {Utils.ToLong(dane["ID_MIESIAC"])}");
                 
                 DataTable obecnosc = DataBase.Select(sql.ToString());
                 // With no attendance row for this contract and month, the amount is still printed,
@@ -172,7 +172,7 @@ namespace TalroVia.KadryPlace
             wypłata.Add(PrintFunctions.Text($"{++tresc}.", 5f, 0.15F, StringAlignment.Far, size: 8));
             // The day count comes from a separate lookup on the same contract and month; the label
             // is built whether or not the vacation amount is zero.
-            wypłata.Add(PrintFunctions.Text($"Wynagrodzenie za czas urlopu wypoczynkowego ({Utils.ToString(DataBase.SimpleSelect("URLOP_WYPOCZYNKOWY","OBECNOSC",$"ID_UMOWA = {Utils.ToInt(dane["ID_UMOWA"])} AND ID_MIESIAC = {Utils.ToInt(dane["ID_MIESIAC"])}"))} dni)", 70f, 0.15F, StringAlignment.Near, size: 8));
+            wypłata.Add(PrintFunctions.Text($"Wynagrodzenie za czas urlopu wypoczynkowego ({Utils.ToString(DataBase.SimpleSelect("URLOP_WYPOCZYNKOWY","OBECNOSC",$"ID_UMOWA = {Utils.ToLong(dane["ID_UMOWA"])} AND ID_MIESIAC = {Utils.ToLong(dane["ID_MIESIAC"])}"))} dni)", 70f, 0.15F, StringAlignment.Near, size: 8));
             wypłata.Add(PrintFunctions.Text($"{Utils.ToCurrencyString(dane["URLOP"])} zł", 25f, 0.15F, StringAlignment.Far, size: 8, font: FontStyle.Bold));
             wypłata.NewRow();
             wypłata.Add(PrintFunctions.Text($"{++tresc}.", 5f, 0.15F, StringAlignment.Far, size: 8));

@@ -206,7 +206,7 @@ namespace TalroVia.KadryPlace
           "Składki na ubezpieczenie społeczne finansowane ze środków Zleceniobiorcy\r\n" +
           "  emerytalna (9,76%)\r\n" +
           "  rentowa (1,5%)\r\n" +
-          "  chorobowa (2,50%)",
+          "  chorobowa (2,45%)",
           60, 0.5f, StringAlignment.Near, true, FontStyle.Regular, 8));
         // This cell holds four lines that must match the four label lines in the left cell. The
         // first is the total, then the three parts in the same order as the labels.

@@ -141,7 +141,7 @@ namespace TalroVia.KadryPlace
         /// </summary>
         private DataTable PobierzWyplaty(int rok, int miesiac)
         {
-            int idPracownik = Utils.ToInt(dane["ID_PRACOWNIK"]);
+            long idPracownik = Utils.ToLong(dane["ID_PRACOWNIK"]);
             if (GetParameter("ZestawienieKosztow", "SposobPrezentacji").AsInt == 1)
             {
                 return DataBase.Select("*", "WYPLATA",

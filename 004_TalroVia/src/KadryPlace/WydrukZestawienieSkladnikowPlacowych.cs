@@ -42,7 +42,7 @@ namespace TalroVia.KadryPlace
             // payout Id this module was opened for; every column read below comes from this one
             // row, so a field added to the statement must also be covered by the column list from
             // Umowa.Pola and by these joins.
-            DataRow dr = DataBase.TopSelect(Umowa.Pola(true, false, true),
+            DataRow dr = DataBase.TopSelect(Umowa.Pola(false, false, true),
                 "(WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) " +
                 "LEFT OUTER JOIN PRACOWNIK P ON P.ID_PRACOWNIK = U.ID_PRACOWNIK",
                 $"W.ID_WYPLATA = {Id}", "", "");
