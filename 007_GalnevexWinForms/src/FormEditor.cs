@@ -304,10 +304,11 @@ namespace Galnevex.WinForms
             ClientSize = new Size(pageWidth + 24, tabHeight + 16 + ButtonsHeight);
             if (Editor.Width > 0 && Editor.Height > 0)
             {
-                ClientSize = new Size(Schemas.Scale(Editor.Width), Schemas.Scale(Editor.Height));
+                ClientSize = new Size(Schemas.Scale(Editor.Width) < pageWidth + 24 - labelWidth ? pageWidth + 24 : Schemas.Scale(Editor.Width), Schemas.Scale(Editor.Height));
             }
             // A set size narrower than the captions (JPK_V7's long ones) still leaves the fields
-            // their room; the captions are cut.
+            // their room; the captions are cut. One too narrow for the fields themselves (the pay
+            // calculator's 320) opens as wide as its captions and fields need.
             labelWidth = Math.Min(labelWidth, ClientSize.Width - (pageWidth + 24 - labelWidth));
             if (Editor.Resize)
             {

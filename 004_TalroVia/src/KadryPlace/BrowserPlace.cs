@@ -162,7 +162,7 @@ namespace TalroVia.KadryPlace
 
         private void ZestawieniaClick(object sender, EventArgs e)
         {
-            Controller.Reports(new ReportsKadryPlacePracownik(Id));
+            Controller.Reports(new ReportsKadryPlacePracownik(Utils.ToLong(Row["ID_PRACOWNIK"])));
         }
 
         private void PrzeliczWyplateClick(object sender, EventArgs e)

@@ -25,6 +25,7 @@ namespace TalroVia.KadryPlace
             base.Open();
             this["ROK"].Value = System.DateTime.Now.Year;
             this["MIESIAC"].Value = System.DateTime.Now.Month;
+            this["DATA"].Value = System.DateTime.Now;
             this["UWZGLEDNIJ_KWOTE_WOLNA"].Value = true;
             this["UWZGLEDNIJ_FUNDUSZ_PRACY"].Value = true;
             this["UWZGLEDNIJ_FGSP"].Value = false;

@@ -111,7 +111,7 @@ namespace TalroVia.KadryPlace
 		{
 			// SUM over no rows gives NULL; the result goes through Utils.ToDecimal, and the
 			// transfer is still added for whatever amount results.
-			decimal kwota = Utils.ToDecimal(DataBase.SimpleSelect("SUM(SUMA_UBEZPIECZEN_SPOLECZNYCH) + SUM(SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO) + SUM(SUMA_SKLADEK_PRACODAWCY)", "WYPLATA W",
+			decimal kwota = Utils.ToDecimal(DataBase.SimpleSelect("SUM(SUMA_UBEZPIECZEN_SPOLECZNYCH) + SUM(SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO) + SUM(SUMA_SKLADEK_PRACODAWCY) - SUM(PPK_PRACODAWCA)", "WYPLATA W",
 				string.Format("W.ROK = {0} AND W.MIESIAC = {1}", rok, miesiac), "", ""));
 			List<string> lista = NowyPrzelew("120", kwota, KontoPracodawcy(), KontoZUS());
 			lista.Add(Nadawca());
