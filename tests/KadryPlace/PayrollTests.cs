@@ -27,7 +27,7 @@ namespace Tests
             Umowa(Pracownik("Nowak", "Anna", "90020312344", "60102010260000042270201111", urzad), 5, new DateTime(2026, 12, 31), 3000m, false);
         }
 
-        static long Pracownik(string nazwisko, string imie, string pesel, string konto, long urzad) =>
+        public static long Pracownik(string nazwisko, string imie, string pesel, string konto, long urzad) =>
             Utils.ToLong(DataBase.Insert("PRACOWNIK", r =>
             {
                 r["NAZWISKO"] = nazwisko;
@@ -37,20 +37,22 @@ namespace Tests
                 r["ID_URZAD_SKARBOWY"] = urzad;
             })["ID_PRACOWNIK"]);
 
-        /// <summary>A contract of the kind, saved through the new contract's editor.</summary>
-        public static long Umowa(long pracownik, int rodzaj, DateTime? koniec, decimal placa, bool ppk)
+        /// <summary>A contract of the kind from February 2026 (or the start given), saved through the new contract's editor.</summary>
+        public static long Umowa(long pracownik, int rodzaj, DateTime? koniec, decimal placa, bool ppk, DateTime? poczatek = null, params (string Column, object Value)[] inne)
         {
             var umowa = new EditorUmowaNowa(pracownik);
             umowa.CreateChoice();
             umowa.Choice.Id = rodzaj;
             umowa.Insert();
             umowa["DATA_UMOWY"].Value = new DateTime(2026, 1, 20);
-            umowa["DATA_ZATRUDNIENIA"].Value = new DateTime(2026, 2, 1);
+            umowa["DATA_ZATRUDNIENIA"].Value = poczatek ?? new DateTime(2026, 2, 1);
             if (koniec != null)
                 umowa["DATA_WYGASNIECIA"].Value = koniec.Value;
             umowa["RODZAJ"].Value = "Obsługa biura";
             umowa["PLACA_PODSTAWOWA"].Value = placa;
             umowa["JEST_PPK"].Value = ppk;
+            foreach (var i in inne)
+                umowa[i.Column].Value = i.Value;
             umowa.Commit();
             return umowa.Id;
         }
