@@ -53,7 +53,7 @@ namespace Tests
         [Fact]
         public void PayIsExportedAsBankTransfersAndPpkAndPostedIntoTheBook()
         {
-            KadryPlaceDb.Open("kp4_exports");
+            KadryPlaceDb.Open(Place.Db);
             string plik = Path.Combine(Path.GetTempPath(), "kp4-" + Guid.NewGuid().ToString("N"));
             try
             {

@@ -25,7 +25,7 @@ namespace Tests
         [Fact]
         public void ReportsSumTheMonthsPayBothContractsCountedAndAnEmployeesOwn()
         {
-            KadryPlaceDb.Open("kp4_reports");
+            KadryPlaceDb.Open(Place.Db);
             try
             {
                 Place.Pracownicy();
@@ -62,7 +62,7 @@ namespace Tests
         [Fact]
         public void PayCalculatorShowsItsCaptionsAndReckonsAsThePayroll()
         {
-            KadryPlaceDb.Open("kp4_calculator");
+            KadryPlaceDb.Open(Place.Db);
             try
             {
                 var kalkulator = new EditorKalkulatorPlac();

@@ -26,7 +26,7 @@ namespace Tests
         [Fact]
         public void EmploymentContractPaysContributionsAndTheAdvanceOnItsCostsAndTaxFreeShare()
         {
-            KadryPlaceDb.Open("kp4_rules_employment");
+            KadryPlaceDb.Open(Place.Db);
             try
             {
                 long urzad = KadryPlaceDb.UrzadSkarbowy();
@@ -51,7 +51,7 @@ namespace Tests
         [Fact]
         public void MandatePaysTwentyPercentCostsAndSicknessInsuranceOnlyWhenChosen()
         {
-            KadryPlaceDb.Open("kp4_rules_mandate");
+            KadryPlaceDb.Open(Place.Db);
             try
             {
                 long urzad = KadryPlaceDb.UrzadSkarbowy();

@@ -20,6 +20,9 @@ namespace Tests
     /// </summary>
     static class Place
     {
+        /// <summary>The one database of the payroll tests (each test starts it afresh).</summary>
+        public const string Db = "kp4_payroll";
+
         public static void Pracownicy()
         {
             long urzad = KadryPlaceDb.UrzadSkarbowy();
@@ -119,7 +122,7 @@ namespace Tests
         [Fact]
         public void MonthsPayIsComputedChangedRefusedWhenClosedAndPrinted()
         {
-            KadryPlaceDb.Open("kp4_payroll");
+            KadryPlaceDb.Open(Place.Db);
             try
             {
                 Place.Pracownicy();
