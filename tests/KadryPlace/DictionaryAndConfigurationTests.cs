@@ -75,5 +75,16 @@ namespace Tests
             }
             finally { MariaDb.CloseProgramDataBase(); }
         }
+
+        [Fact]
+        public void TheTaxAndZusAccountsMadeFromTheNipCarryValidCheckDigits()
+        {
+            var mikrorachunek = new Mikrorachunek();
+            foreach (string konto in new[] { mikrorachunek.Podatkowy("526-025-02-74"), mikrorachunek.ZUS("5260250274") })
+            {
+                string cyfry = konto.Replace(" ", "");
+                Assert.Equal(1, (int)(System.Numerics.BigInteger.Parse(cyfry.Substring(2) + "2521" + cyfry.Substring(0, 2)) % 97));
+            }
+        }
     }
 }
