@@ -162,6 +162,11 @@ namespace Galnevex.Library
 						stream.Write(content, 0, content.Length);
 					}
 				}
+				else if(method == "POST" || method == "PUT")
+				{
+					// An empty POST or PUT says so, as .NET Framework sends it; Mono would leave the length out.
+					rqs.ContentLength = 0;
+				}
 				
 				HttpWebResponse resp = (HttpWebResponse)rqs.GetResponse();
 

@@ -37,8 +37,8 @@ namespace Services
         /// <summary>The base address, the value for TALROVIA_SERVICES.</summary>
         public string Address { get; }
 
-        /// <summary>The folder of the data files, Data/ beside the program.</summary>
-        public static string DataFolder => Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "Data");
+        /// <summary>The folder of the data files, Data/ beside the program (where it was loaded from, also when the tests shadow-copy it).</summary>
+        public static string DataFolder => Path.Combine(Path.GetDirectoryName(new Uri(typeof(Server).Assembly.CodeBase).LocalPath), "Data");
 
         public void Start()
         {

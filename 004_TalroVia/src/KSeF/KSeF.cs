@@ -450,7 +450,7 @@ namespace TalroVia.KSeF
             XslCompiledTransform transform = new XslCompiledTransform();
             try
             {
-                transform.Load(arkusz, new XsltSettings(true, false), new XmlUrlResolver());
+                transform.Load(Internet.Address(arkusz), new XsltSettings(true, false), new XmlUrlResolver());
             }
             catch (WebException)
             {

@@ -44,8 +44,10 @@ namespace TalroVia.KSeF {
         }
 
         private JsonNode ToJsonNode(Stream json) {
+            // The answer is closed once read, so its connection is free for the next call.
             try {
-                return json != null ? JsonNode.Parse(json) : null;
+                using (json)
+                    return json != null ? JsonNode.Parse(json) : null;
             }
             catch { 
                 return null; 
@@ -171,7 +173,10 @@ namespace TalroVia.KSeF {
 
             using (X509Certificate2 publicCert = new X509Certificate2(Convert.FromBase64String(SecurityPublicKeyCertificates("KsefTokenEncryption")))) {
                 using (RSA rsa = publicCert.GetRSAPublicKey()) {
-                    byte[] encrypted = rsa.Encrypt(Encoding.ASCII.GetBytes(tokenAndTimestamp), RSAEncryptionPadding.OaepSHA256);
+                    // RSA-OAEP with SHA-256 through BouncyCastle, as RsaEncryptAesKey: Mono's RSA has no OaepSHA256.
+                    OaepEncoding oaep = new OaepEncoding(new RsaEngine(), new Sha256Digest());
+                    oaep.Init(true, DotNetUtilities.GetRsaPublicKey(rsa));
+                    byte[] encrypted = oaep.ProcessBlock(Encoding.ASCII.GetBytes(tokenAndTimestamp), 0, tokenAndTimestamp.Length);
                     JSON json = new JSON();
 
                     json.Add("challenge", challenge, false);
