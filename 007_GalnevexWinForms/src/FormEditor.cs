@@ -1276,6 +1276,11 @@ namespace Galnevex.WinForms
                         return;
                     }
                     field.Value = fileName;
+                    // A path is also handed to the editor, which may read the file (KSeF certificate and key).
+                    if (field.EditorFieldType == EditorFieldType.Path)
+                    {
+                        Editor.LoadFromFile(field.ColumnName, fileName);
+                    }
                     break;
             }
             RefreshFields(true);

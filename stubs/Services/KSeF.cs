@@ -219,6 +219,7 @@ namespace Services
         {
             context.Code = code;
             context.Description = description;
+            Console.WriteLine("KSeF: authentication (" + context.Method + " " + (context.Credential?["certificateSerialNumber"] ?? context.Credential?["referenceNumber"]) + ") for NIP " + context.Nip + ": " + code + " " + description);
         }
 
         private void AuthenticateToken(Call call)
