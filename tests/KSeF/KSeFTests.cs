@@ -4,11 +4,13 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Faktura;
+using TalroVia.KSeF;
 using Xunit;
 using static Tests.Forms;
 
@@ -31,8 +33,48 @@ namespace Tests
             string store = Path.Combine(Path.GetTempPath(), "ksef_store_" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("TALROVIA_KSEF_STORE", store);
             OutsideServices.Start();
-            typeof(TalroVia.KSeF.KSeF).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
+            Restart();
             return store;
+        }
+
+        /// <summary>The program's KSeF session ended, as when the program starts again.</summary>
+        static void Restart()
+        {
+            typeof(TalroVia.KSeF.KSeF).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
+            typeof(TalroVia.KSeF.KSeF).GetField("status", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "Niezalogowany");
+        }
+
+        /// <summary>
+        /// An FA (3) invoice of two items (2 x 100.00 at 23%, 3 x 20.00 at 8%, 310.80 in all), as another company's program
+        /// makes it; the parts of the RodzajFaktury, Fa head and lines may be replaced.
+        /// </summary>
+        static string FakturaXml(string sprzedawca, string nabywca, string numer, string rodzaj = "VAT", string waluta = "<KodWaluty>PLN</KodWaluty>", string korekta = "") =>
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><Faktura xmlns=\"http://crd.gov.pl/wzor/2025/06/25/13775/\">" +
+            "<Naglowek><KodFormularza kodSystemowy=\"FA (3)\" wersjaSchemy=\"1-0E\">FA</KodFormularza><WariantFormularza>3</WariantFormularza><DataWytworzeniaFa>2026-01-05T10:00:00Z</DataWytworzeniaFa></Naglowek>" +
+            "<Podmiot1><DaneIdentyfikacyjne><NIP>" + sprzedawca + "</NIP><Nazwa>Dostawca Sp. z o.o.</Nazwa></DaneIdentyfikacyjne><Adres><KodKraju>PL</KodKraju><AdresL1>Długa 5</AdresL1><AdresL2>09-411 Płock</AdresL2></Adres></Podmiot1>" +
+            "<Podmiot2><DaneIdentyfikacyjne><NIP>" + nabywca + "</NIP><Nazwa>Firma Testowa</Nazwa></DaneIdentyfikacyjne><Adres><KodKraju>PL</KodKraju><AdresL1>Prosta 1</AdresL1><AdresL2>00-001 Warszawa</AdresL2></Adres><JST>2</JST><GV>2</GV></Podmiot2>" +
+            "<Fa>" + waluta + "<P_1>2026-01-05</P_1><P_2>" + numer + "</P_2><P_13_1>200.00</P_13_1><P_14_1>46.00</P_14_1><P_13_2>60.00</P_13_2><P_14_2>4.80</P_14_2><P_15>310.80</P_15>" +
+            "<RodzajFaktury>" + rodzaj + "</RodzajFaktury>" + korekta +
+            "<FaWiersz><NrWierszaFa>1</NrWierszaFa><P_7>Kabel HDMI</P_7><P_8A>szt.</P_8A><P_8B>2</P_8B><P_9A>100.00</P_9A><P_11>200.00</P_11><P_12>23</P_12></FaWiersz>" +
+            "<FaWiersz><NrWierszaFa>2</NrWierszaFa><P_7>Książka</P_7><P_8A>szt.</P_8A><P_8B>3</P_8B><P_9A>20.00</P_9A><P_11>60.00</P_11><P_12>8</P_12></FaWiersz>" +
+            "<Platnosc><TerminPlatnosci><Termin>2026-01-19</Termin></TerminPlatnosci><FormaPlatnosci>6</FormaPlatnosci></Platnosc></Fa></Faktura>";
+
+        /// <summary>An access token of the company, signed in with its KSeF token through the program's client.</summary>
+        static string Dostep(KSeFOnLine ksef, string nip, string token)
+        {
+            JsonNode wyzwanie = ksef.AuthChallenge(nip, KSeFOnLine.IdentifierTypeNIP);
+            JsonNode uwierzytelnienie = ksef.AuthToken(wyzwanie["challenge"].ToString(), nip, token, wyzwanie["timestamp"].ToString());
+            return ksef.AuthRedeem(uwierzytelnienie["authenticationToken"]["token"].ToString())["accessToken"]["token"].ToString();
+        }
+
+        /// <summary>The invoice sent to KSeF in a session of its own, as another company's program sends it.</summary>
+        static void WyslijJako(string nip, string token, string xml)
+        {
+            var ksef = new KSeFOnLine();
+            string dostep = Dostep(ksef, nip, token);
+            string sesja = ksef.SessionOnlineOpen(dostep)["referenceNumber"].ToString();
+            Assert.NotNull(ksef.SessionOnlineSendInvoice(dostep, sesja, xml)?["referenceNumber"]);
+            ksef.SessionOnlineClose(dostep, sesja);
         }
 
         static void OpenFaktura(string db)
@@ -169,6 +211,166 @@ namespace Tests
                 Assert.Contains("<td>8 / 2026</td>", strona);
             }
             finally { Close(form); }
+        }
+
+        [Fact]
+        public void KSeFWindowDownloadsAPurchaseSentToTheCompanyShowsItAndMakesItASettledDocument()
+        {
+            OpenFaktura("ksef_okno");
+            WyslijJako("7740001454", TokenNabywcy, FakturaXml("7740001454", "5260250274", "FV 12/2026"));
+            // The list asks for the invoices stored up to now, given to the second.
+            Thread.Sleep(1000);
+            Assert.Empty(Konfiguracja(TalroVia.MetodaAutoryzacjiKSeF.TokenAutoryzacyjny, TokenFirmy));
+            var form = Lista(typeof(BrowserDokumentyKSeF));
+            try
+            {
+                Opcja(form, "Pobierz");
+                Czekaj(() => !TalroVia.KSeF.KSeF.Przetwarzanie && form.Browser.DataTable.Rows.Count == 1);
+                DataRow wiersz = form.Browser.DataTable.Rows[0];
+                Assert.Equal(DokumentKSeFTyp.Zakup, Utils.ToInt(wiersz["DOCUMENT_TYPE"]));
+                Assert.Equal("FV 12/2026", wiersz["INVOICE_NUMBER"]);
+                Assert.Equal("7740001454", wiersz["CONTRACTOR_IDENTIFIER"]);
+                Assert.Equal(310.80m, Convert.ToDecimal(wiersz["GROSS_AMOUNT"]));
+                string numer = wiersz["KSEF_NUMBER"].ToString();
+                form.Browser.Id = Utils.ToLong(wiersz["ID__KSEF_DOCUMENT"]);
+
+                string strona = null;
+                Assert.Empty(Prowadz(() => Opcja(form, "Wizualizuj"), Krok<FormWebBrowser>(f => { strona = File.ReadAllText(new Uri(f.Address).LocalPath); f.Close(); })));
+                Assert.Contains("<td>Dostawca Sp. z o.o.</td>", strona);
+                Assert.Contains("Numer KSeF: <b>" + numer + "</b>", strona);
+
+                Zaznacz(form, form.Browser.Id);
+                Assert.Equal(new[] { "Czy na pewno przenieść dokument?", "Dokument został przeniesiony." },
+                    Dialogs.Answer(DialogResult.Yes, () => Opcja(form, "Przenieś")));
+                DataRow dokument = DataBase.TopSelect("*", "NAGLOWEK", DataFunctions.WhereEquals("KSEF_REFERENCE_NUMBER", numer));
+                Assert.Equal(Dokument.DokumentZakupFaktura, Utils.ToLong(dokument["ID_DOKUMENT"]));
+                Assert.Equal("7740001454", dokument["PLATNIK_NIP"]);
+                Assert.Equal("Płock", dokument["PLATNIK_MIEJSCOWOSC"]);
+                Assert.Equal(310.80m, Convert.ToDecimal(dokument["KWOTA_POZOSTALO"]));
+                Assert.Equal(new[] { "Kabel HDMI 23% 246.00", "Książka 8% 64.80" }, DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + dokument["ID_NAGLOWEK"], "LP", "").Rows
+                    .Cast<DataRow>().Select(p => p["NAZWA"] + " " + p["VAT_IDENTYFIKATOR"] + " " + Convert.ToDecimal(p["WARTOSC_BRUTTO"]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)));
+
+                // "Rozlicz" opens the document's settlement: one payment of the whole amount.
+                Assert.Empty(Prowadz(() => Opcja(form, "Rozlicz"),
+                    Krok<FormEditor>(f =>
+                    {
+                        All(f).OfType<Button>().First(b => b.Text == "Dodaj").PerformClick();
+                        All(f).OfType<Button>().First(b => b.Text == (f.Editor.ButtonText ?? "&Zapisz")).PerformClick();
+                    }),
+                    Krok<FormChoice>(f =>
+                    {
+                        var drzewo = All(f).OfType<TreeView>().Single();
+                        drzewo.SelectedNode = drzewo.Nodes[0].Nodes[1];
+                        All(f).OfType<Button>().First(b => b.Text == "&Wybierz").PerformClick();
+                    }),
+                    Krok<FormEditor>(f => All(f).OfType<Button>().First(b => b.Text == (f.Editor.ButtonText ?? "&Zapisz")).PerformClick())));
+                dokument = DataBase.TopSelect("*", "NAGLOWEK", DataFunctions.WhereEquals("KSEF_REFERENCE_NUMBER", numer));
+                Assert.True(Utils.ToBool(dokument["ROZLICZONY"]));
+                Assert.True(Utils.ToBool(DataBase.TopSelect("*", "_KSEF_DOCUMENT", DataFunctions.WhereEquals("KSEF_NUMBER", numer))["PAID"]));
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void ABillSentFromTheRachunekProgramGetsItsKSeFNumber()
+        {
+            StandIn();
+            RachunekDb.Open("ksef_rachunek");
+            Assert.NotNull(typeof(TalroVia.Rachunek.WinForms.FormEditorDaneFirmy).Assembly);
+            Settings.WriteString("DaneFirmy", "NIP", "7740001454");
+            Settings.WriteString("Wydruk", "TrescStopki", "Sprzedawca zwolniony podmiotowo z podatku VAT");
+            var konfiguracja = new TalroVia.Rachunek.ConfigurationRachunek();
+            Assert.Empty(Formularz(() => Controller.Update(konfiguracja, 0),
+                () => Wpisz(konfiguracja, ("KSeF.AuthorizationMethod", TalroVia.MetodaAutoryzacjiKSeF.TokenAutoryzacyjny), ("KSeF.Token2", TokenNabywcy))));
+            var numeracja = new TalroVia.Rachunek.EditorWyborNumeracji();
+            numeracja.Update(0);
+            numeracja["Dokumenty.Numeracja"].Value = TalroVia.Rachunek.RodzajNumeracji.Roczna;
+            numeracja["Dokumenty.Numer"].Value = "3 / 2026";
+            numeracja.Commit();
+            var rachunek = new TalroVia.Rachunek.EditorDokument();
+            rachunek.CreateChoice();
+            rachunek.Choice.Id = TalroVia.Rachunek.Dokument.Rachunek;
+            rachunek.Insert();
+            Wpisz(rachunek, ("PLATNIK_NAZWA", "Firma Testowa"), ("PLATNIK_NIP", "5260250274"), ("PLATNIK_ADRES", "Prosta 1"), ("PLATNIK_KOD", "00-001"), ("PLATNIK_MIEJSCOWOSC", "Warszawa"));
+            rachunek["PLATNOSC_IDENTYFIKATOR"].Value = "przelew";
+            var pozycja = new TalroVia.Rachunek.EditorPozycja { OwnerView = rachunek.Sections.Cast<EditorSection>().Select(c => c.Grid).First(g => g != null) };
+            pozycja.Insert();
+            pozycja["NAZWA"].Value = "Usługa projektowa";
+            pozycja["JM_IDENTYFIKATOR"].Value = "usł.";
+            pozycja["ILOSC"].Value = 1m;
+            pozycja["CENA"].Value = 250m;
+            pozycja.Commit();
+            rachunek.Commit();
+            var form = Lista(typeof(TalroVia.Rachunek.BrowserDokumenty));
+            try
+            {
+                form.Browser.Id = rachunek.Id;
+                Assert.Equal(new[] { "Czy jesteś pewien, że chcesz wysłać zaznaczony dokument do KSeF?" }, Dialogs.Answer(DialogResult.Yes, () =>
+                {
+                    Opcja(form, "Wyślij dokument do KSeF...");
+                    Czekaj(() => Utils.ToInt(Naglowek(rachunek.Id)["STATUS_KSEF"]) == StatusKSeF.Wyslany);
+                }));
+                Assert.Matches("^7740001454-" + DateTime.UtcNow.ToString("yyyyMMdd") + "-[0-9A-F]{12}-[0-9A-F]{2}$", Naglowek(rachunek.Id)["KSEF_REFERENCE_NUMBER"].ToString());
+                Assert.True(Utils.ToBool(Naglowek(rachunek.Id)["WYSLANY_DO_KSEF"]));
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void ATokenMadeInKSeFSignsInUntilRevokedAndAnEnrolledCertificateLoadedInKonfiguracjaSignsInAfter()
+        {
+            OpenFaktura("ksef_konfiguracja");
+            string folder = Environment.GetEnvironmentVariable("TALROVIA_KSEF_STORE");
+            // In KSeF (its web application, here the program's client) a token is made for the company.
+            var ksef = new KSeFOnLine();
+            string dostep = Dostep(ksef, "5260250274", TokenFirmy);
+            JsonNode nowy = ksef.CreateToken(dostep, "Token do faktur", true, true, false, false, false, false);
+            Assert.Empty(Konfiguracja(TalroVia.MetodaAutoryzacjiKSeF.TokenAutoryzacyjny, nowy["token"].ToString()));
+            Assert.Equal("", TalroVia.KSeF.KSeF.PobierzFakture("5260250274-20260105-000000000000-00"));
+            Assert.Equal("Gotowy", TalroVia.KSeF.KSeF.Status);
+
+            // Revoked, it no longer signs in: the program's state says so.
+            ksef.DeleteToken(dostep, nowy["referenceNumber"].ToString());
+            Restart();
+            Assert.Equal("", TalroVia.KSeF.KSeF.PobierzFakture("5260250274-20260105-000000000000-00"));
+            Assert.Equal("Błąd autoryzacji", TalroVia.KSeF.KSeF.Status);
+            Assert.False(TalroVia.KSeF.KSeF.Zalogowany);
+
+            // A certificate enrolled from a request made with the company's data, loaded with its key in Konfiguracja ▸ KSeF.
+            var generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+            generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
+            var klucze = generator.GenerateKeyPair();
+            JsonNode dane = ksef.GetCertificateDate(dostep);
+            var podmiot = new Org.BouncyCastle.Asn1.X509.X509Name(
+                new List<Org.BouncyCastle.Asn1.DerObjectIdentifier> { Org.BouncyCastle.Asn1.X509.X509Name.CN, new Org.BouncyCastle.Asn1.DerObjectIdentifier("2.5.4.97"), Org.BouncyCastle.Asn1.X509.X509Name.C },
+                new List<string> { dane["commonName"].ToString(), dane["organizationIdentifier"].ToString(), "PL" });
+            var wniosek = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest("SHA256WITHRSA", podmiot, klucze.Public, null, klucze.Private);
+            Assert.NotNull(ksef.CertificatesEnrollments(dostep, "Certyfikat programu", "Authentication", Convert.ToBase64String(wniosek.GetEncoded()))?["referenceNumber"]);
+            string numer = ksef.CertificatesQuery(dostep)["certificates"][0]["certificateSerialNumber"].ToString();
+            string certyfikat = Path.Combine(folder, "certyfikat.pem"), klucz = Path.Combine(folder, "klucz.pem");
+            File.WriteAllText(certyfikat, "-----BEGIN CERTIFICATE-----\n" + ksef.CertificatesRetrieve(dostep, numer)["certificates"][0]["certificate"] + "\n-----END CERTIFICATE-----\n");
+            using (var pisz = new StreamWriter(klucz))
+                new Org.BouncyCastle.OpenSsl.PemWriter(pisz).WriteObject(klucze.Private);
+            var kontroler = new SaveAs();
+            Controller.IController = kontroler;
+            var ladowanie = new EditorLadowanieCertyfikatu();
+            Assert.Equal(new[] { "Certyfikat został zapisany." }, Formularz(() => Controller.Update(ladowanie, 0), () =>
+            {
+                var okno = Application.OpenForms.OfType<FormEditor>().Last();
+                foreach (var (pole, plik) in new[] { ("KSeF.Certyfikat.Certyfikat", certyfikat), ("KSeF.Certyfikat.KluczPrywatny", klucz) })
+                {
+                    kontroler.OpenPath = plik;
+                    All(okno).OfType<Button>().First(b => b.Name == "Button_" + pole).PerformClick();
+                }
+                Wpisz(ladowanie, ("KSeF.Certyfikat.Haslo", "haslo"));
+            }));
+            Assert.Equal("certyfikat.pem", Settings.ReadString("KSeF.Certyfikat", "Certyfikat", ""));
+            Assert.Empty(Konfiguracja(TalroVia.MetodaAutoryzacjiKSeF.Certyfikat));
+            Restart();
+            Assert.Equal("", TalroVia.KSeF.KSeF.PobierzFakture("5260250274-20260105-000000000000-00"));
+            Assert.Equal("Gotowy", TalroVia.KSeF.KSeF.Status);
+            Assert.True(TalroVia.KSeF.KSeF.Zalogowany);
+            Close();
         }
     }
 }
