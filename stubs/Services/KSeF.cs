@@ -62,6 +62,7 @@ namespace Services
 
         private readonly Dictionary<string, (DateTime Timestamp, string Nip)> challenges = new Dictionary<string, (DateTime, string)>();
         private readonly Dictionary<string, Context> authentications = new Dictionary<string, Context>();
+        private readonly Dictionary<string, Context> authenticationTokens = new Dictionary<string, Context>();
         private readonly Dictionary<string, Context> tokens = new Dictionary<string, Context>();
         private readonly Dictionary<string, Context> refreshTokens = new Dictionary<string, Context>();
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
@@ -210,7 +211,7 @@ namespace Services
             Context context = new Context { Nip = nip, Method = method, ValidUntil = DateTime.UtcNow.AddMinutes(15) };
             string reference = KSeFStore.Reference("AU"), token = Convert.ToBase64String(KSeFStore.Random(32));
             authentications[reference] = context;
-            tokens[token] = context;
+            authenticationTokens[token] = context;
             call.Json(new JsonObject { ["referenceNumber"] = reference, ["authenticationToken"] = new JsonObject { ["token"] = token, ["validUntil"] = KSeFStore.Date(context.ValidUntil) } }.ToJsonString(), 202);
             return context;
         }
@@ -331,7 +332,7 @@ namespace Services
 
         private void AuthenticationStatus(Call call, string reference)
         {
-            if (!authentications.TryGetValue(reference, out Context context) || !tokens.TryGetValue(Bearer(call), out Context bearer) || bearer != context)
+            if (!authentications.TryGetValue(reference, out Context context) || !authenticationTokens.TryGetValue(Bearer(call), out Context bearer) || bearer != context)
             {
                 Error(call, 401, 21301, "Brak autoryzacji.", "Wymagany token uwierzytelniania tej operacji.");
                 return;
@@ -355,13 +356,12 @@ namespace Services
         private void Redeem(Call call)
         {
             string bearer = Bearer(call);
-            if (!tokens.TryGetValue(bearer, out Context context) || !authentications.ContainsValue(context) || context.Code != 200 || context.Redeemed)
+            if (!authenticationTokens.TryGetValue(bearer, out Context context) || context.Code != 200 || context.Redeemed)
             {
                 Error(call, 400, 21304, "Brak uwierzytelnienia.", "Operacja uwierzytelniania nie zakończyła się sukcesem albo tokeny zostały już pobrane.");
                 return;
             }
             context.Redeemed = true;
-            tokens.Remove(bearer);
             call.Json(new JsonObject { ["accessToken"] = NewToken(tokens, context, TimeSpan.FromMinutes(15)), ["refreshToken"] = NewToken(refreshTokens, context, TimeSpan.FromDays(7)) }.ToJsonString());
         }
 

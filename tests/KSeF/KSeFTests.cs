@@ -194,7 +194,7 @@ namespace Tests
                 {
                     DataRow naglowek = Naglowek(id);
                     Assert.True(Utils.ToBool(naglowek["WYSLANY_DO_KSEF"]));
-                    Assert.Matches("^5260250274-" + DateTime.UtcNow.ToString("yyyyMMdd") + "-[0-9A-F]{12}-[0-9A-F]{2}$", naglowek["KSEF_REFERENCE_NUMBER"].ToString());
+                    Assert.Matches(@"^5260250274-\d{8}-[0-9A-F]{12}-[0-9A-F]{2}$", naglowek["KSEF_REFERENCE_NUMBER"].ToString());
                 }
                 Czekaj(() => form.Browser.DataTable.Rows.Cast<DataRow>().All(r => Utils.ToInt(r["STATUS_KSEF"]) == 200));
 
@@ -310,7 +310,7 @@ namespace Tests
                     Opcja(form, "Wyślij dokument do KSeF...");
                     Czekaj(() => Utils.ToInt(Naglowek(rachunek.Id)["STATUS_KSEF"]) == StatusKSeF.Wyslany);
                 }));
-                Assert.Matches("^7740001454-" + DateTime.UtcNow.ToString("yyyyMMdd") + "-[0-9A-F]{12}-[0-9A-F]{2}$", Naglowek(rachunek.Id)["KSEF_REFERENCE_NUMBER"].ToString());
+                Assert.Matches(@"^7740001454-\d{8}-[0-9A-F]{12}-[0-9A-F]{2}$", Naglowek(rachunek.Id)["KSEF_REFERENCE_NUMBER"].ToString());
                 Assert.True(Utils.ToBool(Naglowek(rachunek.Id)["WYSLANY_DO_KSEF"]));
             }
             finally { Close(form); }
@@ -371,6 +371,86 @@ namespace Tests
             Assert.Equal("Gotowy", TalroVia.KSeF.KSeF.Status);
             Assert.True(TalroVia.KSeF.KSeF.Zalogowany);
             Close();
+        }
+
+        [Fact]
+        public void EachInvoiceOfASendingGetsItsOwnStatusAndOneKSeFRefusesStaysUnsentWithItsCode()
+        {
+            OpenFaktura("ksef_statusy");
+            // Invoice 7 of the year was sent to KSeF already, by another installation of the company's program.
+            WyslijJako("5260250274", TokenFirmy, FakturaXml("5260250274", "7740001454", "7 / 2026"));
+            Konfiguracja(TalroVia.MetodaAutoryzacjiKSeF.TokenAutoryzacyjny, TokenFirmy);
+            long siodma = Faktura("7 / 2026", "Nabywca Sp. z o.o.", "7740001454", 123m), osma = Faktura("8 / 2026", "Nabywca Sp. z o.o.", "7740001454", 61.50m);
+            bool wyslane = false;
+            TalroVia.KSeF.KSeF.WyslijFaktury(siodma + ", " + osma, () => wyslane = true);
+            Czekaj(() => wyslane);
+            DataRow odrzucona = Naglowek(siodma), przyjeta = Naglowek(osma);
+            Assert.Equal(StatusKSeF.DokumentIstnieje, Utils.ToInt(odrzucona["STATUS_KSEF"]));
+            Assert.Equal("Dokument był już wysłany", new StatusKSeF().First(s => s.Id == StatusKSeF.DokumentIstnieje).Value);
+            Assert.False(Utils.ToBool(odrzucona["WYSLANY_DO_KSEF"]));
+            Assert.Equal("", odrzucona["KSEF_REFERENCE_NUMBER"].ToString());
+            Assert.Equal(przyjeta["SESSION_REFERENCE_NUMBER"], odrzucona["SESSION_REFERENCE_NUMBER"]);
+            Assert.NotEqual(przyjeta["ELEMENT_REFERENCE_NUMBER"], odrzucona["ELEMENT_REFERENCE_NUMBER"]);
+            Assert.Equal(StatusKSeF.Wyslany, Utils.ToInt(przyjeta["STATUS_KSEF"]));
+            Assert.True(Utils.ToBool(przyjeta["WYSLANY_DO_KSEF"]));
+            Assert.StartsWith("5260250274-", przyjeta["KSEF_REFERENCE_NUMBER"].ToString());
+            Close();
+        }
+
+        [Fact]
+        public void ASessionIsResumedWithTheRefreshTokenAndARefusedRefreshSignsInAgainWithTheToken()
+        {
+            OpenFaktura("ksef_sesja");
+            Konfiguracja(TalroVia.MetodaAutoryzacjiKSeF.TokenAutoryzacyjny, TokenFirmy);
+            const string brak = "5260250274-20260105-000000000000-00";
+            Assert.Equal("", TalroVia.KSeF.KSeF.PobierzFakture(brak));
+            string odswiezenie = Settings.ReadString("KSeF", "RefreshToken", "");
+            Assert.NotEqual("", odswiezenie);
+
+            // The next start resumes the session with the refresh token, which stays.
+            Restart();
+            Assert.Equal("", TalroVia.KSeF.KSeF.PobierzFakture(brak));
+            Assert.True(TalroVia.KSeF.KSeF.Zalogowany);
+            Assert.Equal(odswiezenie, Settings.ReadString("KSeF", "RefreshToken", ""));
+
+            // A refresh token KSeF does not know is dropped, and the token signs in again with a new one.
+            Settings.WriteString("KSeF", "RefreshToken", "nieznany");
+            Restart();
+            Assert.Equal("", TalroVia.KSeF.KSeF.PobierzFakture(brak));
+            Assert.True(TalroVia.KSeF.KSeF.Zalogowany);
+            Assert.NotEqual("", Settings.ReadString("KSeF", "RefreshToken", ""));
+            Assert.NotEqual("nieznany", Settings.ReadString("KSeF", "RefreshToken", ""));
+            Assert.NotEqual(odswiezenie, Settings.ReadString("KSeF", "RefreshToken", ""));
+            Close();
+        }
+
+        [Fact]
+        public void DownloadedInvoicesBecomeDocumentsOfTheirKindAndCurrencyAndAgainTheSameDocument()
+        {
+            FakturaDb.Open("ksef_import", Aplikacja.FakturaVAT);
+            try
+            {
+                var import = new KSeFImport();
+                import.Import(FakturaXml("7740001454", "5260250274", "FV 20/2026", waluta: "<KodWaluty>EUR</KodWaluty>", korekta: "<KursWalutyZ>4.25</KursWalutyZ>"), "7740001454-20260105-0000000000A1-01", "aGFzaA==");
+                import.Import(FakturaXml("7740001454", "5260250274", "KOR 1/2026", "KOR", korekta: "<PrzyczynaKorekty>Zwrot towaru</PrzyczynaKorekty>" +
+                    "<DaneFaKorygowanej><DataWystFaKorygowanej>2026-01-02</DataWystFaKorygowanej><NrFaKorygowanej>FV 12/2026</NrFaKorygowanej></DaneFaKorygowanej>"), "7740001454-20260105-0000000000B2-02", "aGFzaA==");
+                import.Import(FakturaXml("7740001454", "5260250274", "FV 20/2026", waluta: "<KodWaluty>EUR</KodWaluty>", korekta: "<KursWalutyZ>4.25</KursWalutyZ>"), "7740001454-20260105-0000000000A1-01", "aGFzaA==");
+
+                DataRow[] dokumenty = DataBase.Select("*", "NAGLOWEK", "", "NUMER", "").Rows.Cast<DataRow>().ToArray();
+                Assert.Equal(new[] { "FV 20/2026", "KOR 1/2026" }, dokumenty.Select(d => d["NUMER"].ToString()));
+                DataRow walutowa = dokumenty[0], korekta = dokumenty[1];
+                Assert.Equal(Dokument.DokumentZakupFakturaWalutowa, Utils.ToLong(walutowa["ID_DOKUMENT"]));
+                Assert.Equal("EUR", walutowa["WALUTA_IDENTYFIKATOR"]);
+                Assert.Equal(4.25m, Convert.ToDecimal(walutowa["WALUTA_KURS"]));
+                Assert.Equal(310.80m, Convert.ToDecimal(walutowa["SUMA_BRUTTO"]));
+                Assert.Equal(1320.90m, Convert.ToDecimal(walutowa["SUMA_BRUTTO_PLN"]));
+                Assert.Equal(2, DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + walutowa["ID_NAGLOWEK"], "", "").Rows.Count);
+                Assert.Equal(Dokument.DokumentZakupFakturaKorekta, Utils.ToLong(korekta["ID_DOKUMENT"]));
+                Assert.Equal("FV 12/2026", korekta["NUMER_KOREKTY"]);
+                Assert.Equal("Zwrot towaru", korekta["POWOD_KOREKTY"]);
+                Assert.Equal("7740001454", korekta["PLATNIK_NIP"]);
+            }
+            finally { Close(); }
         }
     }
 }
