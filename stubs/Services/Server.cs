@@ -37,7 +37,7 @@ namespace Services
         /// <summary>The base address, the value for TALROVIA_SERVICES.</summary>
         public string Address { get; }
 
-        /// <summary>The folder of the data files, Data/ beside the program (where it was loaded from, also when the tests shadow-copy it).</summary>
+        /// <summary>The folder of the data files, Data/ beside the program (where it was built, not a shadow copy of it).</summary>
         public static string DataFolder => Path.Combine(Path.GetDirectoryName(new Uri(typeof(Server).Assembly.CodeBase).LocalPath), "Data");
 
         public void Start()
