@@ -147,6 +147,8 @@ namespace Services
         {
             HttpListenerResponse response = Context.Response;
             response.StatusCode = status;
+            // Each answer closes its connection: a kept one the listener drops later could be taken again by a client.
+            response.KeepAlive = false;
             response.ContentType = contentType + (contentType.StartsWith("text/") || contentType.Contains("json") || contentType.Contains("xml") ? "; charset=utf-8" : "");
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
@@ -158,6 +160,7 @@ namespace Services
         /// <summary>Sends the caller on to another address.</summary>
         public void Redirect(string address)
         {
+            Context.Response.KeepAlive = false;
             Context.Response.Redirect(address);
             Context.Response.Close();
         }

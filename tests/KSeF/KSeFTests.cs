@@ -21,8 +21,10 @@ namespace Tests
     /// the Faktura jobs (sending invoices from the register, the KSeF window, Konfiguracja ▸ KSeF) and the Rachunek one
     /// (a bill sent), then the rules they rest on.
     /// </summary>
-    public class KSeFTests
+    public class KSeFTests : IDisposable
     {
+        public void Dispose() => OutsideServices.Stop();
+
         /// <summary>The KSeF tokens the stand-in's data (Data/ksef/subjects.json) holds for the two companies.</summary>
         const string TokenFirmy = "20260101-EC-7CDDD97AB7-DECD21571F-D3|nip-5260250274|484ae0b1f686f2038a607f359f984b0a7b47e29ffc33a0505799027d469e97a9";
         const string TokenNabywcy = "20260101-EC-495634D79E-0998269732-86|nip-7740001454|55ec22f9c4e89d0845d7b0f4029ee2af559863f53f7f21c26f9f51efafc7745c";

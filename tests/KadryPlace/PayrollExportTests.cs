@@ -21,19 +21,9 @@ namespace Tests
     {
         const string Ksiega = "kp4_posting_ksiega";
 
-        /// <summary>The accounting program's database (ksiegowosc-posting.sql) with the company's NIP, opened as Ksiegowanie's connection.</summary>
-        static void PolaczKsiegowosc()
+        /// <summary>The accounting database made by the Ksiegowosc program (KsiegowoscDb.Make), opened as Ksiegowanie's connection.</summary>
+        static void PolaczKsiegowosc(string connection)
         {
-            MariaDb.Ensure(Ksiega, Ksiega, Ksiega);
-            foreach (string table in new[] { "_SETTING", "OKRES", "KSIEGA", "RYCZALT", "_KSEF_DOCUMENT" })
-                MariaDb.Command(Ksiega, Ksiega, Ksiega, "DROP TABLE IF EXISTS " + table);
-            Process p = Process.Start(new ProcessStartInfo("sh", string.Format("-c \"mysql -h 127.0.0.1 -P 3306 -u {0} -p{0} {0} < 006_TalroViaRachunekWinForms/ksiegowosc-posting.sql\"", Ksiega))
-            { WorkingDirectory = MariaDb.Root, UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
-            MariaDb.Command(Ksiega, Ksiega, Ksiega, "INSERT INTO _SETTING (ID__SETTING, PATH, VAL) VALUES (1, 'DaneFirmy.NIP', '526-025-02-74'), (2, 'Program.Name', 'KSIEGA.EXE'), (3, 'Ksiega.Rodzaj', '0')");
-
-            string connection = string.Format("Server=127.0.0.1;Port=3306;Database={0};Uid={0};Pwd={0}", Ksiega);
             Settings.WriteBool("Ksiegowanie", "Integracja", true);
             Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", ProgramyKsiegowe.Ksiega);
             Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
@@ -53,6 +43,7 @@ namespace Tests
         [Fact]
         public void PayIsExportedAsBankTransfersAndPpkAndPostedIntoTheBook()
         {
+            string ksiega = KsiegowoscDb.Make(Ksiega, new (string, string)[0]);
             KadryPlaceDb.Open(Place.Db);
             string plik = Path.Combine(Path.GetTempPath(), "kp4-" + Guid.NewGuid().ToString("N"));
             try
@@ -89,7 +80,7 @@ namespace Tests
 
                 // "Zaksięguj": one entry of the month the pay is paid in (April), gross as wages and
                 // the employer's contributions as other expenses; "Wyksięguj" takes it away.
-                PolaczKsiegowosc();
+                PolaczKsiegowosc(ksiega);
                 Assert.Equal(new[] { "Czy jesteś pewien, że chcesz zaksięgować w księdze przychodów i rozchodów wynagrodzenia za miesiąc marzec za rok 2026?",
                     "Wynagrodzenia za miesiąc marzec za rok 2026 zostały zaksięgowane w księdze przychodów i rozchodów." },
                     Dialogs.Answer(DialogResult.Yes, () => Place.Opcja(lista, "Zaksięguj")));
