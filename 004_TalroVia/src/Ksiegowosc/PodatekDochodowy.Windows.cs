@@ -95,7 +95,7 @@ namespace TalroVia.Ksiegowosc
 		private void WybierzRokClick(object sender, EventArgs e)
 		{
 			object value;
-			if (Controller.Input("Podaj rok podatku dochodowego:", out value, rok) != Result.Yes)
+			if (Controller.Input("Podaj rok podatku dochodowego:", out value, rok) != Result.OK)
 			{
 				return;
 			}
@@ -114,7 +114,7 @@ namespace TalroVia.Ksiegowosc
 		private void WybierzWlascicielaClick(object sender, EventArgs e)
 		{
 			object value;
-			if (Controller.Input("Podaj identyfikator właściciela:", out value, wlasciciel) != Result.Yes)
+			if (Controller.Input("Podaj identyfikator właściciela:", out value, wlasciciel) != Result.OK)
 			{
 				return;
 			}

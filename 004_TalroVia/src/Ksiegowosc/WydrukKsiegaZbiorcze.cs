@@ -147,18 +147,17 @@ namespace TalroVia.Ksiegowosc
 			PrintTable sumTable2 = PrintFunctions.Table();
 			{
 				sumTable2.NewRow();
-				// These running sums are keyed by the underscore-prefixed names also used as the
-				// query aliases.
-				sumTable2.Add(PrintFunctions.PageSum("_SPRZEDAZ", 8, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_SPRZEDAZ_INNE", 8, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_RAZEM_PRZYCHOD", 8, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_ZAKUP", 10, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_ZAKUP_KOSZTY", 7, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_WYNAGRODZENIA", 8, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_WYDATKI", 8, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_RAZEM_WYDATKI", 8, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_WYDATKI_INNE", 7, 0.25F, FontStyle.Regular, 8));
-				sumTable2.Add(PrintFunctions.PageSum("_BADANIA_KOSZT", 18, 0.25F, FontStyle.Regular, 8));
+				// These running sums are keyed by the column names the monthly cells sum under.
+				sumTable2.Add(PrintFunctions.PageSum("SPRZEDAZ", 8, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("SPRZEDAZ_INNE", 8, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("RAZEM_PRZYCHOD", 8, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("ZAKUP", 10, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("ZAKUP_KOSZTY", 7, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("WYNAGRODZENIA", 8, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("WYDATKI", 8, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("RAZEM_WYDATKI", 8, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("WYDATKI_INNE", 7, 0.25F, FontStyle.Regular, 8));
+				sumTable2.Add(PrintFunctions.PageSum("BADANIA_KOSZT", 18, 0.25F, FontStyle.Regular, 8));
 			}
 			sumTable2.Close();
 
