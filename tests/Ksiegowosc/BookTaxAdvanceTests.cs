@@ -39,17 +39,23 @@ namespace Tests
             editor.Commit();
         }
 
-        /// <summary>The paid ZUS contributions of a month, of the company without owners.</summary>
-        static void Zus(int miesiac, decimal spoleczne, decimal zdrowotne) => DataBase.Insert("ZUS", r =>
+        /// <summary>The owner of the whole company, saved through the owners' editor.</summary>
+        static void Wlasciciel()
         {
-            r["ID_WLASCICIEL"] = 0;
-            r["ROK"] = 2025;
-            r["MIESIAC"] = miesiac;
-            r["DATA"] = new DateTime(2025, miesiac, 10);
-            r["SPOLECZNE"] = spoleczne;
-            r["ZDROWOTNE"] = zdrowotne;
-            r["ZAPLACONE"] = true;
-        });
+            var editor = new EditorWspolnik();
+            editor.Insert();
+            Wpisz(editor, ("NAZWISKOIMIE", "Kowalski Jan"), ("DATA_URODZENIA", new DateTime(1980, 5, 1)), ("ADRES", "Prosta 1"), ("KOD", "00-001"), ("MIEJSCOWOSC", "Warszawa"), ("UDZIALY", 100m));
+            editor.Commit();
+        }
+
+        /// <summary>The ZUS contributions of a month, paid on its 10th, saved through their editor (the owner's).</summary>
+        static void Zus(int miesiac, decimal spoleczne, decimal zdrowotne)
+        {
+            var editor = new EditorSkladkaZUS();
+            editor.Insert();
+            Wpisz(editor, ("ROK", 2025), ("MIESIAC", miesiac), ("SPOLECZNE", spoleczne), ("ZDROWOTNE", zdrowotne), ("ZAPLACONE", true), ("DATA", new DateTime(2025, miesiac, 10)));
+            editor.Commit();
+        }
 
         /// <summary>The advance of the month computed and saved by its editor; its row.</summary>
         static DataRow Zaliczka(Editor editor, int miesiac, bool zaplacony = false)
@@ -128,11 +134,11 @@ namespace Tests
         /// <summary>
         /// March 2025 from the opening values (income 10000), February's income 40000, March's
         /// income (the given sales + 2000 other) and costs (purchase 8000, its costs 500, wages
-        /// 3000, other 1500), and 1500 of social and 400 of health contributions paid each month;
-        /// February's advance is paid. The health contribution is no deduction from the tax; on
-        /// the linear tax it is a cost. Progressive, February: 50000 - 3000 = 47000, 5640 - 3600 =
-        /// 2040; linear: 50000 - 3000 - 800 = 46200, x 19% = 8778. March: income 52000 + sales,
-        /// costs 13000, social contributions 4500.
+        /// 3000, other 1500), and the owner's 1500 of social and 400 of health contributions paid
+        /// each month; February's advance is paid. The health contribution is no deduction from
+        /// the tax; on the linear tax it is a cost. Progressive, February: 50000 - 3000 = 47000,
+        /// 5640 - 3600 = 2040; linear: 50000 - 3000 - 800 = 46200, x 19% = 8778. March: income
+        /// 52000 + sales, costs 13000, social contributions 4500.
         /// </summary>
         [Theory]
         [InlineData(0, 30000, 47000, 2040, 82000, 0, 64500, 2100)]      // 64500 x 12% = 7740 - 2040 - 3600
@@ -149,6 +155,7 @@ namespace Tests
                 Wpis(1, new DateTime(2025, 3, 10), ("SPRZEDAZ", (decimal)sprzedaz), ("SPRZEDAZ_INNE", 2000m));
                 Wpis(2, new DateTime(2025, 3, 12), ("ZAKUP", 8000m), ("ZAKUP_KOSZTY", 500m), ("WYNAGRODZENIA", 3000m), ("WYDATKI", 1500m));
                 Wpis(1, new DateTime(2025, 4, 1), ("SPRZEDAZ", 9999m));
+                Wlasciciel();
                 for (int miesiac = 1; miesiac <= 4; miesiac++)
                     Zus(miesiac, 1500m, 400m);
                 Assert.Equal(new decimal[] { 50000, 0, podstawaLuty, zaplacone }, Kwoty(Zaliczka(new EditorZaliczkaPIT(), 2, true), "PRZYCHOD", "KOSZTY", "PODSTAWA_OPODATKOWANIA", "KWOTA"));
@@ -160,9 +167,9 @@ namespace Tests
 
         /// <summary>
         /// March: 1000 at 17%, 2000 at 8,5%, 500 at 3% (an opening stock entry of 700 and
-        /// February's 999 left out), contributions 700 and half of the health 400 off the base:
-        /// 2600 x 355 / 3500 = 263,71, paid as 264. April: 500 less 700 and 200 leaves 400 to carry
-        /// and nothing to pay. May: 3000 at 17% less April's 400: 2600 x 17% = 442.
+        /// February's 999 left out), the owner's contributions 700 and half of the health 400 off
+        /// the base: 2600 x 355 / 3500 = 263,71, paid as 264. April: 500 less 700 and 200 leaves
+        /// 400 to carry and nothing to pay. May: 3000 at 17% less April's 400: 2600 x 17% = 442.
         /// </summary>
         [Fact]
         public void TheLumpSumIsEachRatesShareOfTheBaseAndAShortBaseIsCarriedToTheNextMonth()
@@ -177,6 +184,7 @@ namespace Tests
                 Przychod(new DateTime(2025, 3, 20), 1, ("STAWKA85", 2000m), ("STAWKA30", 500m));
                 Przychod(new DateTime(2025, 4, 8), 1, ("STAWKA85", 500m));
                 Przychod(new DateTime(2025, 5, 6), 1, ("STAWKA170", 3000m));
+                Wlasciciel();
                 Zus(3, 700m, 400m);
                 Zus(4, 700m, 400m);
                 string[] kolumny = { "PRZYCHOD", "KOSZTY", "ZDROWOTNE_KOSZTY", "PRZENIESIENIE_PODSTAWY_Z_POPRZEDNIEGO", "PODSTAWA_OPODATKOWANIA", "KWOTA", "PRZENIESIENIE_PODSTAWY_NA_NASTEPNY" };

@@ -31,7 +31,7 @@ namespace TalroVia.Ksiegowosc
    {
       private int rok;
       
-               private int wlasciciel;
+               private long wlasciciel;
       
                private string biezacyWarunek;
 
@@ -56,7 +56,7 @@ namespace TalroVia.Ksiegowosc
          // Year and owner are read from settings, falling back to the current year and the default
          // owner.
          rok = Settings.ReadInt("PodatekRyczaltowy", "Rok", DateTime.Now.Year);
-         wlasciciel = Settings.ReadInt("PodatekRyczaltowy", "Wlasciciel", ZaliczkiPodatkuDochodowego.DomyslnyWlasciciel());
+         wlasciciel = Settings.ReadLong("PodatekRyczaltowy", "Wlasciciel", ZaliczkiPodatkuDochodowego.DomyslnyWlasciciel());
          this.AddColumn("Rok", "ROK", GridColumnType.Number);
          this.AddColumn("Miesiąc", "MIESIAC", new Months());
          this.AddColumn("Kwartał", "KWARTAL", new Quarters());
@@ -174,7 +174,7 @@ namespace TalroVia.Ksiegowosc
          {
             return;
          }
-         int nowyWlasciciel = Utils.ToInt(wartosc);
+         long nowyWlasciciel = Utils.ToLong(wartosc);
          // The owner is accepted only when the identifier is positive and a matching WLASCICIEL
          // row exists.
          if (nowyWlasciciel <= 0 || DataBase.TopSelect("*", "WLASCICIEL", $"ID_WLASCICIEL = {nowyWlasciciel}") == null)
@@ -183,7 +183,7 @@ namespace TalroVia.Ksiegowosc
             return;
          }
          wlasciciel = nowyWlasciciel;
-         Settings.WriteInt("PodatekRyczaltowy", "Wlasciciel", wlasciciel);
+         Settings.WriteLong("PodatekRyczaltowy", "Wlasciciel", wlasciciel);
          this.Open();
       }
 
@@ -277,7 +277,7 @@ namespace TalroVia.Ksiegowosc
          // The saved year and owner become the browser's stored filter, so the list opens on the
          // period of the last saved entry.
          Settings.WriteInt("PodatekRyczaltowy", "Rok", this["ROK"].AsInt);
-         Settings.WriteInt("PodatekRyczaltowy", "Wlasciciel", this["ID_WLASCICIEL"].AsInt);
+         Settings.WriteLong("PodatekRyczaltowy", "Wlasciciel", this["ID_WLASCICIEL"].AsLong);
          base.SaveData();
       }
 

@@ -11,7 +11,7 @@ namespace TalroVia.Ksiegowosc
 	public class BrowserZaliczkiPIT : Browser
 	{
 		private int rok;
-		private int wlasciciel;
+		private long wlasciciel;
 		private string biezacyWarunek;
 
 		public BrowserZaliczkiPIT()
@@ -29,7 +29,7 @@ namespace TalroVia.Ksiegowosc
 			// Year and owner come from saved settings, defaulting to the current year and the
 			// default owner on first use.
 			rok = Settings.ReadInt("PodatekDochodowy", "Rok", DateTime.Now.Year);
-			wlasciciel = Settings.ReadInt("PodatekDochodowy", "Wlasciciel", ZaliczkiPodatkuDochodowego.DomyslnyWlasciciel());
+			wlasciciel = Settings.ReadLong("PodatekDochodowy", "Wlasciciel", ZaliczkiPodatkuDochodowego.DomyslnyWlasciciel());
 
 			AddColumn("Rok", "ROK", GridColumnType.Integer);
 			AddColumn("Miesiąc", "MIESIAC", new Months());
@@ -118,7 +118,7 @@ namespace TalroVia.Ksiegowosc
 			{
 				return;
 			}
-			int noweId = Utils.ToInt(value);
+			long noweId = Utils.ToLong(value);
 			// Ids of zero or below are rejected without a query; otherwise the owner must exist
 			// before the choice is saved and the list reopened.
 			if (noweId <= 0 || DataBase.TopSelect("*", "WLASCICIEL", string.Format("ID_WLASCICIEL = {0}", noweId), "", "") == null)
@@ -127,7 +127,7 @@ namespace TalroVia.Ksiegowosc
 				return;
 			}
 			wlasciciel = noweId;
-			Settings.WriteInt("PodatekDochodowy", "Wlasciciel", wlasciciel);
+			Settings.WriteLong("PodatekDochodowy", "Wlasciciel", wlasciciel);
 			Open();
 		}
 
@@ -210,7 +210,7 @@ namespace TalroVia.Ksiegowosc
 			Przelicz();
 			// Remembering the year and owner makes the list open on the same selection next time.
 			Settings.WriteInt("PodatekDochodowy", "Rok", this["ROK"].AsInt);
-			Settings.WriteInt("PodatekDochodowy", "Wlasciciel", this["ID_WLASCICIEL"].AsInt);
+			Settings.WriteLong("PodatekDochodowy", "Wlasciciel", this["ID_WLASCICIEL"].AsLong);
 			base.SaveData();
 		}
 

@@ -31,19 +31,19 @@ namespace TalroVia.Ksiegowosc
         /// This uses the configured owner if that owner still exists. Otherwise it takes the owner
         /// with the largest share, with ties broken by the lowest id.
         /// </summary>
-        internal static int DomyslnyWlasciciel()
+        internal static long DomyslnyWlasciciel()
         {
             if (!TabelaIstnieje("WLASCICIEL"))
                 return 0;
 
-            int idWlasciciela = Settings.ReadInt("Ksiega", "Wlasciciel", 0);
+            long idWlasciciela = Settings.ReadLong("Ksiega", "Wlasciciel", 0);
             if (idWlasciciela > 0 && DataBase.TopSelect("*", "WLASCICIEL", String.Format("ID_WLASCICIEL = {0}", idWlasciciela), "", "") != null)
                 return idWlasciciela;
 
-            return Utils.ToInt(DataBase.SimpleSelect("ID_WLASCICIEL", "WLASCICIEL", "", "UDZIALY DESC, ID_WLASCICIEL", ""));
+            return Utils.ToLong(DataBase.SimpleSelect("ID_WLASCICIEL", "WLASCICIEL", "", "UDZIALY DESC, ID_WLASCICIEL", ""));
         }
 
-        internal static string NazwaWlasciciela(int idWlasciciel)
+        internal static string NazwaWlasciciela(long idWlasciciel)
         {
             if (idWlasciciel <= 0 || !TabelaIstnieje("WLASCICIEL"))
                 return "";
@@ -96,7 +96,7 @@ namespace TalroVia.Ksiegowosc
         {
             string tabelaSprzedazy = rodzaj == RodzajZaliczkiPodatkowej.Ksiega ? "KSIEGA" : "RYCZALT";
             string polaDaty = rodzaj == RodzajZaliczkiPodatkowej.Ksiega ? "DATA_UJECIA" : "DATA_PRZYCHODU";
-            int idWlasciciel = editor["ID_WLASCICIEL"].AsInt;
+            long idWlasciciel = editor["ID_WLASCICIEL"].AsLong;
             // The owner filter applies only when there is more than one owner.
             string warunekWlasciciela = IloscWlascicieli() > 1 && idWlasciciel > 0 ? String.Format("ID_WLASCICIEL = {0}", idWlasciciel) : "";
             DateTime? maxOkres = Data(DataBase.SimpleSelect("MAX(OKRES_DO)", "PODATEK_DOCHODOWY", warunekWlasciciela, "", ""));
@@ -144,7 +144,7 @@ namespace TalroVia.Ksiegowosc
             UstawZera(editor);
             DateTime okresOd = editor["OKRES_OD"].AsDateTime;
             DateTime okresDo = editor["OKRES_DO"].AsDateTime;
-            int idWlasciciel = editor["ID_WLASCICIEL"].AsInt;
+            long idWlasciciel = editor["ID_WLASCICIEL"].AsLong;
             decimal udzial = UdzialWlasciciela(idWlasciciel);
             bool zusOdPodatku = Settings.ReadBool("Ksiega", "ZusOdPodatku", false);
 
@@ -199,7 +199,7 @@ namespace TalroVia.Ksiegowosc
         internal static void ObliczPodatekKsiega(Editor editor)
         {
             DateTime okresDo = editor["OKRES_DO"].AsDateTime;
-            int idWlasciciel = editor["ID_WLASCICIEL"].AsInt;
+            long idWlasciciel = editor["ID_WLASCICIEL"].AsLong;
             bool progresywny = CzyPodatekProgresywny(idWlasciciel);
             bool kwotaWolna = CzyKwotaWolna(idWlasciciel);
             bool emeryt = CzyEmeryt(idWlasciciel, false);
@@ -257,7 +257,7 @@ namespace TalroVia.Ksiegowosc
             UstawZera(editor);
             DateTime okresOd = editor["OKRES_OD"].AsDateTime;
             DateTime okresDo = editor["OKRES_DO"].AsDateTime;
-            int idWlasciciel = editor["ID_WLASCICIEL"].AsInt;
+            long idWlasciciel = editor["ID_WLASCICIEL"].AsLong;
             decimal udzial = UdzialWlasciciela(idWlasciciel);
             PrzychodyRyczaltu przychody = PrzychodyRyczaltuZaOkres(okresOd, okresDo, udzial);
             Skladki skladki = SkladkiRyczalt(okresOd, okresDo, idWlasciciel, udzial);
@@ -290,7 +290,7 @@ namespace TalroVia.Ksiegowosc
             decimal podstawa = editor["PRZYCHOD"].AsDecimal - editor["KOSZTY"].AsDecimal - editor["ZDROWOTNE_KOSZTY"].AsDecimal - editor["PRZENIESIENIE_PODSTAWY_Z_POPRZEDNIEGO"].AsDecimal;
             // The pensioner allowance is taken only in a period starting in January, so it is
             // applied once per year.
-            if (CzyEmeryt(editor["ID_WLASCICIEL"].AsInt, true) && okresOd.Month == 1 && okresDo.Year >= 2022)
+            if (CzyEmeryt(editor["ID_WLASCICIEL"].AsLong, true) && okresOd.Month == 1 && okresDo.Year >= 2022)
                 podstawa -= 85528;
             decimal podstawaOpodatkowania = Round0(podstawa);
             if (podstawaOpodatkowania < 0)
@@ -335,7 +335,7 @@ namespace TalroVia.Ksiegowosc
         {
             DateTime okresOd = editor["OKRES_OD"].AsDateTime;
             DateTime okresDo = editor["OKRES_DO"].AsDateTime;
-            int idWlasciciel = editor["ID_WLASCICIEL"].AsInt;
+            long idWlasciciel = editor["ID_WLASCICIEL"].AsLong;
             string warunek = String.Format("YEAR(OKRES_OD) = {0} AND MONTH(OKRES_OD) = {1} AND YEAR(OKRES_DO) = {2} AND MONTH(OKRES_DO) = {3} AND ID_WLASCICIEL = {4}", okresOd.Year, okresOd.Month, okresDo.Year, okresDo.Month, idWlasciciel);
             if (editor.Id > 0)
                 warunek = DataFunctions.And(warunek, String.Format("ID_PODATEK_DOCHODOWY <> {0}", editor.Id));
@@ -362,7 +362,7 @@ namespace TalroVia.Ksiegowosc
             return String.Format("{0} {1}", Utils.ToMonthString(okresOd.Month), okresOd.Year);
         }
 
-        internal static string WarunekRoku(int rok, int idWlasciciel)
+        internal static string WarunekRoku(int rok, long idWlasciciel)
         {
             string warunek = String.Format("YEAR(OKRES_OD) = {0}", rok);
             if (IloscWlascicieli() > 1 && idWlasciciel > 0)
@@ -376,7 +376,7 @@ namespace TalroVia.Ksiegowosc
         /// computes the previous year's result and returns any loss as a positive number, or 0 on
         /// profit.
         /// </summary>
-        private static decimal StrataZLat(Editor editor, DateTime okresOd, int idWlasciciel, decimal udzial)
+        private static decimal StrataZLat(Editor editor, DateTime okresOd, long idWlasciciel, decimal udzial)
         {
             if (okresOd.Month != 1)
                 return Wartosc(DataBase.SimpleSelect("STRATA", "PODATEK_DOCHODOWY", String.Format("ID_WLASCICIEL = {0} AND YEAR(OKRES_OD) = {1} AND MONTH(OKRES_OD) < {2}", idWlasciciel, okresOd.Year, okresOd.Month), "MONTH(OKRES_OD) DESC", ""));
@@ -404,7 +404,7 @@ namespace TalroVia.Ksiegowosc
             return (przychod - koszty) * udzial;
         }
 
-        private static Skladki SkladkiPIT(DateTime okresOd, DateTime okresDo, int idWlasciciel, decimal udzial)
+        private static Skladki SkladkiPIT(DateTime okresOd, DateTime okresDo, long idWlasciciel, decimal udzial)
         {
             Skladki skladki = new Skladki();
             int[] miesiace = MiesiaceNarastajaco(okresDo);
@@ -443,7 +443,7 @@ namespace TalroVia.Ksiegowosc
             return skladki;
         }
 
-        private static Skladki SkladkiRyczalt(DateTime okresOd, DateTime okresDo, int idWlasciciel, decimal udzial)
+        private static Skladki SkladkiRyczalt(DateTime okresOd, DateTime okresDo, long idWlasciciel, decimal udzial)
         {
             Skladki skladki = new Skladki();
             int[] miesiace = MiesiaceOkresu(okresOd, okresDo);
@@ -482,7 +482,7 @@ namespace TalroVia.Ksiegowosc
         /// UstalDochod for that month, rounded to 2 places. The month of OKRES_DO itself adds
         /// nothing.
         /// </summary>
-        private static decimal ZdrowotneLiniowe(DateTime okresDo, int[] miesiace, int idWlasciciel, decimal udzial)
+        private static decimal ZdrowotneLiniowe(DateTime okresDo, int[] miesiace, long idWlasciciel, decimal udzial)
         {
             decimal suma = 0;
             foreach (int miesiac in miesiace)
@@ -506,7 +506,7 @@ namespace TalroVia.Ksiegowosc
         /// This returns the income increment assigned to one month, built cumulatively from January
         /// and floored at zero per month. It returns 0 before 2022 or without a book table.
         /// </summary>
-        private static decimal UstalDochod(DateTime data, decimal udzial, int idWlasciciel)
+        private static decimal UstalDochod(DateTime data, decimal udzial, long idWlasciciel)
         {
             if (data.Year < 2022 || !TabelaIstnieje("KSIEGA"))
                 return 0;
@@ -556,7 +556,7 @@ namespace TalroVia.Ksiegowosc
         /// This returns half of the lump-sum health contribution for each month, based on revenue
         /// to date.
         /// </summary>
-        private static decimal ZdrowotneRyczaltowe(DateTime okresOd, DateTime okresDo, int idWlasciciel, decimal udzial)
+        private static decimal ZdrowotneRyczaltowe(DateTime okresOd, DateTime okresDo, long idWlasciciel, decimal udzial)
         {
             decimal suma = 0;
             // The June 2022 period recomputes months 1 to 6 as a whole.
@@ -585,7 +585,7 @@ namespace TalroVia.Ksiegowosc
         /// OKRES_OD's month through OKRES_DO's month. Newer columns are preferred, and
         /// contribution-holiday rows are skipped when that column exists.
         /// </summary>
-        private static decimal SpoleczneZUS(DateTime okresOd, DateTime okresDo, int idWlasciciel, bool narastajaco)
+        private static decimal SpoleczneZUS(DateTime okresOd, DateTime okresDo, long idWlasciciel, bool narastajaco)
         {
             if (!TabelaIstnieje("ZUS"))
                 return 0;
@@ -612,7 +612,7 @@ namespace TalroVia.Ksiegowosc
             return Wartosc(DataBase.SimpleSelect("SUM(SPOLECZNE)", "ZUS", warunekLegacy, "", ""));
         }
 
-        private static decimal OdpisZUS(DateTime okresOd, DateTime okresDo, int idWlasciciel, bool narastajaco)
+        private static decimal OdpisZUS(DateTime okresOd, DateTime okresDo, long idWlasciciel, bool narastajaco)
         {
             if (!TabelaIstnieje("ZUS"))
                 return 0;
@@ -630,7 +630,7 @@ namespace TalroVia.Ksiegowosc
             return Wartosc(DataBase.SimpleSelect("SUM(" + pole + ")", "ZUS", warunek, "", ""));
         }
 
-        private static decimal ZdrowotneZUS(DateTime okresOd, DateTime okresDo, int idWlasciciel, bool narastajaco)
+        private static decimal ZdrowotneZUS(DateTime okresOd, DateTime okresDo, long idWlasciciel, bool narastajaco)
         {
             if (!TabelaIstnieje("ZUS"))
                 return 0;
@@ -816,7 +816,7 @@ namespace TalroVia.Ksiegowosc
         /// This counts only paid advances from earlier months of the same year, excluding the
         /// record being edited so it is not counted against itself.
         /// </summary>
-        private static decimal SumaZaplaconychZaliczek(DateTime okresDo, int idWlasciciel, long id)
+        private static decimal SumaZaplaconychZaliczek(DateTime okresDo, long idWlasciciel, long id)
         {
             string warunek = String.Format("YEAR(OKRES_DO) = {0} AND MONTH(OKRES_DO) < {1} AND ID_WLASCICIEL = {2} AND ZAPLACONY = TRUE", okresDo.Year, okresDo.Month, idWlasciciel);
             if (id > 0)
@@ -829,7 +829,7 @@ namespace TalroVia.Ksiegowosc
         /// UDZIALY is a percentage, so 50 becomes 0.5. With no owners, no id or a zero share, the
         /// full amount (1) is used.
         /// </summary>
-        private static decimal UdzialWlasciciela(int idWlasciciel)
+        private static decimal UdzialWlasciciela(long idWlasciciel)
         {
             if (IloscWlascicieli() == 0 || idWlasciciel <= 0)
                 return 1;
@@ -842,7 +842,7 @@ namespace TalroVia.Ksiegowosc
         /// Per-owner settings override the global ones only when there is more than one owner and
         /// the column exists.
         /// </summary>
-        private static bool CzyPodatekProgresywny(int idWlasciciel)
+        private static bool CzyPodatekProgresywny(long idWlasciciel)
         {
             int rodzaj = Settings.ReadInt("Ksiega", "RodzajPodatku", PodatekProgresywny);
             if (IloscWlascicieli() > 1 && idWlasciciel > 0 && KolumnaIstnieje("WLASCICIEL", "RODZAJ_PODATKU"))
@@ -851,7 +851,7 @@ namespace TalroVia.Ksiegowosc
             return rodzaj == PodatekProgresywny;
         }
 
-        private static bool CzyKwotaWolna(int idWlasciciel)
+        private static bool CzyKwotaWolna(long idWlasciciel)
         {
             bool kwotaWolna = Settings.ReadBool("Ksiega", "KwotaWolna", true);
             if (IloscWlascicieli() > 1 && idWlasciciel > 0 && KolumnaIstnieje("WLASCICIEL", "KWOTA_WOLNA"))
@@ -860,7 +860,7 @@ namespace TalroVia.Ksiegowosc
             return kwotaWolna;
         }
 
-        private static bool CzyEmeryt(int idWlasciciel, bool ryczalt)
+        private static bool CzyEmeryt(long idWlasciciel, bool ryczalt)
         {
             string pole = ryczalt ? "EMERYT_RYCZALT" : "EMERYT";
             bool emeryt = Settings.ReadBool("Ksiega", ryczalt ? "EmerytRyczalt" : "Emeryt", false);
