@@ -176,12 +176,12 @@ namespace TalroVia
             protected override void SetDefault()
             {
                 this["DATA"].Value = DomyslneWartosciKsiegowe.DataKsiegowa();
-                int idPojazd = Settings.ReadInt("Kilometrowka", "Pojazd");
+                long idPojazd = Settings.ReadLong("Kilometrowka", "Pojazd");
                 if (idPojazd == 0)
                 {
                     DataRow wiersz = DataBase.TopSelect("ID_POJAZD", "POJAZD", "", "IDENTYFIKATOR");
                     // If there is no vehicle row, ToInt of null yields the zero checked below.
-                    idPojazd = Utils.ToInt(wiersz != null ? wiersz["ID_POJAZD"] : null);
+                    idPojazd = Utils.ToLong(wiersz != null ? wiersz["ID_POJAZD"] : null);
                 }
                 if (idPojazd > 0)
                 {
@@ -214,23 +214,23 @@ namespace TalroVia
                 // The value is computed again at save time, so a manual edit of the value is
                 // overwritten.
                 PrzeliczWartosc();
-                if (this["ID_POJAZD"].AsInt > 0)
+                if (this["ID_POJAZD"].AsLong > 0)
                 {
                     // Remembers the vehicle as the default for the next new entry in both mileage
                     // editors.
-                    Settings.WriteInt("Kilometrowka", "Pojazd", this["ID_POJAZD"].AsInt);
+                    Settings.WriteLong("Kilometrowka", "Pojazd", this["ID_POJAZD"].AsLong);
                 }
                 base.SaveData();
             }
 
             private void UstawStawkePojazdu()
             {
-                if (this["ID_POJAZD"].AsInt <= 0)
+                if (this["ID_POJAZD"].AsLong <= 0)
                 {
                     return;
                 }
                 // Picking a vehicle overwrites any rate already typed with the vehicle's own rate.
-                DataRow wiersz = DataBase.TopSelect("STAWKA", "POJAZD", "ID_POJAZD = " + this["ID_POJAZD"].AsInt);
+                DataRow wiersz = DataBase.TopSelect("STAWKA", "POJAZD", "ID_POJAZD = " + this["ID_POJAZD"].AsLong);
                 if (wiersz != null)
                 {
                     this["STAWKA"].Value = Utils.ToDecimal(wiersz["STAWKA"]);
@@ -283,11 +283,11 @@ namespace TalroVia
             protected override void SetDefault()
             {
                 this["DATA"].Value = DomyslneWartosciKsiegowe.DataKsiegowa();
-                int idPojazd = Settings.ReadInt("Kilometrowka", "Pojazd");
+                long idPojazd = Settings.ReadLong("Kilometrowka", "Pojazd");
                 if (idPojazd == 0)
                 {
                     DataRow wiersz = DataBase.TopSelect("ID_POJAZD", "POJAZD", "", "IDENTYFIKATOR");
-                    idPojazd = Utils.ToInt(wiersz != null ? wiersz["ID_POJAZD"] : null);
+                    idPojazd = Utils.ToLong(wiersz != null ? wiersz["ID_POJAZD"] : null);
                 }
                 if (idPojazd > 0)
                 {
@@ -297,9 +297,9 @@ namespace TalroVia
 
             protected override void SaveData()
             {
-                if (this["ID_POJAZD"].AsInt > 0)
+                if (this["ID_POJAZD"].AsLong > 0)
                 {
-                    Settings.WriteInt("Kilometrowka", "Pojazd", this["ID_POJAZD"].AsInt);
+                    Settings.WriteLong("Kilometrowka", "Pojazd", this["ID_POJAZD"].AsLong);
                 }
                 base.SaveData();
             }

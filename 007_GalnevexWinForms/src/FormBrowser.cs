@@ -412,7 +412,7 @@ namespace Galnevex.WinForms
                     string value = "";
                     if (dataRow != null && dataRow.Table.Columns.Contains(gridColumn.AliasName))
                     {
-                        value = browser.ValueAsString((object)browser.GetAttribute(dataRow, gridColumn.AliasName) ?? dataRow[gridColumn.AliasName], gridColumn);
+                        value = browser.RowValueAsString(dataRow, gridColumn.AliasName);
                     }
                     detailsListView.Items.Add(new ListViewItem(new string[] { gridColumn.Caption, value }));
                 }
