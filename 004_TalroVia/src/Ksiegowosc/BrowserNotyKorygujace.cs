@@ -184,7 +184,7 @@ namespace TalroVia.Ksiegowosc
 			// An empty cell pads the right column so both columns keep the same row count.
 			pt.Add(PrintFunctions.Text("", 0, 0.5f, StringAlignment.Near, true, FontStyle.Regular));
 			pt.NewRow();
-			pt.Add(PrintFunctions.DoubleText("NIP", nota["NIP"].ToString(), 100, StringAlignment.Near));
+			pt.Add(PrintFunctions.DoubleText("NIP", nota["NIP"].ToString(), 50, StringAlignment.Near));
 			pt.Close();
 
 			// Second block is the buyer, who issues the note; these values come from the company
@@ -203,7 +203,7 @@ namespace TalroVia.Ksiegowosc
 			pt2.Add(PrintFunctions.BoldText(Settings.ReadString("DaneFirmy", "Kod", "") + " " + Settings.ReadString("DaneFirmy", "Miejscowosc", ""), 50));
 			pt2.Add(PrintFunctions.Text("", 0, 0.5f, StringAlignment.Near, true, FontStyle.Regular));
 			pt2.NewRow();
-			pt2.Add(PrintFunctions.DoubleText("NIP", Settings.ReadString("DaneFirmy", "NIP", ""), 100, StringAlignment.Near));
+			pt2.Add(PrintFunctions.DoubleText("NIP", Settings.ReadString("DaneFirmy", "NIP", ""), 50, StringAlignment.Near));
 			pt2.Close();
 
 			PrintTable pt3 = PrintFunctions.Table();

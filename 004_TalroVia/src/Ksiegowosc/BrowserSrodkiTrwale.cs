@@ -105,7 +105,7 @@ namespace TalroVia.Ksiegowosc
 
       foreach (DataRow ulepszenie in ulepszenia.Rows)
       {
-        if (Library.Utils.ToInt(ulepszenie["ID_SRODKI_TRWALE"]) == idSrodkiTrwale)
+        if (Library.Utils.ToLong(ulepszenie["ID_SRODKI_TRWALE"]) == idSrodkiTrwale)
         {
           var dataUlepszenia = Library.Utils.ToDate(ulepszenie["DATA_ULEPSZENIA"]);
 

@@ -56,6 +56,8 @@ namespace TalroVia.Ksiegowosc
             // + 80 + 20 = 1500. The fund for bridging pensions is part of the total but has no
             // column in the list.
             this["RAZEM_ZUS"].Value = this["ZDROWOTNE"].AsDecimal + this["SPOLECZNE"].AsDecimal + this["FUNDUSZ"].AsDecimal + this["FUNDUSZPOMOSTOWY"].AsDecimal;
+            // The first day of the month, by which the list puts the newest month first.
+            this["DATA_OD"].Value = new System.DateTime(this["ROK"].AsInt, this["MIESIAC"].AsInt, 1);
             base.SaveData();
         }
     }

@@ -40,7 +40,7 @@ namespace TalroVia.Ksiegowosc
             if (Settings.ReadString("DaneFirmy", "NIP") != "")
             {
                 sprzedawca.NewRow();
-                sprzedawca.Add(PrintFunctions.DoubleText("NIP", Settings.ReadString("DaneFirmy", "NIP"), 100));
+                sprzedawca.Add(PrintFunctions.DoubleText("NIP", Settings.ReadString("DaneFirmy", "NIP"), 50));
             }
             sprzedawca.Close();
 

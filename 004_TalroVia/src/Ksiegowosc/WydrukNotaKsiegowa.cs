@@ -59,7 +59,7 @@ namespace TalroVia.Ksiegowosc
                 // The NIP row is added only when the setting is non-empty, so the issuer block has
                 // four or five rows.
                 printNota.NewRow();
-                printNota.Add(PrintFunctions.DoubleText("NIP", Settings.ReadString("DaneFirmy", "NIP", ""), 100, StringAlignment.Near, 8, false));
+                printNota.Add(PrintFunctions.DoubleText("NIP", Settings.ReadString("DaneFirmy", "NIP", ""), 50, StringAlignment.Near, 8, false));
             }
             //zamykamy wystawce
             printNota.Close();
