@@ -67,6 +67,10 @@ namespace Tests
                 // the year's amount is the last yearly rate for the nine months since April.
                 Assert.Equal("1800.00 1890.00 210.00", Depreciation(laptop, 2026, 12));
                 Assert.Equal(8400m, Utils.ToDecimal(DataBase.SimpleSelect("NOWA_WARTOSC_POCZATKOWA", "SRODKI_TRWALE", "ID_SRODKI_TRWALE = " + laptop)));
+                // The register's print is the print of its current view.
+                string pdf = VoucherTests.Pdf(new BrowserSrodkiTrwale(), "Aktualny widok tabeli", laptop);
+                foreach (string expected in new[] { "Ewidencja środków trwałych", "1 Laptop", "8400,00 1800,00 30,00 1890,00 210,00" })
+                    Assert.Contains(expected, pdf);
             }
             finally { Close(); }
         }

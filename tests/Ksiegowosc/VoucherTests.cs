@@ -55,7 +55,7 @@ namespace Tests
         /// The print of the list with the given title, for its row of the id, saved as "Zapisz do
         /// PDF" saves it; its text with the spaces of the layout made single.
         /// </summary>
-        static string Pdf(Browser browser, string title, long id)
+        internal static string Pdf(Browser browser, string title, long id)
         {
             browser.Open();
             PrintItem item = browser.PrintItems.Cast<PrintItem>().First(i => i.Title == title);
