@@ -679,10 +679,13 @@ INSERT IGNORE INTO ZWOLNIENIE (ID_ZWOLNIENIE, NAZWA) VALUES
 -- the sickness kinds share CHOROBOWE, which ObecnoscHelper also counts on working days, on-demand
 -- leave counts in the annual leave too, and the two own kinds count as presence
 -- (RodzajNieobecnosci.Obecnosc); 31 is the remote work the work certificate counts
--- (DaneSwiadectwaPracy). SYMBOL and KOD are not known from the code and stay empty.
+-- (DaneSwiadectwaPracy). The time records give the marks of two kinds: "P" for presence (its hours
+-- printed beside it) and a space for a day free by the calendar (printed as Ś, S or N, left out of
+-- the legend). The code gives no other SYMBOL and no KOD: they stay empty.
+INSERT IGNORE INTO NIEOBECNOSC (ID_NIEOBECNOSC, NAZWA, SYMBOL, IDENTYFIKATOR, WSPOLNY, PRIORYTET) VALUES
+    (1, 'Dzień ustawowo wolny od pracy', ' ', NULL, NULL, 1),
+    (2, 'Obecny w pracy', 'P', 'OBECNY', NULL, 2);
 INSERT IGNORE INTO NIEOBECNOSC (ID_NIEOBECNOSC, NAZWA, IDENTYFIKATOR, WSPOLNY, PRIORYTET) VALUES
-    (1, 'Dzień ustawowo wolny od pracy', NULL, NULL, 1),
-    (2, 'Obecny w pracy', 'OBECNY', NULL, 2),
     (3, 'Urlop wypoczynkowy', 'URLOP_WYPOCZYNKOWY', NULL, 3),
     (4, 'Urlop macierzyński (ZUS 100%)', 'URLOP_MACIERZYNSKI', NULL, 4),
     (5, 'Urlop wychowawczy', 'URLOP_WYCHOWAWCZY', NULL, 5),

@@ -955,12 +955,12 @@ namespace Galnevex.Library
                     return "";
                 }
             }
-            else if (gridColumn.GridColumnType == GridColumnType.Hours)
+            else if (gridColumn.GridColumnType == GridColumnType.Hours || gridColumn.GridColumnType == GridColumnType.Time && int.TryParse(value.ToString(), out _))
             {
                 if ((value != DBNull.Value) && (value != null))
                 {
-                    // The value counts minutes, so 135 shows as "02:15". The hours are padded to
-                    // at least two digits and are not wrapped at 24.
+                    // The value counts minutes, so 135 shows as "02:15", also in a Time column that
+                    // holds a number. The hours are padded to two digits and are not wrapped at 24.
                     int hours = Utils.ToInt(value) / 60;
                     int minutes = Utils.ToInt(value) % 60;
                     return Utils.IntToStringLeadingZeros(hours, 2) + ":" + Utils.IntToStringLeadingZeros(minutes, 2);

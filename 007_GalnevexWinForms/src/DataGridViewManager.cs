@@ -541,8 +541,8 @@ namespace Galnevex.WinForms
             {
                 case GridColumnType.IntegerIfNotZero:
                     return Utils.ToLong(value) == 0 ? "" : value.ToString();
-                case GridColumnType.Time:
-                    return value is DateTime dateTime ? dateTime.ToString("HH:mm") : value.ToString();
+                case GridColumnType.Time when value is DateTime dateTime:
+                    return dateTime.ToString("HH:mm");
                 default:
                     return grid.RowValueAsString(dataRow, gridColumn.AliasName).Replace("\r\n", " ").Replace('\n', ' ');
             }

@@ -24,7 +24,13 @@ namespace TalroVia.KadryPlace
             AddDataField("Do dnia", "#DATA_DO", EditorFieldType.Date, true, 0, "", new DateTime(rok, miesiac, DateTime.DaysInMonth(rok, miesiac)));
             AddDataField("Zwrot kosztów delegacji [zł]", "#ZWROT_DELEGACJI", EditorFieldType.Decimal, false, 0, "", 45m);
             AddButton("Kalkulator podróży", "czas.png", KalkulatorPodrozyClick);
-            // The form starts with type 2 selected.
+		}
+
+		public override void Update(long identity)
+		{
+			base.Update(identity);
+            // The form starts with type 2 selected; set once the fields are built, as Create
+            // still writes to the record's values.
             this["#ID_NIEOBECNOSC"].Value = 2;
             UstawDostepnoscDelegacji();
 		}

@@ -232,7 +232,7 @@ namespace TalroVia.KadryPlace
           // holiday on a Saturday or Sunday shows "Ś" rather than "S" or "N".
           if (Utils.ToString(wymiar["SYMBOL"]) == " ")
           {
-            if (KalendarzPracy.DzienWolny(Utils.ToDate(wymiar["DATA"])))
+            if (KalendarzPracy.Swieto(Utils.ToDate(wymiar["DATA"])))
             {
               wiersz.Add(PrintFunctions.Text("Ś", Szerokosc(), 0.25f, StringAlignment.Center, true, FontStyle.Regular, 8));
             }

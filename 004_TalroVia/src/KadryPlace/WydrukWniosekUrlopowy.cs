@@ -46,23 +46,18 @@ namespace TalroVia.KadryPlace
             {
                 if (Utils.ToInt(dataRow["ID_NIEOBECNOSC"]) == 3)
                 {
-                    // The first matching day only sets the start and is not counted, so count is
-                    // one less than the matching days; with a single match the end stays today.
+                    // The first matching day also sets the start; every matching day is counted.
                     if (!nieobecnosci)
                     {
                         dataPoczatkowa = Utils.ToDate(dataRow["DATA"]);
                         nieobecnosci = true;
                     }
-                    else
-                    {
-                        dataKoncowa = Utils.ToDate(dataRow["DATA"]);
-                        count++;
-                    }
+                    dataKoncowa = Utils.ToDate(dataRow["DATA"]);
+                    count++;
                 }
             }
 
-            // Zero is raised to one so the form never proposes zero days, e.g. for 0 or 1 matching
-            // days.
+            // Zero is raised to one so the form never proposes zero days when no day matches.
             if (count == 0)
             {
                 count = 1;
