@@ -48,7 +48,7 @@ namespace Tests
                 // The two lists read from the program's folder offer no adding.
                 var tytuly = new BrowserTytulyUbezpieczen();
                 tytuly.Open();
-                Assert.Equal(new[] { "0110", "0411", "0510", "0511" }, tytuly.DataTable.Rows.Cast<DataRow>().Select(r => r["k2"].ToString()).OrderBy(k => k));
+                Assert.Equal(new[] { "011000", "041100", "051000", "051100" }, tytuly.DataTable.Rows.Cast<DataRow>().Select(r => r["k2"].ToString()).OrderBy(k => k));
                 var zawody = new TreeKodyZawodow();
                 zawody.Open();
                 Assert.False(zawody.IsDelete);

@@ -127,7 +127,7 @@ namespace TalroVia.KadryPlace
             this["ID_KRAJ"].Value = DataBase.SimpleSelect("ID_KRAJ", "KRAJ", "NAZWA = 'Polska'");
             this["ZATRUDNIONY"].Value = false;
             this["ILOSC_DNI_URLOPU"].Value = 26;
-            this["KOD_UBEZPIECZENIA"].Value = "0110";
+            this["KOD_UBEZPIECZENIA"].Value = "011000";
             this["UWZGLEDNIJ_KWOTE_WOLNA"].Value = true;
             this["MINIMALNA_PODSTAWA_CHOROBOWEGO"].Value = true;
             this["ID_KOSZT_UZYSKANIA"].Value = 2;

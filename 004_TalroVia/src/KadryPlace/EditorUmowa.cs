@@ -6,9 +6,9 @@ namespace TalroVia.KadryPlace
 {
     public class EditorUmowa : Editor
     {
-        private const string KodPracownik = "0110";
-        private const string KodZleceniobiorca = "0411";
-        private const string KodOsobaWspolpracujaca = "0511";
+        private const string KodPracownik = "011000";
+        private const string KodZleceniobiorca = "041100";
+        private const string KodOsobaWspolpracujaca = "051100";
         private KodZawodu kodZawodu;
         private KodTytuluUbezpieczenia kodTytuluUbezpieczenia;
 

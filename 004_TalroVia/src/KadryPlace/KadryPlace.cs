@@ -120,7 +120,7 @@ namespace TalroVia.KadryPlace
             Settings.SetDefault("Preferencje", "TerminPlatnosci", 0);
             Settings.SetDefault("Preferencje", "Wypadkowe", 1.6700m);
 
-            Settings.SetDefault("Wlasciciel", "KodUbezpieczenia", "0510");
+            Settings.SetDefault("Wlasciciel", "KodUbezpieczenia", "051000");
             Settings.SetDefault("Wlasciciel", "Podatek", 0);
             Settings.SetDefault("Wlasciciel", "WakacjeSkladkowe", false);
             Settings.SetDefault("Wlasciciel", "Podstawa", 4694.40m);
