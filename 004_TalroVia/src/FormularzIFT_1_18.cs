@@ -204,7 +204,7 @@ namespace TalroVia
                 xml.Add("NIP", this["#NIP"].AsString, false);
                 xml.Add("ImiePierwsze", this["#ImiePierwsze"].AsString, false);
                 xml.Add("Nazwisko", this["#Nazwisko"].AsString, false);
-                xml.Add("DataUrodzenia", this["#DataUrodzenia"].Value, false);
+                xml.Add("DataUrodzenia", this["#DataUrodzenia"].AsDateTime, false);
                 xml.Close("tns:OsobaFizyczna");
             }
             xml.Open("tns:AdresZamieszkaniaSiedziby", "rodzajAdresu", "RAD");
@@ -216,7 +216,7 @@ namespace TalroVia
             xml.Open("tns:OsobaFizZagr");
             xml.Add("tns:ImiePierwsze", this["#PodatnikImie"].AsString, false);
             xml.Add("tns:Nazwisko", this["#PodatnikNazwisko"].AsString, false);
-            xml.Add("tns:DataUrodzenia", this["#PodatnikDataUrodzenia"].Value, false);
+            xml.Add("tns:DataUrodzenia", this["#PodatnikDataUrodzenia"].AsDateTime, false);
             xml.Add("tns:MiejsceUrodzenia", this["#PodatnikMiejsceUrodzenia"].AsString, false);
             xml.Add("tns:ImieOjca", this["#PodatnikImieOjca"].AsString, false);
             xml.Add("tns:ImieMatki", this["#PodatnikImieMatki"].AsString, false);
@@ -430,7 +430,7 @@ namespace TalroVia
             {
                 return;
             }
-            xml.Add(tag == "" ? string.Format("tns:P_{0}", numer) : tag, this[nazwaPola].Value, false);
+            xml.Add(tag == "" ? string.Format("tns:P_{0}", numer) : tag, this[nazwaPola].EditorFieldType == EditorFieldType.Date ? this[nazwaPola].AsDateTime : this[nazwaPola].Value, false);
         }
 
         private void DodajPozycjeGrupy(int poczatek, int ilosc, string grupa)

@@ -339,7 +339,7 @@ namespace TalroVia
                         // For i from 1 to 6 this fills counts P_10 to P_15 and amounts P_16 to
                         // P_21. For example, i = 3 writes P_12 and P_18.
                         this[string.Format("#P_{0}", 9 + i)].Value = dataRow["ILOSC"];
-                        this[string.Format("#P_{0}", 15 + i)].Value = dataRow["PODATEK"];
+                        this[string.Format("#P_{0}", 15 + i)].Value = Zaokraglij(dataRow["PODATEK"], false);
                     }
                     else
                     {
@@ -354,7 +354,7 @@ namespace TalroVia
                         // For i from 7 to 12 this fills counts P_22 to P_27 and amounts P_28 to
                         // P_33. For example, i = 7 writes P_22 and P_28.
                         this[string.Format("#P_{0}", 15 + i)].Value = dataRow["ILOSC"];
-                        this[string.Format("#P_{0}", 21 + i)].Value = dataRow["PODATEK"];
+                        this[string.Format("#P_{0}", 21 + i)].Value = Zaokraglij(dataRow["PODATEK"], false);
                     }
                     else
                     {

@@ -866,7 +866,8 @@ namespace Galnevex.Library
                     this.message = printBeginDocument.Message;
                 }
 
-                if (height - marginTop + objectHeight + footerHeight >= 100 || objects[index] is PrintNextPage || objects[index] is PrintEndDocument)
+                // The page's first object is drawn even when it is taller than the page, rather than lost.
+                if (index > this.pageMaps[pageNumber - 1] && height - marginTop + objectHeight + footerHeight >= 100 || objects[index] is PrintNextPage || objects[index] is PrintEndDocument)
                 {
                     // A document end is drawn after the footer so the footer lands on the closing
                     // page; other breaks just stop the page.

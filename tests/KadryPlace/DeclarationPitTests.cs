@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Galnevex.Library;
+using Galnevex.WinForms;
+using TalroVia;
+using Xunit;
+using static Tests.Forms;
+
+namespace Tests
+{
+    /// <summary>
+    /// Job K7 of the KadryPlace program: PIT-11, PIT-4R and IFT-1R made from the payroll in "E-deklaracje"
+    /// (EditorEdeklaracje and the forms), their XML saved with "Zapisz XML" and printed with "Drukuj dokument".
+    /// </summary>
+    public class DeclarationPitTests
+    {
+        /// <summary>The data "Konfiguracja" holds for the payer's part of the forms: its tax office and its owner.</summary>
+        internal static void Platnik()
+        {
+            Settings.WriteString("DaneFirmy", "UrzadSkarbowy", "Urząd Skarbowy Warszawa-Śródmieście");
+            Settings.WriteString("Wlasciciel", "NazwiskoImie", "Zielińska Ewa");
+            Settings.WriteDate("Wlasciciel", "DataUrodzenia", new DateTime(1970, 2, 3));
+        }
+
+        /// <summary>
+        /// A form of the year added as "Dodaj" adds it, the employee picked in the list it opens (none for PIT-4R),
+        /// the fields filled and saved; its id (0 when not saved) and the messages shown.
+        /// </summary>
+        internal static (long Id, List<string> Messages) Formularz(int kod, string pracownik, params (string, object)[] pola)
+        {
+            var editor = new EditorEdeklaracje();
+            var messages = Prowadz(() =>
+            {
+                editor.CreateChoice();
+                editor.Choice.Id = kod;
+                editor.Insert();
+                editor.Formularz["#Rok"].Value = KadryDeklaracje.Rok;
+                Wpisz(editor, pola);
+                if (editor.Validate(out string message, out _) && editor.AbsoluteValidation(out message))
+                    editor.Commit();
+                else
+                {
+                    editor.Rollback();
+                    Controller.Warning(message);
+                }
+            }, f =>
+            {
+                if (!(f is FormBrowser form) || !form.IsDictionary)
+                    return false;
+                form.Browser.Id = Convert.ToInt64(form.Browser.DataTable.Rows.Cast<DataRow>().First(r => r["NAZWISKO"].ToString() == pracownik)[0]);
+                All(form).OfType<Button>().First(b => b.Text == "&Wybierz").PerformClick();
+                return true;
+            });
+            return (DataFunctions.Count("_JPK_REGISTER", "ID__JPK_REGISTER = " + editor.Id) > 0 ? editor.Id : 0, messages);
+        }
+
+        static readonly (string, object)[] Adres = { ("#Wojewodztwo", "mazowieckie"), ("#Powiat", "Warszawa"), ("#Gmina", "Warszawa") };
+
+        /// <summary>The list's option or print on the row, clicked in its window, with the file box answered.</summary>
+        static string Plik(long id, string opcja, string rozszerzenie)
+        {
+            var lista = (FormBrowser)FormController.CreateViewForm(typeof(BrowserEdeklaracje));
+            lista.Show();
+            Application.DoEvents();
+            lista.Browser.Id = id;
+            string plik = Path.Combine(Path.GetTempPath(), "edeklaracja-" + Guid.NewGuid().ToString("N") + rozszerzenie);
+            Controller.IController = new SaveAs { Path = plik };
+            try
+            {
+                if (opcja == "Zapisz XML")
+                    Assert.Equal(new[] { "Plik e-deklaracji został utworzony." }, Dialogs.Answer(DialogResult.OK, () =>
+                        All(lista).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == opcja).PerformClick()));
+                else
+                    Assert.Empty(Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(lista.Browser.PrintItems.Cast<PrintItem>().First(i => i.Title == opcja), null)));
+            }
+            finally
+            {
+                Controller.IController = new FormController();
+                lista.Close();
+            }
+            return plik;
+        }
+
+        static XElement Xml(long id)
+        {
+            string plik = Plik(id, "Zapisz XML", ".xml");
+            try { return XElement.Load(plik); }
+            finally { File.Delete(plik); }
+        }
+
+        static string Wydruk(long id)
+        {
+            string plik = Plik(id, "Drukuj dokument", ".pdf");
+            Process p = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 \"" + plik + "\" -") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
+            string tekst = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            File.Delete(plik);
+            return string.Join(" ", tekst.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        /// <summary>The last element of the name: the taxpayer's, where the payer's comes first.</summary>
+        static string Pole(XElement xml, string nazwa) => xml.Descendants().Last(e => e.Name.LocalName == nazwa).Value;
+
+        [Fact]
+        public void TheYearsPit11OfEachEmployeePit4RAndIft1RAreMadeFromThePayrollSavedAndPrinted()
+        {
+            KadryDeklaracje.Firma("kp6_pit");
+            try
+            {
+                Platnik();
+
+                // The taxpayer's address has parts the employee's record lacks: the form asks for them.
+                var (brak, messages) = Formularz(KodFormularza.PIT_11_29, "Nowak");
+                Assert.Equal(new[] { "Pole \"Województwo\" jest wymagane." }, messages);
+                Assert.Equal(0L, brak);
+
+                // Anna Nowak, 22, on a contract of mandate: row 7, under 26. Jan Kowalski on an indefinite contract: row 1.
+                long nowak = Formularz(KodFormularza.PIT_11_29, "Nowak", Adres).Id;
+                long kowalski = Formularz(KodFormularza.PIT_11_29, "Kowalski", Adres).Id;
+                long pit4r = Formularz(KodFormularza.PIT_4R_13, "").Id;
+                long ift = Formularz(KodFormularza.IFT_1R_18, "Nowak").Id;
+
+                XElement xml = Xml(nowak);
+                Assert.Equal(("02270803624", "2002-07-08", "3000.00", "256"), (Pole(xml, "PESEL"), Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_65")));
+                xml = Xml(kowalski);
+                Assert.Equal(("6000.00", "250.00", "5750.00", "291"), (Pole(xml, "P_29"), Pole(xml, "P_30"), Pole(xml, "P_31"), Pole(xml, "P_33")));
+                xml = Xml(pit4r);
+                Assert.Equal(("2025", "291", "256", "547"), (Pole(xml, "Rok"), Pole(xml, "P_18"), Pole(xml, "P_48"), Pole(xml, "P_72")));
+                xml = Xml(ift);
+                Assert.Equal(("2002-07-08", "3000.0000", "256.0000"), (Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
+
+                // The prints show the amounts of the forms (the PIT-11's part E is taller than a page here).
+                string wydruk = Wydruk(kowalski);
+                Assert.Contains("6000.00", wydruk);
+                Assert.Contains("5750.00", wydruk);
+                Assert.Contains("1 291", Wydruk(pit4r));
+                Assert.Contains("02270803624", Wydruk(ift));
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
+    }
+}
