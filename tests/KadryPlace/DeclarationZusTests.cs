@@ -126,6 +126,8 @@ namespace Tests
                 // Without the firm's short name, which every payer section carries, the program asks for it.
                 Assert.Equal(new[] { "Uzupełnij skróconą nazwę firmy w Konfiguracji w zakładce \"Dane firmy\"." }, Deklaracja(1, 4).Messages.Distinct());
                 Settings.WriteString("DaneFirmy", "NazwaSkrocona", "Firma Testowa");
+                // The titles "Konfiguracja" and the contracts offer (read from the program's folder) are the codes KEDU cuts.
+                Assert.Equal(new[] { "011000", "041100", "051000", "051100" }, new KodTytuluUbezpieczenia().Select(t => t.Key).OrderBy(k => k));
 
                 // March's pay, paid on 10 April, is settled in April's DRA with a report of each person.
                 var (dra, messages) = Deklaracja(1, 4);
