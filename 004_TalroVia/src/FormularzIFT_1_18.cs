@@ -430,7 +430,9 @@ namespace TalroVia
             {
                 return;
             }
-            xml.Add(tag == "" ? string.Format("tns:P_{0}", numer) : tag, this[nazwaPola].EditorFieldType == EditorFieldType.Date ? this[nazwaPola].AsDateTime : this[nazwaPola].Value, false);
+            // Dates and amounts are written typed: the fields' text has the time of day and the culture's decimal comma.
+            EditorField pole = this[nazwaPola];
+            xml.Add(tag == "" ? string.Format("tns:P_{0}", numer) : tag, pole.EditorFieldType == EditorFieldType.Date ? pole.AsDateTime : pole.EditorFieldType == EditorFieldType.Real ? pole.AsDecimal : pole.Value, false);
         }
 
         private void DodajPozycjeGrupy(int poczatek, int ilosc, string grupa)

@@ -112,6 +112,9 @@ namespace Tests
         public void TheYearsPit11OfEachEmployeePit4RAndIft1RAreMadeFromThePayrollSavedAndPrinted()
         {
             KadryDeklaracje.Firma("kp6_pit");
+            // Polish numbers, as the program runs (scripts/program.sh).
+            var kultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
             try
             {
                 Platnik();
@@ -134,7 +137,7 @@ namespace Tests
                 xml = Xml(pit4r);
                 Assert.Equal(("2025", "291", "256", "547"), (Pole(xml, "Rok"), Pole(xml, "P_18"), Pole(xml, "P_48"), Pole(xml, "P_72")));
                 xml = Xml(ift);
-                Assert.Equal(("2002-07-08", "3000.0000", "256.0000"), (Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
+                Assert.Equal(("2002-07-08", "3000.00", "256.00"), (Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
 
                 // The prints show the amounts of the forms (the PIT-11's part E is taller than a page here).
                 string wydruk = Wydruk(kowalski);
@@ -143,7 +146,11 @@ namespace Tests
                 Assert.Contains("1 291", Wydruk(pit4r));
                 Assert.Contains("02270803624", Wydruk(ift));
             }
-            finally { MariaDb.CloseProgramDataBase(); }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = kultura;
+                MariaDb.CloseProgramDataBase();
+            }
         }
     }
 }
