@@ -510,11 +510,12 @@ namespace TalroVia
             string nazwa = $"#P_{numer}";
             if (!Editor.FieldExist(nazwa) || this[nazwa].IsNull) return;
             if (jakoBool) {
-                // Boolean positions are written through AsBoolean; all others pass the stored
-                // value through unchanged.
+                // Boolean positions are written through AsBoolean.
                 xml.Add($"P_{numer}", this[nazwa].AsBoolean);
             } else {
-                xml.Add($"P_{numer}", this[nazwa].Value);
+                // Amounts are written as numbers (the field's text has the culture's decimal comma),
+                // the other positions as stored.
+                xml.Add($"P_{numer}", this[nazwa].EditorFieldType == Galnevex.Library.EditorFieldType.Decimal ? this[nazwa].AsDecimal : this[nazwa].Value);
             }
         }
     }

@@ -135,7 +135,7 @@ namespace Tests
                 xml = Xml(kowalski);
                 Assert.Equal(("6000.00", "250.00", "5750.00", "291"), (Pole(xml, "P_29"), Pole(xml, "P_30"), Pole(xml, "P_31"), Pole(xml, "P_33")));
                 xml = Xml(pit4r);
-                Assert.Equal(("2025", "291", "256", "547"), (Pole(xml, "Rok"), Pole(xml, "P_18"), Pole(xml, "P_48"), Pole(xml, "P_72")));
+                Assert.Equal(("2025", "291", "256", "547", "547.00"), (Pole(xml, "Rok"), Pole(xml, "P_18"), Pole(xml, "P_48"), Pole(xml, "P_72"), Pole(xml, "P_173")));
                 xml = Xml(ift);
                 Assert.Equal(("2002-07-08", "3000.00", "256.00"), (Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
 
