@@ -46,9 +46,11 @@ namespace TalroVia
                 {
                     requestUPO req = new requestUPO();
                     req.refId = row["REFERENCE_NUMBER"].ToString();
-                    // A new client is created for each row and is not closed here.
+                    // A new client is created for each row and closed after its answer, which frees
+                    // its connection to the gateway for the next row.
                     GateServicePortTypeClient client = new GateServicePortTypeClient(EndpointConfiguration.GateServiceSOAP12port);
                     requestUPOResponse response = client.requestUPO(req);
+                    client.Close();
                     row.BeginEdit();
                     row["STATUS"] = response.status;
                     row["MESSAGE"] = response.statusOpis;
