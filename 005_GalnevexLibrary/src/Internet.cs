@@ -61,6 +61,10 @@ namespace Galnevex.Library
 				return URI;
 			}
 
+			// All hosts share the stand-in's one address, and with it the two connections a host gets; a response
+			// stream a caller leaves open would hold one until collected, so the stand-in gets as many as are asked.
+			ServicePointManager.FindServicePoint(new Uri(services)).ConnectionLimit = int.MaxValue;
+
 			return services.TrimEnd('/') + "/" + URI.Substring(start + 3);
 		}
 
@@ -161,6 +165,11 @@ namespace Galnevex.Library
 					{
 						stream.Write(content, 0, content.Length);
 					}
+				}
+				else if(method == "POST" || method == "PUT")
+				{
+					// An empty POST or PUT says so, as .NET Framework sends it; Mono would leave the length out.
+					rqs.ContentLength = 0;
 				}
 				
 				HttpWebResponse resp = (HttpWebResponse)rqs.GetResponse();

@@ -304,10 +304,11 @@ namespace Galnevex.WinForms
             ClientSize = new Size(pageWidth + 24, tabHeight + 16 + ButtonsHeight);
             if (Editor.Width > 0 && Editor.Height > 0)
             {
-                ClientSize = new Size(Schemas.Scale(Editor.Width), Schemas.Scale(Editor.Height));
+                ClientSize = new Size(Schemas.Scale(Editor.Width) < pageWidth + 24 - labelWidth ? pageWidth + 24 : Schemas.Scale(Editor.Width), Schemas.Scale(Editor.Height));
             }
             // A set size narrower than the captions (JPK_V7's long ones) still leaves the fields
-            // their room; the captions are cut.
+            // their room; the captions are cut. One too narrow for the fields themselves (the pay
+            // calculator's 320) opens as wide as its captions and fields need.
             labelWidth = Math.Min(labelWidth, ClientSize.Width - (pageWidth + 24 - labelWidth));
             if (Editor.Resize)
             {
@@ -544,9 +545,10 @@ namespace Galnevex.WinForms
                     // A required date still empty shows so (unticked) rather than a date it lacks.
                     dateTimePicker.ShowCheckBox = !field.Requiered || field.IsNull;
                     dateTimePicker.ValueChanged += new EventHandler(ControlChanged);
-                    // Mono's picker raises no ValueChanged when its check box is ticked or cleared.
-                    dateTimePicker.MouseUp += new MouseEventHandler(ControlChanged);
-                    dateTimePicker.KeyUp += new KeyEventHandler(ControlChanged);
+                    // Mono's picker raises no ValueChanged when its check box is ticked or cleared: a click or a key
+                    // that changed the tick is stored; one that did not changes nothing.
+                    dateTimePicker.MouseUp += (s, e) => { if (dateTimePicker.Checked == field.IsNull) ControlChanged(s, e); };
+                    dateTimePicker.KeyUp += (s, e) => { if (dateTimePicker.Checked == field.IsNull) ControlChanged(s, e); };
                     return dateTimePicker;
                 case EditorFieldType.Boolean:
                     CheckBox checkBox = new CheckBox();
@@ -1276,6 +1278,11 @@ namespace Galnevex.WinForms
                         return;
                     }
                     field.Value = fileName;
+                    // A path is also handed to the editor, which may read the file (KSeF certificate and key).
+                    if (field.EditorFieldType == EditorFieldType.Path)
+                    {
+                        Editor.LoadFromFile(field.ColumnName, fileName);
+                    }
                     break;
             }
             RefreshFields(true);

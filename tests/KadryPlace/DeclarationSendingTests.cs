@@ -12,8 +12,10 @@ namespace Tests
     /// gateway (stubs/Services/EDeklaracje.cs), unsigned with the income data and signed, their status refreshed with
     /// "Odśwież" (BrowserEdeklaracje) and the UPO printed.
     /// </summary>
-    public class DeclarationSendingTests
+    public class DeclarationSendingTests : IDisposable
     {
+        public void Dispose() => OutsideServices.Stop();
+
         static (int Status, string Reference, string Upo) Stan(long id)
         {
             DataRow row = JpkSendingTests.Rejestr(id);
