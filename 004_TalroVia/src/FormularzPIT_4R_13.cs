@@ -339,7 +339,7 @@ namespace TalroVia
                         // For i from 1 to 6 this fills counts P_10 to P_15 and amounts P_16 to
                         // P_21. For example, i = 3 writes P_12 and P_18.
                         this[string.Format("#P_{0}", 9 + i)].Value = dataRow["ILOSC"];
-                        this[string.Format("#P_{0}", 15 + i)].Value = dataRow["PODATEK"];
+                        this[string.Format("#P_{0}", 15 + i)].Value = Zaokraglij(dataRow["PODATEK"], false);
                     }
                     else
                     {
@@ -354,7 +354,7 @@ namespace TalroVia
                         // For i from 7 to 12 this fills counts P_22 to P_27 and amounts P_28 to
                         // P_33. For example, i = 7 writes P_22 and P_28.
                         this[string.Format("#P_{0}", 15 + i)].Value = dataRow["ILOSC"];
-                        this[string.Format("#P_{0}", 21 + i)].Value = dataRow["PODATEK"];
+                        this[string.Format("#P_{0}", 21 + i)].Value = Zaokraglij(dataRow["PODATEK"], false);
                     }
                     else
                     {
@@ -510,11 +510,12 @@ namespace TalroVia
             string nazwa = $"#P_{numer}";
             if (!Editor.FieldExist(nazwa) || this[nazwa].IsNull) return;
             if (jakoBool) {
-                // Boolean positions are written through AsBoolean; all others pass the stored
-                // value through unchanged.
+                // Boolean positions are written through AsBoolean.
                 xml.Add($"P_{numer}", this[nazwa].AsBoolean);
             } else {
-                xml.Add($"P_{numer}", this[nazwa].Value);
+                // Amounts are written as numbers (the field's text has the culture's decimal comma),
+                // the other positions as stored.
+                xml.Add($"P_{numer}", this[nazwa].EditorFieldType == Galnevex.Library.EditorFieldType.Decimal ? this[nazwa].AsDecimal : this[nazwa].Value);
             }
         }
     }
