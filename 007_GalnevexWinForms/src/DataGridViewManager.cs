@@ -542,7 +542,8 @@ namespace Galnevex.WinForms
                 case GridColumnType.IntegerIfNotZero:
                     return Utils.ToLong(value) == 0 ? "" : value.ToString();
                 case GridColumnType.Time:
-                    return value is DateTime dateTime ? dateTime.ToString("HH:mm") : value.ToString();
+                    // Otherwise minutes, as the lists of working time keep them (7 h 30 min is 450, shown 7:30).
+                    return value is DateTime dateTime ? dateTime.ToString("HH:mm") : value == DBNull.Value || value.ToString() == "" ? "" : string.Format("{0}:{1:00}", Utils.ToLong(value) / 60, Utils.ToLong(value) % 60);
                 default:
                     return grid.RowValueAsString(dataRow, gridColumn.AliasName).Replace("\r\n", " ").Replace('\n', ' ');
             }
