@@ -1194,7 +1194,8 @@ namespace Galnevex.WinForms
                 {
                     return "";
                 }
-                return dateTimePicker.Value;
+                // A date field keeps the day only: the picker holds the time it was opened at.
+                return dateTimePicker.CustomFormat == "yyyy-MM-dd" ? dateTimePicker.Value.Date : dateTimePicker.Value;
             }
             if (control is ComboBox)
             {
