@@ -148,8 +148,8 @@ CREATE TABLE IF NOT EXISTS PRACOWNIK (
 -- KosztUzyskania value, PROG_PODATKOWY a RodzajPodatku value, ID_ZWOLNIENIE a RodzajZwolnienia
 -- value; HARMONOGRAM_<day> is the day's working time, GODZINY_<day>_START/KONIEC its hours;
 -- ETATOZN and BRUTTO are written on saving; SWIADECTWO_PRACY holds the work certificate as XML.
--- PASZPORT (WydrukRachunek) and DATA_URODZENIA (FormularzPIT_11_29) are read from the contract by
--- those two.
+-- PASZPORT is read from the contract by WydrukRachunek. The birth date is the employee's only: the
+-- lists of U.* with P.DATA_URODZENIA (the work certificate, KEDU) read it by its plain name.
 CREATE TABLE IF NOT EXISTS UMOWA (
     ID_UMOWA BIGINT NOT NULL,
     ID_PRACOWNIK BIGINT,
@@ -269,7 +269,6 @@ CREATE TABLE IF NOT EXISTS UMOWA (
     PODSTAWA_ZWOLNIENIA MEDIUMTEXT,
     SWIADECTWO_PRACY MEDIUMTEXT,
     PASZPORT VARCHAR(255),
-    DATA_URODZENIA DATETIME,
     PRIMARY KEY (ID_UMOWA),
     KEY ID_PRACOWNIK (ID_PRACOWNIK)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;

@@ -316,7 +316,7 @@ namespace TalroVia
         }
         private string From()
         {
-            return "((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA)";
+            return "(((WYPLATA W LEFT OUTER JOIN MIESIAC M ON M.ID_MIESIAC = W.ID_MIESIAC) LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA) LEFT OUTER JOIN PRACOWNIK P ON P.ID_PRACOWNIK = U.ID_PRACOWNIK)";
         }
         private string Where(string idZatrudnienie, string dodatkowyWarunek)
         {
@@ -367,17 +367,17 @@ namespace TalroVia
         }
         private DataRow SumyPonizej26(string idZatrudnienie, string dodatkowyWarunek = "")
         {
-            // Age is the day count from the contract's birth date to the payment date, divided by
+            // Age is the day count from the employee's birth date to the payment date, divided by
             // 365 and compared with 26. For example, 9490 days gives 26 and is included, while
             // 9855 days gives 27 and is not. Only payments without the ZEROWY_PIT flag count here.
-            return DataBase.TopSelect(Select(), From(), Where(idZatrudnienie, dodatkowyWarunek) + " AND W.ZEROWY_PIT <> TRUE AND DATEDIFF('d', U.DATA_URODZENIA, W.DATA) / 365 <= 26");
+            return DataBase.TopSelect(Select(), From(), Where(idZatrudnienie, dodatkowyWarunek) + " AND W.ZEROWY_PIT <> TRUE AND DATEDIFF('d', P.DATA_URODZENIA, W.DATA) / 365 <= 26");
         }
         private DataRow SumyOswiadczenie(string idZatrudnienie, string dodatkowyWarunek = "")
         {
             // These are the under-26 payments that carry the ZEROWY_PIT flag. They are kept apart
             // from SumyPonizej26, so the two results can be subtracted from the total without
             // double counting.
-            return DataBase.TopSelect(Select(), From(), Where(idZatrudnienie, dodatkowyWarunek) + " AND W.ZEROWY_PIT = TRUE AND DATEDIFF('d', U.DATA_URODZENIA, W.DATA) / 365 <= 26");
+            return DataBase.TopSelect(Select(), From(), Where(idZatrudnienie, dodatkowyWarunek) + " AND W.ZEROWY_PIT = TRUE AND DATEDIFF('d', P.DATA_URODZENIA, W.DATA) / 365 <= 26");
         }
         private DataRow SumyPIT0Senior(string idZatrudnienie, string dodatkowyWarunek = "")
         {
