@@ -68,7 +68,7 @@ namespace TalroVia.KadryPlace {
             else dane = DataBase.TopSelect("U.ID_PRACOWNIK, P.IMIE, P.NAZWISKO, P.DATA_URODZENIA, P.IMIE_MATKI, P.IMIE_OJCA, P.NIP, P.PESEL, P.ADRES, P.KOD_POCZTOWY, P.MIEJSCOWOSC, U.RODZAJ, U.ID_ZATRUDNIENIE, U.DATA_WYGASNIECIA, U.ZAJECIE_KOMORNICZE", "UMOWA U LEFT OUTER JOIN PRACOWNIK P ON P.ID_PRACOWNIK = U.ID_PRACOWNIK", string.Format("U.ID_UMOWA = {0}", Id), "", "");
             // Looks up the hiring date across all UMOWA rows of the employee, not only the
             // contract being printed, and takes the first row returned.
-            dataZatrudnienia = Utils.ToDateTime(DataBase.TopSelect("DATA_ZATRUDNIENIA", "UMOWA", string.Format("ID_PRACOWNIK = {0}", dane["ID_PRACOWNIK"]), "DATA_ZATRUDNIENIA", ""));
+            dataZatrudnienia = Utils.ToDateTime(DataBase.SimpleSelect("DATA_ZATRUDNIENIA", "UMOWA", string.Format("ID_PRACOWNIK = {0}", dane["ID_PRACOWNIK"]), "DATA_ZATRUDNIENIA", ""));
             // Options 1 to 5 give the period: 1 is the payroll month and year from settings, 2 is
             // last month, and 3, 4 and 5 average 3, 6 and 12 months. srednie is only assigned in
             // these cases, and line 95 reads it.
