@@ -78,6 +78,10 @@ namespace TalroVia.KadryPlace
 
 		protected override void SetDefault()
 		{
+			// A template's kind is known before the defaults that follow from the kind (dates,
+			// insurance title and contributions), as a chosen kind is.
+			if (wzorUmowy != null)
+				this["ID_ZATRUDNIENIE"].Value = wzorUmowy["ID_ZATRUDNIENIE"];
 			base.SetDefault();
 
 			// A preset or newly created employee overrides any default from the base class.
