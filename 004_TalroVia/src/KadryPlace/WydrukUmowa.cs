@@ -1012,11 +1012,11 @@ namespace TalroVia.KadryPlace
             // Payment method id 1 prints payment by transfer. Any other value prints cash.
             if (Utils.ToInt(dane["ID_PLATNOSC"]) == 1)
             {
-                PrintManager.Add(PrintFunctions.Text("1. Za wykonanie dzieła Wykonawca otrzyma wynagrodzenie brutto w wysokości " + Utils.ToCurrencyString(Utils.ToDecimal(dane["STAWKA_GODZINOWA"]), 2) + " zł, słownie: " + Utils.ToAmountInWords(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), "PLN", true) + " płatne przelewem na podstawie rachunku w terminie " + dane["TERMIN_PLATNOSCI"] + " dni od dnia wykonania dzieła i przyjęcia go przez Zamawiającego.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
+                PrintManager.Add(PrintFunctions.Text("1. Za wykonanie dzieła Wykonawca otrzyma wynagrodzenie brutto w wysokości " + Utils.ToCurrencyString(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), 2) + " zł, słownie: " + Utils.ToAmountInWords(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), "PLN", true) + " płatne przelewem na podstawie rachunku w terminie " + dane["TERMIN_PLATNOSCI"] + " dni od dnia wykonania dzieła i przyjęcia go przez Zamawiającego.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
             }
             else
             {
-                PrintManager.Add(PrintFunctions.Text("1. Za wykonanie dzieła Wykonawca otrzyma wynagrodzenie brutto w wysokości " + Utils.ToCurrencyString(Utils.ToDecimal(dane["STAWKA_GODZINOWA"]), 2) + " zł, słownie: " + Utils.ToAmountInWords(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), "PLN", true) + " płatne gotówką na podstawie rachunku w terminie " + dane["TERMIN_PLATNOSCI"] + " dni od dnia wykonania dzieła i przyjęcia go przez Zamawiającego.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
+                PrintManager.Add(PrintFunctions.Text("1. Za wykonanie dzieła Wykonawca otrzyma wynagrodzenie brutto w wysokości " + Utils.ToCurrencyString(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), 2) + " zł, słownie: " + Utils.ToAmountInWords(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), "PLN", true) + " płatne gotówką na podstawie rachunku w terminie " + dane["TERMIN_PLATNOSCI"] + " dni od dnia wykonania dzieła i przyjęcia go przez Zamawiającego.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
             }
             PrintManager.Add(PrintFunctions.Text(" ", 0, 0.5F, StringAlignment.Near, true, FontStyle.Regular, 8));
             PrintManager.Add(PrintFunctions.Text("2. Wykonawca nie może żądać podwyższenia wynagrodzenia, jeżeli wykonał prace dodatkowe bez uzyskania zgody Zamawiającego.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
