@@ -352,22 +352,30 @@ namespace Tests
             Kliknij(form, "&Wybierz");
         }
 
-        /// <summary>A step picking the record in a picking list of the browser's type.</summary>
+        /// <summary>A step picking the record in a picking list (one with Wybierz) of the browser's type.</summary>
         public static Func<Form, bool> Wybor<T>(long id) where T : Browser => f =>
         {
-            if (!(f is FormBrowser form) || !(form.Browser is T))
+            if (!(f is FormBrowser form) || !(form.Browser is T) || !All(form).OfType<Button>().Any(b => b.Text == "&Wybierz"))
                 return false;
             form.Browser.Id = id;
             Kliknij(form, "&Wybierz");
             return true;
         };
 
-        /// <summary>A step for the form of an editor of the type, taken once gotowy (when given) says so.</summary>
+        /// <summary>
+        /// A step for the form of an editor of the type, taken once gotowy (when given) says so; a
+        /// form still open after it (its save refused) is closed unsaved.
+        /// </summary>
         public static Func<Form, bool> Edytor<T>(Action<FormEditor> act, Func<FormEditor, bool> gotowy = null) where T : Editor => f =>
         {
             if (!(f is FormEditor form) || form.Editor.GetType() != typeof(T) || (gotowy != null && !gotowy(form)))
                 return false;
             act(form);
+            if (!form.IsDisposed && form.Visible)
+            {
+                typeof(FormEditor).GetField("closed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, true);
+                form.Close();
+            }
             return true;
         };
 
