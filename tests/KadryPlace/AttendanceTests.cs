@@ -54,7 +54,7 @@ namespace Tests
                 r["ILOSC_DNI_URLOPU"] = 26;
                 r["ZASILEK_PO14"] = false;
                 r["ZWOLNIONY"] = false;
-                r["KOD_UBEZPIECZENIA"] = "0110";
+                r["KOD_UBEZPIECZENIA"] = "011000";
                 int minuty = 480 * etat / przez;
                 foreach (string dzien in new[] { "PONIEDZIALEK", "WTOREK", "SRODA", "CZWARTEK", "PIATEK", "SOBOTA", "NIEDZIELA" })
                 {

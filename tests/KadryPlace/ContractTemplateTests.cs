@@ -49,7 +49,7 @@ namespace Tests
                     Umowy.Edytor<EditorUmowaNowa>(f => Umowy.Zapisz(f), f => !f.Editor["ID_PRACOWNIK"].IsNull));
                 DataRow kontrakt = DataBase.TopSelect("*", "UMOWA", "ID_PRACOWNIK = " + kowalski);
                 Assert.Equal((5L, "Obsługa kadrowa biura", 3500m), (Utils.ToLong(kontrakt["ID_ZATRUDNIENIE"]), (string)kontrakt["RODZAJ"], Convert.ToDecimal(kontrakt["BRUTTO"])));
-                Assert.Equal(("0411", false, true), ((string)kontrakt["KOD_UBEZPIECZENIA"], Utils.ToBool(kontrakt["UWZGLEDNIJ_CHOROBOWE"]), Utils.ToBool(kontrakt["UWZGLEDNIJ_EMERYTALNE"])));
+                Assert.Equal(("041100", false, true), ((string)kontrakt["KOD_UBEZPIECZENIA"], Utils.ToBool(kontrakt["UWZGLEDNIJ_CHOROBOWE"]), Utils.ToBool(kontrakt["UWZGLEDNIJ_EMERYTALNE"])));
                 Assert.Equal(((DateTime)kontrakt["DATA_ZATRUDNIENIA"]).AddYears(1).AddDays(-1), kontrakt["DATA_WYGASNIECIA"]);
             }
             finally
@@ -92,7 +92,7 @@ namespace Tests
                 }
 
                 DataRow umowa = Nowa(praca);
-                Assert.Equal(("Płock, Tumska 3", 6500m, "Zastępstwo na czas urlopu", "0110", true), ((string)umowa["MIEJSCE"], Convert.ToDecimal(umowa["BRUTTO"]), (string)umowa["PRZYCZYNY"], (string)umowa["KOD_UBEZPIECZENIA"], Utils.ToBool(umowa["UWZGLEDNIJ_CHOROBOWE"])));
+                Assert.Equal(("Płock, Tumska 3", 6500m, "Zastępstwo na czas urlopu", "011000", true), ((string)umowa["MIEJSCE"], Convert.ToDecimal(umowa["BRUTTO"]), (string)umowa["PRZYCZYNY"], (string)umowa["KOD_UBEZPIECZENIA"], Utils.ToBool(umowa["UWZGLEDNIJ_CHOROBOWE"])));
                 umowa = Nowa(dzielo);
                 Assert.Equal((6L, 2000m, 14, 200m), (Utils.ToLong(umowa["ID_ZATRUDNIENIE"]), Convert.ToDecimal(umowa["BRUTTO"]), Utils.ToInt(umowa["TERMIN_PLATNOSCI"]), Convert.ToDecimal(umowa["KARA_UMOWNA"])));
                 Assert.Equal((false, false), (Utils.ToBool(umowa["UWZGLEDNIJ_ZDROWOTNE"]), Utils.ToBool(umowa["UWZGLEDNIJ_EMERYTALNE"])));

@@ -52,7 +52,7 @@ namespace Tests
                 Assert.Equal(new[] { "Pole \"Rodzaj umówionej pracy\" jest wymagane." }, messages);
                 DataRow umowa = DataBase.TopSelect("*", "UMOWA", "ID_PRACOWNIK = " + nowak);
                 long idUmowa = Utils.ToLong(umowa["ID_UMOWA"]);
-                Assert.Equal(("1 / 1", 6300m, "0110"), ((string)umowa["ETATOZN"], Convert.ToDecimal(umowa["BRUTTO"]), (string)umowa["KOD_UBEZPIECZENIA"]));
+                Assert.Equal(("1 / 1", 6300m, "011000"), ((string)umowa["ETATOZN"], Convert.ToDecimal(umowa["BRUTTO"]), (string)umowa["KOD_UBEZPIECZENIA"]));
 
                 // Aneks: a contract for an indefinite period from October, with a raise; the
                 // annexed contract ends the day before.
