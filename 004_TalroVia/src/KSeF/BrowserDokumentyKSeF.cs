@@ -45,8 +45,9 @@ namespace TalroVia.KSeF
 			AddOption(PobierzKSeFClick, "Pobierz", "refresh.png", "&Pobierz dokumenty z KSeF...", "R,Control", "Kliknij, aby pobrać z KSeF listę dokumentów sprzedaży i zakupu...");
 			AddOption(WizualizacjaClick, "Wizualizuj", "dokumenty.png", "&Wizualizuj dokument...", "D,Control", "Kliknij, aby zobaczyć dokument...");
 			AddOption(ExportClick, "Zapisz do XML", "ksef.png", "&Zapisz dokument do XML...", "", "Kliknij, aby zapisać zaznaczone dokumenty do plików XML...", false);
-			// Purchase invoices become documents of the invoice program; the bill program has none.
-			if (Main.Subtitle != "Rachunek")
+			// Purchase invoices become documents of the invoice program; the bill program has none,
+			// nor have the books (Ksiegowosc, no NAGLOWEK).
+			if (Main.Subtitle != "Rachunek" && DataBase.DataSet.Tables.Contains("NAGLOWEK"))
 			{
 				AddOption(PrzeniesClick, "Przenieś", "forward.png", "Przenieś do &dokumentów...", "", "Kliknij, aby przenieść zaznaczone dokumenty zakupu do dokumentów...", false);
 			}
@@ -327,8 +328,9 @@ namespace TalroVia.KSeF
 		public void RozliczClick(object sender, EventArgs e)
 		{
 			// If a header already references this KSeF number, settlement is done through that
-			// document's editor. Otherwise only the PAID flag on this entry is edited.
-			DataRow naglowek = DataBase.TopSelect("*", "NAGLOWEK", DataFunctions.WhereEquals("KSEF_REFERENCE_NUMBER", RowValueAsString("KSEF_NUMBER")), "", "");
+			// document's editor. Otherwise (and in the books, which have no NAGLOWEK) only the PAID
+			// flag on this entry is edited.
+			DataRow naglowek = DataBase.DataSet.Tables.Contains("NAGLOWEK") ? DataBase.TopSelect("*", "NAGLOWEK", DataFunctions.WhereEquals("KSEF_REFERENCE_NUMBER", RowValueAsString("KSEF_NUMBER")), "", "") : null;
 			if (naglowek != null)
 			{
 				if (Main.Subtitle == "Rachunek")

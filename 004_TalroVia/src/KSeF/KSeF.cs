@@ -194,11 +194,12 @@ namespace TalroVia.KSeF
 
         /// <summary>
         /// Asks KSeF for the state of every document sent but not finished (status set, not 200
-        /// and below 400), and writes the state, the KSeF number and the hash into NAGLOWEK.
+        /// and below 400), and writes the state, the KSeF number and the hash into NAGLOWEK. The
+        /// books (Ksiegowosc) have no documents, so none was sent from there.
         /// </summary>
         private static void StatusyOdswiez(bool ustawStan)
         {
-            if (!Zaloguj())
+            if (!DataBase.DataSet.Tables.Contains("NAGLOWEK") || !Zaloguj())
                 return;
             if (ustawStan)
                 UstawStan(true, "Aktualizacja statusów");

@@ -46,7 +46,7 @@ namespace TalroVia.Ksiegowosc
       // KSeF
       AddSection("KSeF", "ksef.png");
       AddDataField("Metoda autoryzacji", "KSeF", "AuthorizationMethod", new MetodaAutoryzacjiKSeF(true), false);
-      AddDataField("Token autoryzacyjny", "KSeF", "Token", EditorFieldType.EditorText, false, 0, "");
+      AddDataField("Token autoryzacyjny", "KSeF", "Token2", EditorFieldType.EditorText, false, 0, "");
       // Called after all sections are added so the base class works on the complete field list.
       base.Create();
     }
@@ -97,7 +97,7 @@ namespace TalroVia.Ksiegowosc
       }
       // Recomputed on every edit, not just when the method changes, so the token field follows the
       // method even when the screen first reacts to a change.
-      this["KSeF.Token"].Enabled = this["KSeF.AuthorizationMethod"].AsInt == 2;
+      this["KSeF.Token2"].Enabled = this["KSeF.AuthorizationMethod"].AsInt == 2;
     }
     /// <summary>
     /// Blocks saving only when method 2 is chosen; with any other method the token is not checked.
@@ -107,13 +107,13 @@ namespace TalroVia.Ksiegowosc
       message = "";
       if (this["KSeF.AuthorizationMethod"].AsInt == 2)
       {
-        if (this["KSeF.Token"].AsString.Trim().Length == 0)
+        if (this["KSeF.Token2"].AsString.Trim().Length == 0)
         {
           message = "Nie podano tokena autoryzacyjnego dla Krajowego Systemu e-Faktur.";
           return false;
         }
-        // After trimming the token must be exactly 64 characters; 63 or 65 are rejected.
-        if (this["KSeF.Token"].AsString.Trim().Length != 64)
+        // After trimming the token must be exactly 116 characters (a KSeF token as KSeF.KSeF reads it).
+        if (this["KSeF.Token2"].AsString.Trim().Length != 116)
         {
           message = "Nieprawidłowy format tokena autoryzacyjnego.";
           return false;
