@@ -95,6 +95,9 @@ namespace TalroVia.Ksiegowosc
           this["DaneFirmy.Miejscowosc"].Value = postCode.City;
         }
       }
+      // A new method or token drops the stored session, which the old credentials opened.
+      else if (editorField.ColumnName == "KSeF.AuthorizationMethod" || editorField.ColumnName == "KSeF.Token2")
+        this["KSeF.RefreshToken"].Value = "";
       // Recomputed on every edit, not just when the method changes, so the token field follows the
       // method even when the screen first reacts to a change.
       this["KSeF.Token2"].Enabled = this["KSeF.AuthorizationMethod"].AsInt == 2;
