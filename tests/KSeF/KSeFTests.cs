@@ -26,11 +26,11 @@ namespace Tests
         public void Dispose() => OutsideServices.Stop();
 
         /// <summary>The KSeF tokens the stand-in's data (Data/ksef/subjects.json) holds for the two companies.</summary>
-        const string TokenFirmy = "20260101-EC-7CDDD97AB7-DECD21571F-D3|nip-5260250274|484ae0b1f686f2038a607f359f984b0a7b47e29ffc33a0505799027d469e97a9";
-        const string TokenNabywcy = "20260101-EC-495634D79E-0998269732-86|nip-7740001454|55ec22f9c4e89d0845d7b0f4029ee2af559863f53f7f21c26f9f51efafc7745c";
+        internal const string TokenFirmy = "20260101-EC-7CDDD97AB7-DECD21571F-D3|nip-5260250274|484ae0b1f686f2038a607f359f984b0a7b47e29ffc33a0505799027d469e97a9";
+        internal const string TokenNabywcy = "20260101-EC-495634D79E-0998269732-86|nip-7740001454|55ec22f9c4e89d0845d7b0f4029ee2af559863f53f7f21c26f9f51efafc7745c";
 
         /// <summary>The stand-in started with an empty store, and the program's KSeF session of an earlier test ended.</summary>
-        static string StandIn()
+        internal static string StandIn()
         {
             string store = Path.Combine(Path.GetTempPath(), "ksef_store_" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("TALROVIA_KSEF_STORE", store);
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         /// <summary>The program's KSeF session ended, as when the program starts again.</summary>
-        static void Restart()
+        internal static void Restart()
         {
             typeof(TalroVia.KSeF.KSeF).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
             typeof(TalroVia.KSeF.KSeF).GetField("status", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "Niezalogowany");
@@ -50,7 +50,7 @@ namespace Tests
         /// An FA (3) invoice of two items (2 x 100.00 at 23%, 3 x 20.00 at 8%, 310.80 in all), as another company's program
         /// makes it; the parts of the RodzajFaktury, Fa head and lines may be replaced.
         /// </summary>
-        static string FakturaXml(string sprzedawca, string nabywca, string numer, string rodzaj = "VAT", string waluta = "<KodWaluty>PLN</KodWaluty>", string korekta = "") =>
+        internal static string FakturaXml(string sprzedawca, string nabywca, string numer, string rodzaj = "VAT", string waluta = "<KodWaluty>PLN</KodWaluty>", string korekta = "") =>
             "<?xml version=\"1.0\" encoding=\"utf-8\"?><Faktura xmlns=\"http://crd.gov.pl/wzor/2025/06/25/13775/\">" +
             "<Naglowek><KodFormularza kodSystemowy=\"FA (3)\" wersjaSchemy=\"1-0E\">FA</KodFormularza><WariantFormularza>3</WariantFormularza><DataWytworzeniaFa>2026-01-05T10:00:00Z</DataWytworzeniaFa></Naglowek>" +
             "<Podmiot1><DaneIdentyfikacyjne><NIP>" + sprzedawca + "</NIP><Nazwa>Dostawca Sp. z o.o.</Nazwa></DaneIdentyfikacyjne><Adres><KodKraju>PL</KodKraju><AdresL1>Długa 5</AdresL1><AdresL2>09-411 Płock</AdresL2></Adres></Podmiot1>" +
@@ -70,7 +70,7 @@ namespace Tests
         }
 
         /// <summary>The invoice sent to KSeF in a session of its own, as another company's program sends it.</summary>
-        static void WyslijJako(string nip, string token, string xml)
+        internal static void WyslijJako(string nip, string token, string xml)
         {
             var ksef = new KSeFOnLine();
             string dostep = Dostep(ksef, nip, token);
@@ -88,7 +88,7 @@ namespace Tests
             Settings.WriteString("DaneFirmy", "Konto1", "61 1090 1014 0000 0712 1981 2874");
         }
 
-        static void Close(params Form[] forms)
+        internal static void Close(params Form[] forms)
         {
             foreach (Form form in forms)
             {
@@ -135,7 +135,7 @@ namespace Tests
             return dokument.Id;
         }
 
-        static FormBrowser Lista(Type browser)
+        internal static FormBrowser Lista(Type browser)
         {
             var form = (FormBrowser)FormController.CreateViewForm(browser);
             form.Show();
@@ -160,11 +160,11 @@ namespace Tests
         }
 
         /// <summary>The option of the caption, on the tool bar or in one of its drop-downs, clicked.</summary>
-        static void Opcja(FormBrowser form, string caption) =>
+        internal static void Opcja(FormBrowser form, string caption) =>
             Opcje(form.Browser.Options).SelectMany(o => o.Options != null ? Opcje(o.Options).Prepend(o) : new[] { o }).First(o => o.Caption == caption).OnClick(null, EventArgs.Empty);
 
         /// <summary>Runs the window's messages until the condition holds (ten seconds at most).</summary>
-        static void Czekaj(Func<bool> warunek)
+        internal static void Czekaj(Func<bool> warunek)
         {
             for (int i = 0; i < 200 && !warunek(); i++)
             {
