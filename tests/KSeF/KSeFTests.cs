@@ -39,9 +39,10 @@ namespace Tests
             return store;
         }
 
-        /// <summary>The program's KSeF session ended, as when the program starts again.</summary>
+        /// <summary>The program's KSeF session ended and no window of it told of KSeF's state, as when the program starts again.</summary>
         internal static void Restart()
         {
+            TalroVia.KSeF.KSeF.ZmianaStanu = null;
             typeof(TalroVia.KSeF.KSeF).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
             typeof(TalroVia.KSeF.KSeF).GetField("status", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "Niezalogowany");
         }
