@@ -32,7 +32,7 @@ namespace TalroVia.Rachunek
                 }
                 else
                 {
-                    SynchronizeOpen();
+                    SynchronizeOpen?.Invoke();
                 }
             };
 
