@@ -88,6 +88,23 @@ namespace Tests
                 "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", db));
         }
 
+        /// <summary>
+        /// The database of connection.xml opened for the program as FormMain opens it (driver, Connect,
+        /// the user logged in automatically, company data filled in), without the main window.
+        /// </summary>
+        public static T Open<T>(Func<T> program) where T : Galnevex.Library.Main
+        {
+            Galnevex.WinForms.FormController.Initialize();
+            T main = program();
+            Galnevex.Library.License.Initialize();
+            Galnevex.Library.DataBaseManager.DetectDataBaseEngine();
+            Galnevex.Library.DataBase.DataBaseDriver = new Galnevex.Library.DataBaseProviderMySQL();
+            Galnevex.Library.DataBase.Open(Galnevex.Library.DataBaseManager.SingleDataBaseName);
+            main.Connect();
+            CompanyData();
+            return main;
+        }
+
         /// <summary>The test company's data, as the first start asks for it.</summary>
         public static void CompanyData()
         {

@@ -34,7 +34,6 @@ namespace Tests
         static void Open(string db, Aplikacja edition)
         {
             FakturaDb.Open(db, edition);
-            License.Initialize();
             // The program's forms are found in its assembly once it is loaded.
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
             OutsideServices.Start();

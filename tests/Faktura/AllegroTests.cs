@@ -87,7 +87,6 @@ namespace Tests
         {
             OutsideServices.Start();
             FakturaDb.Open(db, Aplikacja.SprzedazMagazyn);
-            License.Initialize();
             // A program just started holds no token yet.
             typeof(TalroVia.Faktura.Allegro).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Controller.IController = przegladarka;

@@ -29,7 +29,6 @@ namespace Tests
         static void Open(string db)
         {
             FakturaDb.Open(db, Aplikacja.SprzedazMagazyn);
-            License.Initialize();
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorRozrachunki).Assembly);
             Settings.WriteString("DaneFirmy", "Konto1", "61 1090 1014 0000 0712 1981 2874");
         }

@@ -22,7 +22,6 @@ namespace Tests
         static void Open(string db, Aplikacja edition = Aplikacja.FakturaVAT)
         {
             FakturaDb.Open(db, edition);
-            License.Initialize();
             // The program's forms (FormEditorDaneFirmy ...) are found in its assembly once it is loaded.
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
         }

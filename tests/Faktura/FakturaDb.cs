@@ -1,4 +1,3 @@
-using Galnevex.Library;
 using TalroVia.Faktura;
 
 namespace Tests
@@ -19,14 +18,7 @@ namespace Tests
         public static Faktura Open(string db, Aplikacja edition)
         {
             Prepare(db);
-            Galnevex.WinForms.FormController.Initialize();
-            var main = new Faktura(edition);
-            DataBaseManager.DetectDataBaseEngine();
-            DataBase.DataBaseDriver = new DataBaseProviderMySQL();
-            DataBase.Open(DataBaseManager.SingleDataBaseName);
-            main.Connect();
-            MariaDb.CompanyData();
-            return main;
+            return MariaDb.Open(() => new Faktura(edition));
         }
     }
 }

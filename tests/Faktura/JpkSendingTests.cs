@@ -101,7 +101,6 @@ namespace Tests
         {
             OutsideServices.Start();
             FakturaDb.Open(db, Aplikacja.FakturaVAT);
-            License.Initialize();
             DataBase.Post(DataBase.Insert("URZAD_SKARBOWY", r => { r["KOD"] = "1471"; r["NAZWA"] = "Urząd Skarbowy Warszawa-Śródmieście"; }));
             Settings.WriteBool("DaneFirmy", "OsobowoscPrawna", true);
             Settings.WriteString("DaneFirmy", "Email", "biuro@example.com");

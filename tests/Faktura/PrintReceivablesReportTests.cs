@@ -29,7 +29,6 @@ namespace Tests
         static void Open(string db, Aplikacja edition = Aplikacja.FakturaVAT)
         {
             FakturaDb.Open(db, edition);
-            License.Initialize();
             // The program's forms (FormBrowserDokumenty ...) are found in its assembly, loaded here.
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
             // Company account 1 becomes the account of a new invoice, so no bank lookup is made.

@@ -30,7 +30,6 @@ namespace Tests
         static void Open(string db, Aplikacja edition, params long[] numbered)
         {
             FakturaDb.Open(db, edition);
-            License.Initialize();
             Settings.WriteBool("DaneFirmy", "VAT", true);
             foreach (long kind in numbered)
             {

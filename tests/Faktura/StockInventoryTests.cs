@@ -26,7 +26,6 @@ namespace Tests
         static void Open(string db)
         {
             FakturaDb.Open(db, Aplikacja.SprzedazMagazyn);
-            License.Initialize();
             // The program's forms (FormEditorDokument, FormEditorInwentaryzacja ...) are found in its assembly once it is loaded.
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorInwentaryzacja).Assembly);
         }

@@ -83,7 +83,6 @@ namespace Tests
         {
             StandIn();
             FakturaDb.Open(db, Aplikacja.FakturaVAT);
-            License.Initialize();
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
             Settings.WriteString("DaneFirmy", "Konto1", "61 1090 1014 0000 0712 1981 2874");
         }

@@ -12,15 +12,7 @@ namespace Tests
         public static TalroVia.KadryPlace.KadryPlace Open(string db)
         {
             MariaDb.Prepare(db, "008_TalroViaKadryPlaceWinForms/kadryplace.sql");
-            Galnevex.WinForms.FormController.Initialize();
-            var main = new TalroVia.KadryPlace.KadryPlace();
-            License.Initialize();
-            DataBaseManager.DetectDataBaseEngine();
-            DataBase.DataBaseDriver = new DataBaseProviderMySQL();
-            DataBase.Open(DataBaseManager.SingleDataBaseName);
-            main.Connect();
-            MariaDb.CompanyData();
-            return main;
+            return MariaDb.Open(() => new TalroVia.KadryPlace.KadryPlace());
         }
 
         /// <summary>A tax office, which an employee needs and the schema ships without.</summary>

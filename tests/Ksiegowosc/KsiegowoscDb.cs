@@ -42,15 +42,7 @@ namespace Tests
         public static Ksiegowosc Connect(Aplikacja aplikacja = Aplikacja.Ksiega)
         {
             MariaDb.CloseProgramDataBase();
-            Galnevex.WinForms.FormController.Initialize();
-            var main = new Ksiegowosc(aplikacja);
-            License.Initialize();
-            DataBaseManager.DetectDataBaseEngine();
-            DataBase.DataBaseDriver = new DataBaseProviderMySQL();
-            DataBase.Open(DataBaseManager.SingleDataBaseName);
-            main.Connect();
-            MariaDb.CompanyData();
-            return main;
+            return MariaDb.Open(() => new Ksiegowosc(aplikacja));
         }
     }
 }

@@ -1,4 +1,3 @@
-using Galnevex.Library;
 
 namespace Tests
 {
@@ -18,15 +17,7 @@ namespace Tests
         public static TalroVia.Rachunek.Rachunek Open(string db)
         {
             Prepare(db);
-            Galnevex.WinForms.FormController.Initialize();
-            var main = new TalroVia.Rachunek.Rachunek();
-            License.Initialize();
-            DataBaseManager.DetectDataBaseEngine();
-            DataBase.DataBaseDriver = new DataBaseProviderMySQL();
-            DataBase.Open(DataBaseManager.SingleDataBaseName);
-            main.Connect();
-            MariaDb.CompanyData();
-            return main;
+            return MariaDb.Open(() => new TalroVia.Rachunek.Rachunek());
         }
     }
 }
