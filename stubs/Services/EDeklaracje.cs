@@ -180,12 +180,6 @@ namespace Services
                 new XElement(XName.Get("statusOpis", Xsd), opis));
         }
 
-        /// <summary>The text of the declaration's first element of that name, "" when it has none.</summary>
-        private static string Pole(XElement deklaracja, string nazwa)
-        {
-            return deklaracja.Descendants().FirstOrDefault(e => e.Name.LocalName == nazwa && !e.HasElements)?.Value.Trim() ?? "";
-        }
-
         private static string Potwierdzenie(Dokument dokument)
         {
             XElement deklaracja = dokument.Deklaracja;
@@ -197,9 +191,9 @@ namespace Services
                 new XElement(ns + "NumerReferencyjny", dokument.RefId),
                 new XElement(ns + "DataWplyniecia", dokument.Wplyniecie.ToString("yyyy-MM-ddTHH:mm:ss")),
                 new XElement(ns + "KodFormularza", kod?.Value.Trim() ?? "", new XAttribute("kodSystemowy", (string)kod?.Attribute("kodSystemowy") ?? "")),
-                new XElement(ns + "Rok", Pole(deklaracja, "Rok")),
-                new XElement(ns + "KodUrzedu", Pole(deklaracja, "KodUrzedu")),
-                new XElement(ns + "Identyfikator", Pole(podmiot, "NIP") != "" ? Pole(podmiot, "NIP") : Pole(podmiot, "PESEL")),
+                new XElement(ns + "Rok", JPK.Wartosc(deklaracja, "Rok")),
+                new XElement(ns + "KodUrzedu", JPK.Wartosc(deklaracja, "KodUrzedu")),
+                new XElement(ns + "Identyfikator", JPK.Wartosc(podmiot, "NIP") != "" ? JPK.Wartosc(podmiot, "NIP") : JPK.Wartosc(podmiot, "PESEL")),
                 new XElement(ns + "SkrotDokumentu", dokument.Skrot, new XAttribute("algorytm", "SHA-256"))).ToString(SaveOptions.DisableFormatting);
         }
     }

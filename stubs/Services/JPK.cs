@@ -123,8 +123,8 @@ namespace Services
             call.Json(odpowiedz.ToJsonString());
         }
 
-        /// <summary>The text of the first descendant of that name that has no elements of its own.</summary>
-        private static string Wartosc(XElement element, string nazwa)
+        /// <summary>The text of the first descendant of that name that has no elements of its own, "" when there is none.</summary>
+        internal static string Wartosc(XElement element, string nazwa)
         {
             return element.Descendants().FirstOrDefault(e => e.Name.LocalName == nazwa && !e.HasElements)?.Value.Trim() ?? "";
         }
