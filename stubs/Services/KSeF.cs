@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Xml;
@@ -271,12 +270,11 @@ namespace Services
                 return;
             }
             XmlNamespaceManager ns = new XmlNamespaceManager(document.NameTable);
-            ns.AddNamespace("ds", SignedXml.XmlDsigNamespaceUrl);
             ns.AddNamespace("a", "http://ksef.mf.gov.pl/auth/token/2.0");
             XmlElement request = (XmlElement)document.SelectSingleNode("//a:AuthTokenRequest", ns);
             string nip = request?.SelectSingleNode("a:ContextIdentifier/a:Nip", ns)?.InnerText;
             DateTime? timestamp = TakeChallenge(request?.SelectSingleNode("a:Challenge", ns)?.InnerText, nip);
-            string failure = CheckSignature(document, ns, request, nip, out JsonObject certificate);
+            string failure = CheckSignature(document, request, nip, out JsonObject certificate);
             Context context = Authentication(call, nip, "Certificate");
             if (failure != null)
                 Finish(context, 460, "Uwierzytelnianie zakończone niepowodzeniem z powodu błędu certyfikatu: " + failure);
@@ -290,24 +288,17 @@ namespace Services
             }
         }
 
-        /// <summary>Why the signed request is refused, or null: the XML signature over it, and its signer's certificate
-        /// issued by the stand-in for the NIP, for authentication, active and within its dates.</summary>
-        private static string CheckSignature(XmlDocument document, XmlNamespaceManager ns, XmlElement request, string nip, out JsonObject certificate)
+        /// <summary>Why the signed request is refused, or null: the enveloping XML signature over it (JPKPodpis), and its
+        /// signer's certificate issued by the stand-in for the NIP, for authentication, active and within its dates.</summary>
+        private static string CheckSignature(XmlDocument document, XmlElement request, string nip, out JsonObject certificate)
         {
             certificate = null;
-            XmlElement signature = (XmlElement)document.SelectSingleNode("//ds:Signature", ns);
-            if (signature == null || request == null || nip == null)
+            if (request == null || nip == null)
                 return "brak podpisu lub żądania uwierzytelnienia z NIP.";
-            SignedXml signed = new SignedXml(document);
-            signed.LoadXml(signature);
-            X509Certificate2 signer = signed.KeyInfo.OfType<KeyInfoX509Data>().SelectMany(d => d.Certificates.Cast<X509Certificate2>()).FirstOrDefault();
-            if (signer == null || !signed.CheckSignature(signer, true))
+            XmlElement signed = JPKPodpis.Podpisany(document, out X509Certificate2 signer);
+            if (signed == null)
                 return "podpis jest nieprawidłowy.";
-            XmlNode signedObject = request;
-            while (signedObject != null && !(signedObject.LocalName == "Object" && signedObject.NamespaceURI == SignedXml.XmlDsigNamespaceUrl))
-                signedObject = signedObject.ParentNode;
-            string id = (signedObject as XmlElement)?.GetAttribute("Id");
-            if (string.IsNullOrEmpty(id) || !signed.SignedInfo.References.Cast<Reference>().Any(r => r.Uri == "#" + id))
+            if (signed != request)
                 return "żądanie nie jest objęte podpisem.";
             X509Certificate issued = new X509CertificateParser().ReadCertificate(signer.RawData);
             try
