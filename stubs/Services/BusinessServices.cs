@@ -42,7 +42,6 @@ namespace Services
                 return new JsonObject { ["Status"] = -1 };
             string code = (string)company["KodPocztowy"];
             string[] place = Register.Rows("kody-pocztowe.csv").FirstOrDefault(r => r[0] == code) ?? new string[6];
-            string building = (string)company["Budynek"] + ((string)company["Lokal"] != "" ? "/" + (string)company["Lokal"] : "");
             return new JsonObject
             {
                 ["Status"] = 0,
@@ -51,7 +50,7 @@ namespace Services
                 ["REGON"] = (string)company["REGON"],
                 ["KRS"] = (string)company["KRS"],
                 ["Nazwa"] = (string)company["Nazwa"],
-                ["Adres"] = (string)company["Ulica"] + " " + building,
+                ["Adres"] = Register.Street(company),
                 ["Ulica"] = (string)company["Ulica"],
                 ["Budynek"] = (string)company["Budynek"],
                 ["Lokal"] = (string)company["Lokal"],
@@ -132,6 +131,10 @@ namespace Services
         /// <summary>The rows of a data file split at ';', without its blank and "#" lines.</summary>
         public static List<string[]> Rows(string fileName) =>
             File.ReadAllLines(Path.Combine(Server.DataFolder, fileName)).Where(l => l.Trim() != "" && !l.StartsWith("#")).Select(l => l.Split(';')).ToList();
+
+        /// <summary>The company's street, building and flat, e.g. "Długa 5/3".</summary>
+        public static string Street(JsonObject company) =>
+            (string)company["Ulica"] + " " + (string)company["Budynek"] + ((string)company["Lokal"] != "" ? "/" + (string)company["Lokal"] : "");
 
         /// <summary>The VAT status of the company on the date: the last one that started on or before it, null before the first.</summary>
         public static string VatStatus(JsonObject company, DateTime date) =>

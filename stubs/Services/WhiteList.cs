@@ -61,7 +61,7 @@ namespace Services
                     ["statusVat"] = status,
                     ["regon"] = (string)company["REGON"],
                     ["krs"] = (string)company["KRS"] == "" ? null : (string)company["KRS"],
-                    ["workingAddress"] = ((string)company["Ulica"] + " " + (string)company["Budynek"] + ((string)company["Lokal"] != "" ? "/" + (string)company["Lokal"] : "") + ", " + (string)company["KodPocztowy"] + " " + (string)company["Miejscowosc"]).ToUpper(new CultureInfo("pl-PL")),
+                    ["workingAddress"] = (Register.Street(company) + ", " + (string)company["KodPocztowy"] + " " + (string)company["Miejscowosc"]).ToUpper(new CultureInfo("pl-PL")),
                     ["registrationLegalDate"] = (string)company["VAT"][0]["Od"],
                     ["removalDate"] = status == "Niezarejestrowany" ? (string)company["VAT"].AsArray().Last()["Od"] : null,
                     ["accountNumbers"] = accounts,
