@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Galnevex.Library;
@@ -429,32 +428,8 @@ namespace Tests
             KsiegowoscDb.Make(Ksiega, new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.KolumnaRozchod", "10"), ("Integracja.StawkaRyczaltu", "8,5%") },
                 closed.Select(c => (c.kind, c.year, c.month)).ToArray());
 
-        /// <summary>
-        /// The accounting database handed to Ksiegowanie as its connection: the code opens it
-        /// itself only from an Access file found by Ksiegowanie.Detekcja.
-        /// </summary>
-        static void ConnectAccounting(string program, string connection)
-        {
-            Settings.WriteBool("Ksiegowanie", "Integracja", true);
-            Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", program == "KSIEGA.EXE" ? ProgramyKsiegowe.Ksiega : ProgramyKsiegowe.Ryczalt);
-            Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
-            DataBaseDriver accounting = new DataBaseProviderMySQL();
-            accounting.Open(connection);
-            accounting.CreateDataSet();
-            Connection.SetValue(null, accounting);
-            Connected.SetValue(null, true);
-        }
-
-        static readonly FieldInfo Connection = typeof(Ksiegowanie).GetField("ksiegowosc", BindingFlags.NonPublic | BindingFlags.Static);
-        static readonly FieldInfo Connected = typeof(Ksiegowanie).GetField("jestPolaczenie", BindingFlags.NonPublic | BindingFlags.Static);
-        static DataBaseDriver Accounting => (DataBaseDriver)Connection.GetValue(null);
-
-        static void DisconnectAccounting()
-        {
-            Accounting?.Close();
-            Connection.SetValue(null, null);
-            Connected.SetValue(null, false);
-        }
+        /// <summary>The posting's connection to the accounting database (KsiegowoscDb.Posting).</summary>
+        static DataBaseDriver Accounting;
 
         static Option Find(Options options, string caption)
         {
@@ -488,7 +463,7 @@ namespace Tests
                 {
                     long sale = Document(Dokument.DokumentSprzedazFaktura, new DateTime(2026, 4, 10), null, "Odbiorca", "5260250274", ("Usługa", 1, 100, "23%"), ("Książka", 2, 25, "8%"));
                     long purchase = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 4, 12), "FZ/9/04", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
-                    ConnectAccounting("KSIEGA.EXE", accounting);
+                    Accounting = KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ksiega, accounting);
 
                     Assert.Equal(new[] { "Dokument został zaksięgowany." }, Post(sale));
                     Assert.Equal(new[] { "Dokument został zaksięgowany." }, Post(purchase));
@@ -514,7 +489,7 @@ namespace Tests
                 }
                 finally
                 {
-                    DisconnectAccounting();
+                    KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
                 }
             });
         }
@@ -533,7 +508,7 @@ namespace Tests
                 {
                     long march = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 3, 12), "FZ/1/03", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
                     long april = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 4, 12), "FZ/2/04", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
-                    ConnectAccounting("KSIEGA.EXE", accounting);
+                    Accounting = KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ksiega, accounting);
 
                     Assert.Equal(KsiegowanieStatusOperacji.OkresZamkniety, Ksiegowanie.Zaksieguj(march));
                     Assert.Null(Accounting.TopSelect("*", "VATZAKUPY", "ID_NAGLOWEK = " + march));
@@ -547,7 +522,7 @@ namespace Tests
                 }
                 finally
                 {
-                    DisconnectAccounting();
+                    KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
                 }
             });
         }

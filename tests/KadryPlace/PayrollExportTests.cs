@@ -21,25 +21,6 @@ namespace Tests
     {
         const string Ksiega = "kp4_posting_ksiega";
 
-        /// <summary>The accounting database made by the Ksiegowosc program (KsiegowoscDb.Make), opened as Ksiegowanie's connection.</summary>
-        static void PolaczKsiegowosc(string connection)
-        {
-            Settings.WriteBool("Ksiegowanie", "Integracja", true);
-            Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", ProgramyKsiegowe.Ksiega);
-            Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
-            Ksiegowanie.ksiegowosc = new DataBaseProviderMySQL();
-            Ksiegowanie.ksiegowosc.Open(connection);
-            Ksiegowanie.ksiegowosc.CreateDataSet();
-            Ksiegowanie.jestPolaczenie = true;
-        }
-
-        static void RozlaczKsiegowosc()
-        {
-            Ksiegowanie.ksiegowosc?.Close();
-            Ksiegowanie.ksiegowosc = null;
-            Ksiegowanie.jestPolaczenie = false;
-        }
-
         [Fact]
         public void PayIsExportedAsBankTransfersAndPpkAndPostedIntoTheBook()
         {
@@ -80,7 +61,7 @@ namespace Tests
 
                 // "Zaksięguj": one entry of the month the pay is paid in (April), gross as wages and
                 // the employer's contributions as other expenses; "Wyksięguj" takes it away.
-                PolaczKsiegowosc(ksiega);
+                KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ksiega, ksiega);
                 Assert.Equal(new[] { "Czy jesteś pewien, że chcesz zaksięgować w księdze przychodów i rozchodów wynagrodzenia za miesiąc marzec za rok 2026?",
                     "Wynagrodzenia za miesiąc marzec za rok 2026 zostały zaksięgowane w księdze przychodów i rozchodów." },
                     Dialogs.Answer(DialogResult.Yes, () => Place.Opcja(lista, "Zaksięguj")));
@@ -95,7 +76,7 @@ namespace Tests
             }
             finally
             {
-                RozlaczKsiegowosc();
+                KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
                 File.Delete(plik);
                 MariaDb.CloseProgramDataBase();
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using Galnevex.Library;
 using TalroVia.Ksiegowosc;
 
@@ -37,6 +39,35 @@ namespace Tests
             DataBase.Close();
             return string.Format("Server=127.0.0.1;Port=3306;Database={0};Uid={0};Pwd={0}", db);
         }
+
+        /// <summary>
+        /// The accounting database of the connection string handed to a program's posting (the class
+        /// TalroVia.Rachunek.Ksiegowanie or TalroVia.Faktura.Ksiegowanie) as its connection, with the
+        /// settings Konfiguracja gives it for the accounting program (ProgramyKsiegowe): the code opens
+        /// it itself only from an Access file found by Ksiegowanie.Detekcja. Returns the connection.
+        /// </summary>
+        public static DataBaseDriver Posting(Type ksiegowanie, int program, string connection)
+        {
+            Settings.WriteBool("Ksiegowanie", "Integracja", true);
+            Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", program);
+            Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
+            DataBaseDriver driver = new DataBaseProviderMySQL();
+            driver.Open(connection);
+            driver.CreateDataSet();
+            Field(ksiegowanie, "ksiegowosc").SetValue(null, driver);
+            Field(ksiegowanie, "jestPolaczenie").SetValue(null, true);
+            return driver;
+        }
+
+        /// <summary>The posting's connection closed: the posting class has none again.</summary>
+        public static void NoPosting(Type ksiegowanie)
+        {
+            ((DataBaseDriver)Field(ksiegowanie, "ksiegowosc").GetValue(null))?.Close();
+            Field(ksiegowanie, "ksiegowosc").SetValue(null, null);
+            Field(ksiegowanie, "jestPolaczenie").SetValue(null, false);
+        }
+
+        static FieldInfo Field(Type ksiegowanie, string name) => ksiegowanie.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
 
         /// <summary>The database of connection.xml opened again, as the program's next start opens it.</summary>
         public static Ksiegowosc Connect(Aplikacja aplikacja = Aplikacja.Ksiega)

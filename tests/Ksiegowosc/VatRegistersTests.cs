@@ -162,18 +162,6 @@ namespace Tests
         public void ABillPostedFromRachunekAndAnInvoicePostedFromFakturaAreInTheBookAndTheRegisters()
         {
             string books = KsiegowoscDb.Make("ks3_posted", new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.KolumnaRozchod", "10") });
-            void Posting(string program)
-            {
-                Settings.WriteBool("Ksiegowanie", "Integracja", true);
-                Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", 1);
-                Settings.WriteString("Ksiegowanie", "BazaDanych", books);
-                DataBaseDriver driver = new DataBaseProviderMySQL();
-                driver.Open(books);
-                driver.CreateDataSet();
-                typeof(TalroVia.Faktura.Ksiegowanie).Assembly.GetType(program).GetField("ksiegowosc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, driver);
-                typeof(TalroVia.Faktura.Ksiegowanie).Assembly.GetType(program).GetField("jestPolaczenie", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, true);
-            }
-
             RachunekDb.Open("ks3_bill");
             try
             {
@@ -187,10 +175,9 @@ namespace Tests
                 bill.Insert();
                 bill["PLATNOSC_IDENTYFIKATOR"].Value = "gotówka";
                 Lines(bill, () => new TalroVia.Rachunek.EditorPozycja(), ("Usługa doradcza", 300m, null));
-                Posting("TalroVia.Rachunek.Ksiegowanie");
+                KsiegowoscDb.Posting(typeof(TalroVia.Rachunek.Ksiegowanie), TalroVia.Rachunek.ProgramyKsiegowe.Ksiega, books);
                 Assert.Equal(TalroVia.Rachunek.KsiegowanieStatusOperacji.Zaksiegowano, TalroVia.Rachunek.Ksiegowanie.Zaksieguj(bill.Id));
-                TalroVia.Rachunek.Ksiegowanie.ksiegowosc.Close();
-                TalroVia.Rachunek.Ksiegowanie.jestPolaczenie = false;
+                KsiegowoscDb.NoPosting(typeof(TalroVia.Rachunek.Ksiegowanie));
             }
             finally { Close(); }
 
@@ -208,9 +195,9 @@ namespace Tests
                 invoice.Insert();
                 invoice["PLATNOSC_IDENTYFIKATOR"].Value = "Gotówka";
                 Lines(invoice, () => new TalroVia.Faktura.EditorPozycja(), ("Usługa", 1000m, "23%"), ("Książka", 100m, "8%"));
-                Posting("TalroVia.Faktura.Ksiegowanie");
+                KsiegowoscDb.Posting(typeof(TalroVia.Faktura.Ksiegowanie), TalroVia.Faktura.ProgramyKsiegowe.Ksiega, books);
                 Assert.Equal(TalroVia.Faktura.KsiegowanieStatusOperacji.Zaksiegowano, TalroVia.Faktura.Ksiegowanie.Zaksieguj(invoice.Id));
-                typeof(TalroVia.Faktura.Ksiegowanie).GetField("ksiegowosc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                KsiegowoscDb.NoPosting(typeof(TalroVia.Faktura.Ksiegowanie));
             }
             finally { Close(); }
 

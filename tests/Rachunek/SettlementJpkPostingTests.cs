@@ -225,24 +225,6 @@ namespace Tests
             KsiegowoscDb.Make(Ksiega, new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.StawkaRyczaltu", "8,5%") },
                 closedMonth ? new[] { (TalroVia.Ksiegowosc.Okresy.PodatekDochodowy, 2026, 4) } : new (int, int, int)[0]);
 
-        static void ConnectAccounting(string program, string connection)
-        {
-            Settings.WriteBool("Ksiegowanie", "Integracja", true);
-            Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", program == "KSIEGA.EXE" ? ProgramyKsiegowe.Ksiega : ProgramyKsiegowe.Ryczalt);
-            Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
-            Ksiegowanie.ksiegowosc = new DataBaseProviderMySQL();
-            Ksiegowanie.ksiegowosc.Open(connection);
-            Ksiegowanie.ksiegowosc.CreateDataSet();
-            Ksiegowanie.jestPolaczenie = true;
-        }
-
-        static void DisconnectAccounting()
-        {
-            Ksiegowanie.ksiegowosc?.Close();
-            Ksiegowanie.ksiegowosc = null;
-            Ksiegowanie.jestPolaczenie = false;
-        }
-
         [Fact]
         public void PostingABillWritesItIntoTheBookAndUnpostingRemovesIt()
         {
@@ -251,7 +233,7 @@ namespace Tests
             try
             {
                 long id = Bill(new DateTime(2026, 4, 10), new DateTime(2026, 4, 24), "przelew", ("Usługa doradcza", 2, 150), ("Dojazd", 1, 40));
-                ConnectAccounting("KSIEGA.EXE", accounting);
+                KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ksiega, accounting);
 
                 Assert.Equal(KsiegowanieStatusOperacji.Zaksiegowano, Ksiegowanie.Zaksieguj(id));
 
@@ -270,7 +252,7 @@ namespace Tests
             }
             finally
             {
-                DisconnectAccounting();
+                KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
                 Close();
             }
         }
@@ -289,7 +271,7 @@ namespace Tests
                 long april = Bill(new DateTime(2026, 4, 10), new DateTime(2026, 4, 10), "gotówka", ("Usługa", 1, 100));
                 long may = Bill(new DateTime(2026, 5, 10), new DateTime(2026, 5, 10), "gotówka", ("Usługa", 2, 100), ("Najem", 1, 50));
                 DataBase.Command("UPDATE POZYCJA SET RYCZALT_KOLUMNA = " + TalroVia.Ksiegowosc.StawkaRyczaltu.Stawka30 + " WHERE NAZWA = 'Najem'");
-                ConnectAccounting("RYCZALT.EXE", accounting);
+                KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ryczalt, accounting);
 
                 Assert.Equal(KsiegowanieStatusOperacji.OkresZamkniety, Ksiegowanie.Zaksieguj(april));
                 Assert.Null(Ksiegowanie.ksiegowosc.TopSelect("*", "RYCZALT", "ID_NAGLOWEK = " + april));
@@ -301,7 +283,7 @@ namespace Tests
             }
             finally
             {
-                DisconnectAccounting();
+                KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
                 Close();
             }
         }
