@@ -343,6 +343,43 @@ namespace Tests
             return messages;
         }
 
+        /// <summary>
+        /// Clicks every entry of the main window's menu: a window of its own (a dictionary, the
+        /// reports, the configuration) is closed once it is shown, a list stays inside the main
+        /// window. Returns the messages shown, each after its entry's text.
+        /// </summary>
+        public static List<string> KazdaPozycjaMenu(Galnevex.WinForms.FormMain form)
+        {
+            var messages = new List<string>();
+            foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
+            {
+                var closer = new Timer { Interval = 500 };
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                        if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
+                            f.Close();
+                };
+                closer.Start();
+                var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
+                closer.Stop();
+                closer.Dispose();
+                messages.AddRange(texts.Select(t => entry.Text + ": " + t));
+            }
+            return messages;
+        }
+
+        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
+        {
+            foreach (var item in items.OfType<ToolStripMenuItem>())
+            {
+                if (item.DropDownItems.Count == 0)
+                    yield return item;
+                foreach (var entry in Entries(item.DropDownItems))
+                    yield return entry;
+            }
+        }
+
         public static Func<Form, bool> Krok<T>(Action<T> act) where T : Form => f =>
         {
             if (!(f is T t))

@@ -87,45 +87,16 @@ namespace Tests
             }
         }
 
-        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
-        {
-            foreach (var item in items.OfType<ToolStripMenuItem>())
-            {
-                if (item.DropDownItems.Count == 0)
-                    yield return item;
-                foreach (var entry in Entries(item.DropDownItems))
-                    yield return entry;
-            }
-        }
-
         [Theory]
         [InlineData(Aplikacja.FakturaVAT)]
         [InlineData(Aplikacja.SprzedazMagazyn)]
         public void EveryMenuEntryOpensItsWindowWithoutAnError(Aplikacja edition)
         {
             var form = Start(edition, "tests_faktura_menu", out var errors, out var shown);
-            var failures = new List<string>();
             try
             {
                 Assert.Empty(errors);
-                foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
-                {
-                    // A window of its own (a dictionary, the reports, the configuration) is closed
-                    // once it is shown; a list stays inside the main window.
-                    var closer = new Timer { Interval = 500 };
-                    closer.Tick += (s, e) =>
-                    {
-                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                            if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
-                                f.Close();
-                    };
-                    closer.Start();
-                    var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
-                    closer.Stop();
-                    closer.Dispose();
-                    foreach (var text in texts)
-                        failures.Add(entry.Text + ": " + text);
-                }
+                var failures = KazdaPozycjaMenu(form);
                 Assert.True(failures.Count == 0, string.Join("\n", failures));
             }
             finally

@@ -55,17 +55,6 @@ namespace Tests
             return form;
         }
 
-        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
-        {
-            foreach (var item in items.OfType<ToolStripMenuItem>())
-            {
-                if (item.DropDownItems.Count == 0)
-                    yield return item;
-                foreach (var entry in Entries(item.DropDownItems))
-                    yield return entry;
-            }
-        }
-
         [Theory]
         [InlineData(Aplikacja.Ksiega, "Księga")]
         [InlineData(Aplikacja.Ryczalt, "Ryczałt")]
@@ -81,23 +70,7 @@ namespace Tests
                 Assert.Equal("Księga|Ryczałt|Rejestry VAT|Kasa i bank|Kilometrówka|Dokumenty|Kontrahenci|Składniki majątku|KSeF|Podatki|Zestawienia|Słowniki|Konfiguracja",
                     string.Join("|", form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Select(i => i.Text)));
                 Assert.Equal("Księga", All(form).OfType<FormBrowser>().Single(b => b.Visible).Browser.Title);
-                foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
-                {
-                    // A window of its own (a dictionary, the reports, the configuration) is closed
-                    // once it is shown; a list stays inside the main window.
-                    var closer = new Timer { Interval = 500 };
-                    closer.Tick += (s, e) =>
-                    {
-                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                            if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
-                                f.Close();
-                    };
-                    closer.Start();
-                    var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
-                    closer.Stop();
-                    closer.Dispose();
-                    failures.AddRange(texts.Select(t => entry.Text + ": " + t));
-                }
+                failures.AddRange(KazdaPozycjaMenu(form));
                 Assert.True(failures.Count == 0, string.Join("\n", failures));
             }
             finally
