@@ -230,34 +230,8 @@ namespace Tests
             var sink = new SmtpSink();
             Environment.SetEnvironmentVariable("TALROVIA_SERVICES_SMTP", "127.0.0.1:" + sink.Port);
             Settings.WriteString("DaneFirmy", "Email", "biuro@firma.example");
-            long id = Convert.ToInt64(DataBase.Insert("NAGLOWEK", r =>
-            {
-                r["ID_DOKUMENT"] = 1;
-                r["NUMER"] = "1/2025";
-                r["DATA_WYSTAWIENIA"] = r["DATA_SPRZEDAZY"] = r["DATA_TERMIN"] = new DateTime(2025, 6, 2);
-                r["PLATNIK_NAZWA"] = "Jan Kowalski Usługi Remontowe";
-                r["ADRESAT_EMAIL"] = "jan.kowalski@remonty.example";
-                r["PLATNOSC_IDENTYFIKATOR"] = "przelew";
-                r["WALUTA_IDENTYFIKATOR"] = "PLN";
-                r["WALUTA_SYMBOL"] = "zł";
-                r["WALUTA_KURS"] = 1;
-                r["MNOZNIK"] = -1;
-                r["WARTOSC"] = r["WARTOSC_WALUTA"] = 150m;
-            })["ID_NAGLOWEK"]);
-            DataBase.Insert("POZYCJA", r =>
-            {
-                r["ID_NAGLOWEK"] = id;
-                r["LP"] = 1;
-                r["MNOZNIK"] = -1;
-                r["NAZWA"] = "Przegląd instalacji";
-                r["ILOSC"] = 1m;
-                r["CENA"] = r["CENA_WALUTA"] = r["WARTOSC"] = r["WARTOSC_WALUTA"] = 150m;
-                r["ROZNICOWA"] = false;
-            });
-            var browser = new TalroVia.Rachunek.BrowserDokumenty();
-            browser.Open();
-            PrintItem rachunek = browser.PrintItems.Cast<PrintItem>().First(i => i.Title == "Rachunek");
-            rachunek.Rows = new System.Collections.ObjectModel.Collection<DataRow>(browser.DataTable.Rows.Cast<DataRow>().Where(r => Convert.ToInt64(r["ID_NAGLOWEK"]) == id).ToList());
+            long id = PrintAndReportTests.Bill("1/2025", new DateTime(2025, 6, 2), new DateTime(2025, 6, 2), "Jan Kowalski Usługi Remontowe", ("Przegląd instalacji", 1, 150m));
+            PrintItem rachunek = PrintAndReportTests.PrintOf("Rachunek", id);
 
             // "Wyślij" with the relay out of reach gets the program's message; then it goes.
             bool sent = false;
@@ -271,7 +245,7 @@ namespace Tests
             sink.Wait();
             Assert.True(sent);
             Assert.Equal(new[] { "Wystąpił błąd podczas przetwarzania żądania lub usługa chwilowo niedostępna." }, messages);
-            Assert.Equal(new[] { "jan.kowalski@remonty.example" }, sink.Recipients);
+            Assert.Equal(new[] { "jan@nabywca.example" }, sink.Recipients);
             Assert.Contains("filename=\"Rachunek nr 1_2025.pdf\"", sink.Data);
             string pdf = sink.Attachment();
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(pdf), 0, 4));

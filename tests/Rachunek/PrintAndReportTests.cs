@@ -36,7 +36,7 @@ namespace Tests
         }
 
         /// <summary>A bill (kind 1) with its items, signed as the bill editor stores it (MNOZNIK -1).</summary>
-        static long Bill(string numer, DateTime wystawiony, DateTime termin, string nabywca, params (string Nazwa, decimal Ilosc, decimal Cena)[] pozycje)
+        internal static long Bill(string numer, DateTime wystawiony, DateTime termin, string nabywca, params (string Nazwa, decimal Ilosc, decimal Cena)[] pozycje)
         {
             decimal wartosc = pozycje.Sum(p => p.Ilosc * p.Cena);
             DataRow naglowek = DataBase.Insert("NAGLOWEK", r =>
@@ -94,7 +94,7 @@ namespace Tests
         static DateTime Issued => DateTime.Today.AddDays(-30);
 
         /// <summary>The print of the documents list with the given title, for the bill chosen in the list.</summary>
-        static PrintItem PrintOf(string title, long id)
+        internal static PrintItem PrintOf(string title, long id)
         {
             BrowserDokumenty browser = new BrowserDokumenty();
             browser.Open();
