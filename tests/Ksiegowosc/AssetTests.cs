@@ -16,12 +16,6 @@ namespace Tests
     {
         const string Db = "ks5_asset";
 
-        static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
         /// <summary>A fixed asset saved through its editor: method (MetodaAmortyzacji), rate, raising factor, initial value, date of acceptance.</summary>
         static long Asset(string name, int method, decimal rate, decimal factor, decimal value, DateTime accepted)
         {
@@ -72,7 +66,7 @@ namespace Tests
                 foreach (string expected in new[] { "Ewidencja środków trwałych", "1 Laptop", "8400,00 1800,00 30,00 1890,00 210,00" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -103,7 +97,7 @@ namespace Tests
                 Assert.Equal(new[] { "Samochód 1", "Laptop 2", "Drukarka 3" },
                     DataBase.Select("*", "SRODKI_TRWALE", "", "LP", "").Rows.Cast<DataRow>().Select(r => r["NAZWA"] + " " + r["LP"]));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -135,7 +129,7 @@ namespace Tests
                 browser.GridSums.Calculate();
                 Assert.Equal(1349.99m, browser.GridSums["WARTOSC"].Value);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Tests
                 Assert.Equal(3000m, Settings.ReadDecimal("Ryczalt", "Stawka85", 0));
                 Assert.Equal(Utils.ToCurrencyString(6750m, 2) + " zł", Informacja(ryczalt, "Przychód narastająco"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -103,7 +103,7 @@ namespace Tests
                         Utils.ToDecimal(r["PODSTAWA_OPODATKOWANIA"]).ToString("0.##"), Utils.ToDecimal(r["KWOTA"]).ToString("0.##"))));
                 Assert.Equal(Utils.ToCurrencyString(2400m, 2) + " zł", Informacja(zaliczki, "Suma zaliczek"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -128,7 +128,7 @@ namespace Tests
                 Assert.Equal(new[] { "Podano nieprawidłowy rok." }, Rok(zaliczki, "1800"));
                 Assert.Equal("2025", Informacja(zaliczki, "Rok"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Tests
                 Assert.Equal(new decimal[] { przychod, 13000, 4500, zdrowotne, 0, zaplacone, podstawa, kwota }, Kwoty(Zaliczka(new EditorZaliczkaPIT(), 3),
                     "PRZYCHOD", "KOSZTY", "ODLICZENIE_ZUS", "ZDROWOTNE_KOSZTY", "ODLICZENIE_ZDROWOTNEJ", "SUMA_ZALICZEK", "PODSTAWA_OPODATKOWANIA", "KWOTA"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Tests
                 Assert.Equal(new decimal[] { 500, 700, 200, 0, 0, 0, 400 }, Kwoty(Zaliczka(new EditorZaliczkaPPE(), 4, true), kolumny));
                 Assert.Equal(new decimal[] { 3000, 0, 0, 400, 2600, 442, 0 }, Kwoty(Zaliczka(new EditorZaliczkaPPE(), 5), kolumny));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

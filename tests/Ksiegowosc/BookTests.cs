@@ -30,12 +30,6 @@ namespace Tests
             return main;
         }
 
-        internal static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
         /// <summary>"Dodaj" of the list: its editor through the program's form, then the list read again.</summary>
         internal static void Dodaj(Browser browser)
         {
@@ -148,7 +142,7 @@ namespace Tests
                 Assert.Matches("marzec +" + Zl(1000m) + " +" + Zl(50m) + " +" + Zl(1050m) + " +" + Zl(300m), zbiorcze);
                 Assert.Matches("Suma: +" + Zl(1000m) + " +" + Zl(50m) + " +" + Zl(1050m) + " +" + Zl(300m) + " +" + Zl(80m) + " +" + Zl(120m) + " +" + Zl(200m), zbiorcze);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

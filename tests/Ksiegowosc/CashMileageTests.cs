@@ -55,7 +55,7 @@ namespace Tests
                 Assert.Contains("Wypłata gotówkowa 2025-03-12 KW 1/03", print);
                 Assert.Contains("Saldo 1 138,00 zł", print);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -109,7 +109,7 @@ namespace Tests
                 Assert.Equal(new[] { "Skoda", "Skoda" }, costs.DataTable.Rows.Cast<DataRow>().Select(r => r["POJAZD_IDENTYFIKATOR"].ToString()));
                 Assert.Equal(290m, costs.GridSums["WARTOSC"].Value);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace Tests
                 Assert.Equal(4000000001L, cost["ID_POJAZD"].AsLong);
                 cost.Rollback();
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

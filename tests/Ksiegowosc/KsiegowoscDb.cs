@@ -35,8 +35,7 @@ namespace Tests
             }
             foreach (var month in closed)
                 new Okresy().ZmienStanMiesiaca(month.Kind, month.Year, month.Month, true);
-            Settings.Close();
-            DataBase.Close();
+            MariaDb.CloseProgramDataBase();
             return string.Format("Server=127.0.0.1;Port=3306;Database={0};Uid={0};Pwd={0}", db);
         }
 

@@ -34,8 +34,7 @@ namespace Tests
             Assert.Equal(rows, Rows());
             Assert.Equal(2025, System.Convert.ToInt32(MariaDb.Scalar(Db, Db, Db, "SELECT ROK FROM ZUS")));
             Assert.Equal(0, System.Convert.ToInt32(MariaDb.Scalar(Db, Db, Db, "SELECT ZAMKNIETY FROM OKRES")));
-            Settings.Close();
-            DataBase.Close();
+            MariaDb.CloseProgramDataBase();
         }
     
         /// <summary>The program started through FormMain on a new database, in the variant; the messages shown on the way.</summary>

@@ -18,12 +18,6 @@ namespace Tests
     {
         const string Db = "ks_q9";
 
-        static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
         /// <summary>A book entry of the kind (1 income, 2 costs) saved through the book's editor.</summary>
         static long Entry(int kind, DateTime date, string number, string column, decimal amount)
         {
@@ -59,7 +53,7 @@ namespace Tests
                 Assert.Equal(new[] { "202503 700,00" }, reports.Report.DataTable.Rows.Cast<DataRow>().Select(r => r[0] + " " + Utils.ToCurrencyString(r[1], 2)));
                 Assert.Equal(700m, reports.Sum);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>Per dictionary table: the fields a new row gets, and the field changed afterwards.</summary>
@@ -115,7 +109,7 @@ namespace Tests
                     Assert.True(DataFunctions.Count(view.TableName, where + id) == 0, option.Caption);
                 }
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -144,7 +138,7 @@ namespace Tests
                 Assert.Equal(SposobPodpowiadaniaDat.OstatniDzien, Settings.ReadInt("Preferencje", "PodpowiadajDaty", 0));
                 Assert.Equal(new DateTime(2025, 3, 31), NewEntryDate());
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

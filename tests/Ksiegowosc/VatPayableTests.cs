@@ -53,7 +53,7 @@ namespace Tests
                 Assert.Equal((new DateTime(2025, 3, 1), new DateTime(2025, 4, 25), 138m), (Utils.ToDateTime(row["OKRES_OD"]).Date, Utils.ToDateTime(row["TERMIN"]).Date, Utils.ToDecimal(row["KWOTA"])));
                 Assert.Equal(138m, list.GridSums["KWOTA"].Value);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Tests
                 var quarter = Registers();
                 Assert.Equal((270m, 80.5m, 189.5m), (quarter.Due, quarter.Input, quarter.Due - quarter.Input));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -22,12 +22,6 @@ namespace Tests
     {
         const string Db = "ks3_vat";
 
-        internal static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
         /// <summary>The lists of the books show the month (monthly VAT and book).</summary>
         internal static void Month(int year, int month)
         {
@@ -104,7 +98,7 @@ namespace Tests
                 Assert.Contains("Podatek należny [zł] 243,00 zł", print);
                 Assert.Contains("1 FZ 2025-03-02 Anna Nowak 216,00 16,00", Pdf(purchases));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>
@@ -131,7 +125,7 @@ namespace Tests
                 Assert.Empty(Dialogs.Answer(DialogResult.OK, () => sales.Delete()));
                 Assert.Equal(new[] { "1 FV 5/03/2025 23,00", "2 FV 7/03/2025 23,00" }, Rows(sales, "PODATEK_NALEZNY"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>The posting program's own database, with the lines (name, price, VAT rate or null) of its document.</summary>
@@ -179,7 +173,7 @@ namespace Tests
                 Assert.Equal(TalroVia.Rachunek.KsiegowanieStatusOperacji.Zaksiegowano, TalroVia.Rachunek.Ksiegowanie.Zaksieguj(bill.Id));
                 KsiegowoscDb.NoPosting(typeof(TalroVia.Rachunek.Ksiegowanie));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
 
             FakturaDb.Open("ks3_invoice", TalroVia.Faktura.Aplikacja.SprzedazMagazyn);
             try
@@ -199,7 +193,7 @@ namespace Tests
                 Assert.Equal(TalroVia.Faktura.KsiegowanieStatusOperacji.Zaksiegowano, TalroVia.Faktura.Ksiegowanie.Zaksieguj(invoice.Id));
                 KsiegowoscDb.NoPosting(typeof(TalroVia.Faktura.Ksiegowanie));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
 
             // The books opened by the program (its next start), the lists showing March 2025.
             File.WriteAllText(Path.Combine(Utils.CurrentPath, "connection.xml"), File.ReadAllText(Path.Combine(Utils.CurrentPath, "connection.xml")).Replace("ks3_invoice", "ks3_posted"));
@@ -215,7 +209,7 @@ namespace Tests
                 Assert.Equal(new[] { "1 " + book.DataTable.Rows.Cast<DataRow>().Single(r => Utils.ToInt(r["LP"]) == 2)["NUMER"] + " 238,00" }, Rows(sales, "PODATEK_NALEZNY"));
                 Assert.Equal("1 338,00 zł", Information(sales, "Sprzedaż brutto"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -29,12 +29,6 @@ namespace Tests
             Settings.WriteInt("Preferencje", "RodzajNumeracjiDokumentow", numeracja);
         }
 
-        static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
         /// <summary>An entry of the kind saved through the editor, the date set as typed (which numbers it), then the fields.</summary>
         static Editor Entry(Editor editor, int kind, DateTime date, params (string Column, object Value)[] values)
         {
@@ -95,7 +89,7 @@ namespace Tests
                     "NIP: 5260250274", "tytuł i cel wydatku", "1. Bilety komunikacji miejskiej 4,00 szt. 4,40 17,60", "Razem: 17,60", "siedemnaście złotych 60/100" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -123,7 +117,7 @@ namespace Tests
                     ("POZYCJA", "Parking"), ("JM", "h"), ("CENA", 5m), ("PODPIS", "Jan Kowalski"));
                 Assert.Equal("DW / 2 / 2025", next["NUMER"].AsString);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -144,7 +138,7 @@ namespace Tests
                     "Firma Testowa", "NIP: 5260250274", "1. Rabat posprzedażowy 3,00 usł. 26,67 80,00", "Razem: 80,00", "osiemdziesiąt złotych 00/100" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -169,7 +163,7 @@ namespace Tests
                     "Nabywca: Firma Testowa, Prosta 2 Nabywca: Firma Testowa, Prosta 1", "Anna Nowak" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -16,12 +16,6 @@ namespace Tests
     {
         const string Db = "ks5_zus";
 
-        static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
         [Fact]
         public void ZusMonthsAreSavedWithTheirTotalAndListedNewestFirst()
         {
@@ -41,7 +35,7 @@ namespace Tests
                 Assert.Equal(new[] { "2025-11 2185.91", "2025-10 2177.81", "2025-3 1904.77" },
                     browser.DataTable.Rows.Cast<DataRow>().Select(r => r["ROK"] + "-" + r["MIESIAC"] + " " + Utils.ToDecimal(r["RAZEM_ZUS"]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -82,7 +76,7 @@ namespace Tests
                 browser.GridSums.Calculate();
                 Assert.Equal(new[] { 3240m, 432.75m }, Enumerable.Range(0, browser.GridSums.Count).Select(i => browser.GridSums[i]).Select(s => s.Value));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }
