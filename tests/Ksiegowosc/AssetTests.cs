@@ -34,8 +34,7 @@ namespace Tests
         /// </summary>
         static string Depreciation(long id, int year, int month)
         {
-            Settings.WriteInt("VAT", "RokMiesieczny", year);
-            Settings.WriteInt("VAT", "OkresMiesieczny", month);
+            KsiegowoscDb.Month(year, month);
             new BrowserSrodkiTrwale().Open();
             DataRow row = DataBase.TopSelect("*", "SRODKI_TRWALE", "ID_SRODKI_TRWALE = " + id);
             return string.Join(" ", new[] { "WARTOSC_UMORZENIA_DO_DNIA", "ZA_ROK", "ZA_MIESIAC" }.Select(c => row.IsNull(c) ? "-" : Utils.ToDecimal(row[c]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)));

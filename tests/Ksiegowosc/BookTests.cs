@@ -25,8 +25,7 @@ namespace Tests
         internal static Ksiegowosc Open(string db, Aplikacja aplikacja = Aplikacja.Ksiega)
         {
             var main = KsiegowoscDb.Open(db, aplikacja);
-            Settings.WriteInt("VAT", "RokMiesieczny", 2025);
-            Settings.WriteInt("VAT", "OkresMiesieczny", 3);
+            KsiegowoscDb.Month(2025, 3);
             return main;
         }
 

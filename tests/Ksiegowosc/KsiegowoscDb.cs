@@ -68,6 +68,13 @@ namespace Tests
 
         static FieldInfo Field(Type ksiegowanie, string name) => ksiegowanie.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
 
+        /// <summary>The lists of the books show the month (monthly VAT and book).</summary>
+        public static void Month(int year, int month)
+        {
+            Settings.WriteInt("VAT", "RokMiesieczny", year);
+            Settings.WriteInt("VAT", "OkresMiesieczny", month);
+        }
+
         /// <summary>The database of connection.xml opened again, as the program's next start opens it.</summary>
         public static Ksiegowosc Connect(Aplikacja aplikacja = Aplikacja.Ksiega)
         {

@@ -119,8 +119,7 @@ namespace Tests
             try
             {
                 // The book shows March 2025.
-                Settings.WriteInt("VAT", "RokMiesieczny", 2025);
-                Settings.WriteInt("VAT", "OkresMiesieczny", 3);
+                KsiegowoscDb.Month(2025, 3);
                 DateTime NewEntryDate()
                 {
                     var entry = new EditorKsiega();

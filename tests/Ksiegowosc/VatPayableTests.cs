@@ -24,7 +24,7 @@ namespace Tests
             var purchases = new BrowserVATZakupy();
             sales.Open();
             purchases.Open();
-            return (Utils.ToDecimal(Information(sales, "VAT należny").Replace(" zł", "").Replace(" ", "")), Utils.ToDecimal(Information(purchases, "VAT naliczony").Replace(" zł", "").Replace(" ", "")));
+            return (Utils.ToDecimal(BookTests.Informacja(sales, "VAT należny").Replace(" zł", "").Replace(" ", "")), Utils.ToDecimal(BookTests.Informacja(purchases, "VAT naliczony").Replace(" zł", "").Replace(" ", "")));
         }
 
         [Fact]
@@ -33,7 +33,7 @@ namespace Tests
             KsiegowoscDb.Open(Db);
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 Assert.Empty(Entry(new EditorVATSprzedaz(), new DateTime(2025, 3, 10), "FV 1/03/2025", ("NETTO23", 1000m)));
                 Assert.Empty(Entry(new EditorVATSprzedaz(), new DateTime(2025, 4, 2), "FV 1/04/2025", ("NETTO23", 500m)));
                 Assert.Empty(Entry(new EditorVATZakupy(), new DateTime(2025, 3, 12), "FZ 5/03/2025", ("NETTO23_WPISANE", 400m)));
@@ -67,7 +67,7 @@ namespace Tests
             KsiegowoscDb.Open(Db);
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 Settings.WriteString("VAT", "WspolczynnikSprzedazMieszana", "75");
                 Assert.Empty(Entry(new EditorVATSprzedaz(), new DateTime(2025, 1, 20), "FV 1/01/2025", ("NETTO8", 500m)));
                 Assert.Empty(Entry(new EditorVATSprzedaz(), new DateTime(2025, 3, 10), "FV 1/03/2025", ("NETTO23", 1000m)));

@@ -22,13 +22,6 @@ namespace Tests
     {
         const string Db = "ks3_vat";
 
-        /// <summary>The lists of the books show the month (monthly VAT and book).</summary>
-        internal static void Month(int year, int month)
-        {
-            Settings.WriteInt("VAT", "RokMiesieczny", year);
-            Settings.WriteInt("VAT", "OkresMiesieczny", month);
-        }
-
         /// <summary>
         /// An entry of the register's editor saved in its window: dates, number and party set, then
         /// each amount typed (the editor works out the others); the messages shown.
@@ -48,8 +41,6 @@ namespace Tests
             list.Open();
             return list.DataTable.Rows.Cast<DataRow>().OrderBy(r => Utils.ToInt(r["LP"])).Select(r => r["LP"] + " " + r["NUMER"] + " " + Utils.ToCurrencyString(r[column], 2)).ToArray();
         }
-
-        internal static string Information(Browser list, string text) => Enumerable.Range(0, list.Informations.Count).Select(i => list.Informations[i]).Single(i => i.Text == text).Value;
 
         /// <summary>The list's print "Aktualny widok tabeli" saved as PDF (FormController.SaveToPDF); its text.</summary>
         internal static string Pdf(Browser list)
@@ -74,7 +65,7 @@ namespace Tests
             KsiegowoscDb.Open(Db);
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 var sale = new EditorVATSprzedaz();
                 // Saved first without the invoice's number, which the program asks for.
                 Assert.Equal(new[] { "Pole \"Numer faktury\" jest wymagane." }, Formularz(() => Controller.Insert(sale),
@@ -87,10 +78,10 @@ namespace Tests
                 // Numbered by the date of the tax point, each with its tax and the month's sums.
                 var sales = new BrowserVATSprzedaz();
                 Assert.Equal(new[] { "1 FV 2/03/2025 5,00", "2 FV 1/03/2025 238,00" }, Rows(sales, "PODATEK_NALEZNY"));
-                Assert.Equal(("1 443,00 zł", "243,00 zł"), (Information(sales, "Sprzedaż brutto"), Information(sales, "VAT należny")));
+                Assert.Equal(("1 443,00 zł", "243,00 zł"), (BookTests.Informacja(sales, "Sprzedaż brutto"), BookTests.Informacja(sales, "VAT należny")));
                 var purchases = new BrowserVATZakupy();
                 Assert.Equal(new[] { "1 FZ 6/03/2025 16,00", "2 FZ 5/03/2025 92,00" }, Rows(purchases, "ODLICZENIE"));
-                Assert.Equal(("708,00 zł", "108,00 zł"), (Information(purchases, "Zakupy brutto"), Information(purchases, "VAT naliczony")));
+                Assert.Equal(("708,00 zł", "108,00 zł"), (BookTests.Informacja(purchases, "Zakupy brutto"), BookTests.Informacja(purchases, "VAT naliczony")));
 
                 string print = Pdf(sales);
                 Assert.Contains("VAT sprzedaż", print);
@@ -111,7 +102,7 @@ namespace Tests
             KsiegowoscDb.Open(Db);
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 new Okresy().ZmienStanMiesiaca(Okresy.PodatekVat, 2025, 4, true);
                 Assert.Equal(new[] { "Miesiąc VAT, do którego chcesz dodać wpis, został zamknięty." }, Entry(new EditorVATZakupy(), new DateTime(2025, 4, 2), "FZ 1/04/2025", ("NETTO23_WPISANE", 100m)));
 
@@ -200,14 +191,14 @@ namespace Tests
             KsiegowoscDb.Connect();
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 var book = new BrowserKsiega();
                 book.Open();
                 Assert.Equal(new[] { "1 Jan Kowalski 300,00", "2 Jan Kowalski 1 100,00" }, book.DataTable.Rows.Cast<DataRow>().OrderBy(r => Utils.ToInt(r["LP"]))
                     .Select(r => r["LP"] + " " + r["FIRMA"] + " " + Utils.ToCurrencyString(r["RAZEM_PRZYCHOD"], 2)));
                 var sales = new BrowserVATSprzedaz();
                 Assert.Equal(new[] { "1 " + book.DataTable.Rows.Cast<DataRow>().Single(r => Utils.ToInt(r["LP"]) == 2)["NUMER"] + " 238,00" }, Rows(sales, "PODATEK_NALEZNY"));
-                Assert.Equal("1 338,00 zł", Information(sales, "Sprzedaż brutto"));
+                Assert.Equal("1 338,00 zł", BookTests.Informacja(sales, "Sprzedaż brutto"));
             }
             finally { MariaDb.CloseProgramDataBase(); }
         }

@@ -24,8 +24,7 @@ namespace Tests
         static void Open(int numeracja)
         {
             KsiegowoscDb.Open(Db);
-            Settings.WriteInt("VAT", "RokMiesieczny", 2025);
-            Settings.WriteInt("VAT", "OkresMiesieczny", 3);
+            KsiegowoscDb.Month(2025, 3);
             Settings.WriteInt("Preferencje", "RodzajNumeracjiDokumentow", numeracja);
         }
 
