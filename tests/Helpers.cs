@@ -343,6 +343,19 @@ namespace Tests
             return messages;
         }
 
+        /// <summary>A list as the main window makes it (the program's form when it has one), shown.</summary>
+        public static Galnevex.WinForms.FormBrowser Lista(Type browser)
+        {
+            var form = (Galnevex.WinForms.FormBrowser)Galnevex.WinForms.FormController.CreateViewForm(browser);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
+        public static void Opcja(Galnevex.WinForms.FormBrowser form, string text) =>
+            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
+
         /// <summary>
         /// Clicks every entry of the main window's menu: a window of its own (a dictionary, the
         /// reports, the configuration) is closed once it is shown, a list stays inside the main

@@ -51,18 +51,7 @@ namespace Tests
             Assert.True(gotowe(), "The look-up did not answer.");
         }
 
-        static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text && b.Visible).PerformClick();
-
-        static void Opcja(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
 
         static Func<Form, bool> Edytor<T>(Action<FormEditor> krok) where T : Editor => f =>
         {

@@ -90,10 +90,7 @@ namespace Tests
             // A program just started holds no token yet.
             typeof(TalroVia.Faktura.Allegro).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Controller.IController = przegladarka;
-            var form = (FormBrowser)FormController.CreateViewForm(typeof(BrowserAllegro));
-            form.Show();
-            Application.DoEvents();
-            return form;
+            return Forms.Lista(typeof(BrowserAllegro));
         }
 
         static void Zamknij(Form form)

@@ -252,15 +252,6 @@ namespace Tests
             return true;
         };
 
-        /// <summary>The list as the main window makes it, shown.</summary>
-        static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         static void Zamknij(FormBrowser form)
         {
             form.Close();

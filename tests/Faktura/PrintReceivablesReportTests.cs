@@ -159,15 +159,6 @@ namespace Tests
             Kliknij(f, "&Wybierz");
         });
 
-        /// <summary>The list as the main window makes it (the program's form when it has one), shown.</summary>
-        static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         static void Zamknij(Form form)
         {
             form.Close();

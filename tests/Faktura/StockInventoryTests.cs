@@ -101,15 +101,6 @@ namespace Tests
             return true;
         };
 
-        /// <summary>A list of the program as the main window makes it, shown.</summary>
-        static FormBrowser Lista(Type type)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(type);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         static IEnumerable<Option> Opcje(Options options)
         {
             foreach (Option option in options)

@@ -134,14 +134,6 @@ namespace Tests
             return dokument.Id;
         }
 
-        static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         /// <summary>The rows of the records selected in the list, as the user selects them with Ctrl.</summary>
         static void Zaznacz(FormBrowser form, params long[] ids)
         {

@@ -20,15 +20,15 @@ namespace Tests
         public void TemplateOfAContractOfMandateIsMadeAndANewContractTakesItsTermsAndTheKindsDefaults()
         {
             KadryPlaceDb.Open(Db);
-            FormBrowser wzorce = Umowy.Lista(typeof(BrowserWzorceUmow));
-            FormBrowser umowy = Umowy.Lista(typeof(BrowserUmowy));
+            FormBrowser wzorce = Lista(typeof(BrowserWzorceUmow));
+            FormBrowser umowy = Lista(typeof(BrowserUmowy));
             try
             {
                 Umowy.Pracownik("Nowak", "Anna", "85121616255", new DateTime(1985, 12, 16));
                 long kowalski = Umowy.Pracownik("Kowalski", "Jan", "44051401359", new DateTime(1944, 5, 14));
 
                 // Wzorce umów ▸ Dodaj: the kind, then the terms; saved first without a name.
-                var messages = Prowadz(() => Umowy.Opcja(wzorce, "Dodaj"),
+                var messages = Prowadz(() => Opcja(wzorce, "Dodaj"),
                     Krok<FormChoice>(f => Umowy.Wybierz(f, 5)),
                     Umowy.Edytor<EditorWzorzecUmowy>(f =>
                     {
@@ -43,7 +43,7 @@ namespace Tests
 
                 // Umowy ▸ Dodaj offers the templates first: the one picked gives the contract its
                 // kind and terms, and the kind its insurance title, contributions and end date.
-                Prowadz(() => Umowy.Opcja(umowy, "Dodaj"),
+                Prowadz(() => Opcja(umowy, "Dodaj"),
                     Umowy.Wybor<BrowserWzorceUmow>(wzor),
                     Umowy.Wybor<BrowserPracownicy>(kowalski),
                     Umowy.Edytor<EditorUmowaNowa>(f => Umowy.Zapisz(f), f => !f.Editor["ID_PRACOWNIK"].IsNull));

@@ -27,7 +27,7 @@ namespace Tests
         public void ContractIsAddedAnnexedEndedAndGetsItsWorkCertificateFromTheList()
         {
             KadryPlaceDb.Open(Db);
-            FormBrowser lista = Umowy.Lista(typeof(BrowserUmowy));
+            FormBrowser lista = Lista(typeof(BrowserUmowy));
             try
             {
                 long nowak = Umowy.Pracownik("Nowak", "Anna", "85121616255", new DateTime(1985, 12, 16));
@@ -35,7 +35,7 @@ namespace Tests
 
                 // Dodaj: the kind, the employee, then the form; saved first without the kind of
                 // work, which the program asks for.
-                var messages = Prowadz(() => Umowy.Opcja(lista, "Dodaj"),
+                var messages = Prowadz(() => Opcja(lista, "Dodaj"),
                     Krok<FormChoice>(f => Umowy.Wybierz(f, 2)),
                     Umowy.Wybor<BrowserPracownicy>(nowak),
                     Umowy.Edytor<EditorUmowaNowa>(f =>
@@ -57,7 +57,7 @@ namespace Tests
                 // Aneks: a contract for an indefinite period from October, with a raise; the
                 // annexed contract ends the day before.
                 lista.Browser.Id = idUmowa;
-                Prowadz(() => Umowy.Opcja(lista, "Aneks"),
+                Prowadz(() => Opcja(lista, "Aneks"),
                     Krok<FormChoice>(f => Umowy.Wybierz(f, 3)),
                     Umowy.Edytor<EditorUmowaAneks>(f =>
                     {
@@ -72,7 +72,7 @@ namespace Tests
 
                 // Popraw: the annexed contract ends by agreement.
                 lista.Browser.Id = idAneks;
-                Prowadz(() => Umowy.Opcja(lista, "Popraw"),
+                Prowadz(() => Opcja(lista, "Popraw"),
                     Umowy.Edytor<EditorUmowaNowa>(f =>
                     {
                         f.Editor["ZWOLNIONY"].Value = true;
@@ -318,19 +318,6 @@ namespace Tests
                 reszta?.Invoke(r);
                 r["BRUTTO"] = placa + Utils.ToDecimal(r["DODATEK2"]);
             })["ID_UMOWA"]);
-
-        /// <summary>A list as the main window makes it, shown.</summary>
-        public static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
-        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
-        public static void Opcja(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
 
         /// <summary>An entry of the list's menu (Edycja...), clicked as the user clicks it.</summary>
         public static void Menu(FormBrowser form, string text)

@@ -66,9 +66,7 @@ namespace Tests
         /// <summary>The list's option or print on the row, clicked in its window, with the file box answered.</summary>
         static string Plik(long id, string opcja, string rozszerzenie)
         {
-            var lista = (FormBrowser)FormController.CreateViewForm(typeof(BrowserEdeklaracje));
-            lista.Show();
-            Application.DoEvents();
+            var lista = Lista(typeof(BrowserEdeklaracje));
             lista.Browser.Id = id;
             string plik = Path.Combine(Path.GetTempPath(), "edeklaracja-" + Guid.NewGuid().ToString("N") + rozszerzenie);
             Controller.IController = new SaveAs { Path = plik };

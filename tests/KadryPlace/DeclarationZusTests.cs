@@ -95,9 +95,7 @@ namespace Tests
         /// <summary>The list's "Zapisz" on the row, clicked in its window: the KEDU file it writes, read back.</summary>
         static XElement Zapisz(long id)
         {
-            var lista = (Galnevex.WinForms.FormBrowser)Galnevex.WinForms.FormController.CreateViewForm(typeof(BrowserDeklaracjeZUS));
-            lista.Show();
-            Application.DoEvents();
+            var lista = Lista(typeof(BrowserDeklaracjeZUS));
             lista.Browser.Id = id;
             string plik = Path.Combine(Path.GetTempPath(), "kedu-" + Guid.NewGuid().ToString("N") + ".xml");
             Controller.IController = new SaveAs { Path = plik };
