@@ -154,6 +154,20 @@ namespace Tests
             o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).Invoke(o, args);
     }
 
+    static class PdfFile
+    {
+        /// <summary>The text of a PDF file as pdftotext gives it (with -layout in the page's columns); the file is deleted.</summary>
+        public static string Text(string file, bool layout)
+        {
+            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 " + (layout ? "-layout " : "") + "\"" + file + "\" -")
+            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
+            string text = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            File.Delete(file);
+            return text;
+        }
+    }
+
     /// <summary>
     /// A one-message SMTP receiver on a free local port: answers as a server without
     /// authentication and keeps what it was sent.

@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
@@ -89,11 +88,7 @@ namespace Tests
             {
                 Controller.IController = new FormController();
             }
-            Process p = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 \"" + plik + "\" -") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string tekst = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            File.Delete(plik);
-            return string.Join(" ", tekst.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+            return string.Join(" ", PdfFile.Text(plik, false).Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         /// <summary>A JPK_V7M of March 2026 made in the JPK window on a fresh database, with the stand-in started.</summary>

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
@@ -118,12 +116,7 @@ namespace Tests
             try { FormController.SaveToPDF(item, null); }
             finally { Controller.IController = new FormController(); }
             Assert.True(File.Exists(controller.Path), "no PDF written");
-            var process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + controller.Path + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(controller.Path);
-            return text;
+            return PdfFile.Text(controller.Path, true);
         }
     }
 

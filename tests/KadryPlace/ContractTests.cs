@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
@@ -389,10 +387,7 @@ namespace Tests
                 var messages = Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null));
                 if (!File.Exists(controller.Path))
                     return (null, messages);
-                Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 \"" + controller.Path + "\" -")
-                { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-                string text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
+                string text = PdfFile.Text(controller.Path, false);
                 return (string.Join(" ", text.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries)), messages);
             }
             finally

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Galnevex.Library;
@@ -95,11 +93,7 @@ namespace Tests
 
         static string Wydruk(long id)
         {
-            string plik = Plik(id, "Drukuj dokument", ".pdf");
-            Process p = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 \"" + plik + "\" -") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string tekst = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            File.Delete(plik);
+            string tekst = PdfFile.Text(Plik(id, "Drukuj dokument", ".pdf"), false);
             return string.Join(" ", tekst.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
         }
 

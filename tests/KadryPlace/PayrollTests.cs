@@ -1,9 +1,7 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Galnevex.Library;
@@ -104,12 +102,7 @@ namespace Tests
         public static string Tekst(string pdf)
         {
             Assert.True(File.Exists(pdf), "no PDF written");
-            var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + pdf + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string tekst = pdftotext.StandardOutput.ReadToEnd();
-            pdftotext.WaitForExit();
-            File.Delete(pdf);
-            return Regex.Replace(tekst, @"\s+", " ");
+            return Regex.Replace(PdfFile.Text(pdf, true), @"\s+", " ");
         }
     }
 

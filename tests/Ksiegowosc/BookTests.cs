@@ -1,10 +1,8 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Galnevex.Library;
@@ -88,12 +86,7 @@ namespace Tests
                 Thread.CurrentThread.CurrentCulture = culture;
                 Controller.IController = new FormController();
             }
-            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + plik + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(plik);
-            return text;
+            return PdfFile.Text(plik, true);
         }
 
         static string Zl(decimal kwota) => Utils.ToCurrencyString(kwota, 2);

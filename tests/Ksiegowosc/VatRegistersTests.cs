@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
@@ -51,12 +49,7 @@ namespace Tests
             var messages = Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null));
             Controller.IController = new FormController();
             Assert.Empty(messages);
-            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + file + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(file);
-            return System.Text.RegularExpressions.Regex.Replace(text, " +", " ");
+            return System.Text.RegularExpressions.Regex.Replace(PdfFile.Text(file, true), " +", " ");
         }
 
         [Fact]

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Ksiegowosc;
@@ -57,12 +55,7 @@ namespace Tests
             Controller.IController = new SaveAs { Path = file };
             FormController.SaveToPDF(item, null);
             Assert.True(File.Exists(file), "no PDF written");
-            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + file + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(file);
-            return string.Join(" ", text.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+            return string.Join(" ", PdfFile.Text(file, true).Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         [Fact]
