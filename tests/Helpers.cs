@@ -88,6 +88,23 @@ namespace Tests
                 "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", db));
         }
 
+        /// <summary>
+        /// The database of connection.xml opened for the program as FormMain opens it (driver, Connect,
+        /// the user logged in automatically, company data filled in), without the main window.
+        /// </summary>
+        public static T Open<T>(Func<T> program) where T : Galnevex.Library.Main
+        {
+            Galnevex.WinForms.FormController.Initialize();
+            T main = program();
+            Galnevex.Library.License.Initialize();
+            Galnevex.Library.DataBaseManager.DetectDataBaseEngine();
+            Galnevex.Library.DataBase.DataBaseDriver = new Galnevex.Library.DataBaseProviderMySQL();
+            Galnevex.Library.DataBase.Open(Galnevex.Library.DataBaseManager.SingleDataBaseName);
+            main.Connect();
+            CompanyData();
+            return main;
+        }
+
         /// <summary>The test company's data, as the first start asks for it.</summary>
         public static void CompanyData()
         {
@@ -135,6 +152,20 @@ namespace Tests
 
         public static object Call(object o, string name, params object[] args) =>
             o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).Invoke(o, args);
+    }
+
+    static class PdfFile
+    {
+        /// <summary>The text of a PDF file as pdftotext gives it (with -layout in the page's columns); the file is deleted.</summary>
+        public static string Text(string file, bool layout)
+        {
+            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 " + (layout ? "-layout " : "") + "\"" + file + "\" -")
+            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
+            string text = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            File.Delete(file);
+            return text;
+        }
     }
 
     /// <summary>
@@ -324,6 +355,56 @@ namespace Tests
             if (blad != null)
                 throw new Exception("A step failed; messages: " + string.Join(" | ", messages), blad);
             return messages;
+        }
+
+        /// <summary>A list as the main window makes it (the program's form when it has one), shown.</summary>
+        public static Galnevex.WinForms.FormBrowser Lista(Type browser)
+        {
+            var form = (Galnevex.WinForms.FormBrowser)Galnevex.WinForms.FormController.CreateViewForm(browser);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
+        public static void Opcja(Galnevex.WinForms.FormBrowser form, string text) =>
+            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
+
+        /// <summary>
+        /// Clicks every entry of the main window's menu: a window of its own (a dictionary, the
+        /// reports, the configuration) is closed once it is shown, a list stays inside the main
+        /// window. Returns the messages shown, each after its entry's text.
+        /// </summary>
+        public static List<string> KazdaPozycjaMenu(Galnevex.WinForms.FormMain form)
+        {
+            var messages = new List<string>();
+            foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
+            {
+                var closer = new Timer { Interval = 500 };
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                        if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
+                            f.Close();
+                };
+                closer.Start();
+                var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
+                closer.Stop();
+                closer.Dispose();
+                messages.AddRange(texts.Select(t => entry.Text + ": " + t));
+            }
+            return messages;
+        }
+
+        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
+        {
+            foreach (var item in items.OfType<ToolStripMenuItem>())
+            {
+                if (item.DropDownItems.Count == 0)
+                    yield return item;
+                foreach (var entry in Entries(item.DropDownItems))
+                    yield return entry;
+            }
         }
 
         public static Func<Form, bool> Krok<T>(Action<T> act) where T : Form => f =>

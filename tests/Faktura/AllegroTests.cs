@@ -87,14 +87,10 @@ namespace Tests
         {
             OutsideServices.Start();
             FakturaDb.Open(db, Aplikacja.SprzedazMagazyn);
-            License.Initialize();
             // A program just started holds no token yet.
             typeof(TalroVia.Faktura.Allegro).GetField("token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Controller.IController = przegladarka;
-            var form = (FormBrowser)FormController.CreateViewForm(typeof(BrowserAllegro));
-            form.Show();
-            Application.DoEvents();
-            return form;
+            return Forms.Lista(typeof(BrowserAllegro));
         }
 
         static void Zamknij(Form form)

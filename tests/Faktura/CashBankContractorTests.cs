@@ -29,7 +29,6 @@ namespace Tests
         static void Open(string db)
         {
             FakturaDb.Open(db, Aplikacja.SprzedazMagazyn);
-            License.Initialize();
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorRozrachunki).Assembly);
             Settings.WriteString("DaneFirmy", "Konto1", "61 1090 1014 0000 0712 1981 2874");
         }
@@ -252,15 +251,6 @@ namespace Tests
             Kliknij(form, "&Wybierz");
             return true;
         };
-
-        /// <summary>The list as the main window makes it, shown.</summary>
-        static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
 
         static void Zamknij(FormBrowser form)
         {

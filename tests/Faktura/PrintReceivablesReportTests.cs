@@ -29,7 +29,6 @@ namespace Tests
         static void Open(string db, Aplikacja edition = Aplikacja.FakturaVAT)
         {
             FakturaDb.Open(db, edition);
-            License.Initialize();
             // The program's forms (FormBrowserDokumenty ...) are found in its assembly, loaded here.
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
             // Company account 1 becomes the account of a new invoice, so no bank lookup is made.
@@ -159,15 +158,6 @@ namespace Tests
             tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).First(n => n.Tag is DataFieldListItem item && item.Id == id);
             Kliknij(f, "&Wybierz");
         });
-
-        /// <summary>The list as the main window makes it (the program's form when it has one), shown.</summary>
-        static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
 
         static void Zamknij(Form form)
         {

@@ -26,7 +26,6 @@ namespace Tests
         static void Open(string db)
         {
             FakturaDb.Open(db, Aplikacja.SprzedazMagazyn);
-            License.Initialize();
             // The program's forms (FormEditorDokument, FormEditorInwentaryzacja ...) are found in its assembly once it is loaded.
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorInwentaryzacja).Assembly);
         }
@@ -101,15 +100,6 @@ namespace Tests
             Kliknij((Control)form, "Anuluj");
             return true;
         };
-
-        /// <summary>A list of the program as the main window makes it, shown.</summary>
-        static FormBrowser Lista(Type type)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(type);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
 
         static IEnumerable<Option> Opcje(Options options)
         {

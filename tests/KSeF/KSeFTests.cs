@@ -84,7 +84,6 @@ namespace Tests
         {
             StandIn();
             FakturaDb.Open(db, Aplikacja.FakturaVAT);
-            License.Initialize();
             Assert.NotNull(typeof(TalroVia.Faktura.WinForms.FormEditorDaneFirmy).Assembly);
             Settings.WriteString("DaneFirmy", "Konto1", "61 1090 1014 0000 0712 1981 2874");
         }
@@ -134,14 +133,6 @@ namespace Tests
             pozycja.Commit();
             dokument.Commit();
             return dokument.Id;
-        }
-
-        internal static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
         }
 
         /// <summary>The rows of the records selected in the list, as the user selects them with Ctrl.</summary>

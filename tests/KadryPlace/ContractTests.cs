@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
@@ -27,7 +25,7 @@ namespace Tests
         public void ContractIsAddedAnnexedEndedAndGetsItsWorkCertificateFromTheList()
         {
             KadryPlaceDb.Open(Db);
-            FormBrowser lista = Umowy.Lista(typeof(BrowserUmowy));
+            FormBrowser lista = Lista(typeof(BrowserUmowy));
             try
             {
                 long nowak = Umowy.Pracownik("Nowak", "Anna", "85121616255", new DateTime(1985, 12, 16));
@@ -35,7 +33,7 @@ namespace Tests
 
                 // Dodaj: the kind, the employee, then the form; saved first without the kind of
                 // work, which the program asks for.
-                var messages = Prowadz(() => Umowy.Opcja(lista, "Dodaj"),
+                var messages = Prowadz(() => Opcja(lista, "Dodaj"),
                     Krok<FormChoice>(f => Umowy.Wybierz(f, 2)),
                     Umowy.Wybor<BrowserPracownicy>(nowak),
                     Umowy.Edytor<EditorUmowaNowa>(f =>
@@ -57,7 +55,7 @@ namespace Tests
                 // Aneks: a contract for an indefinite period from October, with a raise; the
                 // annexed contract ends the day before.
                 lista.Browser.Id = idUmowa;
-                Prowadz(() => Umowy.Opcja(lista, "Aneks"),
+                Prowadz(() => Opcja(lista, "Aneks"),
                     Krok<FormChoice>(f => Umowy.Wybierz(f, 3)),
                     Umowy.Edytor<EditorUmowaAneks>(f =>
                     {
@@ -72,7 +70,7 @@ namespace Tests
 
                 // Popraw: the annexed contract ends by agreement.
                 lista.Browser.Id = idAneks;
-                Prowadz(() => Umowy.Opcja(lista, "Popraw"),
+                Prowadz(() => Opcja(lista, "Popraw"),
                     Umowy.Edytor<EditorUmowaNowa>(f =>
                     {
                         f.Editor["ZWOLNIONY"].Value = true;
@@ -319,19 +317,6 @@ namespace Tests
                 r["BRUTTO"] = placa + Utils.ToDecimal(r["DODATEK2"]);
             })["ID_UMOWA"]);
 
-        /// <summary>A list as the main window makes it, shown.</summary>
-        public static FormBrowser Lista(Type browser)
-        {
-            var form = (FormBrowser)FormController.CreateViewForm(browser);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
-        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
-        public static void Opcja(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
-
         /// <summary>An entry of the list's menu (Edycja...), clicked as the user clicks it.</summary>
         public static void Menu(FormBrowser form, string text)
         {
@@ -402,10 +387,7 @@ namespace Tests
                 var messages = Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null));
                 if (!File.Exists(controller.Path))
                     return (null, messages);
-                Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 \"" + controller.Path + "\" -")
-                { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-                string text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
+                string text = PdfFile.Text(controller.Path, false);
                 return (string.Join(" ", text.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries)), messages);
             }
             finally

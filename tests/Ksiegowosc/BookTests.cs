@@ -1,10 +1,8 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Galnevex.Library;
@@ -25,15 +23,8 @@ namespace Tests
         internal static Ksiegowosc Open(string db, Aplikacja aplikacja = Aplikacja.Ksiega)
         {
             var main = KsiegowoscDb.Open(db, aplikacja);
-            Settings.WriteInt("VAT", "RokMiesieczny", 2025);
-            Settings.WriteInt("VAT", "OkresMiesieczny", 3);
+            KsiegowoscDb.Month(2025, 3);
             return main;
-        }
-
-        internal static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
         }
 
         /// <summary>"Dodaj" of the list: its editor through the program's form, then the list read again.</summary>
@@ -95,12 +86,7 @@ namespace Tests
                 Thread.CurrentThread.CurrentCulture = culture;
                 Controller.IController = new FormController();
             }
-            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + plik + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(plik);
-            return text;
+            return PdfFile.Text(plik, true);
         }
 
         static string Zl(decimal kwota) => Utils.ToCurrencyString(kwota, 2);
@@ -148,7 +134,7 @@ namespace Tests
                 Assert.Matches("marzec +" + Zl(1000m) + " +" + Zl(50m) + " +" + Zl(1050m) + " +" + Zl(300m), zbiorcze);
                 Assert.Matches("Suma: +" + Zl(1000m) + " +" + Zl(50m) + " +" + Zl(1050m) + " +" + Zl(300m) + " +" + Zl(80m) + " +" + Zl(120m) + " +" + Zl(200m), zbiorcze);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Tests
             BookTests.Open("ks8_ksef");
             // The token's key alone is refused by the program; the whole token is saved.
             Assert.Equal(new[] { "Nieprawidłowy format tokena autoryzacyjnego." }, Token(KSeFTests.TokenFirmy.Substring(52), KSeFTests.TokenFirmy));
-            var ksiega = KSeFTests.Lista(typeof(BrowserKsiega));
+            var ksiega = Forms.Lista(typeof(BrowserKsiega));
             FormBrowser okno = null;
             try
             {
@@ -74,7 +74,7 @@ namespace Tests
                 Assert.Contains("<P_2>FV 3/2026</P_2>", Pobrana("FV 3/2026")["XML"].ToString());
 
                 // The KSeF window of the books (logged in, no documents to transfer into): the purchase settled on the list.
-                okno = KSeFTests.Lista(typeof(BrowserDokumentyKSeF));
+                okno = Forms.Lista(typeof(BrowserDokumentyKSeF));
                 Assert.Null(BookTests.Opcja(okno.Browser, "Przenieś"));
                 okno.Browser.Id = Utils.ToLong(zakup["ID__KSEF_DOCUMENT"]);
                 Assert.Empty(Prowadz(() => KSeFTests.Opcja(okno, "Rozlicz"), BookTests.Zapisz(("PAID", true))));

@@ -34,8 +34,7 @@ namespace Tests
             Assert.Equal(rows, Rows());
             Assert.Equal(2025, System.Convert.ToInt32(MariaDb.Scalar(Db, Db, Db, "SELECT ROK FROM ZUS")));
             Assert.Equal(0, System.Convert.ToInt32(MariaDb.Scalar(Db, Db, Db, "SELECT ZAMKNIETY FROM OKRES")));
-            Settings.Close();
-            DataBase.Close();
+            MariaDb.CloseProgramDataBase();
         }
     
         /// <summary>The program started through FormMain on a new database, in the variant; the messages shown on the way.</summary>
@@ -55,17 +54,6 @@ namespace Tests
             return form;
         }
 
-        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
-        {
-            foreach (var item in items.OfType<ToolStripMenuItem>())
-            {
-                if (item.DropDownItems.Count == 0)
-                    yield return item;
-                foreach (var entry in Entries(item.DropDownItems))
-                    yield return entry;
-            }
-        }
-
         [Theory]
         [InlineData(Aplikacja.Ksiega, "Księga")]
         [InlineData(Aplikacja.Ryczalt, "Ryczałt")]
@@ -81,23 +69,7 @@ namespace Tests
                 Assert.Equal("Księga|Ryczałt|Rejestry VAT|Kasa i bank|Kilometrówka|Dokumenty|Kontrahenci|Składniki majątku|KSeF|Podatki|Zestawienia|Słowniki|Konfiguracja",
                     string.Join("|", form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Select(i => i.Text)));
                 Assert.Equal("Księga", All(form).OfType<FormBrowser>().Single(b => b.Visible).Browser.Title);
-                foreach (var entry in Entries(form.MainMenuStrip.Items).ToList())
-                {
-                    // A window of its own (a dictionary, the reports, the configuration) is closed
-                    // once it is shown; a list stays inside the main window.
-                    var closer = new Timer { Interval = 500 };
-                    closer.Tick += (s, e) =>
-                    {
-                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                            if (f != form && f.Visible && f.TopLevel && f.GetType().FullName != "System.Windows.Forms.MessageBox+MessageBoxForm")
-                                f.Close();
-                    };
-                    closer.Start();
-                    var texts = Dialogs.Answer(DialogResult.OK, () => { entry.PerformClick(); Application.DoEvents(); });
-                    closer.Stop();
-                    closer.Dispose();
-                    failures.AddRange(texts.Select(t => entry.Text + ": " + t));
-                }
+                failures.AddRange(KazdaPozycjaMenu(form));
                 Assert.True(failures.Count == 0, string.Join("\n", failures));
             }
             finally

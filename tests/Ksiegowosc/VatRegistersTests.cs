@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Galnevex.Library;
 using Galnevex.WinForms;
@@ -21,19 +19,6 @@ namespace Tests
     public class VatRegistersTests
     {
         const string Db = "ks3_vat";
-
-        internal static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
-        }
-
-        /// <summary>The lists of the books show the month (monthly VAT and book).</summary>
-        internal static void Month(int year, int month)
-        {
-            Settings.WriteInt("VAT", "RokMiesieczny", year);
-            Settings.WriteInt("VAT", "OkresMiesieczny", month);
-        }
 
         /// <summary>
         /// An entry of the register's editor saved in its window: dates, number and party set, then
@@ -55,8 +40,6 @@ namespace Tests
             return list.DataTable.Rows.Cast<DataRow>().OrderBy(r => Utils.ToInt(r["LP"])).Select(r => r["LP"] + " " + r["NUMER"] + " " + Utils.ToCurrencyString(r[column], 2)).ToArray();
         }
 
-        internal static string Information(Browser list, string text) => Enumerable.Range(0, list.Informations.Count).Select(i => list.Informations[i]).Single(i => i.Text == text).Value;
-
         /// <summary>The list's print "Aktualny widok tabeli" saved as PDF (FormController.SaveToPDF); its text.</summary>
         internal static string Pdf(Browser list)
         {
@@ -66,12 +49,7 @@ namespace Tests
             var messages = Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null));
             Controller.IController = new FormController();
             Assert.Empty(messages);
-            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + file + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(file);
-            return System.Text.RegularExpressions.Regex.Replace(text, " +", " ");
+            return System.Text.RegularExpressions.Regex.Replace(PdfFile.Text(file, true), " +", " ");
         }
 
         [Fact]
@@ -80,7 +58,7 @@ namespace Tests
             KsiegowoscDb.Open(Db);
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 var sale = new EditorVATSprzedaz();
                 // Saved first without the invoice's number, which the program asks for.
                 Assert.Equal(new[] { "Pole \"Numer faktury\" jest wymagane." }, Formularz(() => Controller.Insert(sale),
@@ -93,10 +71,10 @@ namespace Tests
                 // Numbered by the date of the tax point, each with its tax and the month's sums.
                 var sales = new BrowserVATSprzedaz();
                 Assert.Equal(new[] { "1 FV 2/03/2025 5,00", "2 FV 1/03/2025 238,00" }, Rows(sales, "PODATEK_NALEZNY"));
-                Assert.Equal(("1 443,00 zł", "243,00 zł"), (Information(sales, "Sprzedaż brutto"), Information(sales, "VAT należny")));
+                Assert.Equal(("1 443,00 zł", "243,00 zł"), (BookTests.Informacja(sales, "Sprzedaż brutto"), BookTests.Informacja(sales, "VAT należny")));
                 var purchases = new BrowserVATZakupy();
                 Assert.Equal(new[] { "1 FZ 6/03/2025 16,00", "2 FZ 5/03/2025 92,00" }, Rows(purchases, "ODLICZENIE"));
-                Assert.Equal(("708,00 zł", "108,00 zł"), (Information(purchases, "Zakupy brutto"), Information(purchases, "VAT naliczony")));
+                Assert.Equal(("708,00 zł", "108,00 zł"), (BookTests.Informacja(purchases, "Zakupy brutto"), BookTests.Informacja(purchases, "VAT naliczony")));
 
                 string print = Pdf(sales);
                 Assert.Contains("VAT sprzedaż", print);
@@ -104,7 +82,7 @@ namespace Tests
                 Assert.Contains("Podatek należny [zł] 243,00 zł", print);
                 Assert.Contains("1 FZ 2025-03-02 Anna Nowak 216,00 16,00", Pdf(purchases));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>
@@ -117,7 +95,7 @@ namespace Tests
             KsiegowoscDb.Open(Db);
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 new Okresy().ZmienStanMiesiaca(Okresy.PodatekVat, 2025, 4, true);
                 Assert.Equal(new[] { "Miesiąc VAT, do którego chcesz dodać wpis, został zamknięty." }, Entry(new EditorVATZakupy(), new DateTime(2025, 4, 2), "FZ 1/04/2025", ("NETTO23_WPISANE", 100m)));
 
@@ -131,7 +109,7 @@ namespace Tests
                 Assert.Empty(Dialogs.Answer(DialogResult.OK, () => sales.Delete()));
                 Assert.Equal(new[] { "1 FV 5/03/2025 23,00", "2 FV 7/03/2025 23,00" }, Rows(sales, "PODATEK_NALEZNY"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         /// <summary>The posting program's own database, with the lines (name, price, VAT rate or null) of its document.</summary>
@@ -162,18 +140,6 @@ namespace Tests
         public void ABillPostedFromRachunekAndAnInvoicePostedFromFakturaAreInTheBookAndTheRegisters()
         {
             string books = KsiegowoscDb.Make("ks3_posted", new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.KolumnaRozchod", "10") });
-            void Posting(string program)
-            {
-                Settings.WriteBool("Ksiegowanie", "Integracja", true);
-                Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", 1);
-                Settings.WriteString("Ksiegowanie", "BazaDanych", books);
-                DataBaseDriver driver = new DataBaseProviderMySQL();
-                driver.Open(books);
-                driver.CreateDataSet();
-                typeof(TalroVia.Faktura.Ksiegowanie).Assembly.GetType(program).GetField("ksiegowosc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, driver);
-                typeof(TalroVia.Faktura.Ksiegowanie).Assembly.GetType(program).GetField("jestPolaczenie", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, true);
-            }
-
             RachunekDb.Open("ks3_bill");
             try
             {
@@ -187,12 +153,11 @@ namespace Tests
                 bill.Insert();
                 bill["PLATNOSC_IDENTYFIKATOR"].Value = "gotówka";
                 Lines(bill, () => new TalroVia.Rachunek.EditorPozycja(), ("Usługa doradcza", 300m, null));
-                Posting("TalroVia.Rachunek.Ksiegowanie");
+                KsiegowoscDb.Posting(typeof(TalroVia.Rachunek.Ksiegowanie), TalroVia.Rachunek.ProgramyKsiegowe.Ksiega, books);
                 Assert.Equal(TalroVia.Rachunek.KsiegowanieStatusOperacji.Zaksiegowano, TalroVia.Rachunek.Ksiegowanie.Zaksieguj(bill.Id));
-                TalroVia.Rachunek.Ksiegowanie.ksiegowosc.Close();
-                TalroVia.Rachunek.Ksiegowanie.jestPolaczenie = false;
+                KsiegowoscDb.NoPosting(typeof(TalroVia.Rachunek.Ksiegowanie));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
 
             FakturaDb.Open("ks3_invoice", TalroVia.Faktura.Aplikacja.SprzedazMagazyn);
             try
@@ -208,27 +173,27 @@ namespace Tests
                 invoice.Insert();
                 invoice["PLATNOSC_IDENTYFIKATOR"].Value = "Gotówka";
                 Lines(invoice, () => new TalroVia.Faktura.EditorPozycja(), ("Usługa", 1000m, "23%"), ("Książka", 100m, "8%"));
-                Posting("TalroVia.Faktura.Ksiegowanie");
+                KsiegowoscDb.Posting(typeof(TalroVia.Faktura.Ksiegowanie), TalroVia.Faktura.ProgramyKsiegowe.Ksiega, books);
                 Assert.Equal(TalroVia.Faktura.KsiegowanieStatusOperacji.Zaksiegowano, TalroVia.Faktura.Ksiegowanie.Zaksieguj(invoice.Id));
-                typeof(TalroVia.Faktura.Ksiegowanie).GetField("ksiegowosc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                KsiegowoscDb.NoPosting(typeof(TalroVia.Faktura.Ksiegowanie));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
 
             // The books opened by the program (its next start), the lists showing March 2025.
             File.WriteAllText(Path.Combine(Utils.CurrentPath, "connection.xml"), File.ReadAllText(Path.Combine(Utils.CurrentPath, "connection.xml")).Replace("ks3_invoice", "ks3_posted"));
             KsiegowoscDb.Connect();
             try
             {
-                Month(2025, 3);
+                KsiegowoscDb.Month(2025, 3);
                 var book = new BrowserKsiega();
                 book.Open();
                 Assert.Equal(new[] { "1 Jan Kowalski 300,00", "2 Jan Kowalski 1 100,00" }, book.DataTable.Rows.Cast<DataRow>().OrderBy(r => Utils.ToInt(r["LP"]))
                     .Select(r => r["LP"] + " " + r["FIRMA"] + " " + Utils.ToCurrencyString(r["RAZEM_PRZYCHOD"], 2)));
                 var sales = new BrowserVATSprzedaz();
                 Assert.Equal(new[] { "1 " + book.DataTable.Rows.Cast<DataRow>().Single(r => Utils.ToInt(r["LP"]) == 2)["NUMER"] + " 238,00" }, Rows(sales, "PODATEK_NALEZNY"));
-                Assert.Equal("1 338,00 zł", Information(sales, "Sprzedaż brutto"));
+                Assert.Equal("1 338,00 zł", BookTests.Informacja(sales, "Sprzedaż brutto"));
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.Ksiegowosc;
@@ -24,15 +22,8 @@ namespace Tests
         static void Open(int numeracja)
         {
             KsiegowoscDb.Open(Db);
-            Settings.WriteInt("VAT", "RokMiesieczny", 2025);
-            Settings.WriteInt("VAT", "OkresMiesieczny", 3);
+            KsiegowoscDb.Month(2025, 3);
             Settings.WriteInt("Preferencje", "RodzajNumeracjiDokumentow", numeracja);
-        }
-
-        static void Close()
-        {
-            Settings.Close();
-            DataBase.Close();
         }
 
         /// <summary>An entry of the kind saved through the editor, the date set as typed (which numbers it), then the fields.</summary>
@@ -64,12 +55,7 @@ namespace Tests
             Controller.IController = new SaveAs { Path = file };
             FormController.SaveToPDF(item, null);
             Assert.True(File.Exists(file), "no PDF written");
-            Process process = Process.Start(new ProcessStartInfo("pdftotext", "-enc UTF-8 -layout \"" + file + "\" -")
-            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string text = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(file);
-            return string.Join(" ", text.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+            return string.Join(" ", PdfFile.Text(file, true).Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         [Fact]
@@ -95,7 +81,7 @@ namespace Tests
                     "NIP: 5260250274", "tytuł i cel wydatku", "1. Bilety komunikacji miejskiej 4,00 szt. 4,40 17,60", "Razem: 17,60", "siedemnaście złotych 60/100" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -123,7 +109,7 @@ namespace Tests
                     ("POZYCJA", "Parking"), ("JM", "h"), ("CENA", 5m), ("PODPIS", "Jan Kowalski"));
                 Assert.Equal("DW / 2 / 2025", next["NUMER"].AsString);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -144,7 +130,7 @@ namespace Tests
                     "Firma Testowa", "NIP: 5260250274", "1. Rabat posprzedażowy 3,00 usł. 26,67 80,00", "Razem: 80,00", "osiemdziesiąt złotych 00/100" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
 
         [Fact]
@@ -169,7 +155,7 @@ namespace Tests
                     "Nabywca: Firma Testowa, Prosta 2 Nabywca: Firma Testowa, Prosta 1", "Anna Nowak" })
                     Assert.Contains(expected, pdf);
             }
-            finally { Close(); }
+            finally { MariaDb.CloseProgramDataBase(); }
         }
     }
 }
