@@ -106,9 +106,9 @@ namespace TalroVia.KadryPlace
             // the first contract, so the hire date comes from the original contract. The loop
             // stops once the link converts to zero or less.
             DataRow umowa = DataBase.TopSelect("*", "UMOWA", "ID_UMOWA = " + dane["ID_UMOWA"]?.ToString(), "", "");
-            while (Utils.ToInt(umowa["ID_UMOWA_ANEKSOWANA"]) > 0)
+            while (Utils.ToLong(umowa["ID_UMOWA_ANEKSOWANA"]) > 0)
             {
-                int idUmowa = Utils.ToInt(umowa["ID_UMOWA_ANEKSOWANA"]);
+                long idUmowa = Utils.ToLong(umowa["ID_UMOWA_ANEKSOWANA"]);
                 umowa = DataBase.TopSelect("*", "UMOWA", string.Format("ID_UMOWA = {0}", idUmowa), "", "");
             }
             table.Add(PrintFunctions.DoubleText("Imiona", imiona, 100, StringAlignment.Near, 8));

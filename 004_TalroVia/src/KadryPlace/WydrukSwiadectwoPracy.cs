@@ -83,9 +83,9 @@ namespace TalroVia.KadryPlace
 					umowa = r;
 				}
 				pierwotna = r;
-				// Utils.ToInt turns the column into a number, so a missing link reads as 0 and
+				// Utils.ToLong turns the column into a number, so a missing link reads as 0 and
 				// ends the walk.
-				if (Utils.ToInt(pierwotna["ID_UMOWA_ANEKSOWANA"]) == 0)
+				if (Utils.ToLong(pierwotna["ID_UMOWA_ANEKSOWANA"]) == 0)
 				{
 					break;
 				}
