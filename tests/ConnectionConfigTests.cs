@@ -103,6 +103,8 @@ namespace Tests
             var form = new FormMain();
             form.Show();
             Fill(form, "sq_transfer", "sq_transfer", "sq_haslo");
+            // Mono's dialog opens in the folder it remembers (~/.mono/mwf_config) and hangs when that folder is gone.
+            ((OpenFileDialog)Private.Get(form, "openFileDialog")).InitialDirectory = Path.GetTempPath();
             var texts = Forms.Prowadz(DialogResult.Yes, () => Private.Call(form, "buttonTest_Click", null, EventArgs.Empty), f =>
             {
                 if (f.Text != "Wskaż plik źródłowej bazy danych")
