@@ -90,7 +90,8 @@ namespace Tests
         {
             MariaDb.Ensure("sq_transfer", "sq_transfer", "sq_haslo");
             MariaDb.Command("sq_transfer", "sq_transfer", "sq_haslo", "DROP TABLE IF EXISTS KONTRAHENT, DOKUMENT");
-            string file = Path.Combine(Path.GetTempPath(), "sq" + Guid.NewGuid().ToString("N") + ".db");
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sq" + Guid.NewGuid().ToString("N"))).FullName;
+            string file = Path.Combine(folder, "zrodlo.db");
             using (var c = new SQLiteConnection("Data Source=" + file + "; Version=3", true))
             {
                 c.Open();
@@ -103,8 +104,9 @@ namespace Tests
             var form = new FormMain();
             form.Show();
             Fill(form, "sq_transfer", "sq_transfer", "sq_haslo");
-            // Mono's dialog opens in the folder it remembers (~/.mono/mwf_config) and hangs when that folder is gone.
-            ((OpenFileDialog)Private.Get(form, "openFileDialog")).InitialDirectory = Path.GetTempPath();
+            // Mono's dialog opens in the folder it remembers (~/.mono/mwf_config) and hangs when that folder is gone;
+            // in a crowded folder its list's painting fails now and then, which closes every window.
+            ((OpenFileDialog)Private.Get(form, "openFileDialog")).InitialDirectory = folder;
             var texts = Forms.Prowadz(DialogResult.Yes, () => Private.Call(form, "buttonTest_Click", null, EventArgs.Empty), f =>
             {
                 if (f.Text != "Wskaż plik źródłowej bazy danych")
