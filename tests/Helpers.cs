@@ -366,6 +366,12 @@ namespace Tests
             return form;
         }
 
+        /// <summary>The form's button with the text, clicked as the user clicks it.</summary>
+        public static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
+
+        /// <summary>The editor's save button clicked.</summary>
+        public static void Zapisz(Galnevex.WinForms.FormEditor form) => Kliknij(form, form.Editor.ButtonText);
+
         /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
         public static void Opcja(Galnevex.WinForms.FormBrowser form, string text) =>
             All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
@@ -396,7 +402,8 @@ namespace Tests
             return messages;
         }
 
-        static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
+        /// <summary>The menu's entries that open something (no submenu of their own), at every level.</summary>
+        public static IEnumerable<ToolStripMenuItem> Entries(ToolStripItemCollection items)
         {
             foreach (var item in items.OfType<ToolStripMenuItem>())
             {

@@ -170,10 +170,6 @@ namespace Tests
             return page;
         }
 
-        /// <summary>An option of the list's tool bar (or of its print menu), clicked as the user clicks it.</summary>
-        static void Opcja(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
-
         /// <summary>
         /// Runs an action that opens the program's windows: each window that comes up is handled
         /// by the first unused step that takes it (a step returns false to leave a window), and

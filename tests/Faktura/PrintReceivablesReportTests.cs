@@ -104,10 +104,6 @@ namespace Tests
 
         static void Zapisz(FormEditor form) => Kliknij(form, form.Editor.ButtonText);
 
-        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
-        static void Opcja(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
-
         /// <summary>The options of a list, those of its drop-downs too.</summary>
         static IEnumerable<Option> Opcje(Options options)
         {

@@ -92,8 +92,6 @@ namespace Tests
                 .ToDictionary(r => (string)r["VAT_IDENTYFIKATOR"], r => new[] { Convert.ToDecimal(r["WARTOSC_NETTO" + p]), Convert.ToDecimal(r["WARTOSC_VAT" + p]), Convert.ToDecimal(r["WARTOSC_BRUTTO" + p]) });
         }
 
-        static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
-
         /// <summary>The page of the form's section, brought to the front as the user clicks its tab.</summary>
         static TabPage Zakladka(Form form, string text)
         {
@@ -102,12 +100,6 @@ namespace Tests
             Application.DoEvents();
             return page;
         }
-
-        static void Zapisz(FormEditor form) => Kliknij(form, form.Editor.ButtonText);
-
-        /// <summary>An option of the list's tool bar, clicked as the user clicks it.</summary>
-        static void Opcja(FormBrowser form, string text) =>
-            All(form).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripItem>()).First(i => i.Text == text).PerformClick();
 
         /// <summary>The document kind picked in the choice window, as the user double-clicks it.</summary>
         static void Wybierz(Form form, long rodzaj)

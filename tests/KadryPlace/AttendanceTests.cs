@@ -92,8 +92,6 @@ namespace Tests
                 Kliknij(f, f.Editor.ButtonText);
             }) }.Concat(dalej).ToArray());
 
-        public static void Kliknij(Form form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
-
         /// <summary>The attendance list of the month chosen in it, open in its window.</summary>
         public static FormBrowser Lista(int rok, int miesiac, out BrowserListyObecnosci browser)
         {
@@ -177,7 +175,7 @@ namespace Tests
                     Assert.Empty(Prowadz(() => Private.Call(browser, "ZmienIloscGodzinClick", null, EventArgs.Empty), Krok<FormEditor>(f =>
                     {
                         Wpisz(f.Editor, ("ILOSC_NORMATYWNA_G", 150), ("ILOSC_NORMATYWNA_M", 30), ("NORMATYWNA_ILOSC_DNI", 19));
-                        Obecnosci.Kliknij(f, "&Zapisz");
+                        Kliknij(f, "&Zapisz");
                     })));
                     browser.Id = k;
                     Assert.Equal(("150:30", "168:00"), (browser.RowValueAsString(browser.Row, "ILOSC_NORMATYWNA_CZAS"), browser.RowValueAsString(browser.Row, "ILOSC_FAKTYCZNA")));
@@ -203,8 +201,8 @@ namespace Tests
                         if (!(f is FormEditor e && e.Editor == obecnosci))
                             return false;
                         obecnosci.Sections.First(s => s.IsGrid).Grid.Id = Utils.ToLong(Obecnosci.Dzien(k, 21)["ID_OBECNOSC_DZIEN"]);
-                        Obecnosci.Kliknij(f, "Popraw");
-                        Obecnosci.Kliknij(f, "&Zapisz");
+                        Kliknij(f, "Popraw");
+                        Kliknij(f, "&Zapisz");
                         return true;
                     },
                     Krok<FormEditor>(f =>
@@ -213,7 +211,7 @@ namespace Tests
                         f.Editor["GODZINY_KONIEC"].Value = new DateTime(2000, 1, 1, 18, 0, 0);
                         f.Editor["NADGODZINY50"].Value = new DateTime(2000, 1, 1, 2, 0, 0);
                         f.Editor["KOMENTARZ"].Value = "Nadgodziny";
-                        Obecnosci.Kliknij(f, "&Zapisz");
+                        Kliknij(f, "&Zapisz");
                     }));
                 DataRow dzien = Obecnosci.Dzien(k, 21);
                 Assert.Equal((18, 8, 2, "Nadgodziny"), (Utils.ToInt(dzien["GODZINY_KONIEC_G"]), Utils.ToInt(dzien["ILOSC_FAKTYCZNA_G"]), Utils.ToInt(dzien["NADGODZINY50_G"]), dzien["KOMENTARZ"]));
@@ -239,10 +237,10 @@ namespace Tests
                         DataGridView harmonogram = All(f).OfType<DataGridView>().First(g => g.Name == grid.Name);
                         ((TabControl)harmonogram.Parent.Parent).SelectedTab = (TabPage)harmonogram.Parent;
                         harmonogram.CurrentCell = harmonogram.Rows[4].Cells[0];
-                        Obecnosci.Kliknij(f, "Zmień");
+                        Kliknij(f, "Zmień");
                         Assert.Equal("06:00", grid.RowValueAsString(grid.DataTable.Rows[4], "LICZBA_GODZIN"));
                         Assert.True(umowa.Validate(out string blad, out _), blad);
-                        Obecnosci.Kliknij(f, "&Zapisz");
+                        Kliknij(f, "&Zapisz");
                         return true;
                     },
                     Krok<FormEditor>(f =>
@@ -250,7 +248,7 @@ namespace Tests
                         Assert.Equal("Czas pracy", f.Editor.Sections[0].Caption);
                         f.Editor["ZAKONCZENIE"].Value = new DateTime(2000, 1, 1, 14, 0, 0);
                         Assert.Equal(6, f.Editor["LICZBA_GODZIN"].AsDateTime.Hour);
-                        Obecnosci.Kliknij(f, "&Zapisz");
+                        Kliknij(f, "&Zapisz");
                     }));
                 Assert.Equal(6, Utils.ToInt(DataBase.SimpleSelect("HARMONOGRAM_PIATEK_G", "UMOWA", "ID_UMOWA = " + umowaKowalski)));
 
@@ -278,7 +276,7 @@ namespace Tests
                 Obecnosci.Wpisz(n, RodzajNieobecnosci.DelegacjaKrajowa, new DateTime(2026, 12, 1), new DateTime(2026, 12, 2), f =>
                 {
                     f.Editor["#ID_NIEOBECNOSC"].Value = RodzajNieobecnosci.DelegacjaKrajowa;
-                    Obecnosci.Kliknij(f, "Kalkulator podróży");
+                    Kliknij(f, "Kalkulator podróży");
                     Assert.Equal(272.5m, f.Editor["#ZWROT_DELEGACJI"].AsDecimal);
                 }, Krok<FormEditor>(f =>
                 {
@@ -286,7 +284,7 @@ namespace Tests
                     f.Editor["OBIAD"].Value = true;
                     f.Editor["PRZEJAZDY"].Value = 100m;
                     f.Editor["NOCLEG"].Value = 150m;
-                    Obecnosci.Kliknij(f, "&Zapisz");
+                    Kliknij(f, "&Zapisz");
                 }));
                 Assert.Equal((RodzajNieobecnosci.DelegacjaKrajowa, 272.5m), (Utils.ToInt(Obecnosci.Dzien(n, 2)["ID_NIEOBECNOSC"]), Utils.ToDecimal(Obecnosci.Dzien(n, 2)["ZWROT_DELEGACJI"])));
                 Assert.Equal(2, Utils.ToInt(Obecnosci.Lista(n)["DELEGACJA"]));
@@ -300,7 +298,7 @@ namespace Tests
                         f.Editor["DIETA"].Value = 50m;
                         f.Editor["KURS"].Value = 4.25m;
                         dieta = f.Editor["KOSZT"].AsDecimal;
-                        Obecnosci.Kliknij(f, "&Zapisz");
+                        Kliknij(f, "&Zapisz");
                     }));
                     form.Close();
                 }

@@ -34,9 +34,9 @@ namespace Tests
                     {
                         f.Editor["RODZAJ"].Value = "Obsługa kadrowa biura";
                         f.Editor["PLACA_PODSTAWOWA"].Value = 3500m;
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                         f.Editor["IDENTYFIKATOR"].Value = "Zlecenie kadrowe";
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                     }));
                 Assert.Equal(new[] { "Pole \"Nazwa wzorca\" jest wymagane." }, messages);
                 long wzor = Utils.ToLong(DataBase.SimpleSelect("ID_WZOR_UMOWY", "WZOR_UMOWY", "IDENTYFIKATOR = 'Zlecenie kadrowe'"));
@@ -46,7 +46,7 @@ namespace Tests
                 Prowadz(() => Opcja(umowy, "Dodaj"),
                     Umowy.Wybor<BrowserWzorceUmow>(wzor),
                     Umowy.Wybor<BrowserPracownicy>(kowalski),
-                    Umowy.Edytor<EditorUmowaNowa>(f => Umowy.Zapisz(f), f => !f.Editor["ID_PRACOWNIK"].IsNull));
+                    Umowy.Edytor<EditorUmowaNowa>(f => Zapisz(f), f => !f.Editor["ID_PRACOWNIK"].IsNull));
                 DataRow kontrakt = DataBase.TopSelect("*", "UMOWA", "ID_PRACOWNIK = " + kowalski);
                 Assert.Equal((5L, "Obsługa kadrowa biura", 3500m), (Utils.ToLong(kontrakt["ID_ZATRUDNIENIE"]), (string)kontrakt["RODZAJ"], Convert.ToDecimal(kontrakt["BRUTTO"])));
                 Assert.Equal(("041100", false, true), ((string)kontrakt["KOD_UBEZPIECZENIA"], Utils.ToBool(kontrakt["UWZGLEDNIJ_CHOROBOWE"]), Utils.ToBool(kontrakt["UWZGLEDNIJ_EMERYTALNE"])));
@@ -87,7 +87,7 @@ namespace Tests
                     long id = 0;
                     Prowadz(() => id = Controller.Insert(new EditorUmowaNowa(nowak)),
                         Umowy.Wybor<BrowserWzorceUmow>(wzor),
-                        Umowy.Edytor<EditorUmowaNowa>(f => Umowy.Zapisz(f)));
+                        Umowy.Edytor<EditorUmowaNowa>(f => Zapisz(f)));
                     return DataBase.TopSelect("*", "UMOWA", "ID_UMOWA = " + id);
                 }
 

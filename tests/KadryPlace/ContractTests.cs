@@ -43,9 +43,9 @@ namespace Tests
                         f.Editor["DATA_WYGASNIECIA"].Value = new DateTime(2024, 12, 31);
                         f.Editor["PLACA_PODSTAWOWA"].Value = 6000m;
                         f.Editor["DODATEK2"].Value = 300m;
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                         f.Editor["RODZAJ"].Value = "Specjalista do spraw kadr";
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                     }, f => !f.Editor["ID_PRACOWNIK"].IsNull));
                 Assert.Equal(new[] { "Pole \"Rodzaj umówionej pracy\" jest wymagane." }, messages);
                 DataRow umowa = DataBase.TopSelect("*", "UMOWA", "ID_PRACOWNIK = " + nowak);
@@ -61,7 +61,7 @@ namespace Tests
                     {
                         f.Editor["DATA_ZATRUDNIENIA"].Value = new DateTime(2024, 10, 1);
                         f.Editor["PLACA_PODSTAWOWA"].Value = 7000m;
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                     }));
                 DataRow aneks = DataBase.TopSelect("*", "UMOWA", "ANEKS = TRUE AND ID_PRACOWNIK = " + nowak);
                 long idAneks = Utils.ToLong(aneks["ID_UMOWA"]);
@@ -77,7 +77,7 @@ namespace Tests
                         f.Editor["DATA_ZWOLNIENIA"].Value = new DateTime(2025, 6, 30);
                         f.Editor["ID_ZWOLNIENIE"].Value = 6;
                         f.Editor["PODSTAWA_ZWOLNIENIA"].Value = "art. 30 § 1 pkt 1 Kodeksu pracy";
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                     }));
                 DataRow pracownik = DataBase.TopSelect("*", "PRACOWNIK", "ID_PRACOWNIK = " + nowak);
                 Assert.Equal((new DateTime(2024, 1, 1), new DateTime(2025, 6, 30), false), ((DateTime)pracownik["DATA_OD"], (DateTime)pracownik["DATA_DO"], Utils.ToBool(pracownik["ZATRUDNIONY"])));
@@ -93,7 +93,7 @@ namespace Tests
                             certyfikat[pole] = f.Editor[pole].AsString;
                         f.Editor["ETAT"].Value = "pełny etat";
                         f.Editor["SAD_PRACY"].Value = "Warszawie";
-                        Umowy.Zapisz(f);
+                        Zapisz(f);
                     }));
                 Assert.Equal(new Dictionary<string, string>
                 {
@@ -319,15 +319,7 @@ namespace Tests
 
         /// <summary>An entry of the list's menu (Edycja...), clicked as the user clicks it.</summary>
         public static void Menu(FormBrowser form, string text)
-        {
-            IEnumerable<ToolStripItem> Pozycje(ToolStripItemCollection items) =>
-                items.OfType<ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is ToolStripMenuItem m ? Pozycje(m.DropDownItems) : Enumerable.Empty<ToolStripItem>()));
-            All(form).OfType<MenuStrip>().SelectMany(m => Pozycje(m.Items)).First(i => i.Text == text).PerformClick();
-        }
-
-        static void Kliknij(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
-
-        public static void Zapisz(FormEditor form) => Kliknij(form, form.Editor.ButtonText);
+            => All(form).OfType<MenuStrip>().SelectMany(m => Entries(m.Items)).First(i => i.Text == text).PerformClick();
 
         /// <summary>The kind picked in the choice window.</summary>
         public static void Wybierz(FormChoice form, long id)

@@ -36,8 +36,6 @@ namespace Tests
             browser.Open();
         }
 
-        internal static void Kliknij(Form form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
-
         internal static Option Opcja(Galnevex.Library.View view, string caption)
         {
             foreach (Option option in view.Options)
