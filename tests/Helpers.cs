@@ -166,6 +166,10 @@ namespace Tests
             File.Delete(file);
             return text;
         }
+
+        /// <summary>The PDF's text as above, its words joined by single spaces.</summary>
+        public static string Words(string file, bool layout) =>
+            string.Join(" ", Text(file, layout).Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     /// <summary>

@@ -88,7 +88,7 @@ namespace Tests
             {
                 Controller.IController = new FormController();
             }
-            return string.Join(" ", PdfFile.Text(plik, false).Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+            return PdfFile.Words(plik, false);
         }
 
         /// <summary>A JPK_V7M of March 2026 made in the JPK window on a fresh database, with the stand-in started.</summary>

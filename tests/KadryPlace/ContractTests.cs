@@ -379,8 +379,7 @@ namespace Tests
                 var messages = Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null));
                 if (!File.Exists(controller.Path))
                     return (null, messages);
-                string text = PdfFile.Text(controller.Path, false);
-                return (string.Join(" ", text.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries)), messages);
+                return (PdfFile.Words(controller.Path, false), messages);
             }
             finally
             {

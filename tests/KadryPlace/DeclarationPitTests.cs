@@ -93,8 +93,7 @@ namespace Tests
 
         static string Wydruk(long id)
         {
-            string tekst = PdfFile.Text(Plik(id, "Drukuj dokument", ".pdf"), false);
-            return string.Join(" ", tekst.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+            return PdfFile.Words(Plik(id, "Drukuj dokument", ".pdf"), false);
         }
 
         /// <summary>The last element of the name: the taxpayer's, where the payer's comes first.</summary>

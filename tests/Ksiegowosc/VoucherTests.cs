@@ -55,7 +55,7 @@ namespace Tests
             Controller.IController = new SaveAs { Path = file };
             FormController.SaveToPDF(item, null);
             Assert.True(File.Exists(file), "no PDF written");
-            return string.Join(" ", PdfFile.Text(file, true).Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+            return PdfFile.Words(file, true);
         }
 
         [Fact]

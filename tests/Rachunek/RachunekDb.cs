@@ -1,4 +1,3 @@
-
 namespace Tests
 {
     /// <summary>A Rachunek database on the MariaDB that scripts/mariadb.sh starts, with the program's schema.</summary>
