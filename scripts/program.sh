@@ -1,12 +1,12 @@
 # The part that the programs' start scripts share, read by them with ".": builds the program of
-# PROJECT into OUT when its sources are newer than OUT/EXE, starts the server with DB and its user
+# PROJECT into OUT (as PROGRAMNAME.exe when set) when its sources are newer than OUT/EXE, starts the server with DB and its user
 # USER/PASS (scripts/mariadb.sh), loads SCHEMA (if any) when its table TABLE (default NAGLOWEK) is missing,
 # writes connection.xml beside the program (as ConnectionConfig writes it, method Remote) and runs
 # it under Mono in its folder, as an installed program starts, with the script's remaining
 # arguments, on a virtual display unless DISPLAY is set.
 PORT=${MARIADB_PORT:-3306}
 if [ ! -f "$OUT/$EXE" ] || [ -n "$(find $PROJECT 004_TalroVia 005_GalnevexLibrary 007_GalnevexWinForms -newer "$OUT/$EXE" \( -name '*.cs' -o -name '*.csproj' -o -name '*.resources' \) -not -path '*/obj/*' -not -path '*/bin/*' | head -1)" ]; then
-    dotnet build $PROJECT -o "$OUT" ${OBJROOT:+-p:ObjRoot=$OBJROOT}
+    dotnet build $PROJECT -o "$OUT" ${OBJROOT:+-p:ObjRoot=$OBJROOT} ${PROGRAMNAME:+-p:ProgramName=$PROGRAMNAME}
 fi
 scripts/mariadb.sh "$DB" "$USER" "$PASS"
 MYSQL="mysql -h 127.0.0.1 -P $PORT -u $USER -p$PASS $DB"

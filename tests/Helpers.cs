@@ -83,10 +83,13 @@ namespace Tests
                 p.WaitForExit();
                 Assert.Equal(0, p.ExitCode);
             }
-            File.WriteAllText(Path.Combine(Galnevex.Library.Utils.CurrentPath, "connection.xml"), string.Format(
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ConnectionConfig>\n  <Method>Remote</Method>\n  <Remote>\n    <Server>127.0.0.1</Server>\n" +
-                "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", db));
+            File.WriteAllText(Path.Combine(Galnevex.Library.Utils.CurrentPath, "connection.xml"), ConnectionXml(db));
         }
+
+        /// <summary>connection.xml as ConnectionConfig writes it for the database db (its user and password named alike).</summary>
+        public static string ConnectionXml(string db) => string.Format(
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ConnectionConfig>\n  <Method>Remote</Method>\n  <Remote>\n    <Server>127.0.0.1</Server>\n" +
+            "    <Port>3306</Port>\n    <Database>{0}</Database>\n    <Uid>{0}</Uid>\n    <Pwd>{0}</Pwd>\n  </Remote>\n</ConnectionConfig>\n", db);
 
         /// <summary>
         /// The database of connection.xml opened for the program as FormMain opens it (driver, Connect,

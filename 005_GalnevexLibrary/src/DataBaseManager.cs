@@ -225,7 +225,14 @@ namespace Galnevex.Library
         {
             get
             {
-                var path = Utils.CurrentPath;
+                return SingleDataBaseNameIn(Utils.CurrentPath);
+            }
+        }
+
+        // Ta sama nazwa dla programu w folderze path (jego connection.xml)
+        public static string SingleDataBaseNameIn(string path)
+        {
+            {
                 var fileName = System.IO.Path.Combine(path, "connection.xml");
 
                 // With MySQL the returned value is a connection string, not a file name. An

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using Galnevex.Library;
 using TalroVia.Ksiegowosc;
@@ -23,7 +24,7 @@ namespace Tests
         /// Ksiegowanie/BazaDanych): a new one started once by the Ksiegowosc program, with the
         /// accounting settings given ("Section.Key", value) and the months given (kind of
         /// Okresy, year, month) closed. Made before the posting program's database is opened: both
-        /// go through the one DataBase of the process. Returns its connection string.
+        /// go through the one DataBase of the process. Returns its name.
         /// </summary>
         public static string Make(string db, (string Path, string Value)[] settings, params (int Kind, int Year, int Month)[] closed)
         {
@@ -36,34 +37,42 @@ namespace Tests
             foreach (var month in closed)
                 new Okresy().ZmienStanMiesiaca(month.Kind, month.Year, month.Month, true);
             MariaDb.CloseProgramDataBase();
-            return string.Format("Server=127.0.0.1;Port=3306;Database={0};Uid={0};Pwd={0}", db);
+            return db;
         }
 
         /// <summary>
-        /// The accounting database of the connection string handed to a program's posting (the class
-        /// TalroVia.Rachunek.Ksiegowanie or TalroVia.Faktura.Ksiegowanie) as its connection, with the
-        /// settings Konfiguracja gives it for the accounting program (ProgramyKsiegowe): the code opens
-        /// it itself only from an Access file found by Ksiegowanie.Detekcja. Returns the connection.
+        /// The accounting program (ProgramyKsiegowe: 1 Ksiega, 2 Ryczalt) laid out as
+        /// scripts/ksiegowosc.sh lays it out beside the posting program's folder, its connection.xml
+        /// naming the database db, and found there by the posting's Detekcja (the class
+        /// TalroVia.Rachunek.Ksiegowanie or TalroVia.Faktura.Ksiegowanie) as the program's start
+        /// runs it in its folder. Returns the posting's connection, or null when it has none.
         /// </summary>
-        public static DataBaseDriver Posting(Type ksiegowanie, int program, string connection)
+        public static DataBaseDriver Posting(Type ksiegowanie, int program, string db)
         {
-            Settings.WriteBool("Ksiegowanie", "Integracja", true);
-            Settings.WriteInt("Ksiegowanie", "ProgramKsiegowy", program);
-            Settings.WriteString("Ksiegowanie", "BazaDanych", connection);
-            DataBaseDriver driver = new DataBaseProviderMySQL();
-            driver.Open(connection);
-            driver.CreateDataSet();
-            Field(ksiegowanie, "ksiegowosc").SetValue(null, driver);
-            Field(ksiegowanie, "jestPolaczenie").SetValue(null, true);
-            return driver;
+            string name = program == 1 ? "Ksiega" : "Ryczalt", root = Path.Combine(Path.GetTempPath(), "talrovia-books-" + db);
+            if (Directory.Exists(root))
+                Directory.Delete(root, true);
+            Directory.CreateDirectory(Path.Combine(root, "Program"));
+            Directory.CreateDirectory(Path.Combine(root, name));
+            // Stands for the program that the script builds there: the posting looks only for its file.
+            File.WriteAllText(Path.Combine(root, name, name + ".exe"), "");
+            File.WriteAllText(Path.Combine(root, name, "connection.xml"), MariaDb.ConnectionXml(db));
+            ownFolder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.Combine(root, "Program"));
+            ksiegowanie.GetMethod("Detekcja").Invoke(null, null);
+            return (bool)ksiegowanie.GetProperty("JestPolaczenie").GetValue(null) ? (DataBaseDriver)Field(ksiegowanie, "ksiegowosc").GetValue(null) : null;
         }
 
-        /// <summary>The posting's connection closed: the posting class has none again.</summary>
+        static string ownFolder;
+
+        /// <summary>The posting's connection closed: the posting class has none again, the test runs in its own folder.</summary>
         public static void NoPosting(Type ksiegowanie)
         {
             ((DataBaseDriver)Field(ksiegowanie, "ksiegowosc").GetValue(null))?.Close();
             Field(ksiegowanie, "ksiegowosc").SetValue(null, null);
             Field(ksiegowanie, "jestPolaczenie").SetValue(null, false);
+            if (ownFolder != null)
+                Directory.SetCurrentDirectory(ownFolder);
         }
 
         static FieldInfo Field(Type ksiegowanie, string name) => ksiegowanie.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);

@@ -218,8 +218,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// The Ksiegowosc program's database (made before the bills' database is opened), opened
-        /// as Ksiegowanie's connection: the code opens it itself only from an Access file.
+        /// The Ksiegowosc program's database, made before the bills' database is opened; the
+        /// posting finds it by the books' folder laid out beside the program (KsiegowoscDb.Posting).
         /// </summary>
         static string MakeAccounting(bool closedMonth = false) =>
             KsiegowoscDb.Make(Ksiega, new[] { ("Integracja.KolumnaPrzychod", "7"), ("Integracja.StawkaRyczaltu", "8,5%") },
@@ -280,6 +280,32 @@ namespace Tests
                 DataRow entry = Ksiegowanie.ksiegowosc.TopSelect("*", "RYCZALT", "ID_NAGLOWEK = " + may);
                 Assert.Equal((200m, 50m, 250m), (Utils.ToDecimal(entry["STAWKA85"]), Utils.ToDecimal(entry["STAWKA30"]), Utils.ToDecimal(entry["RAZEM"])));
                 Assert.True(Utils.ToBool(entry["ZAPLACONO"]));
+            }
+            finally
+            {
+                KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
+                Close();
+            }
+        }
+
+        /// <summary>Books of another company (NIP) are not taken: "Zaksięguj" says so and posts nothing.</summary>
+        [Fact]
+        public void BooksOfAnotherCompanyAreNotFoundAndNothingIsPosted()
+        {
+            string accounting = KsiegowoscDb.Make("tests_posting_other", new[] { ("DaneFirmy.NIP", "7740001454") });
+            Open("tests_posting_other_bills");
+            try
+            {
+                long id = Bill(new DateTime(2026, 4, 10), new DateTime(2026, 4, 24), "przelew", ("Usługa doradcza", 1, 100));
+                Assert.Null(KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ksiega, accounting));
+                var form = Forms.Lista(typeof(BrowserDokumenty));
+                form.Browser.Id = id;
+
+                Assert.Equal(new[] { "Brak połączenia z programem księgowym. Sprawdź ustawienia Konfiguracji." },
+                    Dialogs.Answer(System.Windows.Forms.DialogResult.OK, () => Forms.Opcja(form, "Zaksięguj")));
+                Assert.Equal(0, Utils.ToInt(Header(id)["ZAKSIEGOWANY"]));
+                Assert.Equal(0L, MariaDb.Scalar(accounting, accounting, accounting, "SELECT COUNT(*) FROM KSIEGA"));
+                form.Close();
             }
             finally
             {

@@ -30,7 +30,7 @@ namespace TalroVia.Faktura
 		/// <summary>
 		/// The connection is opened only when integration is on, a program is chosen and a database
 		/// path is set. An open connection to the same database is reused. Otherwise a new driver
-		/// is created, and the file must exist. Any failure while opening is swallowed, leaving
+		/// is created, and a file database must exist. Any failure while opening is swallowed, leaving
 		/// jestPolaczenie false.
 		/// </summary>
 		private static bool Polacz()
@@ -58,7 +58,7 @@ namespace TalroVia.Faktura
 				}
 				Ksiegowanie.ksiegowosc = DataBase.GetNewInstance();
 				Ksiegowanie.jestPolaczenie = false;
-				if (File.Exists(str))
+				if (File.Exists(str) || DataBaseManager.DataBaseEngine == DataBaseEngine.MySQL)
 				{
 					try
 					{
@@ -109,7 +109,8 @@ namespace TalroVia.Faktura
 
 		/// <summary>
 		/// Returns the first .mdb in the folder, other than the template, whose stored company NIP
-		/// equals this company's NIP after both are reduced to digits. A database with no NIP never
+		/// equals this company's NIP after both are reduced to digits (on the server engine the database
+		/// named by the folder's connection.xml). A database with no NIP never
 		/// matches. Files that fail to open are skipped. Returns "" when nothing matches.
 		/// </summary>
 		public static string BazaDanych(string sciezka)
@@ -119,7 +120,8 @@ namespace TalroVia.Faktura
 			if (sciezka.Length != 0)
 			{
 				DataBaseDriver newInstance = DataBase.GetNewInstance();
-				string[] files = Directory.GetFiles(sciezka, "*.mdb");
+				string[] files = DataBaseManager.DataBaseEngine != DataBaseEngine.MySQL ? Directory.GetFiles(sciezka, "*.mdb")
+					: File.Exists(Path.Combine(sciezka, "connection.xml")) ? new[] { DataBaseManager.SingleDataBaseNameIn(sciezka) } : new string[0];
 				for (int i = 0; i < (int)files.Length; i++)
 				{
 					string str2 = files[i];

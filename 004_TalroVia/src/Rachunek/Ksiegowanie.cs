@@ -29,7 +29,8 @@ namespace TalroVia.Rachunek
       ksiegowosc        = DataBase.GetNewInstance();
       jestPolaczenie    = false;
 
-      if (File.Exists(bazaDanych))
+      // A file database must exist; on the server engine the setting is a connection string.
+      if (File.Exists(bazaDanych) || DataBaseManager.DataBaseEngine == DataBaseEngine.MySQL)
         {
         try
           {
@@ -81,7 +82,11 @@ namespace TalroVia.Rachunek
 
       DataBaseDriver temp = DataBase.GetNewInstance();
 
-      foreach (string plikMDB in Directory.GetFiles(sciezka, "*.mdb"))
+      // On the server engine the books' database is the one named by their own connection.xml.
+      string[] bazy = DataBaseManager.DataBaseEngine != DataBaseEngine.MySQL ? Directory.GetFiles(sciezka, "*.mdb")
+        : File.Exists(Path.Combine(sciezka, "connection.xml")) ? new[] { DataBaseManager.SingleDataBaseNameIn(sciezka) } : new string[0];
+
+      foreach (string plikMDB in bazy)
         {
         // The empty template database shipped with the program sits in the same folder and is
         // skipped so it is never picked as the company's database.
