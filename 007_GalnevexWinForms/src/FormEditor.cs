@@ -527,7 +527,8 @@ namespace Galnevex.WinForms
         private static bool IsFileField(EditorField field)
         {
             return field.EditorFieldType == EditorFieldType.File || field.EditorFieldType == EditorFieldType.FileOpen
-                || field.EditorFieldType == EditorFieldType.Path || field.EditorFieldType == EditorFieldType.Directory;
+                || field.EditorFieldType == EditorFieldType.Path || field.EditorFieldType == EditorFieldType.Directory
+                || field.EditorFieldType == EditorFieldType.Input || field.EditorFieldType == EditorFieldType.Output;
         }
 
         /// <summary>The control for one field kind; its value is set by RefreshFields.</summary>
@@ -1265,12 +1266,27 @@ namespace Galnevex.WinForms
                     }
                     break;
                 case EditorFieldType.File:
+                case EditorFieldType.Input:
                     fileName = Controller.OpenFileBox(field.Caption.Trim(), "Wszystkie pliki (*.*)|*.*", "", "");
                     if (fileName == "")
                     {
                         return;
                     }
+                    // An Input field holds the file's text; the editor may read the file too.
+                    if (field.EditorFieldType == EditorFieldType.Input)
+                    {
+                        field.LoadFromFile(fileName);
+                    }
                     Editor.LoadFromFile(field.ColumnName, fileName);
+                    break;
+                case EditorFieldType.Output:
+                    fileName = Controller.SaveFileBox(field.Caption.Trim(), "Wszystkie pliki (*.*)|*.*", "", "");
+                    if (fileName == "")
+                    {
+                        return;
+                    }
+                    field.SaveToFile(fileName);
+                    Editor.SaveToFile(field.ColumnName, fileName);
                     break;
                 default:
                     fileName = Controller.OpenFileBox(field.Caption.Trim(), "Wszystkie pliki (*.*)|*.*", "", field.AsString);

@@ -2,7 +2,8 @@
 // from the program's client (004 KSeF/KSeFOnLine.cs) as it calls it. It serves its own public-key certificate; a
 // challenge; authentication with a KSeF token (sent as "token|timestamp in ms" encrypted with RSA-OAEP-SHA256, checked
 // against the subjects' tokens in its store) or with a XAdES-signed AuthTokenRequest (signature checked, signer's
-// certificate one it issued and did not revoke); authentication status, access and refresh tokens; online sessions
+// certificate one it issued and did not revoke, or one whose subject names the NIP, VATPL-<NIP>); authentication status,
+// access and refresh tokens; online sessions
 // whose invoices come encrypted (AES-256-CBC, key wrapped with RSA-OAEP-SHA256), are decrypted and checked as FA (3)
 // with the session's NIP as seller, numbered and stored (KSeFStore); invoice status and UPO; the metadata query and
 // the download of an invoice; KSeF tokens made, listed and revoked; certificates enrolled from a CSR, listed,
@@ -289,7 +290,8 @@ namespace Services
         }
 
         /// <summary>Why the signed request is refused, or null: the enveloping XML signature over it (JPKPodpis), and its
-        /// signer's certificate issued by the stand-in for the NIP, for authentication, active and within its dates.</summary>
+        /// signer's certificate issued by the stand-in for the NIP, for authentication, active and within its dates, or
+        /// naming the NIP.</summary>
         private static string CheckSignature(XmlDocument document, XmlElement request, string nip, out JsonObject certificate)
         {
             certificate = null;
@@ -307,7 +309,8 @@ namespace Services
             }
             catch (Exception)
             {
-                return "certyfikat nie został wydany przez KSeF.";
+                // The company's own signature (its seal, or the trusted profile's made for it) names its NIP in the subject.
+                return signer.Subject.Contains("VATPL-" + nip) ? null : "certyfikat nie został wydany przez KSeF.";
             }
             string serial = issued.SerialNumber.ToString(16).ToUpperInvariant();
             certificate = Store.Subject(nip)?["certificates"].AsArray().Select(c => c.AsObject())

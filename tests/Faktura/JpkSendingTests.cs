@@ -187,5 +187,40 @@ namespace Tests
                 Zamknij();
             }
         }
+
+        /// <summary>
+        /// "Profil zaufany" in its window: the announcement saved to a file with the field's button, signed outside the
+        /// program, the signed file loaded with the other button, and the JPK sent.
+        /// </summary>
+        [Fact]
+        public void TheTrustedProfileWindowSavesTheAnnouncementToAFileAndSendsTheSignedFileLoaded()
+        {
+            long id = Jpk("jpk_files");
+            FormBrowser lista = Forms.Lista(typeof(BrowserJPK));
+            var kontroler = new SaveAs { Path = Path.Combine(Path.GetTempPath(), "jpk-" + Guid.NewGuid().ToString("N") + ".xml") };
+            kontroler.OpenPath = kontroler.Path + ".podpisany";
+            try
+            {
+                string podpis = Certyfikat();
+                lista.Browser.Id = id;
+                Controller.IController = kontroler;
+                Assert.Empty(Forms.Prowadz(() => Forms.Opcja(lista, "Wyślij"),
+                    Forms.Krok<FormChoice>(f => Umowy.Wybierz(f, MetodaAutoryzacjiJPK.ProfilZaufany)),
+                    Forms.Krok<FormEditor>(f =>
+                    {
+                        Forms.All(f).OfType<Button>().First(b => b.Name == "Button_DANE_DO_PODPISU").PerformClick();
+                        File.WriteAllText(kontroler.OpenPath, new TalroVia.XadesBes().Sign(File.ReadAllText(kontroler.Path), podpis));
+                        Forms.All(f).OfType<Button>().First(b => b.Name == "Button_DANE_PODPISANE").PerformClick();
+                        Forms.Zapisz(f);
+                    })));
+                Assert.Equal((120, true), (Utils.ToInt(Rejestr(id)["STATUS"]), Utils.ToBool(Rejestr(id)["DELIVERED"])));
+            }
+            finally
+            {
+                Controller.IController = new FormController();
+                lista.Close();
+                Zamknij();
+            }
+        }
     }
 }
