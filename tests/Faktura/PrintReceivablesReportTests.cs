@@ -340,16 +340,22 @@ namespace Tests
             edition == Aplikacja.FakturaVAT ? typeof(BrowserWszystkieNaleznosciZobowiazania) : typeof(BrowserNaleznosciZobowiazania2);
 
         /// <summary>A payment added in the settlement window of the document chosen in the list ("Rozlicz", then "Dodaj").</summary>
-        static List<string> Splata(FormBrowser lista, long rodzaj, decimal kwota, Action<FormEditor> poZapisie, params (Func<Form, bool>, Action<Form>)[] dodatkowe) =>
-            Prowadz(DialogResult.OK, () => Opcja(lista, "Rozlicz"), new[]
+        static List<string> Splata(FormBrowser lista, long rodzaj, decimal kwota, Action<FormEditor> poZapisie, params (Func<Form, bool>, Action<Form>)[] dodatkowe)
+        {
+            string przed = null;
+            var czas = new Stopwatch();
+            return Prowadz(DialogResult.OK, () => Opcja(lista, "Rozlicz"), new[]
             {
-                Edytor<EditorDokumentRozlicz>(f => Kliknij(f, "Dodaj")),
+                Edytor<EditorDokumentRozlicz>(f => { przed = f.Editor["KWOTA_POZOSTALO"].AsString; Kliknij(f, "Dodaj"); }),
                 Wybor(rodzaj)
             }.Concat(dodatkowe).Concat(new[]
             {
-                Edytor<EditorSplata>(f => { f.Editor["KWOTA"].Value = kwota; Zapisz(f); }),
-                Edytor<EditorDokumentRozlicz>(f => { poZapisie(f); Zapisz(f); })
+                Edytor<EditorSplata>(f => { f.Editor["KWOTA"].Value = kwota; Zapisz(f); czas.Start(); }),
+                // Once the payments are counted again (the amount left changes), or 5 s after the save on a loaded machine.
+                ((Func<Form, bool>)(f => f is FormEditor form && form.Editor is EditorDokumentRozlicz && (form.Editor["KWOTA_POZOSTALO"].AsString != przed || czas.ElapsedMilliseconds > 5000)),
+                    (Action<Form>)(f => { poZapisie((FormEditor)f); Zapisz((FormEditor)f); }))
             }).ToArray());
+        }
 
         [Theory]
         [InlineData(Aplikacja.FakturaVAT)]
