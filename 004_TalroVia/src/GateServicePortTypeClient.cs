@@ -4,7 +4,8 @@ namespace TalroVia
 	/// Client of the e-Deklaracje gateway. The port, and with it the binding and the address, is
 	/// picked by EndpointConfiguration. The message classes also carry XmlRoot with the gateway
 	/// namespace, because Mono's serializer takes the body element namespace from there and not
-	/// from MessageBodyMember.
+	/// from MessageBodyMember. A call runs on a pool thread: made on the window's thread, Mono's
+	/// HTTP channel may post the answer to that thread, which waits for it until the timeout.
 	/// </summary>
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.0.2")]
@@ -45,7 +46,7 @@ namespace TalroVia
 		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
 		TalroVia.sendDocumentResponse1 TalroVia.GateServicePortType.sendDocument(TalroVia.sendDocumentRequest request)
 		{
-			return base.Channel.sendDocument(request);
+			return System.Threading.Tasks.Task.Run(() => base.Channel.sendDocument(request)).GetAwaiter().GetResult();
 		}
 		
 		public TalroVia.sendDocumentResponse sendDocument(TalroVia.sendDocument sendDocument1)
@@ -72,7 +73,7 @@ namespace TalroVia
 		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
 		TalroVia.sendUnsignDocumentResponse1 TalroVia.GateServicePortType.sendUnsignDocument(TalroVia.sendUnsignDocumentRequest request)
 		{
-			return base.Channel.sendUnsignDocument(request);
+			return System.Threading.Tasks.Task.Run(() => base.Channel.sendUnsignDocument(request)).GetAwaiter().GetResult();
 		}
 		
 		public TalroVia.sendUnsignDocumentResponse sendUnsignDocument(TalroVia.sendUnsignDocument sendUnsignDocument1)
@@ -126,7 +127,7 @@ namespace TalroVia
 		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
 		TalroVia.requestUPOResponse1 TalroVia.GateServicePortType.requestUPO(TalroVia.requestUPORequest request)
 		{
-			return base.Channel.requestUPO(request);
+			return System.Threading.Tasks.Task.Run(() => base.Channel.requestUPO(request)).GetAwaiter().GetResult();
 		}
 		
 		public TalroVia.requestUPOResponse requestUPO(TalroVia.requestUPO requestUPO1)
