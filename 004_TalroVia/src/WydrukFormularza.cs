@@ -147,6 +147,15 @@ namespace TalroVia
                 return Utils.GetXMLTag(fragmentXML, pole, true); 
         }
 
+        /// <summary>
+        /// Limits DaneXML to the first element named wezel, whatever its attributes and prefix, as
+        /// Petla does for repeated elements; an empty name searches the whole document again.
+        /// </summary>
+        protected void Wezel(string wezel)
+        {
+            fragmentXML = wezel.Length == 0 ? "" : Utils.GetXMLTag(xml, wezel, true);
+        }
+
         protected string AtrybutXML(string pole, string atrybut)
         {
             if (fragmentXML.Length == 0) 

@@ -126,11 +126,13 @@ namespace TalroVia
                         DodajStalyTekst("11. Rodzaj obowiązku podatkowego podatnika", "2. ograniczony obowiązek podatkowy (nierezydent)", 94);
                     }                    
                 KoniecWiersza();
+                // The rest of part C is the taxpayer's (Podmiot2), not the payer's of the same tags.
+                Wezel("Podmiot2");
                 PoczatekWiersza();
                     DodajWypelnienie(6);
                     // Two half-width fields per row give 6 + 47 + 47 = 100, the same as every
                     // other part C row.
-                    DodajTekst("12. Identyfikator podatkowy NIP",                       "NIP",  47);
+                    DodajTekst("12. Identyfikator podatkowy NIP / numer PESEL",         DaneXML("PESEL") != "" ? "PESEL" : "NIP",  47);
                     DodajTekst("13. Zagraniczny numer identyfikacyjny podatnika (numer dokumentu stwierdzającego tożsamość)",    "NrId", 47);
                 KoniecWiersza();
                 PoczatekWiersza();
@@ -172,6 +174,7 @@ namespace TalroVia
                     DodajTekst("26. Miejscowość",                       "Miejscowosc",                   64);
                     DodajTekst("27. Kod pocztowy",                      "KodPocztowy",                   30);
                 KoniecWiersza();
+                Wezel("");
             KoniecSekcji(true);
 
             PoczatekSekcji("D. INFORMACJA O KOSZTACH UZYSKANIA PRZYCHODU Z TYTUŁU STOSUNKU SŁUŻBOWEGO, STOSUNKU PRACY, SPÓŁDZIELCZEGO STOSUNKU PRACY ORAZ PRACY NAKŁADCZEJ","","");

@@ -130,8 +130,11 @@ namespace Tests
                 xml = Xml(ift);
                 Assert.Equal(("2002-07-08", "3000.00", "256.00"), (Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
 
-                // The prints show the amounts of the forms (the PIT-11's part E is taller than a page here).
+                // The prints show the amounts of the forms (the PIT-11's part E is taller than a page here), the PIT-11's
+                // part C the taxpayer, not the payer whose tags come first in the XML.
                 string wydruk = Wydruk(kowalski);
+                Assert.Contains("Kowalski", wydruk);
+                Assert.Contains("44051401359", wydruk);
                 Assert.Contains("6000.00", wydruk);
                 Assert.Contains("5750.00", wydruk);
                 Assert.Contains("1 291", Wydruk(pit4r));

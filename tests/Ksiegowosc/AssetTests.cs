@@ -64,6 +64,17 @@ namespace Tests
                 string pdf = VoucherTests.Pdf(new BrowserSrodkiTrwale(), "Aktualny widok tabeli", laptop);
                 foreach (string expected in new[] { "Ewidencja środków trwałych", "1 Laptop", "8400,00 1800,00 30,00 1890,00 210,00" })
                     Assert.Contains(expected, pdf);
+
+                // The register's own prints: the assets of the list's month with their sums, and the year's summary.
+                Asset("Drukarka", MetodaAmortyzacji.Liniowa, 20m, 0m, 3000m, new DateTime(2026, 5, 10));
+                pdf = VoucherTests.Pdf(new BrowserSrodkiTrwale(), "Ewidencja środków trwałych", laptop);
+                foreach (string expected in new[] { "Ewidencja środków trwałych za grudzień 2026", "1. Laptop 2026-03-15 30,00 8,400.00 1,800.00 1,890.00 210.00",
+                    "2. Drukarka 2026-05-10 20,00 3,000.00 350.00 350.00 50.00", "Razem: 11,400.00 2,150.00 2,240.00 260.00" })
+                    Assert.Contains(expected, pdf);
+                pdf = VoucherTests.Pdf(new BrowserSrodkiTrwale(), "Zbiorcze podsumowanie ewidencji środków trwałych", laptop);
+                foreach (string expected in new[] { "Zbiorcza ewidencja środków trwałych za 2026 rok", "1. Laptop 2026-03-15 8,400.00 1,890.00 1,800.00",
+                    "2. Drukarka 2026-05-10 3,000.00 350.00 350.00 Razem: 11,400.00 2,240.00 2,150.00" })
+                    Assert.Contains(expected, pdf);
             }
             finally { MariaDb.CloseProgramDataBase(); }
         }

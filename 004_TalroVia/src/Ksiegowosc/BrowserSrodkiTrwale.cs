@@ -61,8 +61,8 @@ namespace TalroVia.Ksiegowosc
       // Base creation runs after the columns and default visibility are set.
       base.Create();
 
-      AddPrint("Ewidencja przychodów", this.DrukujSzczegoly, true, false);
-      AddPrint("Zbiorcze podsumowanie ewidencji przychodów", this.DrukujZbiorcze, false, false);
+      AddPrint("Ewidencja środków trwałych", this.DrukujSzczegoly, true, false);
+      AddPrint("Zbiorcze podsumowanie ewidencji środków trwałych", this.DrukujZbiorcze, false, false);
     }
 
     /// <summary>
@@ -394,13 +394,13 @@ namespace TalroVia.Ksiegowosc
     private void DrukujSzczegoly(Library.PrintManager printManager)
     {
       // Utwórz raport
-      new WydrukRyczaltSzczegoly(printManager, DataTable, Rok, Miesiac, Kwartal, OkresKsiegowy.Miesieczny).CreatePrint();
+      new WydrukSrodkiTrwaleSzczegoly(printManager, DataTable, Rok, Miesiac, Kwartal, OkresKsiegowy.Miesieczny).CreatePrint();
     }
 
     private void DrukujZbiorcze(Library.PrintManager printManager)
     {
       // Utwórz raport
-      new WydrukRyczaltZbiorczy(printManager, Rok).CreatePrint();
+      new WydrukSrodkiTrwaleZbiorczy(printManager, Rok).CreatePrint();
     }
   }
 }
