@@ -71,7 +71,8 @@ namespace TalroVia.Ksiegowosc
             tabela_naglowek_3.Add(PrintFunctions.Text("-8-", 11, 0.5f, StringAlignment.Center, true, FontStyle.Bold, 8), PrintFunctions.Fill);
             tabela_naglowek_3.Close();
 
-            // tworzenie tabelki danych
+            // tworzenie tabelki danych; kwoty pod nazwami ich kolumn, z sumami w stopce
+            string[] kolumny = { "NOWA_WARTOSC_POCZATKOWA", "WARTOSC_UMORZENIA_DO_DNIA", "ZA_ROK", "ZA_MIESIAC" };
             PrintTable tabela_dane = PrintFunctions.Table();
 
             // wypełnienie tabeli danymi z bazy danych
@@ -86,12 +87,9 @@ namespace TalroVia.Ksiegowosc
                 tabela_dane.Add(PrintFunctions.Text(Utils.ToDateString(row["DATA_NABYCIA"]), 10, 0.5f, StringAlignment.Near, true, FontStyle.Regular, 8));
                 tabela_dane.Add(PrintFunctions.Text(Utils.ToCurrencyString(row["STAWKA"]), 8, 0.5f, StringAlignment.Far, true, FontStyle.Regular, 8));
                 // Sum registers the value under its column's name, and the footer's PageSum,
-                // LastTotalSum and TotalSum look the amount up by that same key. Renaming a key on
-                // one side alone leaves that footer cell without its value.
-                tabela_dane.Add(PrintFunctions.Sum("NOWA_WARTOSC_POCZATKOWA", row["NOWA_WARTOSC_POCZATKOWA"], 11));
-                tabela_dane.Add(PrintFunctions.Sum("WARTOSC_UMORZENIA_DO_DNIA", row["WARTOSC_UMORZENIA_DO_DNIA"], 11));
-                tabela_dane.Add(PrintFunctions.Sum("ZA_ROK", row["ZA_ROK"], 11));
-                tabela_dane.Add(PrintFunctions.Sum("ZA_MIESIAC", row["ZA_MIESIAC"], 11));
+                // LastTotalSum and TotalSum look the amount up by that same key (kolumny).
+                foreach (string kolumna in kolumny)
+                    tabela_dane.Add(PrintFunctions.Sum(kolumna, row[kolumna], 11));
             }
             tabela_dane.Close();
 
@@ -106,7 +104,6 @@ namespace TalroVia.Ksiegowosc
             ramka_lewa.NewRow();
             ramka_lewa.Add(PrintFunctions.Text("Razem:", 56, 0.5f, StringAlignment.Far, true, FontStyle.Bold, 8));
             ramka_lewa.Close();
-            string[] kolumny = { "NOWA_WARTOSC_POCZATKOWA", "WARTOSC_UMORZENIA_DO_DNIA", "ZA_ROK", "ZA_MIESIAC" };
             PrintTable ramka_prawa = PrintFunctions.Table();
             ramka_prawa.NewRow();
             // Row order here must match the label order in ramka_lewa: page sum, then carried over

@@ -39,7 +39,8 @@ namespace TalroVia.Ksiegowosc
             tabela_naglowek_1.Add(PrintFunctions.Text("Wartość\numorzenia [zł]", 16, 0.5f, StringAlignment.Center, true, FontStyle.Bold, 8), PrintFunctions.Fill);
             tabela_naglowek_1.Close();
 
-            // tworzenie tabeli danych
+            // tworzenie tabeli danych; kwoty pod nazwami ich kolumn, z sumami w stopce
+            string[] kolumny = { "NOWA_WARTOSC_POCZATKOWA", "ZA_ROK", "WARTOSC_UMORZENIA_DO_DNIA" };
             PrintTable tabela_dane = PrintFunctions.Table();
 
             // wypelnianie tabeli danych: środki przyjęte do końca roku, w kolejności LP, z kwotami,
@@ -53,9 +54,8 @@ namespace TalroVia.Ksiegowosc
                 tabela_dane.Add(PrintFunctions.Text(srodekTrwaly["LP"] + ".", 5, 0.5f, StringAlignment.Far, true, FontStyle.Regular, 8));
                 tabela_dane.Add(PrintFunctions.Text(srodekTrwaly["NAZWA"].ToString(), 35, 0.5f, StringAlignment.Near, true, FontStyle.Regular, 8));
                 tabela_dane.Add(PrintFunctions.Text(Utils.ToDateString(srodekTrwaly["DATA_PRZYJECIA"]), 12, 0.5f, StringAlignment.Near, true, FontStyle.Regular, 8));
-                tabela_dane.Add(PrintFunctions.Sum("NOWA_WARTOSC_POCZATKOWA", srodekTrwaly["NOWA_WARTOSC_POCZATKOWA"], 16));
-                tabela_dane.Add(PrintFunctions.Sum("ZA_ROK", srodekTrwaly["ZA_ROK"], 16));
-                tabela_dane.Add(PrintFunctions.Sum("WARTOSC_UMORZENIA_DO_DNIA", srodekTrwaly["WARTOSC_UMORZENIA_DO_DNIA"], 16));
+                foreach (string kolumna in kolumny)
+                    tabela_dane.Add(PrintFunctions.Sum(kolumna, srodekTrwaly[kolumna], 16));
             }
             tabela_dane.Close();
 
@@ -69,9 +69,8 @@ namespace TalroVia.Ksiegowosc
             PrintTable ramka_prawa = PrintFunctions.Table();
             ramka_prawa.NewRow();
             // The total so far: on the last page it is the sum of all the assets printed.
-            ramka_prawa.Add(PrintFunctions.TotalSum("NOWA_WARTOSC_POCZATKOWA", 16));
-            ramka_prawa.Add(PrintFunctions.TotalSum("ZA_ROK", 16));
-            ramka_prawa.Add(PrintFunctions.TotalSum("WARTOSC_UMORZENIA_DO_DNIA", 16));
+            foreach (string kolumna in kolumny)
+                ramka_prawa.Add(PrintFunctions.TotalSum(kolumna, 16));
             ramka_prawa.Close();
             PrintTable ramka_zewnetrzna = PrintFunctions.Cross();
             ramka_zewnetrzna.NewRow();
