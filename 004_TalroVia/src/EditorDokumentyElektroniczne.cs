@@ -180,7 +180,7 @@ namespace TalroVia
         {
             base.Update(identity);
             formularz.IsCreated = true;
-            BindingXML(this["XML"].AsString);
+            formularz.BindingXML(this["XML"].AsString);
             formularz.ValueChanged(new EditorField(""));
             formularz.IsCreated = false;
             Modified = false;

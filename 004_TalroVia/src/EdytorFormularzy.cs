@@ -77,6 +77,15 @@ namespace TalroVia
     {
 
     }
+
+    /// <summary>
+    /// The saved XML is read back into the fields by the editor's binding; a form whose fields
+    /// share their tags with another part of its XML reads those itself.
+    /// </summary>
+    public virtual void BindingXML(string content)
+    {
+      editor.BindingXML(content);
+    }
     public virtual void Abort(string message = "")
     {
       editor.Abort(message);

@@ -174,6 +174,29 @@ namespace TalroVia
             }
         }
 
+        public override void BindingXML(string content)
+        {
+            base.BindingXML(content);
+            // BuildXML writes the period as OkresOd and OkresDo, whose year is the form's, the
+            // payee's fields as Podmiot2's elements without "Podatnik" (the first name as
+            // ImiePierwsze), and a group's fields as P_<group><n>: "N.2" as P_N2.
+            this["#DataOd"].Value = Utils.GetXMLTag(content, "OkresOd", true);
+            this["#DataDo"].Value = Utils.GetXMLTag(content, "OkresDo", true);
+            this["#Rok"].Value = this["#DataOd"].AsDateTime.Year;
+            string odbiorca = Utils.GetXMLTag(content, "Podmiot2", true);
+            foreach (EditorField pole in Editor.Fields)
+            {
+                string nazwa = pole.ColumnName ?? "";
+                string wartosc = nazwa == "#PodatnikImie" ? Utils.GetXMLTag(odbiorca, "ImiePierwsze", true)
+                    : nazwa.StartsWith("#Podatnik") ? Utils.GetXMLTag(odbiorca, nazwa.Substring(9), true)
+                    : nazwa.StartsWith("#P_") && char.IsLetter(pole.Caption[0]) ? Utils.GetXMLTag(content, "P_" + pole.Caption.Replace(".", ""), true) : "";
+                if (wartosc.Length > 0)
+                {
+                    pole.Value = wartosc;
+                }
+            }
+        }
+
         public override void BuildXML(XMLBuilder xml)
         {
             xml.Open("tns:Deklaracja", "xmlns:tns", XmlNamespace, "xmlns", EtdNamespace);

@@ -598,6 +598,20 @@ namespace TalroVia
                 UzupelnijDane();
             }
         }
+        public override void BindingXML(string content)
+        {
+            base.BindingXML(content);
+            // The taxpayer's fields name no group, and Podmiot1 holds the payer's NIP, names and
+            // birth date under the same tags before them: they are read again from Podmiot2.
+            string podatnik = Utils.GetXMLTag(content, "Podmiot2", true);
+            foreach (string pole in new[] { "#NIP", "#ImiePierwsze", "#Nazwisko", "#DataUrodzenia" })
+            {
+                this[pole].Value = Utils.GetXMLTag(podatnik, pole.Substring(1), true);
+            }
+            // BuildXML writes the NIP only in place of a PESEL, so a form read back with a PESEL
+            // has no NIP to ask for.
+            this["#NIP"].Requiered = this["#PESEL"].AsString.Length == 0;
+        }
         public override void BuildXML(XMLBuilder xml)
         {
             // Every return path in this method must end through ZakonczDeklaracje so that
@@ -677,8 +691,8 @@ namespace TalroVia
                 xml.Add("P_5", "1");
             }
 
-            xml.Add("P_11", this["#P_11"].AsBoolean);
-            xml.Add("P_28", this["#P_28"].AsBoolean);
+            xml.Add("P_11", this["#P_11"].Value);
+            xml.Add("P_28", this["#P_28"].Value);
             xml.Add("P_29", Kwota(this["#P_29"].Value));
             xml.Add("P_30", Kwota(this["#P_30"].Value));
             xml.Add("P_31", Kwota(this["#P_31"].Value));
@@ -783,7 +797,7 @@ namespace TalroVia
             xml.Add("P_106", Kwota(this["#P_106"].Value));
             xml.Add("P_107", Kwota(this["#P_107"].Value));
             xml.Add("P_108", Kwota(this["#P_108"].Value));
-            xml.Add("P_109", Kwota(this["#P_109"].Value));
+            xml.Add("P_109", Kwota(this["#P_109"].Value, true));
             xml.Add("P_110", Kwota(this["#P_110"].Value));
             if (NumerWariantu == 28)
             {
@@ -793,7 +807,7 @@ namespace TalroVia
             xml.Add("P_111", Kwota(this["#P_111"].Value));
             xml.Add("P_112", Kwota(this["#P_112"].Value));
             xml.Add("P_113", Kwota(this["#P_113"].Value));
-            xml.Add("P_114", Kwota(this["#P_114"].Value));
+            xml.Add("P_114", Kwota(this["#P_114"].Value, true));
             xml.Add("P_115", Kwota(this["#P_115"].Value));
             xml.Add("P_116", Kwota(this["#P_116"].Value));
             xml.Add("P_117", Kwota(this["#P_117"].Value));

@@ -32,7 +32,7 @@ namespace TalroVia
             // document's reference fields above the form header.
             PoczatekSekcji("","","");
                 PoczatekWiersza();
-                    DodajTekst ("1. Identyfikator podatkowy NIP / numer PESEL składającego",                    "",                  50);
+                    DodajTekst ("1. Identyfikator podatkowy NIP / numer PESEL składającego",                    "NIP",               50);
                     // The top row splits the full width 50 + 40 + 10. The document number and
                     // status are read-only values taken from the REFERENCE_NUMBER and STATUS
                     // fields.
@@ -93,11 +93,11 @@ namespace TalroVia
             KoniecSekcji(true);
 
             PoczatekSekcji("B. DANE IDENTYFIKACYJNE SKŁADAJĄCEGO", "", "* — dotyczy składającego niebędącego osobą fizyczną  ** — dotyczy składającego będącego osobą fizyczną");
+                // Part B is the payer's (Podmiot1): OsobaFizyczna for a natural person, else OsobaNiefizyczna.
+                Wezel("Podmiot1");
                 PoczatekWiersza();
                     DodajWypelnienie(6);                        
-                    // The filer type is fixed text and does not come from the data. Every printout
-                    // states that the filer is not a natural person.
-                    DodajStalyTekst("8. Rodzaj składającego", "1. składający niebędący osobą fizyczną", 94);
+                    DodajStalyTekst("8. Rodzaj składającego", DaneXML("OsobaFizyczna") != "" ? "2. składający będący osobą fizyczną" : "1. składający niebędący osobą fizyczną", 94);
                 KoniecWiersza();
                 PoczatekWiersza();
                     DodajWypelnienie(6);                        
@@ -105,11 +105,9 @@ namespace TalroVia
                 KoniecWiersza();
                 PoczatekWiersza();
                     DodajWypelnienie(6);                        
-                    // This field is always printed empty, whatever the data holds. Only the
-                    // full-name field 9 is filled from PelnaNazwa, and a missing name prints as an
-                    // empty string.
-                    DodajStalyTekst("10. Nazwisko, pierwsze imię, data urodzenia (9) **", "", 94);
+                    DodajStalyTekst("10. Nazwisko, pierwsze imię, data urodzenia (9) **", (DaneXML("Nazwisko") + " " + DaneXML("ImiePierwsze") + " " + DaneXML("DataUrodzenia")).Trim(), 94);
                 KoniecWiersza();
+                Wezel("");
             KoniecSekcji(true);
 
             PoczatekSekcji("C. DANE IDENTYFIKACYJNE I ADRES ZAMIESZKANIA PODATNIKA","","");
@@ -578,11 +576,11 @@ namespace TalroVia
                         // the printout never leaves this yes/no field blank.
                         if (DaneXML("P_121") == "1")
                         {
-                            DodajTekst          ("Do niniejszej informacji dołączono informację PIT-R", "1. tak", 94);
+                            DodajStalyTekst     ("Do niniejszej informacji dołączono informację PIT-R", "1. tak", 94);
                         }
                         else
                         {
-                            DodajTekst          ("Do niniejszej informacji dołączono informację PIT-R", "2. nie", 94);
+                            DodajStalyTekst     ("Do niniejszej informacji dołączono informację PIT-R", "2. nie", 94);
                         }
                        
                     KoniecWiersza();

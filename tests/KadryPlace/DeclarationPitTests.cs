@@ -117,7 +117,7 @@ namespace Tests
 
                 // Anna Nowak, 22, on a contract of mandate: row 7, under 26. Jan Kowalski on an indefinite contract: row 1.
                 long nowak = Formularz(KodFormularza.PIT_11_29, "Nowak", Adres).Id;
-                long kowalski = Formularz(KodFormularza.PIT_11_29, "Kowalski", Adres).Id;
+                long kowalski = Formularz(KodFormularza.PIT_11_29, "Kowalski", Adres.Append(("#P_28", (object)2)).ToArray()).Id;
                 long pit4r = Formularz(KodFormularza.PIT_4R_13, "").Id;
                 long ift = Formularz(KodFormularza.IFT_1R_18, "Nowak").Id;
 
@@ -125,15 +125,29 @@ namespace Tests
                 Assert.Equal(("02270803624", "2002-07-08", "3000.00", "256"), (Pole(xml, "PESEL"), Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_65")));
                 xml = Xml(kowalski);
                 Assert.Equal(("6000.00", "250.00", "5750.00", "291"), (Pole(xml, "P_29"), Pole(xml, "P_30"), Pole(xml, "P_31"), Pole(xml, "P_33")));
+                // "Popraw" and "Zapisz" unchanged keep the taxpayer's part (the payer's tags of the same names come first)
+                // and the choice of poz. 28, and the IFT-1R's period and payee.
+                foreach (long zapisany in new[] { kowalski, ift })
+                {
+                    var lista = Lista(typeof(BrowserEdeklaracje));
+                    lista.Browser.Id = zapisany;
+                    Assert.Equal(new[] { "Dokument został utworzony, ale nie udało się sprawdzić zgodności pliku ze schematem." },
+                        Forms.Formularz(() => Opcja(lista, "Popraw"), () => { }));
+                    lista.Close();
+                }
+                xml = Xml(kowalski);
+                XElement podatnik = xml.Descendants().First(e => e.Name.LocalName == "Podmiot2");
+                Assert.Equal(("Kowalski", "44051401359", "6000.00", "2"), (Pole(podatnik, "Nazwisko"), Pole(podatnik, "PESEL"), Pole(xml, "P_29"), Pole(xml, "P_28")));
                 xml = Xml(pit4r);
                 Assert.Equal(("2025", "291", "256", "547", "547.00"), (Pole(xml, "Rok"), Pole(xml, "P_18"), Pole(xml, "P_48"), Pole(xml, "P_72"), Pole(xml, "P_173")));
                 xml = Xml(ift);
-                Assert.Equal(("2002-07-08", "3000.00", "256.00"), (Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
+                Assert.Equal(("Nowak", "2002-07-08", "3000.00", "256.00"), (Pole(xml, "Nazwisko"), Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
 
                 // The prints show the amounts of the forms (the PIT-11's part E is taller than a page here), the PIT-11's
                 // part C the taxpayer, not the payer whose tags come first in the XML.
                 string wydruk = Wydruk(kowalski);
                 Assert.Contains("Kowalski", wydruk);
+                Assert.Contains("5260250274", wydruk);
                 Assert.Contains("44051401359", wydruk);
                 Assert.Contains("6000.00", wydruk);
                 Assert.Contains("5750.00", wydruk);
