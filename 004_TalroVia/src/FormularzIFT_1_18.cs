@@ -184,6 +184,15 @@ namespace TalroVia
             this["#DataDo"].Value = Utils.GetXMLTag(content, "OkresDo", true);
             this["#Rok"].Value = this["#DataOd"].AsDateTime.Year;
             string odbiorca = Utils.GetXMLTag(content, "Podmiot2", true);
+            // The payer's fields are Podmiot1's, empty where it has none (a payer that is no
+            // natural person has no names, an address may have no flat), and BuildXML writes
+            // "#P_8" as the choice of OsobaNiefizyczna.
+            string platnik = Utils.GetXMLTag(content, "Podmiot1", true);
+            foreach (string pole in new[] { "#NIP", "#PelnaNazwa", "#ImiePierwsze", "#Nazwisko", "#DataUrodzenia", "#Wojewodztwo", "#Powiat", "#Gmina", "#Ulica", "#NrDomu", "#NrLokalu", "#Miejscowosc", "#KodPocztowy" })
+            {
+                this[pole].Value = Utils.GetXMLTag(platnik, pole.Substring(1), true);
+            }
+            this["#P_8"].Value = Utils.GetXMLTag(platnik, "OsobaNiefizyczna", true).Length > 0;
             foreach (EditorField pole in Editor.Fields)
             {
                 string nazwa = pole.ColumnName ?? "";

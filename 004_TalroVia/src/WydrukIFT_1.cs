@@ -21,7 +21,7 @@ namespace TalroVia
             // The width arguments in each row add up to 100 (50+40+10), so they appear to be
             // percentage shares of the row.
             PoczatekWiersza();
-            DodajTekst("1. Identyfikator podatkowy NIP składającego", "", 50f);
+            DodajTekst("1. Identyfikator podatkowy NIP składającego", "NIP", 50f);
             DodajTylkoOdczyt("2. Nr dokumentu", "!REFERENCE_NUMBER", 40f);
             DodajTylkoOdczyt("3. Status", "!STATUS", 10f);
             KoniecWiersza();
@@ -46,6 +46,8 @@ namespace TalroVia
             Przestrzen();
 
             PoczatekSekcji("DANE ODBIORCY NALEŻNOŚCI", "", "");
+            // The payee's part is Podmiot2's: a natural-person payer's names come first in Podmiot1.
+            Wezel("Podmiot2");
 
             PoczatekWiersza();
             // Widths 30+40+30 again total 100.
@@ -53,6 +55,7 @@ namespace TalroVia
             DodajStalyTekst("Nazwisko", DaneXML("Nazwisko"), 40f);
             DodajStalyTekst("Nr identyfikacyjny", DaneXML("NrId"), 30f);
             KoniecWiersza();
+            Wezel("");
             KoniecSekcji(true);
         }
     }

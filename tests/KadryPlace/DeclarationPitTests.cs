@@ -119,14 +119,14 @@ namespace Tests
                 long nowak = Formularz(KodFormularza.PIT_11_29, "Nowak", Adres).Id;
                 long kowalski = Formularz(KodFormularza.PIT_11_29, "Kowalski", Adres.Append(("#P_28", (object)2)).ToArray()).Id;
                 long pit4r = Formularz(KodFormularza.PIT_4R_13, "").Id;
-                long ift = Formularz(KodFormularza.IFT_1R_18, "Nowak").Id;
+                long ift = Formularz(KodFormularza.IFT_1R_18, "Nowak", ("#P_8", true)).Id;
 
                 XElement xml = Xml(nowak);
                 Assert.Equal(("02270803624", "2002-07-08", "3000.00", "256"), (Pole(xml, "PESEL"), Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_65")));
                 xml = Xml(kowalski);
                 Assert.Equal(("6000.00", "250.00", "5750.00", "291"), (Pole(xml, "P_29"), Pole(xml, "P_30"), Pole(xml, "P_31"), Pole(xml, "P_33")));
                 // "Popraw" and "Zapisz" unchanged keep the taxpayer's part (the payer's tags of the same names come first)
-                // and the choice of poz. 28, and the IFT-1R's period and payee.
+                // and the choice of poz. 28, and the IFT-1R's period, payee and payer that is no natural person.
                 foreach (long zapisany in new[] { kowalski, ift })
                 {
                     var lista = Lista(typeof(BrowserEdeklaracje));
@@ -142,6 +142,8 @@ namespace Tests
                 Assert.Equal(("2025", "291", "256", "547", "547.00"), (Pole(xml, "Rok"), Pole(xml, "P_18"), Pole(xml, "P_48"), Pole(xml, "P_72"), Pole(xml, "P_173")));
                 xml = Xml(ift);
                 Assert.Equal(("Nowak", "2002-07-08", "3000.00", "256.00"), (Pole(xml, "Nazwisko"), Pole(xml, "DataUrodzenia"), Pole(xml, "P_62"), Pole(xml, "P_64")));
+                XElement platnik = xml.Descendants().First(e => e.Name.LocalName == "Podmiot1");
+                Assert.Equal(("OsobaNiefizyczna", false), (platnik.Elements().First().Name.LocalName, platnik.Descendants().Any(e => e.Name.LocalName == "Nazwisko")));
 
                 // The prints show the amounts of the forms (the PIT-11's part E is taller than a page here), the PIT-11's
                 // part C the taxpayer, not the payer whose tags come first in the XML.
@@ -152,7 +154,9 @@ namespace Tests
                 Assert.Contains("6000.00", wydruk);
                 Assert.Contains("5750.00", wydruk);
                 Assert.Contains("1 291", Wydruk(pit4r));
-                Assert.Contains("02270803624", Wydruk(ift));
+                wydruk = Wydruk(ift);
+                Assert.Contains("5260250274", wydruk);
+                Assert.Contains("Nowak", wydruk);
             }
             finally
             {
