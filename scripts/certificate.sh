@@ -8,7 +8,11 @@ cd "$(dirname "$0")/.."
 SUBJECT=${1:-/C=PL/O=Firma Testowa/CN=Jan Kowalski}
 DIR=${2:-out/certificate}
 mkdir -p "$DIR"
-openssl req -x509 -newkey rsa:2048 -sha256 -days 730 -nodes -keyout "$DIR/podpis.key" -out "$DIR/podpis.crt" -subj "$SUBJECT" 2>/dev/null
+# Mono's native X.509 code takes no key of which a private part (the exponent, a prime, an exponent of a prime or the
+# coefficient) is a byte shorter than its place (it then finds no private key in the store): such a key is made again.
+while openssl req -x509 -newkey rsa:2048 -sha256 -days 730 -nodes -keyout "$DIR/podpis.key" -out "$DIR/podpis.crt" -subj "$SUBJECT" 2>/dev/null &&
+    openssl rsa -in "$DIR/podpis.key" -traditional -outform der 2>/dev/null | openssl asn1parse -inform der |
+    awk 'NR >= 5 && NR <= 10 { sub(/.* l= */, ""); if ($1 + 0 < (NR == 5 ? 256 : 128)) short = 1 } END { exit !short }'; do :; done
 # Mono reads PKCS#12 files only in the older encryption.
 openssl pkcs12 -export -legacy -inkey "$DIR/podpis.key" -in "$DIR/podpis.crt" -out "$DIR/podpis.p12" -passout pass:podpis
 # The programs' store is the folder MY; certmgr's store My is another folder, so the certificate goes there by
