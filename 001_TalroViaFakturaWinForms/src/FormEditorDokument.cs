@@ -409,9 +409,13 @@ namespace TalroVia.Faktura.WinForms
       #region [Przyciski NIP]
       if (tabControlKontrahent != null)
       {
-        // The party-pick button goes on the buyer page, falling back to "Sprzedawca" and then
-        // "Dostawca". One of these pages must exist.
+        // The party-pick button goes on the buyer page, falling back to the configured seller page,
+        // "Sprzedawca" and then "Dostawca". One of these pages must exist.
         LastParentControl = tabControlKontrahent.TabPages[oznaczenieNabywcy];
+        if (LastParentControl == null)
+        {
+          LastParentControl = tabControlKontrahent.TabPages[oznaczenieSprzedawcy];
+        }
         if (LastParentControl == null)
         {
           LastParentControl = tabControlKontrahent.TabPages["Sprzedawca"];
@@ -912,7 +916,7 @@ namespace TalroVia.Faktura.WinForms
         // In Browse mode, a receipt with fiscal-printer support enabled is only fiscalised and no
         // print preview opens.
         if (Settings.ReadBool("DrukarkaFiskalna", "Obsluga", false)
-            && Dokument.Paragon(Editor.OwnerView.Row["ID_DOKUMENT"]))
+            && Dokument.Paragon(Editor["ID_DOKUMENT"].AsLong))
         {
           var wydrukFiskalny = new WydrukFiskalny();
           wydrukFiskalny.Fiskalizuj(Editor.Id);
