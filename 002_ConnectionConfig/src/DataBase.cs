@@ -364,9 +364,8 @@ namespace ConnectionConfig
                             }
                             else
                             {
-                                // The exception is created but never thrown, so the column is
-                                // written with no type.
-                                new Exception("UWAGA NIEOPROGRAMOWANY TYP DANYCH: " + dataColumn.DataType.Name + " " + dataColumn.MaxLength);
+                                // An unhandled type throws, so this table is not created.
+                                throw new Exception("UWAGA NIEOPROGRAMOWANY TYP DANYCH: " + dataColumn.DataType.Name + " " + dataColumn.MaxLength);
                             }
                         }
                         else if (destDataBase.engine == DataBaseEngine.SQLite)
