@@ -238,7 +238,7 @@ namespace ImportExport
 								sb.Append("MEMO");
 						}
 						else
-							new Exception("UWAGA NIEOPROGRAMOWANY TYP DANYCH: " + dc.DataType.Name + " " + dc.MaxLength);
+							throw new Exception("UWAGA NIEOPROGRAMOWANY TYP DANYCH: " + dc.DataType.Name + " " + dc.MaxLength);
 					}
 					// SQLite Creation
 					else if (destDataBase.engine == DataBaseEngine.SQLite)
