@@ -373,7 +373,7 @@ namespace TalroVia
                 return "np";
             if (identyfikator == "0% kraj" || identyfikator == "0 kr")
                 return "0";
-            if (identyfikator == "0% wdt")
+            if (identyfikator == "0% wdt" || identyfikator == "0 wdt")
                 return "0";
             if (identyfikator == "0% exp" || identyfikator == "0 exp")
                 return "0";
