@@ -2,6 +2,7 @@ namespace TalroVia
 {
   using Galnevex.Library;
   using System;
+  using System.Xml;
   using System.Xml.Xsl;
   using System.Xml.XPath;
 
@@ -91,10 +92,11 @@ namespace TalroVia
       System.IO.Stream stream = new System.IO.MemoryStream();
 
       //Arkusz wizualizacyjny Ministra
-      XslTransform xslTransform = new XslTransform();
+      XslCompiledTransform xslTransform = new XslCompiledTransform();
       // The template path must match TargetNamespace in KSeFOnLine, or the layout would not fit
       // the invoices.
-      xslTransform.Load("http://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl");
+      xslTransform.Load("https://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl",
+        new XsltSettings(true, false), new XmlUrlResolver());
       XsltArgumentList parameters = new XsltArgumentList();
 
       //Wizualizujemy faktury 
