@@ -13,8 +13,8 @@ namespace TalroVia.Classes.Faktura
             SortLocked = true;
             AddColumn("JM", "JM", GridColumnType.String);
             // The column type is PrecyzjaJM plus 7, so the precision setting picks the grid column
-            // type. Its default here is 0, while Odswiez uses 2.
-            AddColumn("Ilość", "ILOSC", (GridColumnType)(Settings.ReadInt("Ogolne", "PrecyzjaJM", 0) + 7));
+            // type. Its default here is 2, the same as in Odswiez.
+            AddColumn("Ilość", "ILOSC", (GridColumnType)(Settings.ReadInt("Ogolne", "PrecyzjaJM", 2) + 7));
             IsInsert = false;
             IsDelete = false;
             IsUpdate = false;
