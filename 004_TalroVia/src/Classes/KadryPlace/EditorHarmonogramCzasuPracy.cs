@@ -29,7 +29,7 @@ namespace TalroVia.Classes.KadryPlace
             if (editorField.ColumnName == "ROZPOCZECIE" || editorField.ColumnName == "ZAKONCZENIE")
             {
                 // Changing start or end recomputes the duration as end minus start.
-                this["LICZBA_GODZIN"].Value = this["ZAKONCZENIE"].AsDateTime - this["ROZPOCZECIE"].AsDateTime;
+                this["LICZBA_GODZIN"].Value = new System.DateTime(2000, 1, 1).Add(this["ZAKONCZENIE"].AsDateTime - this["ROZPOCZECIE"].AsDateTime);
             }
             // Changing the duration moves the end time so that start plus duration matches.
             if (editorField.ColumnName == "LICZBA_GODZIN")
