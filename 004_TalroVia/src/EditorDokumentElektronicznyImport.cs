@@ -19,7 +19,7 @@ namespace TalroVia
       // the document type derives from that code, so this order must hold.
       base["FORM_CODE"].Value = KodFormularza.ZwrocKodFormularza(Utils.GetXMLAttribute(base["XML"].AsString, "KodFormularza", "kodSystemowy"));
       base["DOCUMENT_TYPE"].Value = KodFormularza.TypDokumentu(base["FORM_CODE"].AsInt);            
-      base["DATE_CREATE"].Value = Utils.ToDateString(Utils.GetXMLTag(base["DANE"].AsString, "DataWytworzeniaJPK", true));
+      base["DATE_CREATE"].Value = Utils.ToDateString(Utils.GetXMLTag(base["XML"].AsString, "DataWytworzeniaJPK", true));
       // The base save runs before the view is reopened, so the new ID__JPK_REGISTER value can be
       // read back into the view.
       base.SaveData();
