@@ -242,7 +242,14 @@ namespace TalroVia
         {
             XMLBuilder xb = new XMLBuilder();
             formularz.BuildXML(xb);
-            xb.Save("plik.xml");
+            try
+            {
+                xb.Save("plik.xml");
+            }
+            catch (Exception)
+            {
+                // The copy on disk is optional; validation uses the XML column.
+            }
             this["XML"].Value = xb.ToString();
             message = "";
             int fileOffset = -1;
