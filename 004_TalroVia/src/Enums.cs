@@ -669,6 +669,10 @@ namespace TalroVia
                     return JPK_V7M_2;
                 case "JPK_V7K (2)":
                     return JPK_V7K_2;
+                case "JPK_V7M (3)":
+                    return JPK_V7M_3;
+                case "JPK_V7K (3)":
+                    return JPK_V7K_3;
             }
 
             // Parses the number between "PIT-11 (" and the closing ")": Substring(8, Length - 9)
