@@ -481,7 +481,7 @@ namespace TalroVia.Faktura
                                             // Country labels are stripped from the tax id, so
                                             // "NIP: 1234567890" becomes "1234567890". Other
                                             // prefixes stay as they are.
-                                            string taxId = company["taxId"].ToString();
+                                            string taxId = company["taxId"]?.ToString() ?? "";
                                             taxId = taxId.Replace("NIP: ", "");
                                             taxId = taxId.Replace("VAT: ", "");
                                             taxId = taxId.Replace("DIČ: ", "");
