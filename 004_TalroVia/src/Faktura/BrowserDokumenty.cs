@@ -577,7 +577,7 @@ namespace TalroVia.Faktura
                     }
                     if (Faktura.JestSprzedazMagazyn)
                     {
-                        DataTable dtTowary = DataBase.Select("ID_KARTOTEKA", "POZYCJA", DataFunctions.In("ID_NAGLOWEK", SelectedRowsIds), "", "ID_KARTOTEKA", 0, 0);
+                        DataTable dtTowary = DataBase.Select("ID_KARTOTEKA", "POZYCJA", DataFunctions.In("ID_NAGLOWEK", string.Join(",", collIds)), "", "ID_KARTOTEKA", 0, 0);
                         foreach (DataRow drTowar in dtTowary.Rows)
                         {
                             Magazyn.PrzeliczStanMagazynowy(Utils.ToLong(drTowar["ID_KARTOTEKA"]), false, 0, DateTime.Now);
