@@ -576,16 +576,19 @@ namespace TalroVia.Faktura
             string str3 = "";
             // Ids, stock links and LPs must be read before base.Delete removes the rows. After
             // that they can no longer be queried.
+            str1 = DataFunctions.GetIdentities(SelectedRows);
             if (Faktura.JestSprzedazMagazyn || (Naglowek != null && Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong)))
             {
-                str1 = DataFunctions.GetIdentities(SelectedRows);
                 foreach (DataRow dataRow in DataBase.Select("ID_KARTOTEKA, LP", "POZYCJA", DataFunctions.In("ID_POZYCJA", str1), "", "", 0).Rows)
                 {
-                    if (str2.Length > 0)
-                        str2 += ", ";
+                    if (Utils.ToLong(dataRow["ID_KARTOTEKA"]) != 0L)
+                    {
+                        if (str2.Length > 0)
+                            str2 += ", ";
+                        str2 += dataRow["ID_KARTOTEKA"].ToString();
+                    }
                     if (str3.Length > 0)
                         str3 += ", ";
-                    str2 += dataRow["ID_KARTOTEKA"].ToString();
                     str3 += dataRow["LP"].ToString();
                 }
             }
