@@ -338,14 +338,14 @@ namespace TalroVia.Faktura
 
     public override void Cut()
     {
-      // Cut takes the same path as deleting the rows but does not clear the linked SPLATA records.
+      // Cut does not clear the linked SPLATA records.
       if ((Row != null) && (RodzajeRozrachunkow.Oplacony(Row["ID_ROZRACHUNKI_RODZAJ"])))
       {
         Controller.Warning("Tego rozliczenia nie można wyciąć ponieważ dotyczy dokumentu opłaconego z góry.");
         return;
       }
 
-      base.Delete();
+      base.Cut();
     }
 
     /// <summary>
