@@ -141,19 +141,22 @@ namespace TalroVia.Faktura
 		{
 			// nie można usunąć rozliczenia jeżeli dotyczy ono dokumentu rozliczonego z góry
 
-			if (RodzajeRozrachunkow.Oplacony(DataBase.SimpleSelect("ID_ROZRACHUNKI_RODZAJ", "ROZRACHUNKI", "ID_ROZRACHUNKI = " + Row["ID_ROZRACHUNKI"]?.ToString(), "", "")))
+			foreach (DataRow r in SelectedRows)
 			{
-				// Payments of documents settled in advance cannot be removed here.
-				Controller.Warning("Nie można usunąć wpłaty ponieważ dotyczy dokumentu rozliczonego z góry.");
-				return;
-			}
-			
-			// nie można usunąć rozliczenia jeżeli dotyczy wpłaty początkowej
+				if (RodzajeRozrachunkow.Oplacony(DataBase.SimpleSelect("ID_ROZRACHUNKI_RODZAJ", "ROZRACHUNKI", "ID_ROZRACHUNKI = " + r["ID_ROZRACHUNKI"]?.ToString(), "", "")))
+				{
+					// Payments of documents settled in advance cannot be removed here.
+					Controller.Warning("Nie można usunąć wpłaty ponieważ dotyczy dokumentu rozliczonego z góry.");
+					return;
+				}
 
-			if (Galnevex.Library.Utils.ToBool(Row["WPLATA_POCZATKOWA"]))
-			{
-				Controller.Warning("Nie można usunąć rozliczenia ponieważ dotyczy wpłaty początkowej zdefiniowanej na dokumencie.");
-				return;
+				// nie można usunąć rozliczenia jeżeli dotyczy wpłaty początkowej
+
+				if (Galnevex.Library.Utils.ToBool(r["WPLATA_POCZATKOWA"]))
+				{
+					Controller.Warning("Nie można usunąć rozliczenia ponieważ dotyczy wpłaty początkowej zdefiniowanej na dokumencie.");
+					return;
+				}
 			}
 
 			// usuwanie spłaty - zmień tymczasowo nazwę tabeli na SPLATA
