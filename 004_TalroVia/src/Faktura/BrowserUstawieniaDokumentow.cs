@@ -83,13 +83,21 @@ namespace TalroVia.Faktura
         private void Przesun(int kierunek)
         {
             DataBase.BeginTransaction();
-            this.UstawPriorytety();
-            // After spacing by 2, a shift of ±3 puts the row past exactly one neighbour: at 4,
-            // moving down gives 7, between 6 and 8; moving up gives 1, between 0 and 2. The second
-            // renumbering then closes the gaps again.
-            DataBase.Command(string.Format("UPDATE DOKUMENT SET PRIORYTET = PRIORYTET + {0} WHERE ID_DOKUMENT = {1}", kierunek * 3, this.Row["ID_DOKUMENT"]));
-            this.UstawPriorytety();
-            DataBase.Commit();
+            try
+            {
+                this.UstawPriorytety();
+                // After spacing by 2, a shift of ±3 puts the row past exactly one neighbour: at 4,
+                // moving down gives 7, between 6 and 8; moving up gives 1, between 0 and 2. The second
+                // renumbering then closes the gaps again.
+                DataBase.Command(string.Format("UPDATE DOKUMENT SET PRIORYTET = PRIORYTET + {0} WHERE ID_DOKUMENT = {1}", kierunek * 3, this.Row["ID_DOKUMENT"]));
+                this.UstawPriorytety();
+                DataBase.Commit();
+            }
+            catch
+            {
+                DataBase.Rollback();
+                throw;
+            }
             this.Open();
         }
 
