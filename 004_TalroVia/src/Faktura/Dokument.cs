@@ -68,7 +68,7 @@ namespace TalroVia.Faktura
                 case Dokument.DokumentSprzedazZamowienieBezVAT:
                     return "243";
                 case Dokument.DokumentSprzedazOfertaBezVAT:
-                    return "241, 247, 258";
+                    return "242, 247, 258";
                 case Dokument.DokumentSprzedazZamowienieWalutoweBezVAT:
                     return "241";
                 case Dokument.DokumentSprzedazOfertaWalutowaBezVAT:
