@@ -41,6 +41,7 @@ namespace TalroVia.Faktura
                         if (!Galnevex.Library.Controller.Update(new EditorWyborNumeracji(), Choice.Id))
                         {
                             Abort("");
+                            return;
                         }
                     }
                 }
