@@ -383,7 +383,7 @@ namespace TalroVia.Faktura
                 {
                   LockNotify();
                   this["ID_PODMIOT3"].LockNotify = true;
-                  this["ID_PODMIOT3"].Value = drFaktura["ID_KONTRAHENT"];
+                  this["ID_PODMIOT3"].Value = drFaktura["ID_PODMIOT3"];
                   this["PODMIOT3_NAZWA"].Value = drFaktura["PODMIOT3_NAZWA"];
                   this["PODMIOT3_ADRES"].Value = drFaktura["PODMIOT3_ADRES"];
                   this["PODMIOT3_KOD"].Value = drFaktura["PODMIOT3_KOD"];
