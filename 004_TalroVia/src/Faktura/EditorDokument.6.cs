@@ -92,7 +92,7 @@ namespace TalroVia.Faktura
                 base["WALUTA_PRZELICZNIK"].Value = powiazany["WALUTA_PRZELICZNIK"];
                 base["WALUTA_DATA"].Value = powiazany["WALUTA_DATA"];
                 base["WALUTA_TABELA"].Value = powiazany["WALUTA_TABELA"];
-                base["WALUTA_KURS_KOREKTA"].Value = powiazany["WALUTA_KURS_KOREKTA"];
+                base["WALUTA_KURS_KOREKTA"].Value = powiazany["WALUTA_KURS"];
                 // The correction rate fields take the linked document's conversion factor, date
                 // and table, so the correction starts from the same exchange basis as the document
                 // being corrected.
