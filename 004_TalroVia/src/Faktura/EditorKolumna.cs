@@ -30,8 +30,8 @@ namespace TalroVia.Faktura
 
         public override bool AbsoluteValidation(out string message)
         {
-            // Width is checked on every row, so the accepted range is 3 to 14 percent inclusive.
-            if (this["SZEROKOSC"].AsFloat < 3 || this["SZEROKOSC"].AsFloat > 14)
+            // Width is checked on every row that shows a width field; the accepted range is 3 to 14 percent inclusive.
+            if (this["NAZWA"].AsString != "NAZWA" && (this["SZEROKOSC"].AsFloat < 3 || this["SZEROKOSC"].AsFloat > 14))
             {
                 message = "Szerokość musi mieścić się w zakresie od 3% do 14%.";
                 return false;
