@@ -141,7 +141,7 @@ namespace TalroVia.Faktura
                     if (company != null && company.Status != -1)
                     {
                         LockNotify();
-                        kontrahent = DataBase.TopSelect("K.*, P.IDENTYFIKATOR AS PLATNOSC", "KONTRAHENT K LEFT OUTER JOIN PLATNOSC P ON P.ID_PLATNOSC = K.ID_PLATNOSC", DataFunctions.WhereEquals("K.NIP", this["PODMIOT3_NIP"].AsString));
+                        kontrahent = DataBase.TopSelect("K.*, P.IDENTYFIKATOR AS PLATNOSC", "KONTRAHENT K LEFT OUTER JOIN PLATNOSC P ON P.ID_PLATNOSC = K.ID_PLATNOSC", DataFunctions.WhereEquals("K.NIP", this["NIP"].AsString));
                         if (kontrahent != null)
                         {
                             // The contractor id is set with its own notifications locked so that
@@ -165,7 +165,7 @@ namespace TalroVia.Faktura
                     }
                     else
                     {
-                        kontrahent = DataBase.TopSelect("K.*, P.IDENTYFIKATOR AS PLATNOSC", "KONTRAHENT K LEFT OUTER JOIN PLATNOSC P ON P.ID_PLATNOSC = K.ID_PLATNOSC", DataFunctions.WhereEquals("K.NIP", this["PODMIOT3_NIP"].AsString));
+                        kontrahent = DataBase.TopSelect("K.*, P.IDENTYFIKATOR AS PLATNOSC", "KONTRAHENT K LEFT OUTER JOIN PLATNOSC P ON P.ID_PLATNOSC = K.ID_PLATNOSC", DataFunctions.WhereEquals("K.NIP", this["NIP"].AsString));
                         if (kontrahent != null)
                         {
                             LockNotify();
@@ -184,7 +184,7 @@ namespace TalroVia.Faktura
                         {
                             // Fallback to earlier invoices carrying the same third-party tax
                             // number; contractor terms are not marked for copying here.
-                            DataRow k = DataBase.TopSelect("*", "NAGLOWEK", DataFunctions.WhereEquals("PODMIOT3_NIP", this["PODMIOT3_NIP"].AsString));
+                            DataRow k = DataBase.TopSelect("*", "NAGLOWEK", DataFunctions.WhereEquals("PODMIOT3_NIP", this["NIP"].AsString));
                             if (k != null)
                             {
                                 LockNotify();
