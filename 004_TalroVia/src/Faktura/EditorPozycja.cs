@@ -831,11 +831,11 @@ namespace TalroVia.Faktura
 					{
 						this["VAT_STAWKA"].Value = kartoteka["STAWKA"];
 						this["VAT_IDENTYFIKATOR"].Value = kartoteka["VAT_IDENTYFIKATOR"];
-					}
 
-					// A foreign payer's standard rate overrides the catalogue rate when
-					// UstawStawkeVATKraju applies.
-					UstawStawkeVATKraju();
+						// A foreign payer's standard rate overrides the catalogue rate when
+						// UstawStawkeVATKraju applies.
+						UstawStawkeVATKraju();
+					}
 					// A rate taken from the catalogue is not remembered as the default for the
 					// document type.
 					zapiszStawke = false;
@@ -1467,8 +1467,8 @@ namespace TalroVia.Faktura
 					korygowana["VAT_STAWKA"] = this["KOREKTA_VAT_STAWKA"].Value;
 					korygowana["CENA"] = this["KOREKTA_CENA"].AsDecimal;
 					korygowana["CENA_BRUTTO"] = this["KOREKTA_CENA_BRUTTO"].AsDecimal;
-					korygowana["CENA_NETTO_RABAT"] = this["KOREKTA_CENA_NETTO_RABAT"].Value;
-					korygowana["CENA_BRUTTO_RABAT"] = this["KOREKTA_CENA_BRUTTO_RABAT"].Value;
+					korygowana["CENA_NETTO_RABAT"] = cenaNettoRabat;
+					korygowana["CENA_BRUTTO_RABAT"] = cenaBruttoRabat;
 					korygowana["RABAT"] = this["KOREKTA_RABAT"].Value;
 					korygowana["WARTOSC_NETTO"] = wartoscNetto;
 					korygowana["WARTOSC_VAT"] = wartoscVAT;
