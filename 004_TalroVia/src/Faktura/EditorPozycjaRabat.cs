@@ -128,7 +128,7 @@ namespace TalroVia.Faktura
             SQL.AppendLine("LEFT OUTER JOIN DOKUMENT D ON D.ID_DOKUMENT = NK.ID_DOKUMENT)");
             // Cancelled headers and ROZNICOWA lines are left out. NULL in either flag counts as
             // false.
-            SetWhere(19, "((NK.ANULOWANY = FALSE OR NK.ANULOWANY IS NULL) AND (" + DataFunctions.Alias("NAGLOWEK") + ".ROZNICOWA = FALSE OR " + DataFunctions.Alias("NAGLOWEK") + ".ROZNICOWA IS NULL))");
+            SetWhere(19, "((NK.ANULOWANY = FALSE OR NK.ANULOWANY IS NULL) AND (" + DataFunctions.Alias("NAGLOWEK") + ".ROZNICOWA = FALSE OR " + DataFunctions.Alias("NAGLOWEK") + ".ROZNICOWA IS NULL))" + (string.IsNullOrEmpty(where) ? "" : " AND (" + where + ")"));
             SubTitle = "towar lub usługa \"@NAZWA\"";
             IsDelete = false;
         }
