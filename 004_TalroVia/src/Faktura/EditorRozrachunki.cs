@@ -684,7 +684,10 @@ namespace TalroVia.Faktura
                                     pozostaloPLN = Utils.ToDecimal(naglowek["KWOTA_POZOSTALO_PLN"]);
                                     // Converts the PLN amount left into the document's currency,
                                     // so the comparison below uses the same unit.
-                                    kwota = kwotaPLN / kurs;
+                                    if (kurs != 0)
+                                        kwota = kwotaPLN / kurs;
+                                    else
+                                        kwota = kwotaPLN;
                                 }
                                 else
                                 {
@@ -700,6 +703,9 @@ namespace TalroVia.Faktura
                             {
                                 pozostalo = Utils.ToDecimal(naglowek["KWOTA_POZOSTALO"]);
                                 pozostaloPLN = Utils.ToDecimal(naglowek["KWOTA_POZOSTALO_PLN"]);
+
+                                if (this["WALUTA_IDENTYFIKATOR"].AsString == "PLN")
+                                    kwota = kwotaPLN;
                             }
 
                             // Pays the smaller of what is left of the payment and what the
