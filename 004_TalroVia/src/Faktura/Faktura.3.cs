@@ -79,7 +79,7 @@ namespace TalroVia.Faktura
 
             if (Settings.ReadBool("Kontrahenta", "UzyjKontaKontrahenta", false))
             {
-                DataBase.Command("UPDATE TABLE KONTRAHENT SET KONTO_INDYWIDUALNE = KONTO");
+                DataBase.Command("UPDATE KONTRAHENT SET KONTO_INDYWIDUALNE = KONTO");
             }
         }
 
