@@ -47,7 +47,7 @@ namespace TalroVia.Faktura
     {
       // Joins and aliases must stay identical to the browser's SQL, because the browser's Where
       // clause refers to those aliases; rows are grouped and ordered by unit.
-      DataTable FDTGridZestawRS = DataBase.Select(DataFunctions.Alias("POZYCJA") + ".JM_IDENTYFIKATOR AS JM, SUM(" + DataFunctions.Alias("POZYCJA") + ".ILOSC) AS ILOSC",
+      DataTable FDTGridZestawRS = DataBase.Select(DataFunctions.Alias("POZYCJA") + ".JM_IDENTYFIKATOR AS JM, SUM(" + DataFunctions.Alias("POZYCJA") + ".ILOSC * " + DataFunctions.Alias("POZYCJA") + ".MNOZNIK * " + DataFunctions.Alias("NAGLOWEK") + ".MNOZNIK) AS ILOSC",
                                                   "((((POZYCJA " + DataFunctions.Alias("POZYCJA") + " LEFT OUTER JOIN NAGLOWEK " + DataFunctions.Alias("NAGLOWEK") + " ON " + DataFunctions.Alias("NAGLOWEK") + ".ID_NAGLOWEK = " + DataFunctions.Alias("POZYCJA") + ".ID_NAGLOWEK) LEFT OUTER JOIN DOKUMENT " + DataFunctions.Alias("DOKUMENT") + " ON " + DataFunctions.Alias("DOKUMENT") + ".ID_DOKUMENT = " + DataFunctions.Alias("NAGLOWEK") + ".ID_DOKUMENT) LEFT OUTER JOIN KONTRAHENT " + DataFunctions.Alias("KONTRAHENT") + " ON " + DataFunctions.Alias("KONTRAHENT") + ".ID_KONTRAHENT = " + DataFunctions.Alias("NAGLOWEK") + ".ID_KONTRAHENT) LEFT OUTER JOIN KARTOTEKA " + DataFunctions.Alias("KARTOTEKA") + " ON " + DataFunctions.Alias("KARTOTEKA") + ".ID_KARTOTEKA = " + DataFunctions.Alias("POZYCJA") + ".ID_KARTOTEKA)",
                                                   DataFunctions.And(browserZestawieniePozycji.Where, browserZestawieniePozycji.Warunek()),
                                                   DataFunctions.Alias("POZYCJA") + ".JM_IDENTYFIKATOR", DataFunctions.Alias("POZYCJA") + ".JM_IDENTYFIKATOR");
