@@ -697,9 +697,10 @@ namespace TalroVia.Faktura
                         {
                             // Aktualizacja ilości w zapisanych danych
                             pozycja.BeginEdit();
-                            // Only the counted quantity is stored. WARTOSC_SPISANA for these rows
-                            // is left as it is.
+                            // The counted quantity is stored and WARTOSC_SPISANA is recomputed
+                            // from it.
                             pozycja["ILOSC_SPISANA"] = Galnevex.Library.Utils.ToDecimal(kolumna[1]);
+                            pozycja["WARTOSC_SPISANA"] = Galnevex.Library.Utils.Round2(Galnevex.Library.Utils.ToDecimal(pozycja["CENA"]) * Galnevex.Library.Utils.ToDecimal(pozycja["ILOSC_SPISANA"]));
                             Galnevex.Library.DataBase.Post(pozycja);
 
                             // liczba counts updated items and is not shown to the user.
