@@ -171,9 +171,8 @@ namespace TalroVia.Faktura
         // given, so the purchase price is expected in PLN on both lines.
         decimal r2 = (cenaBrutto * tmpRabat * kurs - cenaZakupu) * ilosc;
 
-        // The discount factor is applied again to the whole-line margin r1, not to a unit net
-        // price, so this value differs from cenaNetto * tmpRabat.
-        cenaNettoRabat = Zaokraglij(r1 * tmpRabat);
+        // The discount factor is applied to the unit net price, as outside the margin scheme.
+        cenaNettoRabat = Zaokraglij(cenaNetto * tmpRabat);
         cenaBruttoRabat = Zaokraglij(cenaBrutto * tmpRabat);
         // VAT is taken out of the margin as if the margin were gross. Example: margin 160 at 23%
         // gives a net of 130.08 and VAT of 29.92.
