@@ -1443,7 +1443,7 @@ namespace TalroVia.Faktura
 		}
 
 		/// <summary>
-		/// Removal needs the database to be a book one and the VAT period to be open.
+		/// Removal needs the VAT register to be available and the VAT period to be open.
 		/// </summary>
 		public static KsiegowanieStatusOperacji WyksiegujVATZakupy(long idNaglowek)
 		{
@@ -1451,7 +1451,7 @@ namespace TalroVia.Faktura
 			{
 				return KsiegowanieStatusOperacji.BrakPolaczenia;
 			}
-			if (!Ksiegowanie.JestKsiega())
+			if (!Ksiegowanie.JestVAT())
 			{
 				return KsiegowanieStatusOperacji.NiewlasciwaFormaKsiegowa;
 			}
@@ -1506,6 +1506,11 @@ namespace TalroVia.Faktura
 					num1 = (long)0;
 					num2 = (long)0;
 					num3 = (long)0;
+					if (((Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(dataRow["ID_DOKUMENT"]))) || (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(dataRow["ID_DOKUMENT"])))) && Ksiegowanie.OkresDochodowyZamkniety(dataRow["DATA_SPRZEDAZY"]))
+					{
+						ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.OkresZamkniety;
+						return ksiegowanieStatusOperacji;
+					}
 					if (Ksiegowanie.JestVAT())
 					{
 						if (Ksiegowanie.OkresVATZamkniety(dataRow["DATA_REJESTR"]))
