@@ -70,7 +70,8 @@ namespace TalroVia.Faktura
                 // ELSE keeps the stored value for any id without a WHEN branch.
                 sql.AppendLine("ELSE STAN_AKTUALNY END");
                 sql.AppendLine("WHERE ID_KARTOTEKA IN (" + id + ")");
-                DataBase.Command(sql.ToString());
+                if (id.Length > 0)
+                    DataBase.Command(sql.ToString());
             }
             else
             {
