@@ -1249,13 +1249,13 @@ namespace TalroVia.Faktura
                          "N.DATA_SPRZEDAZY >= %BEGIN_DATE% AND N.DATA_SPRZEDAZY < %END_DATE% AND N.MNOZNIK = 1 AND N.PRZELICZANY = 1 " +
                     "GROUP BY LEFT(P.NAZWA,250)",
                     "Nazwa towaru lub usługi", "Ilość");
-                // This report has no ANULOWANY condition, so cancelled documents are counted as
-                // well. It sums raw P.ILOSC without multipliers.
+                // Like the other reports, this one leaves out cancelled documents. It sums raw
+                // P.ILOSC without multipliers.
                 AddReport("Ilościowe przyjęcia wg identyfikatorów towarów i usług",
                     "SELECT K.IDENTYFIKATOR, SUM(P.ILOSC) FROM ((NAGLOWEK N " +
                         "LEFT OUTER JOIN POZYCJA P ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) " +
                             "LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA) " +
-                    "WHERE (P.DOTYCZY_DOKUMENTU = FALSE OR P.DOTYCZY_DOKUMENTU IS NULL) AND K.IDENTYFIKATOR <> '' AND " +
+                    "WHERE (N.ANULOWANY = FALSE OR N.ANULOWANY IS NULL) AND (P.DOTYCZY_DOKUMENTU = FALSE OR P.DOTYCZY_DOKUMENTU IS NULL) AND K.IDENTYFIKATOR <> '' AND " +
                         "N.DATA_SPRZEDAZY >= %BEGIN_DATE% AND N.DATA_SPRZEDAZY < %END_DATE% AND N.MNOZNIK = 1 AND N.PRZELICZANY = 1 " +
                     "GROUP BY K.IDENTYFIKATOR",
                     "Identyfikator towaru lub usługi", "Ilość");
