@@ -302,9 +302,11 @@ namespace TalroVia.Faktura
                 naglowek["ROZLICZONY"] = (!Dokument.Walutowy(naglowek["ID_DOKUMENT"]) && (Utils.ToDecimal(naglowek["KWOTA_POZOSTALO"]) == 0)) || (Dokument.Walutowy(naglowek["ID_DOKUMENT"]) && (Utils.ToDecimal(naglowek["KWOTA_POZOSTALO"]) == 0) && !Utils.ToBool(naglowek["PLN_NA_WALUTOWYCH"])) || (Dokument.Walutowy(naglowek["ID_DOKUMENT"]) && (Utils.ToDecimal(naglowek["KWOTA_POZOSTALO_PLN"]) == 0) && Utils.ToBool(naglowek["PLN_NA_WALUTOWYCH"]));
             }
 
-            // This applies to paid documents too. If such a document has no repayments, MAX(DATA)
-            // can leave the settlement date empty.
-            if (Utils.ToBool(naglowek["ROZLICZONY"]))
+            // A paid document takes its advance or issue date, the same as in DodajRozliczenie.
+            // Otherwise the settlement date is the latest repayment date.
+            if (Utils.ToBool(naglowek["ZAPLACONO"]))
+                naglowek["DATA_ROZLICZENIA"] = Dokument.Zaliczka(naglowek["ID_DOKUMENT"]) ? naglowek["DATA_ZALICZKI"] : naglowek["DATA_WYSTAWIENIA"];
+            else if (Utils.ToBool(naglowek["ROZLICZONY"]))
                 naglowek["DATA_ROZLICZENIA"] = DataBase.SimpleSelect("MAX(DATA)", "SPLATA", "ID_NAGLOWEK = " + idNaglowek.ToString(), "", "");
             else
                 naglowek["DATA_ROZLICZENIA"] = DBNull.Value;
@@ -406,7 +408,8 @@ namespace TalroVia.Faktura
                 // before the first "/" is read. Example: "KP 7 / 2024" becomes " 7 " and gives 7.
                 if (numerRozrachunku.IndexOf("/") >= 0)
                 {
-                    numerRozrachunku = numerRozrachunku.Replace(prefix, "");
+                    if (!string.IsNullOrEmpty(prefix))
+                        numerRozrachunku = numerRozrachunku.Replace(prefix, "");
                     numerRozrachunku = numerRozrachunku.Substring(0, numerRozrachunku.IndexOf("/"));
                     Int32 value = Utils.ToInt(numerRozrachunku);
 
