@@ -567,6 +567,10 @@ namespace TalroVia.Faktura
             }
             else
             {
+                // The payer's own document becomes Data, so the @ column tags show it too. The
+                // current row stays when none was found.
+                if (dane.Rows.Count == 1)
+                    Data = dane.Rows[0];
                 int iloscdni = 0;
                 decimal odsetki = 0;
                 string Expression = "";
@@ -596,7 +600,7 @@ namespace TalroVia.Faktura
                 }
                 decimal dozaplaty = Utils.ToDecimal(Data["DO_ZAPLATY" + Expression]);
                 // This does the same shift, payment chaining and final window as in the
-                // multi-document table, but for the single current row Data.
+                // multi-document table, but for the single document Data.
                 DateTime TerminPlatnosci = Utils.ToDate(Data["DATA_TERMIN"]);
                 while (Utils.IsFreeDay(TerminPlatnosci))
                 {
@@ -616,7 +620,7 @@ namespace TalroVia.Faktura
                     }
                 }
                 ObliczOdsetkiNaDzien(dozaplaty, TerminPlatnosci, DataRozliczenia, iloscdni, odsetki, out iloscdni, out odsetki);
-                // This is set again here, so the recipient follows the current row.
+                // This is set again here, so the recipient follows this document.
                 Recipient = Data["ADRESAT_EMAIL"].ToString();
                 if (GetParameter(Constants.Configs.Extensions.NotaOdsetkowa, Constants.Configs.NotaOdsetkowa.RodzajOdsetek).AsInt == (int)WydrukNotaOdsetkowaRodzajOdsetek.Handlowe)
                 {
