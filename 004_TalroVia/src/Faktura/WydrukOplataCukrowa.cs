@@ -93,35 +93,35 @@ namespace TalroVia.Faktura
                   Oplata = 1.20m;
                }
                MlKofeina += IloscLitrow;
-               OplataKofeina += IloscLitrow * 0.1m / 100;
+               OplataKofeina += IloscLitrow * 0.1m / 1000;
                SumaKofeina += Oplata * Utils.ToDecimal(item["ILOSC"]) * Utils.ToDecimal(item["OBJETOSC_JM"]);
             }
             if (Utils.ToBool(item["JEST_SOK_20PROC"]))
             {
                // There is no fixed part here, only the rounded-up excess times 0.05. When sugar is
-               // 5 or less the result is zero or negative, because nothing clamps it at zero.
-               Oplata = Math.Ceiling(Utils.ToDecimal(item["ILOSC_CUKRU_100ML"]) - 5) * 0.05m;
+               // 5 or less the excess is clamped at zero, so the result is zero.
+               Oplata = Math.Max(0m, Math.Ceiling(Utils.ToDecimal(item["ILOSC_CUKRU_100ML"]) - 5)) * 0.05m;
                if (Oplata > 1.20m)
                {
                   Oplata = 1.20m;
                }
                MlSok += IloscLitrow;
-               NadwyzkaSok += Nadwyzka;
-               OplataZmiennaSok += Math.Ceiling(0.05m * Nadwyzka) / 1000;
+               NadwyzkaSok += Math.Max(0m, Nadwyzka);
+               OplataZmiennaSok += Math.Ceiling(0.05m * Math.Max(0m, Nadwyzka)) / 1000;
                SumaSok += Oplata * Utils.ToDecimal(item["ILOSC"]) * Utils.ToDecimal(item["OBJETOSC_JM"]);
             }
             if (Utils.ToBool(item["JEST_ELEKTROLIT"]))
             {
                // This uses the same rule as the juice row. An item flagged both as juice and
                // electrolyte is counted in both rows.
-               Oplata = Math.Ceiling(Utils.ToDecimal(item["ILOSC_CUKRU_100ML"]) - 5) * 0.05m;
+               Oplata = Math.Max(0m, Math.Ceiling(Utils.ToDecimal(item["ILOSC_CUKRU_100ML"]) - 5)) * 0.05m;
                if (Oplata > 1.20m)
                {
                   Oplata = 1.20m;
                }
                MlIzotoniczne += IloscLitrow;
-               NadwyzkaIzotoniczne += Nadwyzka;
-               OplataZmiennaIzotoniczne += Math.Ceiling(0.05m * Nadwyzka) / 1000;
+               NadwyzkaIzotoniczne += Math.Max(0m, Nadwyzka);
+               OplataZmiennaIzotoniczne += Math.Ceiling(0.05m * Math.Max(0m, Nadwyzka)) / 1000;
                SumaIzotoniczne += Oplata * Utils.ToDecimal(item["ILOSC"]) * Utils.ToDecimal(item["OBJETOSC_JM"]);
             }
          }
