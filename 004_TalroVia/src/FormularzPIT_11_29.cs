@@ -458,7 +458,7 @@ namespace TalroVia
                 dochod = 0;
             }
             // Revenue counted under art. 22 ust. 9 pkt 3 moves out of P_29 into P_34. This happens
-            // only when the amount is positive, so P_34 stays unset for zero or negative amounts.
+            // only when the amount is positive, so P_34 is zero for zero or negative amounts.
             if (pracaKosztyTworcowPrzychod50 > 0)
             {
                 przychod = przychod - pracaKosztyTworcowPrzychod50;
@@ -477,9 +477,17 @@ namespace TalroVia
             {
                 this["#P_34"].Value = pracaKosztyTworcowPrzychod50;
             }
+            else
+            {
+                this["#P_34"].Value = 0;
+            }
             if (pracaKosztyTworcow > 0)
             {
                 this["#P_35"].Value = pracaKosztyTworcow;
+            }
+            else
+            {
+                this["#P_35"].Value = 0;
             }
 
             przychod = Utils.ToDecimal(pracaPonizej26Row["PRZYCHOD"]);
@@ -811,17 +819,17 @@ namespace TalroVia
             xml.Add("P_115", Kwota(this["#P_115"].Value));
             xml.Add("P_116", Kwota(this["#P_116"].Value));
             xml.Add("P_117", Kwota(this["#P_117"].Value));
-            // A #P_118 value of 1, 2 or 3 writes exactly one of P_118, P_119 or P_120. Any other
-            // value writes none of them.
+            // The first ticked field of #P_118, #P_119 or #P_120 writes exactly one of P_118,
+            // P_119 or P_120. If none is ticked, none of them is written.
             if (this["#P_118"].AsInt == 1)
             {
                 xml.Add("P_118", 1);
             }
-            else if (this["#P_118"].AsInt == 2)
+            else if (this["#P_119"].AsBoolean)
             {
                 xml.Add("P_119", 1);
             }
-            else if (this["#P_118"].AsInt == 3)
+            else if (this["#P_120"].AsBoolean)
             {
                 xml.Add("P_120", 1);
             }
