@@ -292,8 +292,9 @@ namespace TalroVia
             // filled.
             if (!Galnevex.Library.Settings.ReadBool("DaneFirmy", "OsobowoscPrawna", false))
             {
-                this["#ImiePierwsze"].Value = Galnevex.Library.Settings.ReadString("Wlasciciel", "NazwiskoImie");
-                this["#Nazwisko"].Value = Galnevex.Library.Settings.ReadString("Wlasciciel", "NazwiskoImie");
+                string[] nazwiskoImie = (Galnevex.Library.Settings.ReadString("Wlasciciel", "NazwiskoImie") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                this["#ImiePierwsze"].Value = nazwiskoImie.Length > 1 ? nazwiskoImie[1] : "";
+                this["#Nazwisko"].Value = nazwiskoImie.Length > 0 ? nazwiskoImie[0] : "";
                 // With no stored birth date, today is used as the default.
                 this["#DataUrodzenia"].Value = Galnevex.Library.Settings.ReadDate("Wlasciciel", "DataUrodzenia", DateTime.Now);
             }
