@@ -139,6 +139,7 @@ namespace TalroVia
             AddDataField("66. Podatnik wykonywał w okresie rozliczeniowym czynności, o których mowa w art. 136 ustawy", "#P_66", EditorFieldType.Boolean);
             AddDataField("67. Podatnik korzysta z obniżenia zobowiązania podatkowego, o którym mowa w art. 108d ustawy", "#P_67", EditorFieldType.Boolean);
             AddDataField("69. Podatnik wystawił w okresie rozliczeniowym fakturę, o której mowa w art. 106e ust. 1 pkt 18a ustawy", "#P_69", EditorFieldType.Boolean);
+            AddDataField("70. Informacja dodatkowa", "#P_70", EditorFieldType.Boolean);
 
             AddSeparator("F. OŚWIADCZENIE PODATNIKA LUB OSOBY REPREZENTUJĄCEJ PODATNIKA");
 
@@ -146,6 +147,7 @@ namespace TalroVia
             // is optional and capped at 255 characters.
             AddDataField("73. Adres e-mail", "#P_73", EditorFieldType.String, false, 255, @"(.)+@(.)+");
             AddDataField("74. Telefon kontaktowy", "#P_74", EditorFieldType.String, false, 40);
+            AddDataField("Imię i nazwisko", "#PelnaNazwa", EditorFieldType.String, false);
             AddDataField("75. Data wypełnienia", "#P_75", EditorFieldType.Date);
         }
 
@@ -159,8 +161,8 @@ namespace TalroVia
             this["#Miesiac"].Value = DateTime.Now.AddMonths(-1).Month;
             // Contact details and the tax office code come from company settings. A missing
             // setting yields an empty string rather than an exception.
-            this["#Email"].Value = Settings.ReadString("DaneFirmy", "Email", "");
-            this["#Telefon"].Value = Settings.ReadString("DaneFirmy", "Telefon", "");
+            this["#P_73"].Value = Settings.ReadString("DaneFirmy", "Email", "");
+            this["#P_74"].Value = Settings.ReadString("DaneFirmy", "Telefon", "");
             this["#PelnaNazwa"].Value = Settings.ReadString("DaneFirmy", "Nazwa", "");
             this["#KodUrzedu"].Value = Settings.ReadString("VAT", "UrzadSkarbowy", "");
         }
