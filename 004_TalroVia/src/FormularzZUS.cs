@@ -60,10 +60,10 @@ namespace TalroVia
             // Uses the same year, month and contract filter as the contribution sums below, so the
             // insured-person count and the amounts describe the same payroll rows. Contracts with
             // ID_ZATRUDNIENIE equal to 6 are left out in every query in this method.
-            int _liczbaUbezpieczonych = Utils.ToInt(DataBase.SimpleSelect("COUNT(*)",
+            int _liczbaUbezpieczonych = DataBase.Select("W.ID_PRACOWNIK",
                 "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA",
                 "W.ROK = " + _rok + " AND W.MIESIAC = " + _miesiac + " AND U.ID_ZATRUDNIENIE <> 6",
-                string.Empty, "W.ID_PRACOWNIK"));
+                string.Empty, "W.ID_PRACOWNIK").Rows.Count;
 
             this["#I>p1"].Value = "3";
             // Builds the "dd/mm/yyyy" declaration identifier by slicing the date text. It assumes
@@ -322,9 +322,9 @@ namespace TalroVia
             this["#VI>p6"].Value = 0d;
             this["#VI>p7"].Value = Utils.ToDecimal(_sumySkladkowDt["SUMA_SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"])
                     + _skladkiWlascicielZdrowotne;
-            // The owner's Fundusz Pracy amount is added only when WakacjeSkladkowe is on.
+            // The owner's Fundusz Pracy amount is added only when WakacjeSkladkowe is off.
             // Otherwise VII holds employee-row amounts only.
-            if (!Settings.ReadBool("Wlasciciel", "WakacjeSkladkowe", false))
+            if (Settings.ReadBool("Wlasciciel", "WakacjeSkladkowe", false))
             {
                 this["#VII>p1"].Value = Utils.ToDecimal(_sumySkladkowDt["SUMA_PRACODAWCA_FP"]);
                 this["#VII>p2"].Value = Utils.ToDecimal(_sumySkladkowDt["SUMA_PRACODAWCA_FGSP"]);
@@ -354,11 +354,11 @@ namespace TalroVia
                 this["#VIII>p3"].Value = Utils.ToDecimal(_sumySkladkowDt["SUMA_PRACODAWCA_FEP"]);
             }
 
-            // The two totals differ in what they add. Without WakacjeSkladkowe: employee
+            // The two totals differ in what they add. With WakacjeSkladkowe: employee
             // contributions, employer pension, disability and accident, FP, FGSP, the owner's
-            // health amount and the April top-up. With it: employer sickness and all the owner's
+            // health amount and the April top-up. Without it: employer sickness and all the owner's
             // social and Fundusz Pracy amounts are also added.
-            if (!Settings.ReadBool("Wlasciciel", "WakacjeSkladkowe", false))
+            if (Settings.ReadBool("Wlasciciel", "WakacjeSkladkowe", false))
             {
                 this["#IX>p2"].Value = Utils.ToDecimal(_sumySkladkowDt["SUMA_SKLADKA_UBEZPIECZENIA_EMERYTALNEGO"])
                     + Utils.ToDecimal(_sumySkladkowDt["SUMA_SKLADKA_UBEZPIECZENIA_RENTOWEGO"])
