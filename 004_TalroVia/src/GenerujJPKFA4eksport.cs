@@ -165,9 +165,12 @@ namespace TalroVia
                     data_max = Utils.ToDateTime(data);
             }
             // The period fields are taken from the invoice dates themselves rather than typed in.
-            // They are rewritten on every recalculation, after any insert, update or delete.
-            this["#DataOd"].Value = data_min;
-            this["#DataDo"].Value = data_max;
+            // They are rewritten on every recalculation that finds invoices, after any insert, update or delete.
+            if (faktury.DataTable.Rows.Count > 0)
+            {
+                this["#DataOd"].Value = data_min;
+                this["#DataDo"].Value = data_max;
+            }
             // Sums returns a dictionary keyed by column name, so the same key P_15 must be used to
             // read the result back.
             sumy = DataFunctions.Sums(faktury.DataTable, "P_15");
