@@ -223,8 +223,8 @@ namespace TalroVia
                 xml.Add("tns:P_5", (object)Utils.Substring(row["P_5"], 255));
                 xml.Add("tns:P_6A", row["P_6A"]);
                 xml.Add("tns:P_6B", row["P_6B"]);
-                // P_6C is written as a fixed value; the P_6C column in the grid is not used.
-                xml.Add("tns:P_6C", (object)31);
+                // P_6C is written from the P_6C column in the grid.
+                xml.Add("tns:P_6C", row["P_6C"]);
                 // Line amounts are written as stored, without the dot formatting applied to
                 // invoice totals.
                 xml.Add("tns:P_7", row["P_7"]);
