@@ -553,10 +553,10 @@ namespace TalroVia
             IDictionary<string, decimal> sumaSprzedaz = DataFunctions.Sums(browserPodatekNalezny.DataTable, "K_10, K_11, K_12, K_13, K_14, K_15, K_16, K_17, K_18, K_19, K_20, K_21, K_22, K_23, K_24, K_25, K_26, K_27, K_28, K_29, K_30, K_31, K_32, K_33, K_34, K_35, K_36", "TypDokumentu <> 'FP' OR TypDokumentu IS NULL");
             IDictionary<string, decimal> sumaZakupy = DataFunctions.Sums(browserPodatekNaliczony.DataTable, "K_40, K_41, K_42, K_43, K_44, K_45, K_46, K_47", "");
 
-            // K_33 and K_34 are subtracted here, while the P_38 formula in PrzeliczDeklaracje adds
-            // P_33 and P_34 and subtracts P_35 and P_36. Any change to either formula needs
+            // K_33 and K_34 are added and K_35 and K_36 subtracted here, as the P_38 formula in
+            // PrzeliczDeklaracje does with P_33 to P_36. Any change to either formula needs
             // checking against the form description.
-            this["#PodatekNalezny"].Value = sumaSprzedaz["K_16"] + sumaSprzedaz["K_18"] + sumaSprzedaz["K_20"] + sumaSprzedaz["K_24"] + sumaSprzedaz["K_26"] + sumaSprzedaz["K_28"] + sumaSprzedaz["K_30"] + sumaSprzedaz["K_32"] - sumaSprzedaz["K_33"] - sumaSprzedaz["K_34"];
+            this["#PodatekNalezny"].Value = sumaSprzedaz["K_16"] + sumaSprzedaz["K_18"] + sumaSprzedaz["K_20"] + sumaSprzedaz["K_24"] + sumaSprzedaz["K_26"] + sumaSprzedaz["K_28"] + sumaSprzedaz["K_30"] + sumaSprzedaz["K_32"] + sumaSprzedaz["K_33"] + sumaSprzedaz["K_34"] - sumaSprzedaz["K_35"] - sumaSprzedaz["K_36"];
             this["#PodatekNaliczony"].Value = sumaZakupy["K_41"] + sumaZakupy["K_43"] + sumaZakupy["K_44"] + sumaZakupy["K_45"] + sumaZakupy["K_46"] + sumaZakupy["K_47"];
 
             this["#LiczbaWierszySprzedazy"].Value = browserPodatekNalezny.DataTable.Rows.Count;
