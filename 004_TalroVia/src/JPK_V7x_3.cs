@@ -593,11 +593,11 @@ namespace TalroVia
             browserPodatekNaliczony.GridSums[0].Value = this["#PodatekNaliczony"].AsDecimal;
 
             // The declaration part is filled only for the monthly form 5001, or for the quarterly
-            // form 6001 in March, June, September or December. In those months the two previous
-            // months' stored registers are added to this month's sums, so the declaration covers
-            // the whole quarter. The same condition is repeated in UstawWidocznosc and BuildXML,
-            // and all three must change together.
-            if (this["FORM_CODE"].AsInt == 5001 || (this["FORM_CODE"].AsInt == 6001 && (this["#Miesiac"].AsInt == 3 || this["#Miesiac"].AsInt == 6 || this["#Miesiac"].AsInt == 9 || this["#Miesiac"].AsInt == 12)))
+            // form 6001 in March, June, September or December. For the quarterly form in those
+            // months the two previous months' stored registers are added to this month's sums,
+            // so the declaration covers the whole quarter. The monthly form covers its own month
+            // only.
+            if (this["FORM_CODE"].AsInt == 6001 && (this["#Miesiac"].AsInt == 3 || this["#Miesiac"].AsInt == 6 || this["#Miesiac"].AsInt == 9 || this["#Miesiac"].AsInt == 12))
             {
                 // Looks up the newest stored form 6001 for the month before, with the period
                 // written as "year / MM". For example, month 6 searches for "… / 05". When several
@@ -710,11 +710,11 @@ namespace TalroVia
             if (x < 0)
             {
                 this["#P_51"].Value = 0;
-                this["#P_53"].Value = -x;
+                this["#P_53"].Value = -x + this["#P_52"].AsInt;
                 // The carry-forward is the excess minus the amounts refunded or credited. For
                 // example, with P_53 = 500, P_54 = 200 and P_60 = 0, P_62 = 300. A result of zero
                 // clears the field, so the XML leaves it out.
-                this["#P_62"].Value = -(x + this["#P_54"].AsInt + this["#P_60"].AsInt);
+                this["#P_62"].Value = -(x - this["#P_52"].AsInt + this["#P_54"].AsInt + this["#P_60"].AsInt);
 
                 if (this["#P_62"].AsInt == 0)
                     this["#P_62"].Clear();
