@@ -179,6 +179,7 @@ namespace TalroVia
             s.AppendLine(",(SELECT WARTOSC_VAT_PLN FROM ZESTAWIENIE_VAT WHERE RODZAJ = 1 AND ID_NAGLOWEK = N.ID_NAGLOWEK AND VAT_STAWKA = 5) AS VAT5");
             s.AppendLine("FROM");
             s.AppendLine("NAGLOWEK N");
+            s.AppendLine("WHERE N.DATA_WYSTAWIENIA >= " + Utils.ToOADateString(this["#DataOd"].AsDateTime.Date) + " AND N.DATA_WYSTAWIENIA < " + Utils.ToOADateString(this["#DataDo"].AsDateTime.Date.AddDays(1)));
             DataTable t = DataBase.Select(s.ToString());
             // Rows are cleared first because SetDefault runs again on every period change. Without
             // the clear, each rerun would append a second copy of the register.
@@ -244,12 +245,12 @@ namespace TalroVia
             // Every key read from these dictionaries below has to be listed in these strings. A
             // column read but not listed here would fail at the dictionary lookup.
             IDictionary<string, decimal> ewidencjaSprzedazy = DataFunctions.Sums(browserPodatekNalezny.DataTable, "K_16, K_18, K_20, K_24, K_26, K_28, K_30, K_33, K_35, K_36, K_37, K_38, K_39");
-            IDictionary<string, decimal> ewidencjaZakupu = DataFunctions.Sums(browserPodatekNaliczony.DataTable, "K_43, K_44, K_45, K_46, K_47");
+            IDictionary<string, decimal> ewidencjaZakupu = DataFunctions.Sums(browserPodatekNaliczony.DataTable, "K_44, K_46, K_47, K_48, K_49, K_50");
             // Each column total goes through Utils.Round on its own before the totals are
             // combined, so the result can differ from rounding the combined sum. K_38 and K_39 are
             // subtracted and all the other listed columns are added.
             this["#PodatekNalezny"].Value = Utils.Round(ewidencjaSprzedazy["K_16"]) + Utils.Round(ewidencjaSprzedazy["K_18"]) + Utils.Round(ewidencjaSprzedazy["K_20"]) + Utils.Round(ewidencjaSprzedazy["K_24"]) + Utils.Round(ewidencjaSprzedazy["K_26"]) + Utils.Round(ewidencjaSprzedazy["K_28"]) + Utils.Round(ewidencjaSprzedazy["K_30"]) + Utils.Round(ewidencjaSprzedazy["K_33"]) + Utils.Round(ewidencjaSprzedazy["K_35"]) + Utils.Round(ewidencjaSprzedazy["K_36"]) + Utils.Round(ewidencjaSprzedazy["K_37"]) - Utils.Round(ewidencjaSprzedazy["K_38"]) - Utils.Round(ewidencjaSprzedazy["K_39"]);
-            this["#PodatekNaliczony"].Value = Utils.Round(ewidencjaZakupu["K_43"]) + Utils.Round(ewidencjaZakupu["K_44"]) + Utils.Round(ewidencjaZakupu["K_45"]) + Utils.Round(ewidencjaZakupu["K_46"]) + Utils.Round(ewidencjaZakupu["K_47"]);
+            this["#PodatekNaliczony"].Value = Utils.Round(ewidencjaZakupu["K_44"]) + Utils.Round(ewidencjaZakupu["K_46"]) + Utils.Round(ewidencjaZakupu["K_47"]) + Utils.Round(ewidencjaZakupu["K_48"]) + Utils.Round(ewidencjaZakupu["K_49"]) + Utils.Round(ewidencjaZakupu["K_50"]);
             // The counts are taken from the grid rows, so every row loaded in SetDefault counts,
             // including rows whose tax columns are all empty.
             this["#LiczbaWierszySprzedazy"].Value = browserPodatekNalezny.DataTable.Rows.Count;
