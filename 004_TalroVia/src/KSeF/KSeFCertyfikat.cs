@@ -174,7 +174,7 @@ namespace TalroVia.KSeF {
                 using (X509Certificate2 cert = new X509Certificate2(
                     certificateKey,
                     password,
-                    X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet
+                    X509KeyStorageFlags.Exportable
                 )) {
                     if (!cert.HasPrivateKey) {
                         message = "Certyfikat nie zawiera klucza prywatnego.";
