@@ -1139,7 +1139,7 @@ namespace TalroVia.KSeF
                     xml.Add("P_13_6_3", kraj0);
                 }
 
-                // Simple bills report their whole gross PLN sum as exempt in P_13_7. Other
+                // Simple bills report their whole gross sum as exempt in P_13_7. Other
                 // documents take the net value of the "zw" rows only.
                 if (!Dokument.Rachunek(naglowek["ID_DOKUMENT"]))
                 {
@@ -1154,8 +1154,8 @@ namespace TalroVia.KSeF
                 }
                 else
                 {
-                    // For a simple bill the gross PLN sum is used, not the net rows.
-                    xml.Add("P_13_7", naglowek["SUMA_BRUTTO_PLN"]);
+                    // For a simple bill the gross sum in the document currency is used, not the net rows.
+                    xml.Add("P_13_7", naglowek["SUMA_BRUTTO"]);
                 }
 
                 foreach (DataRow row in sumy.Rows)
@@ -1701,8 +1701,8 @@ namespace TalroVia.KSeF
                     // Decides between P_12 and P_12_XII before the code is rewritten to its
                     // display form. ToInt of a non-numeric code such as "zw" or "npi" presumably
                     // yields 0, so those codes also take the P_12 path. Only numeric rates other
-                    // than 23, 8, 5 and 0 go to P_12_XII.
-                    bool openVat = vat == "23" || vat == "8" || vat == "5" || Utils.ToInt(vat) == 0;
+                    // than 23, 8, 5, 4 and 0 go to P_12_XII.
+                    bool openVat = vat == "23" || vat == "8" || vat == "5" || vat == "4" || Utils.ToInt(vat) == 0;
 
                     if (vat == "npi")
                     {
@@ -2035,7 +2035,7 @@ namespace TalroVia.KSeF
                     // Same classification as the FaWiersz loop. The two blocks have to stay in
                     // step, or the order lines will use a different rate element from the invoice
                     // lines.
-                    bool openVat = vat == "23" || vat == "8" || vat == "5" || Utils.ToInt(vat) == 0;
+                    bool openVat = vat == "23" || vat == "8" || vat == "5" || vat == "4" || Utils.ToInt(vat) == 0;
 
                     if (vat == "npi")
                     {
