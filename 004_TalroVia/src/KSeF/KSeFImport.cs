@@ -452,7 +452,7 @@ namespace TalroVia.KSeF
       naglowek["FIRMA_KAPITAL"] = (object) Settings.ReadString("DaneFirmy", "Kapital", "");
       if (Dokument.Sprzedaz(dokument["ID_DOKUMENT"]))
         parser.GetNextPart("Podmiot2");
-      if (Dokument.Sprzedaz(dokument["ID_DOKUMENT"]))
+      if (!Dokument.Sprzedaz(dokument["ID_DOKUMENT"]))
         parser.GetNextPart("Podmiot1");
       // A party marked BrakID has no NIP, so only the name is copied and no contractor is linked.
       if (Utils.ToString(parser["Podmiot1"]).IndexOf("<BrakID>1</BrakID>") >= 0)
@@ -563,6 +563,8 @@ namespace TalroVia.KSeF
       XMLParser parser = new XMLParser(dane);
       long idDokumentu = this.UstalDokument(parser);
       DataRow dokument = DataBase.TopSelect("*", "DOKUMENT", string.Format("ID_DOKUMENT = {0}", idDokumentu), "", "");
+      if (dokument == null)
+        return;
       parser.Reset();
       // The header is looked up by reference number, so importing the same invoice twice updates
       // the existing header. An empty or null number matches no existing row and always inserts a
@@ -575,11 +577,12 @@ namespace TalroVia.KSeF
         naglowek["WYSLANY_DO_KSEF"] = (object) true;
         this.PrzepiszDokument(naglowek, dokument);
         this.PrzepiszPodmioty(naglowek, dokument, parser);
+        parser.Reset();
+        naglowek["DATA_WYSTAWIENIA"] = parser["P_1"];
         this.PrzepiszWalute(naglowek, parser);
         // PrzepiszWalute leaves the parser at an arbitrary position, so it is reset before the
         // invoice fields are read.
         parser.Reset();
-        naglowek["DATA_WYSTAWIENIA"] = parser["P_1"];
         if (parser["P_1M"].ToString() != "")
           naglowek["MIEJSCE_WYSTAWIENIA"] = parser["P_1M"];
         else
@@ -661,9 +664,10 @@ namespace TalroVia.KSeF
         this.PrzepiszUwagi(naglowek, parser);
       }));
       parser.Reset();
-      // Header totals add the net and VAT of rates 1 to 4 only. PLN values are the currency
+      // The net total adds rates 1 to 4 with the zero-rated and exempt amounts, and the VAT total
+      // adds rates 1 to 4. PLN values are the currency
       // amounts times the rate, so with a rate of 1 they are equal.
-      naglowek1["SUMA_NETTO"] = (object) (Utils.ToDecimal(parser["P_13_1"]) + Utils.ToDecimal(parser["P_13_2"]) + Utils.ToDecimal(parser["P_13_3"]) + Utils.ToDecimal(parser["P_13_4"]));
+      naglowek1["SUMA_NETTO"] = (object) (Utils.ToDecimal(parser["P_13_1"]) + Utils.ToDecimal(parser["P_13_2"]) + Utils.ToDecimal(parser["P_13_3"]) + Utils.ToDecimal(parser["P_13_4"]) + Utils.ToDecimal(parser["P_13_6_1"]) + Utils.ToDecimal(parser["P_13_6_2"]) + Utils.ToDecimal(parser["P_13_6_3"]) + Utils.ToDecimal(parser["P_13_7"]));
       naglowek1["SUMA_VAT"] = (object) (Utils.ToDecimal(parser["P_14_1"]) + Utils.ToDecimal(parser["P_14_2"]) + Utils.ToDecimal(parser["P_14_3"]) + Utils.ToDecimal(parser["P_14_4"]));
       naglowek1["SUMA_BRUTTO"] = (object) Utils.ToDecimal(parser["P_15"]);
       naglowek1["SUMA_NETTO_PLN"] = (object) (Utils.ToDecimal(naglowek1["SUMA_NETTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
@@ -812,9 +816,9 @@ namespace TalroVia.KSeF
               pozycja["RABAT"] = (object) 100;
           }
           // A unit price read from P_9A or P_9B has already been set above, so the method returns
-          // here. Only when neither price is present is the price derived from the value divided
-          // by ILOSC.
-          if (!(parser["P_9A"] == "") || !(parser["P_9B"] == ""))
+          // here. Only when neither price is present and ILOSC is not 0 is the price derived from
+          // the value divided by ILOSC.
+          if (!(parser["P_9A"] == "") || !(parser["P_9B"] == "") || Utils.ToDecimal(pozycja["ILOSC"]) == new Decimal(0))
             return;
           pozycja["CENA"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) / Utils.ToDecimal(pozycja["ILOSC"]));
           pozycja["CENA_BRUTTO"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) / Utils.ToDecimal(pozycja["ILOSC"]));
@@ -835,7 +839,7 @@ namespace TalroVia.KSeF
       // row.
       this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "0%", (object) (Utils.ToDecimal(parser["P_13_6_1"]) + Utils.ToDecimal(parser["P_13_6_2"]) + Utils.ToDecimal(parser["P_13_6_3"])), (object) 0, (object) 0);
       this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "zw.", parser["P_13_7"], (object) 0, (object) 0);
-      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "oo", parser["P_13_10"], (object) 0, (object) 0);
+      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "o.o.", parser["P_13_10"], (object) 0, (object) 0);
       if (Dokument.Korekta(naglowek1["ID_DOKUMENT"]) || Dokument.Zaliczka(naglowek1["ID_DOKUMENT"]) || Dokument.Koncowa(naglowek1["ID_DOKUMENT"]))
       {
         Decimal roznicaNetto = 0M;
@@ -923,9 +927,9 @@ namespace TalroVia.KSeF
         if (Dokument.Zaliczka(naglowek1["ID_DOKUMENT"]) || Dokument.Koncowa(naglowek1["ID_DOKUMENT"]))
         {
           // The VAT summary for advance and final invoices (kind 4) is rebuilt from the stored
-          // lines, grouped by rate. The stored stake is multiplied by 100 before it is written.
+          // lines, grouped by rate. The stored rate is written as it is.
           foreach (DataRow row in DataBase.Select("VAT_IDENTYFIKATOR, VAT_STAWKA, SUM(WARTOSC_NETTO_PLN) AS NETTO_PLN, SUM(WARTOSC_VAT_PLN) AS VAT_PLN, SUM(WARTOSC_VAT) AS VAT", "POZYCJA", string.Format("ID_NAGLOWEK = {0}", naglowek1["ID_NAGLOWEK"]), "", "VAT_IDENTYFIKATOR, VAT_STAWKA", 0, 0).Rows)
-            this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 4, Utils.ToDecimal(row["VAT_STAWKA"]) * new Decimal(100), row["VAT_IDENTYFIKATOR"].ToString(), (object) Utils.ToDecimal(row["NETTO_PLN"]), (object) Utils.ToDecimal(row["VAT_PLN"]), (object) Utils.ToDecimal(row["VAT"]));
+            this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 4, Utils.ToDecimal(row["VAT_STAWKA"]), row["VAT_IDENTYFIKATOR"].ToString(), (object) Utils.ToDecimal(row["NETTO_PLN"]), (object) Utils.ToDecimal(row["VAT_PLN"]), (object) Utils.ToDecimal(row["VAT"]));
         }
       }
       parser.Reset();
