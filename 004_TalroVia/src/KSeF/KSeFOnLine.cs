@@ -82,6 +82,8 @@ namespace TalroVia.KSeF {
             if (invoiceWrite) json.AddElement("InvoiceWrite");
             if (credentialsRead) json.AddElement("CredentialsRead");
             if (credentialsManage) json.AddElement("CredentialsManage");
+            if (subunitManage) json.AddElement("SubunitManage");
+            if (enforcementOperations) json.AddElement("EnforcementOperations");
             json.CloseTable();
             json.Add("description", description, false);
 
@@ -354,8 +356,8 @@ namespace TalroVia.KSeF {
             json.Add("subjectType", subjectType, false);
             json.Open("dateRange");
             json.Add("dateType", "PermanentStorage", false);
-            json.Add("from", Utils.ToDateTimeString(from).Replace(' ', 'T')+"Z", false);
-            json.Add("to", Utils.ToDateTimeString(to).Replace(' ', 'T') + "Z", false);
+            json.Add("from", Utils.ToDateTimeString(from.ToUniversalTime()).Replace(' ', 'T')+"Z", false);
+            json.Add("to", Utils.ToDateTimeString(to.ToUniversalTime()).Replace(' ', 'T') + "Z", false);
             json.Close();
 
             return ToJsonNode(Internet.Post($"{KSEF_URI}/invoices/query/metadata?pageOffset={offset}&pageSize={pageSize}&sortOrder=Asc", json.ToString(), "application/json", Header(token)));
