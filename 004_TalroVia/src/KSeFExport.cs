@@ -502,61 +502,60 @@ private string FakturaExport(System.Data.DataRow naglowek) {
         // stored rate equals the integer, e.g. 23.0. A value like 22.999 would emit nothing for
         // that rate.
         if(Library.Utils.ToFloat(row["VAT_STAWKA"]) == 23){
-            XML.Add("tns:P_13_1", row["WARTOSC_NETTO_PLN"]);
-            XML.Add("tns:P_14_1", row["WARTOSC_VAT_PLN"]);
-            XML.Add("tns:P_14_1W", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_13_1", row["WARTOSC_NETTO"]);
+            XML.Add("tns:P_14_1", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_14_1W", row["WARTOSC_VAT_PLN"]);
         }
     } 
     foreach (System.Data.DataRow row in zestawienieVAT.Rows) {
         if(Library.Utils.ToFloat(row["VAT_STAWKA"]) == 8){
-            XML.Add("tns:P_13_2", row["WARTOSC_NETTO_PLN"]);
-            XML.Add("tns:P_14_2", row["WARTOSC_VAT_PLN"]);
-            XML.Add("tns:P_14_2W", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_13_2", row["WARTOSC_NETTO"]);
+            XML.Add("tns:P_14_2", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_14_2W", row["WARTOSC_VAT_PLN"]);
         }
     }
     foreach (System.Data.DataRow row in zestawienieVAT.Rows) {
         if(Library.Utils.ToFloat(row["VAT_STAWKA"]) == 5){
-            XML.Add("tns:P_13_3", row["WARTOSC_NETTO_PLN"]);
-            XML.Add("tns:P_14_3", row["WARTOSC_VAT_PLN"]);
-            XML.Add("tns:P_14_3W", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_13_3", row["WARTOSC_NETTO"]);
+            XML.Add("tns:P_14_3", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_14_3W", row["WARTOSC_VAT_PLN"]);
         }
     }
     foreach (System.Data.DataRow row in zestawienieVAT.Rows) {
         if(Library.Utils.ToFloat(row["VAT_STAWKA"]) == 4){
-            XML.Add("tns:P_13_4", row["WARTOSC_NETTO_PLN"]);
-            XML.Add("tns:P_14_4", row["WARTOSC_VAT_PLN"]);
-            XML.Add("tns:P_14_4W", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_13_4", row["WARTOSC_NETTO"]);
+            XML.Add("tns:P_14_4", row["WARTOSC_VAT"]);
+            XML.Add("tns:P_14_4W", row["WARTOSC_VAT_PLN"]);
         }
     }
-    // Zero-rate net values are emitted only for documents that are not Rachunek. Intra-community
-    // supplies go to P_13_6_2 and the rest go to P_13_6_1.
-    if(!TalroVia.Faktura.Dokument.Rachunek(naglowek["ID_DOKUMENT"])){
+    // Zero-rate net values are emitted only for documents that are neither Rachunek nor margin
+    // documents. Intra-community supplies go to P_13_6_2 and the rest go to P_13_6_1.
+    if(!TalroVia.Faktura.Dokument.Rachunek(naglowek["ID_DOKUMENT"]) && !TalroVia.Faktura.Dokument.Marza(naglowek["ID_DOKUMENT"])){
         if(!TalroVia.Faktura.Dokument.DostawaWewnatrzwspolnotowa(naglowek["ID_DOKUMENT"])){
             foreach (System.Data.DataRow row in zestawienieVAT.Rows) {
                 if(Library.Utils.ToFloat(row["VAT_STAWKA"]) == 0){
-                    XML.Add("tns:P_13_6_1", row["WARTOSC_NETTO_PLN"]);
+                    XML.Add("tns:P_13_6_1", row["WARTOSC_NETTO"]);
                 }
             }
         }
         else {
             foreach (System.Data.DataRow row in zestawienieVAT.Rows) {
                 if(Library.Utils.ToFloat(row["VAT_STAWKA"]) == 0){
-                    XML.Add("tns:P_13_6_2", row["WARTOSC_NETTO_PLN"]);
+                    XML.Add("tns:P_13_6_2", row["WARTOSC_NETTO"]);
                 }
             }
         }
     }
     else if (TalroVia.Faktura.Dokument.Rachunek(naglowek["ID_DOKUMENT"]))
-        XML.Add("tns:P_13_7", naglowek["SUMA_BRUTTO_PLN"]);
+        XML.Add("tns:P_13_7", naglowek["SUMA_BRUTTO"]);
     else if (TalroVia.Faktura.Dokument.Marza(naglowek["ID_DOKUMENT"]))
-        XML.Add("tns:P_13_11", naglowek["SUMA_BRUTTO_PLN"]);
+        XML.Add("tns:P_13_11", naglowek["SUMA_BRUTTO"]);
 
     
     
     
     
-    // P_15 takes SUMA_BRUTTO in the invoice currency, while P_13_x above uses PLN amounts. For a
-    // currency invoice the two are in different units.
+    // P_15 takes SUMA_BRUTTO in the invoice currency, the same unit as the P_13_x amounts above.
     XML.Add("tns:P_15", naglowek["SUMA_BRUTTO"]);
 
     XML.Open("tns:Adnotacje");
