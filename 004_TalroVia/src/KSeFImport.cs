@@ -662,8 +662,9 @@ namespace TalroVia
                 }
                 else
                 {
-                    naglowek["DO_ZAPLATY"] = naglowek["SUMA_BRUTTO"];
-                    naglowek["DO_ZAPLATY_PLN"] = naglowek["SUMA_BRUTTO_PLN"];
+                    decimal sumaBrutto = Utils.ToDecimal(parser["P_13_1"]) + Utils.ToDecimal(parser["P_13_2"]) + Utils.ToDecimal(parser["P_13_3"]) + Utils.ToDecimal(parser["P_13_4"]) + Utils.ToDecimal(parser["P_14_1"]) + Utils.ToDecimal(parser["P_14_2"]) + Utils.ToDecimal(parser["P_14_3"]) + Utils.ToDecimal(parser["P_14_4"]);
+                    naglowek["DO_ZAPLATY"] = sumaBrutto;
+                    naglowek["DO_ZAPLATY_PLN"] = sumaBrutto;
                 }
 
                 // The description is used when PlatnoscInna is set. Otherwise a form number
