@@ -198,6 +198,7 @@ namespace TalroVia
                         break;
                     strona++;
                 };
+                bool bladPobierania = false;
                 for (int i = 0; i < ksefReferenceNumberLista.Count; i++)
                 {
                     UstawStan(true, "Pobieranie dokumentu " + (i + 1) + " z " + ksefReferenceNumberLista.Count);
@@ -209,10 +210,12 @@ namespace TalroVia
                     }
                     catch (Exception)
                     {
+                        bladPobierania = true;
                     }
                 }
                 // The saved end date becomes the start of the next query, one day back.
-                Settings.WriteDate("KSeF", "LastUpdate", dataDo);
+                if (!bladPobierania)
+                    Settings.WriteDate("KSeF", "LastUpdate", dataDo);
                 DataBase.Commit();
                 UstawStan(false);
             }
@@ -228,6 +231,7 @@ namespace TalroVia
         }
 
         private static string ids;
+        private static readonly object wysylanie = new object();
         private static void FakturaWyslij()
         {
             if (Zaloguj())
@@ -245,6 +249,8 @@ namespace TalroVia
                     UstawStan(true, "Wysyłanie dokumentu " + lp + " z " + dtDokument.Rows.Count);
                     string xml = ksefExport.Export(drDokument);
                     JsonNode odpowiedzKSeF = ksef.InvoiceSend(token, xml);
+                    if (odpowiedzKSeF == null)
+                        continue;
                     drDokument.BeginEdit();
                     drDokument["ELEMENT_REFERENCE_NUMBER"] = odpowiedzKSeF["elementReferenceNumber"];
                     drDokument["STATUS_KSEF"] = (int)odpowiedzKSeF["processingCode"];
@@ -276,9 +282,15 @@ namespace TalroVia
         public static void WyslijFaktury(string ids)
         {
             // The ids are passed through a static field because the thread entry takes no
-            // arguments; a second call before the thread reads it replaces the list.
-            KSeFManager.ids = ids;
-            Controller.Thread(FakturaWyslij);
+            // arguments; each call sets it under a lock held for the whole send, so calls run in turn.
+            Controller.Thread(() =>
+            {
+                lock (wysylanie)
+                {
+                    KSeFManager.ids = ids;
+                    FakturaWyslij();
+                }
+            });
         }
 
         private static void StatusyOdswiezTlo()
