@@ -153,7 +153,6 @@ namespace TalroVia
       JSON.Close();
       JSON.Add("tokenNumber", tokenNumber, false);
       JSON.Close();
-      File.WriteAllText("input", JSON.ToString());
       return
           new JSON(Internet.Post(
           KSEF_URI + "/api/online/Credentials/RevokeToken",
