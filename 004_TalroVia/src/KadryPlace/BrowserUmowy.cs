@@ -202,11 +202,19 @@ namespace TalroVia.KadryPlace
 			// OBECNOSC, so it must go before OBECNOSC is emptied. UMOWA is deleted last, after its
 			// attendance and payments.
 			DataBase.BeginTransaction();
-			DataBase.Command("DELETE FROM OBECNOSC_DZIEN WHERE ID_OBECNOSC IN (SELECT ID_OBECNOSC FROM OBECNOSC WHERE ID_UMOWA IN (" + SelectedRowsIds + "))");
-			DataBase.Command("DELETE FROM OBECNOSC WHERE ID_UMOWA IN (" + SelectedRowsIds + ")");
-			DataBase.Command("DELETE FROM WYPLATA WHERE ID_UMOWA IN (" + SelectedRowsIds + ")");
-			DataBase.Command("DELETE FROM UMOWA WHERE ID_UMOWA IN (" + SelectedRowsIds + ")");
-			DataBase.Commit();
+			try
+			{
+				DataBase.Command("DELETE FROM OBECNOSC_DZIEN WHERE ID_OBECNOSC IN (SELECT ID_OBECNOSC FROM OBECNOSC WHERE ID_UMOWA IN (" + SelectedRowsIds + "))");
+				DataBase.Command("DELETE FROM OBECNOSC WHERE ID_UMOWA IN (" + SelectedRowsIds + ")");
+				DataBase.Command("DELETE FROM WYPLATA WHERE ID_UMOWA IN (" + SelectedRowsIds + ")");
+				DataBase.Command("DELETE FROM UMOWA WHERE ID_UMOWA IN (" + SelectedRowsIds + ")");
+				DataBase.Commit();
+			}
+			catch
+			{
+				DataBase.Rollback();
+				throw;
+			}
 			// Reloads the list so deleted rows disappear.
 			Open();
 		}
