@@ -155,6 +155,7 @@ namespace TalroVia.KadryPlace
         /// </summary>
         private decimal PrzeliczOdBrutto(decimal brutto, bool wpiszNetto)
         {
+            blokada = true;
             this["PLACA_PODSTAWOWA"].Value = brutto;
             this["BRUTTO"].Value = brutto;
 
@@ -173,6 +174,7 @@ namespace TalroVia.KadryPlace
                 blokada = false;
             }
 
+            blokada = false;
             return this["WYPLATA"].AsDecimal;
         }
 
