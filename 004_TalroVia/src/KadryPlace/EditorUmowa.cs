@@ -760,11 +760,11 @@ namespace TalroVia.KadryPlace
             }
 
             // Usuwanie ewentualnej obecności za okresy po zwolnieniu pracownika
-            if (this["ZWOLNIONY"].AsBoolean)
+            if (this["ZWOLNIONY"].AsBoolean && !this["DATA_ZWOLNIENIA"].IsNull)
             {
-                // When the dismissal flag is set, attendance and pay after the dismissal date are
-                // cut the same way as after the end date. Both cuts may run; the one with the
-                // earlier date wins.
+                // When the dismissal flag is set and a date is given, attendance and pay after the
+                // dismissal date are cut the same way as after the end date. Both cuts may run;
+                // the one with the earlier date wins.
                 DataBase.Command(string.Format("DELETE FROM OBECNOSC_DZIEN WHERE ID_OBECNOSC IN (SELECT ID_OBECNOSC FROM OBECNOSC WHERE ID_UMOWA = {0}) AND DATA > {1}", Id, Utils.ToOADateString(this["DATA_ZWOLNIENIA"].AsDateTime.Date)));
                 DataBase.Command(string.Format("DELETE FROM OBECNOSC WHERE ID_UMOWA = {0} AND (ROK > {1} OR ROK = {2} AND MIESIAC > {3})", Id, this["DATA_ZWOLNIENIA"].AsDateTime.Year, this["DATA_ZWOLNIENIA"].AsDateTime.Year, this["DATA_ZWOLNIENIA"].AsDateTime.Month));
                 DataBase.Command(string.Format("DELETE FROM WYPLATA WHERE ID_UMOWA = {0} AND (ROK > {1} OR ROK = {2} AND MIESIAC > {3})", Id, this["DATA_ZWOLNIENIA"].AsDateTime.Year, this["DATA_ZWOLNIENIA"].AsDateTime.Year, this["DATA_ZWOLNIENIA"].AsDateTime.Month));
