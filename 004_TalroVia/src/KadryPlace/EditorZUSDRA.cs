@@ -55,9 +55,7 @@ namespace TalroVia.KadryPlace
 
 			AddSeparator("III. INNE INFORMACJE");
 			AddDataField("1. Liczba ubezpieczonych", "#III|p1", EditorFieldType.Int, false, 0, "");
-			// This path is a single top-level "p", not under "III" like the rest of this section.
-			// Reading and writing both use the path exactly as given here.
-			AddDataField("2. Wniosek pracodawcy o dofinansowanie składek za osoby niepełnosprawne", "#p", EditorFieldType.VarChar, false, 0, "");
+			AddDataField("2. Wniosek pracodawcy o dofinansowanie składek za osoby niepełnosprawne", "#III|p2", EditorFieldType.VarChar, false, 0, "");
 			AddDataField("3. Stopa procentowa składek na ubezpieczenie wypadkowe", "#III|p3", EditorFieldType.Decimal, false, 0, "");
 
 			AddSeparator("IV. ZESTAWIENIE NALEŻNYCH SKŁADEK NA UBEZPIECZENIA SPOŁECZNE ORAZ ŹRÓDEŁ FINANSOWANIA");
