@@ -210,8 +210,8 @@ namespace TalroVia.KadryPlace
         public static bool KontraktMenedzerskiKoszt(object idKosztUzyskania)
         {
             int k = Utils.ToInt(idKosztUzyskania);
-            // Also true for PowiekszoneDojazdy (4), not only for KontraktMenedzerski (7).
-            return k == KontraktMenedzerski || k == PowiekszoneDojazdy;
+            // True only for KontraktMenedzerski (7).
+            return k == KontraktMenedzerski;
         }
     }
 
