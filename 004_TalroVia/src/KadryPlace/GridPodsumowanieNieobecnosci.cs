@@ -24,8 +24,8 @@ namespace TalroVia.KadryPlace
             SQL.AppendLine(DataFunctions.Alias("NIEOBECNOSC") + ".ID_NIEOBECNOSC, " + DataFunctions.Alias("NIEOBECNOSC") + ".NAZWA, COUNT(*) AS ILOSC");
             SQL.AppendLine("FROM NIEOBECNOSC " + DataFunctions.Alias("NIEOBECNOSC"));
             SQL.AppendLine("LEFT OUTER JOIN OBECNOSC_DZIEN " + DataFunctions.Alias("OBECNOSC_DZIEN") + " ON " + DataFunctions.Alias("OBECNOSC_DZIEN") + ".ID_NIEOBECNOSC = " + DataFunctions.Alias("NIEOBECNOSC") + ".ID_NIEOBECNOSC");
-            // The grouping keys must match the non-aggregate columns in the SELECT.
-            GroupBy = DataFunctions.Alias("NIEOBECNOSC") + ".ID_NIEOBECNOSC, " + DataFunctions.Alias("NIEOBECNOSC") + ".NAZWA";
+            // The grouping keys must cover the non-aggregate columns in the SELECT and the sort column.
+            GroupBy = DataFunctions.Alias("NIEOBECNOSC") + ".ID_NIEOBECNOSC, " + DataFunctions.Alias("NIEOBECNOSC") + ".NAZWA, " + DataFunctions.Alias("NIEOBECNOSC") + ".PRIORYTET";
             SortColumn = DataFunctions.Alias("NIEOBECNOSC") + ".PRIORYTET";
             IsInsert = false;
             IsDelete = false;
