@@ -217,9 +217,10 @@ namespace TalroVia.KadryPlace
                 // For example, O'Neil becomes O''Neil.
                 string imie = row["IMIE"].ToString().Replace("'", "''");
                 string nazwisko = row["NAZWISKO"].ToString().Replace("'", "''");
+                string pesel = row["PESEL"] == DBNull.Value ? "PESEL IS NULL" : String.Format("PESEL = '{0}'", row["PESEL"].ToString().Replace("'", "''"));
                 // Personal data for the new employee is copied from the first contract found with
-                // the same first name and surname.
-                DataRow row2 = DataBase.TopSelect("*", "UMOWA", String.Format("IMIE = '{0}' AND NAZWISKO = '{1}'", imie, nazwisko), "", "");
+                // the same first name, surname and PESEL.
+                DataRow row2 = DataBase.TopSelect("*", "UMOWA", String.Format("IMIE = '{0}' AND NAZWISKO = '{1}' AND {2}", imie, nazwisko, pesel), "", "");
                 if (row2 != null)
                 {
                     DataRow pracownik = DataBase.Insert("PRACOWNIK",
@@ -238,10 +239,10 @@ namespace TalroVia.KadryPlace
                             pracownik2["KONTO"] = row2["KONTO"];
                         });
                     
-                    // Every contract with that first name and surname is linked to the new
+                    // Every contract with that first name, surname and PESEL is linked to the new
                     // employee, together with its attendance lists and payrolls, which are matched
                     // through ID_UMOWA.
-                    DataTable umowy = DataBase.Select("*", "UMOWA", String.Format("IMIE = '{0}' AND NAZWISKO = '{1}'", imie, nazwisko), "", "", 0, 0);
+                    DataTable umowy = DataBase.Select("*", "UMOWA", String.Format("IMIE = '{0}' AND NAZWISKO = '{1}' AND {2}", imie, nazwisko, pesel), "", "", 0, 0);
                     foreach (DataRow umowa in umowy.Rows)
                     {
                         DataBase.Command(String.Format("UPDATE UMOWA SET ID_PRACOWNIK = {0} WHERE ID_UMOWA = {1}", pracownik["ID_PRACOWNIK"], umowa["ID_UMOWA"]));
