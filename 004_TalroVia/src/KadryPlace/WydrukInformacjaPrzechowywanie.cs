@@ -37,8 +37,7 @@ namespace TalroVia.KadryPlace
                 Abort("Nie można wydrukować informacji w sprawie przechowywania dokumentacji pracowniczej dla trwającej umowy.");
                 return;
             }
-            // OKRES1 defaults to the termination date itself; the user may edit it, and the edited
-            // value is what the printed sentence quotes.
+            // OKRES1 defaults to the termination date itself; the user may edit it.
             AddParameter("Od dnia", "InformacjaPrzechowywanie", "OKRES1", EditorFieldType.Date, Utils.ToDateTime(umowa["DATA_ZWOLNIENIA"]), true);
             // OKRES2 defaults to the last day of the termination year moved ten years ahead.
             // Example: termination on 2015-03-14 gives 2015-12-31, then 2025-12-31. The user may
@@ -113,9 +112,9 @@ namespace TalroVia.KadryPlace
             tabela3.NewRow();
             tabela3.Add(PrintFunctions.Text(" ", 100, 0, System.Drawing.StringAlignment.Near, true, System.Drawing.FontStyle.Regular, 8));
             tabela3.NewRow();
-            // The retention period ends on the OKRES1 parameter, not on a recomputed date, so
+            // The retention period ends on the OKRES2 parameter, not on a recomputed date, so
             // whatever the user entered is what is printed.
-            tabela3.Add(PrintFunctions.Text("- Pani/Pana dokumentacja pracownicza będzie przechowywana do " + Utils.ToDateString(GetParameter("InformacjaPrzechowywanie", "OKRES1").AsDateTime) + ".", 100, 0, System.Drawing.StringAlignment.Near, true, System.Drawing.FontStyle.Regular, 8));
+            tabela3.Add(PrintFunctions.Text("- Pani/Pana dokumentacja pracownicza będzie przechowywana do " + Utils.ToDateString(GetParameter("InformacjaPrzechowywanie", "OKRES2").AsDateTime) + ".", 100, 0, System.Drawing.StringAlignment.Near, true, System.Drawing.FontStyle.Regular, 8));
             tabela3.NewRow();
             tabela3.Add(PrintFunctions.Text(" ", 100, 0, System.Drawing.StringAlignment.Near, true, System.Drawing.FontStyle.Regular, 8));
             tabela3.NewRow();
