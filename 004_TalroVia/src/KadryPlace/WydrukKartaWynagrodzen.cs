@@ -396,7 +396,6 @@ namespace TalroVia.KadryPlace
                             table.Add(PrintFunctions.Text(Utils.ToDateString(new DateTime(rok, miesiac, 20).AddMonths(2)), 8.5f, .5f, StringAlignment.Near, true, FontStyle.Regular, 8));
                         table.Add(PrintFunctions.Text(Utils.ToCurrencyString(kwotaWyplat), 8.5f, .5f, StringAlignment.Far, true, FontStyle.Regular, 8));
                         table.Add(PrintFunctions.Text(Utils.ToCurrencyString(wyplata), 8.5f, .5f, StringAlignment.Far, true, FontStyle.Regular, 8));
-                        table.Close();
                     }
                 }
             }
