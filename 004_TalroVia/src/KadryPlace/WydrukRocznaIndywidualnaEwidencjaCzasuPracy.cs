@@ -179,12 +179,12 @@ namespace TalroVia.KadryPlace {
 
 			DataRow drUmowa = DataBase.TopSelect("*", "UMOWA", "ID_UMOWA = " + dane["ID_UMOWA"].ToString(), "", "");
 			// With no end of contract every month counts; otherwise only months up to and
-			// including the month of DATA_ZWOLNIENIA are printed, and the year of that date is not
-			// compared with ROK.
+			// including the month of DATA_ZWOLNIENIA are printed, unless that date falls in a
+			// year after ROK.
 			int iZwolniony = 12;
 
 			// drUmowa is indexed straight away, so a row must exist for ID_UMOWA.
-			if (Utils.ToBool(drUmowa["ZWOLNIONY"])) {
+			if (Utils.ToBool(drUmowa["ZWOLNIONY"]) && Utils.ToDate(drUmowa["DATA_ZWOLNIENIA"]).Year <= Utils.ToInt(dane["ROK"])) {
 				iZwolniony = Utils.ToDate(drUmowa["DATA_ZWOLNIENIA"]).Month;
 			}
 
