@@ -69,14 +69,15 @@ namespace TalroVia.KadryPlace
                         DataRow[] rs = obecnosci.Select(string.Format("ID_PRACOWNIK_UMOWY = {0} AND MIESIAC = {1}", r["ID_PRACOWNIK"], i));
                         if (rs.Length != 0)
                         {
-                            // Only the first attendance row found for a month is counted here.
-                            // Nieobecnosci instead sums every row.
-                            DataRow w = rs[0];
-
-                            // Hours and minutes are summed separately, and Utils.ToHours receives
-                            // both totals.
-                            g += Utils.ToInt(w[pole + "_G"]);
-                            m += Utils.ToInt(w[pole + "_M"]);
+                            // Every attendance row found for a month is counted here, as in
+                            // Nieobecnosci.
+                            foreach (DataRow w in rs)
+                            {
+                                // Hours and minutes are summed separately, and Utils.ToHours receives
+                                // both totals.
+                                g += Utils.ToInt(w[pole + "_G"]);
+                                m += Utils.ToInt(w[pole + "_M"]);
+                            }
                         }
                     }
 
