@@ -17,8 +17,8 @@ namespace TalroVia.Ksiega
         protected override void Create()
         {
             // inicjuj domyślne wartości roku i miesiąca
-            rok = 2024;
-            miesiac = 1;
+            rok = DateTime.Now.Year;
+            miesiac = DateTime.Now.Month;
             // sumy dla widocznych kolumn typu Float
             foreach (GridColumn gridColumn in GridColumns)
                 if (gridColumn.Visible && gridColumn.GridColumnType == GridColumnType.Float)
