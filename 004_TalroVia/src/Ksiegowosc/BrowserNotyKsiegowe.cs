@@ -30,10 +30,10 @@ namespace TalroVia.Ksiegowosc
 			// any the base adds.
 			base.Create();
 
-			// RODZAJ 1 is summed as expenses and 2 as income, matching the kind values used by the
+			// RODZAJ 1 is summed as income and 2 as expenses, matching the kind values used by the
 			// editor.
-			AddSum("Suma wydatków", "WARTOSC", "zł", "RODZAJ = 1");
-			AddSum("Suma przychodów", "WARTOSC", "zł", "RODZAJ = 2");
+			AddSum("Suma wydatków", "WARTOSC", "zł", "RODZAJ = 2");
+			AddSum("Suma przychodów", "WARTOSC", "zł", "RODZAJ = 1");
 
 			AddPrint("Nota księgowa", typeof(WydrukNotaKsiegowa), true, false);
 		}
@@ -64,7 +64,7 @@ namespace TalroVia.Ksiegowosc
 			AddDataField("Data wystawienia", "DATA_WYSTAWIENIA", EditorFieldType.Date, true);
 			AddDataField("Numer noty księgowej", "NUMER", EditorFieldType.String, true);
 
-			// Kind 1 gets the income label here, while the footer sums count kind 1 as expenses.
+			// Kind 1 gets the income label here, as the footer sums count kind 1 as income.
 			if (this["RODZAJ"].AsInt == 1)
 			{
 				AddDataField("Nazwa towaru, opłaty lub tytuł i źródło przychodu", "POZYCJA", EditorFieldType.Text, true);
