@@ -15,6 +15,7 @@ namespace TalroVia.Ksiegowosc
 
         public override void Create()
         {
+            base.Create();
             AddSection("Składki ZUS");
             AddDataField("Rok", "ROK", EditorFieldType.NumericBox, true, 0, "");
             AddDataField("Miesiąc", "MIESIAC", new Months(), true, null, false);
