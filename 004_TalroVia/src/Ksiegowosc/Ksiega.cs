@@ -589,7 +589,7 @@ namespace TalroVia.Ksiegowosc
             // The stock-count flag is tied to kind 3. The running summary leaves flagged rows out
             // of its sums.
             this["INWENTARYZACJA"].Value = this["RODZAJ"].AsInt == 3;
-            if (this["DATA_UJECIA"].IsNull)
+            if (this["DATA_UJECIA"].IsNull || this["RODZAJ"].AsInt == 3)
                 this["DATA_UJECIA"].Value = this["DATA"].Value;
             if (this["DATA_TERMIN"].IsNull)
                 this["DATA_TERMIN"].Value = this["DATA"].Value;
