@@ -245,9 +245,12 @@ namespace TalroVia.Ksiegowosc
                 return;
 
             long idVat = editor["ID_REJESTRVAT"].AsLong;
-            // A missing or non-positive id, or an id whose row no longer exists, is handled as a
-            // new entry.
+            // A missing or non-positive id, an id whose row no longer exists, or a row linked to
+            // another book entry, is handled as a new entry.
             DataRow vat = idVat > 0 ? DataBase.TopSelect("*", tabela, DataFunctions.WhereIdentity(tabela, idVat), "", "") : null;
+
+            if (vat != null && vat.Table.Columns.Contains("ID_KSIEGA") && Utils.ToLong(vat["ID_KSIEGA"]) > 0 && Utils.ToLong(vat["ID_KSIEGA"]) != Utils.ToLong(editor.Id))
+                vat = null;
 
             bool nowy = (vat == null);
             decimal kwota = rodzaj == 2 ? WartoscRozchodu(editor) : WartoscPrzychodu(editor);
@@ -301,6 +304,17 @@ namespace TalroVia.Ksiegowosc
             // instead of inserting another one. The first column of the row is taken as its
             // identity.
             editor["ID_REJESTRVAT"].Value = Utils.ToLong(vat[0]);
+
+            // A row left in the other register by this entry, after its RODZAJ changed, is offered
+            // for removal.
+            if (nowy && idVat > 0)
+            {
+                string innaTabela = rodzaj == 2 ? "VATSPRZEDAZ" : "VATZAKUPY";
+                DataRow stary = TabelaIstnieje(innaTabela) ? DataBase.TopSelect("*", innaTabela, DataFunctions.WhereIdentity(innaTabela, idVat), "", "") : null;
+
+                if (stary != null && stary.Table.Columns.Contains("ID_KSIEGA") && Utils.ToLong(stary["ID_KSIEGA"]) == Utils.ToLong(editor.Id))
+                    UsunPowiazanyVat(rodzaj == 2 ? 1 : 2, idVat);
+            }
         }
 
         /// <summary>
