@@ -179,7 +179,7 @@ namespace TalroVia.Ksiegowosc
 				if (row.IsNull("DATA_UJECIA") || row.IsNull("DATA_OTRZYMANIA")) continue;
 				DateTime dataUjecia = Utils.ToDateTime(row["DATA_UJECIA"]);
 				DateTime dataOtrzymania = Utils.ToDateTime(row["DATA_OTRZYMANIA"]);
-				if (Utils.MonthToQuarter(dataUjecia.Month) != Utils.MonthToQuarter(dataOtrzymania.Month)) continue;
+				if (dataUjecia.Year != dataOtrzymania.Year || Utils.MonthToQuarter(dataUjecia.Month) != Utils.MonthToQuarter(dataOtrzymania.Month)) continue;
 				row.BeginEdit();
 				row["DATA_UJECIA"] = dataOtrzymania;
 				DataBase.Post(row);
