@@ -238,7 +238,7 @@ namespace TalroVia.Ksiegowosc
             int rokDo;
             rokOd = System.DateTime.Now.Year;
             rokDo = System.DateTime.Now.Year;
-            if (dataRow != null)
+            if (dataRow != null && !(dataRow["ROK_OD"] is System.DBNull) && !(dataRow["ROK_DO"] is System.DBNull))
             {
                 rokOd = Utils.ToInt(dataRow["ROK_OD"]);
                 rokDo = Utils.ToInt(dataRow["ROK_DO"]);
