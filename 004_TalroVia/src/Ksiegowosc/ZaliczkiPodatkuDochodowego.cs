@@ -726,9 +726,11 @@ namespace TalroVia.Ksiegowosc
                 }
 
                 // Above 120000, the excess is taxed at 0.32 plus a fixed 10800 with the allowance
-                // or 14400 without. Example: a base of 150000 gives 9600 + 10800 = 20400 before
-                // deductions.
-                return (wynik - 120000) * (decimal)0.32 - sumaOdliczen + (kwotaWolna ? (decimal)10800 : (decimal)14400);
+                // or 14400 without (15300 or 20400 before June 2022). Example: a base of 150000
+                // gives 9600 + 10800 = 20400 before deductions.
+                decimal stawkaProgu = okresDo.Year == 2022 && okresDo.Month < 6 ? (decimal)0.17 : (decimal)0.12;
+                decimal kwotaProgu = okresDo.Year == 2022 && okresDo.Month < 6 ? (decimal)5100 : (decimal)3600;
+                return (wynik - 120000) * (decimal)0.32 - sumaOdliczen + 120000 * stawkaProgu - (kwotaWolna ? kwotaProgu : 0);
             }
             if (okresDo.Year > 2019)
                 return PodatekWedlugSkali(wynik, sumaOdliczen, kwotaWolna, (decimal)0.17, 85528, (decimal)14539.76, (decimal)525.12);
