@@ -123,7 +123,7 @@ namespace TalroVia.Rachunek
       AddDataField("Wyrównanie pieczęci", "Wydruk", "PieczecRownaj", new WyrownanieWydruk(), false);
 
       // The fiscal printer and accounting sections exist only under WinForms. ValueChanged and
-      // AbsoluteValidation still index those fields by name on every platform.
+      // AbsoluteValidation index those fields by name only under WinForms.
       if (Utils.IsWinForms)
       {
         AddSection("Drukarka fiskalna", "fiscal.png");
@@ -230,18 +230,24 @@ namespace TalroVia.Rachunek
       // notifications are locked. The numbering mask is editable only when the numbering kind is
       // 3.
       this["Dokumenty.Maska.1"].Enabled = this["Dokumenty.Numeracja.1"].AsInt == 3;
-      this["DrukarkaFiskalna.Protokol"].Enabled = this["DrukarkaFiskalna.Obsluga"].AsBoolean;
-      this["DrukarkaFiskalna.Port"].Enabled = this["DrukarkaFiskalna.Protokol"].Enabled;
-      this["DrukarkaFiskalna.StronaKodowa"].Enabled = this["DrukarkaFiskalna.Protokol"].Enabled;
+      if (Utils.IsWinForms)
+      {
+        this["DrukarkaFiskalna.Protokol"].Enabled = this["DrukarkaFiskalna.Obsluga"].AsBoolean;
+        this["DrukarkaFiskalna.Port"].Enabled = this["DrukarkaFiskalna.Protokol"].Enabled;
+        this["DrukarkaFiskalna.StronaKodowa"].Enabled = this["DrukarkaFiskalna.Protokol"].Enabled;
+      }
       this["Wydruk.Logo"].Enabled = this["Wydruk.JestLogo"].AsBoolean;
       this["Wydruk.LogoSzerokosc"].Enabled = this["Wydruk.Logo"].Enabled;
       this["Wydruk.LogoRownaj"].Enabled = this["Wydruk.Logo"].Enabled;
       this["Wydruk.Pieczec"].Enabled = this["Wydruk.JestPieczec"].AsBoolean;
       this["Wydruk.PieczecSzerokosc"].Enabled = this["Wydruk.Pieczec"].Enabled;
       this["Wydruk.PieczecRownaj"].Enabled = this["Wydruk.Pieczec"].Enabled;
-      this["Ksiegowanie.ProgramKsiegowy"].Enabled = this["Ksiegowanie.Integracja"].AsBoolean;
-      this["Ksiegowanie.BazaDanych"].Enabled = this["Ksiegowanie.ProgramKsiegowy"].Enabled;
-      this["Ksiegowanie.AutomatycznaKsiegowanie"].Enabled = this["Ksiegowanie.ProgramKsiegowy"].Enabled;
+      if (Utils.IsWinForms)
+      {
+        this["Ksiegowanie.ProgramKsiegowy"].Enabled = this["Ksiegowanie.Integracja"].AsBoolean;
+        this["Ksiegowanie.BazaDanych"].Enabled = this["Ksiegowanie.ProgramKsiegowy"].Enabled;
+        this["Ksiegowanie.AutomatycznaKsiegowanie"].Enabled = this["Ksiegowanie.ProgramKsiegowy"].Enabled;
+      }
       this["KSeF.Token2"].Enabled = this["KSeF.AuthorizationMethod"].AsInt == 2;
       this["KSeF.Podpis.Domyslny"].Enabled = this["KSeF.AuthorizationMethod"].AsInt == 1;
     }
@@ -284,7 +290,7 @@ namespace TalroVia.Rachunek
         return false;
       }
 
-      if (this["Ksiegowanie.Integracja"].AsBoolean)
+      if (Utils.IsWinForms && this["Ksiegowanie.Integracja"].AsBoolean)
       {
         // With integration on, program 0 counts as none chosen. The database check is reached only
         // once a program is chosen.
