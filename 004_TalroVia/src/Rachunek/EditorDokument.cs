@@ -815,7 +815,10 @@ namespace TalroVia.Rachunek
 								}
 								DataBase.Post(pozycja);
 							}
-							browserPozycje.Open();
+							if (browserPozycje != null)
+							{
+								browserPozycje.Open();
+							}
 							return;
 						}
 						if (editorField.ColumnName == "DNI_TERMIN")
