@@ -190,9 +190,12 @@ namespace TalroVia.Rachunek
                 // type makes the cast throw.
                 x509Certificate = (X509Certificate)pemReader.ReadObject();
             }
-            x509Encoded = x509Certificate.GetEncoded();
-            odciskPalca = DigestUtilities.CalculateDigest("SHA-256", x509Encoded);
-            Settings.WriteString("KSeF.Certyfikat", "OdciskPalca", BitConverter.ToString(odciskPalca).Replace("-", "").ToLower());
+            if (x509Certificate != null)
+            {
+                x509Encoded = x509Certificate.GetEncoded();
+                odciskPalca = DigestUtilities.CalculateDigest("SHA-256", x509Encoded);
+                Settings.WriteString("KSeF.Certyfikat", "OdciskPalca", BitConverter.ToString(odciskPalca).Replace("-", "").ToLower());
+            }
 
             // The offline certificate is handled the same way as the main one, but it is read and
             // stored under its own keys.
@@ -201,9 +204,12 @@ namespace TalroVia.Rachunek
                 var pemReader = new PemReader(stringReader);
                 x509Certificate = (X509Certificate)pemReader.ReadObject();
             }
-            x509Encoded = x509Certificate.GetEncoded();
-            odciskPalca = DigestUtilities.CalculateDigest("SHA-256", x509Encoded);
-            Settings.WriteString("KSeF.CertyfikatOffline", "OdciskPalca", BitConverter.ToString(odciskPalca).Replace("-", "").ToLower());
+            if (x509Certificate != null)
+            {
+                x509Encoded = x509Certificate.GetEncoded();
+                odciskPalca = DigestUtilities.CalculateDigest("SHA-256", x509Encoded);
+                Settings.WriteString("KSeF.CertyfikatOffline", "OdciskPalca", BitConverter.ToString(odciskPalca).Replace("-", "").ToLower());
+            }
         }
 
         private void ResetSesji()
