@@ -3,6 +3,7 @@ namespace TalroVia.Rachunek
 	using System;
 	using System.Data;
 	using System.Collections.ObjectModel;
+	using System.Text.RegularExpressions;
 	using System.Drawing;
 	using Galnevex.Library;
 
@@ -333,10 +334,10 @@ namespace TalroVia.Rachunek
 			else
 				text = value.ToString();
 
-			// Replace is plain substring replacement, so a tag that is a prefix of a longer tag
-			// (for example "@NUMER" inside "@NUMER_X") also rewrites part of the longer tag if
-			// inserted first.
-			tekst = tekst.Replace(tag, text);
+			// A tag is replaced only where no letter, digit or underscore follows it, so a tag that
+			// is a prefix of a longer tag (for example "@NUMER" inside "@NUMER_X") leaves the
+			// longer tag intact.
+			tekst = Regex.Replace(tekst, Regex.Escape(tag) + @"(?!\w)", m => text);
 		}
 
 		/// <summary>
