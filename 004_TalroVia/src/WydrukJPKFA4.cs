@@ -596,8 +596,8 @@ public class WydrukJPKFA4 : WydrukFormularza
                 KoniecWiersza();
             }
 
-            // P_19A, P_19B and P_19C are guarded through ToBool, like the flags above them.
-            if (Utils.ToBool(DaneXML("P_19A")))
+            // P_19A, P_19B and P_19C are text fields, tested for content rather than through ToBool.
+            if (DaneXML("P_19A") != "")
             {
                 PoczatekWiersza();
                 DodajWypelnienie(6, "");
@@ -606,8 +606,8 @@ public class WydrukJPKFA4 : WydrukFormularza
                 KoniecWiersza();
             }
 
-            // This row goes through ToBool in the same way as P_19A.
-            if (Utils.ToBool(DaneXML("P_19B")))
+            // This row is tested for text in the same way as P_19A.
+            if (DaneXML("P_19B") != "")
             {
                 PoczatekWiersza();
                 DodajWypelnienie(6, "");
@@ -616,8 +616,8 @@ public class WydrukJPKFA4 : WydrukFormularza
                 KoniecWiersza();
             }
 
-            // This row goes through ToBool in the same way as P_19A.
-            if (Utils.ToBool(DaneXML("P_19C")))
+            // This row is tested for text in the same way as P_19A.
+            if (DaneXML("P_19C") != "")
             {
                 PoczatekWiersza();
                 DodajWypelnienie(6, "");
@@ -758,8 +758,8 @@ public class WydrukJPKFA4 : WydrukFormularza
                 KoniecWiersza();
             }
 
-            // P_106E_3A is guarded through ToBool.
-            if (Utils.ToBool(DaneXML("P_106E_3A")))
+            // P_106E_3A is a text field, tested for content.
+            if (DaneXML("P_106E_3A") != "")
             {
                 PoczatekWiersza();
                 DodajWypelnienie(6, "");
