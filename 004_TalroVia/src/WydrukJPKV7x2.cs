@@ -321,6 +321,11 @@ namespace TalroVia
 			UtworzPodsekcje("D.3. PODATEK NALICZONY - DO ODLICZENIA");
 			PoczatekWiersza();
 			DodajWypelnienie(6);
+			DodajOpis("Wysokość podatku naliczonego z tytułu korekty podatku naliczonego od nabycia towarów i usług zaliczanych u podatnika do środków trwałych", 72);
+			DodajKwota("P_44", "P_44");
+			KoniecWiersza();
+			PoczatekWiersza();
+			DodajWypelnienie(6);
 			DodajOpis("Wysokość podatku naliczonego z tytułu korekty podatku naliczonego od nabycia pozostałych towarów i usług", 72);
 			DodajKwota("P_45", "P_45");
 			KoniecWiersza();
@@ -394,9 +399,9 @@ namespace TalroVia
 			PoczatekWiersza();
 			DodajWypelnienie(6);
 			DodajOpis("Zaliczenie zwrotu podatku na poczet przyszłych zobowiązań podatkowych", 72);
-			// The second argument here is a fixed caption in place of a field name, so this line
-			// prints the same regardless of the data.
-			DodajTekst("P_59", "X tak");
+			// The second argument here is the field name, so this line prints the option as set
+			// in the data.
+			DodajTekst("P_59", "P_59");
 			KoniecWiersza();
 			PoczatekWiersza();
 			DodajWypelnienie(6);
