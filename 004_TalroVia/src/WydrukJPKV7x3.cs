@@ -395,7 +395,13 @@ namespace TalroVia
             }
             UtworzPodsekcje("D.3. PODATEK NALICZONY - DO ODLICZENIA");
             {
-
+                PoczatekWiersza();
+                {
+                    DodajWypelnienie(6, "");
+                    DodajOpis("Wysokość podatku naliczonego z tytułu korekty podatku naliczonego od nabycia towarów i usług zaliczanych u podatnika do środków trwałych", 72);
+                    DodajKwota("P_44", "P_44", 22);
+                }
+                KoniecWiersza();
                 PoczatekWiersza();
                 {
                     DodajWypelnienie(6, "");
