@@ -247,8 +247,13 @@ namespace TalroVia
             UtworzPodsekcje("C3. PODATEK NALICZONY - DO ODLICZENIA");
             PoczatekWiersza();
             DodajWypelnienie(6);
+            DodajOpis("Korekta podatku naliczonego od nabycia środków trwałych", 72);
+            DodajKwota("47.", "P_47", 22);
+            KoniecWiersza();
+
+            PoczatekWiersza();
+            DodajWypelnienie(6);
             DodajOpis("Korekta podatku naliczonego od pozostałych nabyć", 72);
-            // Box 47 is never added between 46 and 48, so no row prints for it.
             DodajKwota("48.", "P_48", 22);
             KoniecWiersza();
 
