@@ -214,8 +214,13 @@ namespace TalroVia
             DodajKwota("45.", "P_45");
             DodajKwota("46.", "P_46");
             KoniecWiersza();
-            // Box 47 has no row; box numbering jumps from 46 to 48.
+            // Boxes 47 and 48 each print on their own row, in order.
             UtworzPodsekcje("C3. PODATEK NALICZONY - DO ODLICZENIA");
+            PoczatekWiersza();
+            DodajWypelnienie(6);
+            DodajOpis("Korekta podatku naliczonego od nabycia środków trwałych", 72);
+            DodajKwota("47.", "P_47");
+            KoniecWiersza();
             PoczatekWiersza();
             DodajWypelnienie(6);
             DodajOpis("Korekta podatku naliczonego od pozostałych nabyć", 72);
