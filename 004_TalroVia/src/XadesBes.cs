@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Xml.XPath;
 namespace TalroVia
@@ -35,7 +36,7 @@ namespace TalroVia
                     break;
                 }
             }
-            return Sign(value, cert, DateTime.Now);
+            return Sign(value, cert, DateTime.UtcNow);
         }
 		public string Sign(string value, X509Certificate2 certificate, DateTime signingTime)
 		{
@@ -128,9 +129,9 @@ namespace TalroVia
 				"<ds:Object xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" Id=\"{5}\" MimeType=\"text/xml\">{0}</ds:Object>" +
 				"</ds:Signature>";
 
-            // Only the lowercase "utf-8" declaration is removed. A declaration in any other form
-            // would stay inside ds:Object and the resulting XML could fail to parse.
-            value = value.Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
+            // A leading XML declaration is removed, whatever its form, so that it does not stay
+            // inside ds:Object.
+            value = Regex.Replace(value, @"^\s*<\?xml\s[^>]*\?>", "");
 			// {0} is replaced first, so text inside value that looks like {1} or {15} is also
 			// replaced by the calls that follow.
 			string signatureUnsigned = signatureTemplate.Replace("{0}", value);
