@@ -158,9 +158,9 @@ namespace Galnevex.Library
 
 							if (excludedTables.IndexOf("," + DataRelation.ChildTable.TableName + ",") < 0)
 							{
-								// id is the original parent id, so children are read from the
+								// The source row's id is passed, so children are read from the
 								// source row, not the copy.
-								Clone(DataRelation.ChildTable.TableName, id, true, true, tableName, Utils.ToLong(NewDataRow[0]), excludedTables);
+								Clone(DataRelation.ChildTable.TableName, Utils.ToLong(DataRow[0]), true, true, tableName, Utils.ToLong(NewDataRow[0]), excludedTables);
 							}
 						}
 					}
@@ -308,8 +308,7 @@ namespace Galnevex.Library
 
 		public static DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0, int offset = 0)
 		{
-			// offset is accepted but never passed on to the driver.
-			return dataBaseDriver.Select(fields, from, where, orderBy, groupBy, limit);
+			return dataBaseDriver.Select(fields, from, where, orderBy, groupBy, limit, offset);
 		}
 
 		public static DataRow TopSelect(string fields, string from, string where = "", string orderBy = "", string groupBy = "")
