@@ -259,7 +259,7 @@ namespace Galnevex.Library
                                 // The cloud service answers with JSON. A Status of 0 means the
                                 // credentials were accepted, and the connection parameters are
                                 // taken from that reply.
-                                var jsonParser = new JSONParser(Internet.Get("https://www.service.example/webservices/sqlaccess?login=" + xmlParser["Login"] + "&password=" + xmlParser["Password"], null, ""));
+                                var jsonParser = new JSONParser(Internet.Get("https://www.service.example/webservices/sqlaccess?login=" + Uri.EscapeDataString(xmlParser["Login"].ToString()) + "&password=" + Uri.EscapeDataString(xmlParser["Password"].ToString()), null, ""));
                                 if (Utils.ToInt(jsonParser["Status"]) == 0)
                                 {
                                     return "Server=" + jsonParser["Server"] + ";Port=" + jsonParser["Port"]
@@ -310,9 +310,9 @@ namespace Galnevex.Library
                     {
                         index2 = text.Length;
                     }
-                    // The test is index1 > 0, not >= 0, so a key at the very start of the file is
-                    // ignored and the default database name is kept.
-                    if (index1 > 0)
+                    // The test is index1 >= 0, so a key at the very start of the file is also
+                    // honoured; without the key the default database name is kept.
+                    if (index1 >= 0)
                     {
                         databaseFileName = text.Substring(index1 + 13, index2 - index1 - 13);
                     }
