@@ -3,6 +3,7 @@ using System.Data;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 
 namespace Galnevex.Library
@@ -210,7 +211,7 @@ namespace Galnevex.Library
                     var index2 = query.LastIndexOf(",", index1);
                     if (index2 < 0)
                     {
-                        index2 = query.LastIndexOf(" ", index1);
+                        index2 = query.LastIndexOf(" ", index1 - 1);
                     }
                     index2++;
                     return query.Substring(index2, index1 - index2);
@@ -308,9 +309,9 @@ namespace Galnevex.Library
         // Wyszukiwanie w bazie - porównanie identycznych wartości numerycznych
         public static string WhereEquals(string field, float value)
         {
-            // float.ToString follows the current culture. Where the decimal separator is a comma,
-            // this produces invalid SQL such as "X = 1,5".
-            return field + " = " + value.ToString();
+            // The value is formatted with the invariant culture, so the decimal separator is
+            // always a dot.
+            return field + " = " + value.ToString(CultureInfo.InvariantCulture);
         }
 
         // Wyszukiwanie w bazie - porównanie identycznych wartości numerycznych
@@ -417,9 +418,9 @@ namespace Galnevex.Library
                 }
                 else
                 {
-                    // Non-string values go through ToString, so their format depends on the
-                    // current culture, for example for decimals and dates.
-                    data = dataTable.Select(fieldName + " = " + value.ToString());
+                    // Non-string values are formatted with the invariant culture; dates are
+                    // written as #...# literals.
+                    data = dataTable.Select(fieldName + " = " + (value is DateTime ? "#" + ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fffffff", CultureInfo.InvariantCulture) + "#" : Convert.ToString(value, CultureInfo.InvariantCulture)));
                 }
             }
             if (data.Length > 0)
@@ -680,9 +681,13 @@ namespace Galnevex.Library
         {
             foreach (DataColumn dataColumn in dataRow.Table.Columns)
             {
+                if (dataRow.IsNull(dataColumn) && dataColumn.DataType != typeof(string))
+                {
+                    continue;
+                }
                 var value = dataRow[dataColumn.ColumnName].ToString();
-                // Quotes are doubled in every column, and each value is written back as a string.
-                // Running this twice doubles them again.
+                // Quotes are doubled in every column except empty non-text ones, and each value is
+                // written back as a string. Running this twice doubles them again.
                 value = value.Replace("'", "''");
                 dataRow[dataColumn.ColumnName] = value;
             }
