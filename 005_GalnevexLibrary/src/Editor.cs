@@ -455,7 +455,7 @@ public class Editor : Base
             SetDefault();
             foreach (DataColumn dataColumn in dataRow.Table.Columns)
             {
-                // On SQLite a field whose text is exactly "True" or "False" is stored as 1 or -1
+                // On SQLite a field whose text is exactly "True" or "False" is stored as 1 or 0
                 // and the column-type conversion below is skipped for it.
                 if (DataBase.DataBaseEngine == DataBaseEngine.SQLite)
                 {
@@ -467,7 +467,7 @@ public class Editor : Base
                         }
                         else
                         {
-                            dataRow[dataColumn.ColumnName] = -1;
+                            dataRow[dataColumn.ColumnName] = 0;
                         }
                         continue;
                     }
