@@ -380,7 +380,7 @@ namespace Galnevex.Library
             || editorFieldType == EditorFieldType.Float3 || editorFieldType == EditorFieldType.Float4 || editorFieldType == EditorFieldType.Float5
             || editorFieldType == EditorFieldType.Float6 || editorFieldType == EditorFieldType.Float7 || editorFieldType == EditorFieldType.Float8)
               this.value = Utils.CorrectFloat(value);
-            else if (editorFieldType == EditorFieldType.PrefixUE)
+            else if (editorFieldType == EditorFieldType.PrefixUE && value != null)
               this.value =  value.ToString().ToUpper();
             else
               this.value = value;
