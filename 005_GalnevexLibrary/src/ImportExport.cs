@@ -108,7 +108,7 @@ namespace Galnevex.Library
 
                     // Tworzenie katalogu dla zapisu pliku
                     var directory = Path.GetDirectoryName(fileName);
-                    if (!Directory.Exists(directory))
+                    if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                     {
                         Directory.CreateDirectory(directory);
                     }
@@ -122,7 +122,7 @@ namespace Galnevex.Library
                     target.Close();
                     DataBase.Open(DataBase.FileName);
                 }
-                else if (Path.GetExtension(fileName) == ".mdb")
+                else if (Path.GetExtension(fileName) == ".mdb" || Path.GetExtension(fileName) == ".db")
                 {
                     DataBase.Close();
                     // File.Copy does not overwrite, so an existing target file leads to Error. Any
