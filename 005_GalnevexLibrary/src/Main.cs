@@ -200,14 +200,31 @@ namespace Galnevex.Library
             }
         }
 
+        private bool TryReorganization(string sql)
+        {
+            try
+            {
+                DataBase.Command(sql);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         protected void DropNull(string table, string field, string type)
         {
             Reorganization("DROP INDEX " + field + " ON " + table);
-            Reorganization("ALTER TABLE " + table + " ADD TEMP " + type);
-            Reorganization("UPDATE " + table + " SET TEMP = " + field);
+            if (!TryReorganization("ALTER TABLE " + table + " ADD TEMP " + type) || !TryReorganization("UPDATE " + table + " SET TEMP = " + field))
+            {
+                return;
+            }
             Reorganization("ALTER TABLE " + table + " DROP " + field);
-            Reorganization("ALTER TABLE " + table + " ADD " + field + " " + type);
-            Reorganization("UPDATE " + table + " SET " + field + " = TEMP");
+            if (!TryReorganization("ALTER TABLE " + table + " ADD " + field + " " + type) || !TryReorganization("UPDATE " + table + " SET " + field + " = TEMP"))
+            {
+                return;
+            }
             Reorganization("ALTER TABLE " + table + " DROP TEMP");
             Reorganization("CREATE INDEX " + field + " ON " + table + " (" + field + ")");
         }
@@ -215,19 +232,25 @@ namespace Galnevex.Library
         protected void DropNull(int version, string table, string field, string type)
         {
             Reorganization(version, "DROP INDEX " + field + " ON " + table);
-            Reorganization(version, "ALTER TABLE " + table + " ADD TEMP " + type);
-            Reorganization(version, "UPDATE " + table + " SET TEMP = " + field);
+            if (lastVersion < version && (!TryReorganization("ALTER TABLE " + table + " ADD TEMP " + type) || !TryReorganization("UPDATE " + table + " SET TEMP = " + field)))
+            {
+                return;
+            }
             Reorganization(version, "ALTER TABLE " + table + " DROP " + field);
-            Reorganization(version, "ALTER TABLE " + table + " ADD " + field + " " + type);
-            Reorganization(version, "UPDATE " + table + " SET " + field + " = TEMP");
+            if (lastVersion < version && (!TryReorganization("ALTER TABLE " + table + " ADD " + field + " " + type) || !TryReorganization("UPDATE " + table + " SET " + field + " = TEMP")))
+            {
+                return;
+            }
             Reorganization(version, "ALTER TABLE " + table + " DROP TEMP");
             Reorganization(version, "CREATE INDEX " + field + " ON " + table + " (" + field + ")");
         }
 
         protected void RenameColumn(string table, string name, string newName, string type)
         {
-            Reorganization("ALTER TABLE " + table + " ADD " + newName + " " + type);
-            Reorganization("UPDATE " + table + " SET " + newName + " = " + name);
+            if (!TryReorganization("ALTER TABLE " + table + " ADD " + newName + " " + type) || !TryReorganization("UPDATE " + table + " SET " + newName + " = " + name))
+            {
+                return;
+            }
             Reorganization("ALTER TABLE " + table + " DROP " + name);
         }
 
