@@ -674,8 +674,8 @@ namespace Galnevex.Library
             this.pageMaps.Clear();
             this.pageMaps.Add(0);
 
-            // The last object is never measured, so it cannot trigger a new page on its own.
-            for (int index = 0; index < objects.Count - 1; index++)
+            // Every object is measured, including the last, so each one can trigger a new page.
+            for (int index = 0; index < objects.Count; index++)
             {
                 float objectHeight = objects[index].Height;
 
