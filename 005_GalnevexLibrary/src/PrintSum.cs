@@ -20,7 +20,7 @@ namespace Galnevex.Library
         private decimal value;
 
         public PrintSum(Printer printer, string columnName, object value, float width = 0, float margin = 0.5f, string fontFamily = "Arial", FontStyle fontStyle = FontStyle.Regular, int fontSize = 8)
-            : base(printer, "", width, margin, StringAlignment.Far, false, fontFamily, fontStyle, fontSize == 0 ? 8 : fontSize)
+            : base(printer, value != null && Utils.ToDecimal(value) != 0 && fontSize > 0 ? Utils.ToDecimal(value).ToString("N2") : "", width, margin, StringAlignment.Far, false, fontFamily, fontStyle, fontSize == 0 ? 8 : fontSize)
         {
             isSum = true;
             this.columnName = columnName;
