@@ -201,6 +201,15 @@ namespace Galnevex.Library
                     mail.CC.Add(new MailAddress(this["CC"].AsString, this["CC"].AsString));
                 }
 
+                if (this["SEND_COPY"].AsBoolean)
+                {
+                    mail.Bcc.Add(mail.From);
+                }
+                if (this["CONFIRM"].AsBoolean)
+                {
+                    mail.Headers.Add("Disposition-Notification-To", mail.From.Address);
+                }
+
                 mail.Subject    = this["SUBJECT"].AsString;
                 mail.Body       = this["CONTENT"].AsString.Replace("\r\n", "<br />");
                 mail.IsBodyHtml = true;
