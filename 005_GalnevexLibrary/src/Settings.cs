@@ -135,7 +135,11 @@ namespace Galnevex.Library
 
 					foreach (DataRow row in rows)
 						if (row.RowState == DataRowState.Added || row.RowState == DataRowState.Modified)
+						{
 							DataBase.Post(row);
+							if (!useTransaction)
+								row.AcceptChanges();
+						}
 
 					if (useTransaction)
 						DataBase.Commit();
@@ -254,9 +258,15 @@ namespace Galnevex.Library
 				return;
 			}
 
-			if (value is float || value is decimal || value is double)
+			if (value is float)
 			{
 				WriteFloat(section, key, Utils.ToFloat(value));
+				return;
+			}
+
+			if (value is decimal || value is double)
+			{
+				WriteString(section, key, value.ToString());
 				return;
 			}
 
