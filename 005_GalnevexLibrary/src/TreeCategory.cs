@@ -119,6 +119,7 @@ namespace Galnevex.Library
             if (treeElement.Level == 0)
             {
                 SelectedConditional = "";
+                SelectedText = "";
             }
             else
             {
@@ -155,6 +156,9 @@ namespace Galnevex.Library
             {
                 if (item.Level <= 0)
                 {
+                    SelectedConditional = "";
+                    SelectedText = "";
+                    SelectedRows.Clear();
                     break;
                 }
 
