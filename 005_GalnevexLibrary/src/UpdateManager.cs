@@ -13,6 +13,7 @@ namespace Galnevex.Library
     {
         private static bool isDownloaded;
         private static bool isDownloading;
+        private static readonly object downloadLock = new object();
 
         private static void DownloadFiles()
         {
@@ -51,7 +52,29 @@ namespace Galnevex.Library
 
         public static void Download()
         {
-            Thread thread = new Thread(DownloadFiles);
+            lock (downloadLock)
+            {
+                if (isDownloading)
+                {
+                    return;
+                }
+                isDownloading = true;
+            }
+
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    DownloadFiles();
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    isDownloading = false;
+                }
+            });
             thread.Start();
         }
 
