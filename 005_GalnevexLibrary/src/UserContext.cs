@@ -109,6 +109,9 @@ namespace Galnevex.Library
         public static void Logout()
         {
             OperationRegister.PutRegister("Wylogowanie");
+            isLogged = false;
+            name = "";
+            user = null;
         }
 
         /// <summary>
