@@ -54,7 +54,7 @@ namespace Galnevex.Library
             int pos = content.IndexOf(tag, contentPos);
 
             // Musi mieć za sobą znak > lub spację - znaczy to, że jest to pełny tag
-            if (pos>=0 && content[pos+tag.Length]!='>' && content[pos + tag.Length]!=' ')
+            while (pos>=0 && content[pos+tag.Length]!='>' && content[pos + tag.Length]!=' ')
                 pos = content.IndexOf(tag, pos+1);
 
             if (pos >= 0)
