@@ -127,6 +127,8 @@ namespace TalroVia.Rachunek.WinForms
         drukarka = new Galnevex.WinForms.Thermal();
 
       drukarka.Otworz();
+      try
+      {
 
       System.Data.DataTable pozycje = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + this.Browser.Id.ToString(), "", "", 0);
 
@@ -139,7 +141,11 @@ namespace TalroVia.Rachunek.WinForms
 
       drukarka.FormaPlatnosci(naglowek["PLATNOSC_IDENTYFIKATOR"].ToString(), Utils.ToDecimal(naglowek["WARTOSC"]));
       drukarka.Stop(Utils.ToDecimal(naglowek["WARTOSC"]), Utils.ToDecimal(naglowek["WARTOSC"]));
-      drukarka.Zamknij();
+      }
+      finally
+      {
+        drukarka.Zamknij();
+      }
 
       // The flag is written only after the printer is closed, so an exception earlier leaves the
       // document unmarked.
