@@ -426,6 +426,8 @@ namespace TalroVia.Rachunek.WinForms
 
 
             // drobna korekta..
+            if (this.Editor.GetSection(sekcjaNabywcy) != null)
+            {
             this.LastParentControl = (Control)this.tabControlKontrahent.TabPages[sekcjaNabywcy]; // bez tego odejmowanko bez sensu
             // The buyer page sits in a group of leftHeight, so this button is sized from
             // iFieldsCount1.
@@ -437,6 +439,7 @@ namespace TalroVia.Rachunek.WinForms
             this.LastButton.Font = new Font("Segoe UI", Schemas.TextScale(9));
             this.LastButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.LastButton.FlatStyle = FlatStyle.Flat;
+            }
 
             // Pesel i NIP
             TextBox contractorNIP = this.GetControl("PLATNIK_PESEL") as TextBox;
@@ -472,6 +475,8 @@ namespace TalroVia.Rachunek.WinForms
             this.LastButton.Name = ("Button_NIPPESEL");
 
             // drobna korekta..
+            if (this.Editor.GetSection(sekcjaAdresata) != null)
+            {
             this.LastParentControl = (Control)this.tabControlKontrahent.TabPages[sekcjaAdresata]; // bez tego odejmowanko bez sensu
             // The addressee page gets the same button layout as the buyer's, also sized from
             // iFieldsCount1.
@@ -483,6 +488,7 @@ namespace TalroVia.Rachunek.WinForms
             this.LastButton.Font = new Font("Segoe UI", Schemas.TextScale(9));
             this.LastButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.LastButton.FlatStyle = FlatStyle.Flat;
+            }
 
 
             int yDiff = 0;
