@@ -474,7 +474,7 @@ namespace ConnectionConfig
                             }
                             else
                             {
-                                new Exception("UWAGA NIEOPROGRAMOWANY TYP DANYCH: " + dataColumn.DataType.Name + " " + dataColumn.MaxLength);
+                                throw new Exception("UWAGA NIEOPROGRAMOWANY TYP DANYCH: " + dataColumn.DataType.Name + " " + dataColumn.MaxLength);
                             }
                         }
                         // Up to here every column's name and type have been appended, separated by
