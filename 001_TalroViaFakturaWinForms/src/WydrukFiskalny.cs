@@ -73,6 +73,8 @@ namespace TalroVia.Faktura.WinForms
 			DataTable tableZestVAT = DataBase.Select("Z.*, V.PTU", "ZESTAWIENIE_VAT Z LEFT OUTER JOIN VAT V ON V.IDENTYFIKATOR = Z.VAT_IDENTYFIKATOR", "Z.RODZAJ = 1 AND Z.ID_NAGLOWEK = " + rowNaglowek["ID_NAGLOWEK"].ToString(), "", "", 0);
 			int liczbaLinii = (Dokument.Zaliczka(rowNaglowek["ID_DOKUMENT"]) || Dokument.Koncowa(rowNaglowek["ID_DOKUMENT"])) ? tableZestVAT.Rows.Count : tablePozycja.Rows.Count;
 			wydruk.Otworz();
+			try
+			{
 			if (Settings.ReadBool("DrukarkaFiskalna", "NumerySystemowe", false))
 			{
 				wydruk.Start(rowNaglowek["NUMER"].ToString(), rowNaglowek["PLATNIK_NIP"].ToString(), liczbaLinii);
@@ -110,7 +112,11 @@ namespace TalroVia.Faktura.WinForms
 			}
 			wydruk.FormaPlatnosci(rowNaglowek["PLATNOSC_IDENTYFIKATOR"].ToString(), Galnevex.Library.Utils.ToDecimal(rowNaglowek["SUMA_BRUTTO_PLN"]));
 			wydruk.Stop(Galnevex.Library.Utils.ToDecimal(rowNaglowek["SUMA_BRUTTO_PLN"]), Galnevex.Library.Utils.ToDecimal(rowNaglowek["SUMA_BRUTTO_PLN"]));
-			wydruk.Zamknij();
+			}
+			finally
+			{
+				wydruk.Zamknij();
+			}
 			// The flag is set only after Zamknij returns. An exception earlier leaves it unset, so
 			// the next attempt is not treated as a reprint.
 			DataBase.Command("UPDATE NAGLOWEK SET DRUKOWANY = TRUE WHERE ID_NAGLOWEK = " + idNaglowek.ToString());
