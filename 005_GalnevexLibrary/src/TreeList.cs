@@ -54,6 +54,7 @@ namespace Galnevex.Library
             if (treeElement.Level == 0)
             {
                 (SelectedConditional) = "";
+                SelectedText = "";
             }
             else if (treeElement.Level == 1)
             {
@@ -96,6 +97,7 @@ namespace Galnevex.Library
                 {
                     SelectedConditional = "";
                     SelectedText = "";
+                    SelectedRows.Clear();
                     break;
                 }
                 else if (item.Level == 1)
