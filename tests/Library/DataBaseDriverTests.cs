@@ -91,6 +91,30 @@ namespace Tests
         }
 
         [Fact]
+        public void CloneCopiesTheGrandchildrenOfEachCopiedChild()
+        {
+            MariaDb.Ensure("tests_driver", "tests_driver", "tests_driver");
+            MariaDb.Command("tests_driver", "tests_driver", "tests_driver",
+                "DROP TABLE IF EXISTS ZLECENIE, ETAP, ZADANIE;" +
+                "CREATE TABLE ZLECENIE (ID_ZLECENIE BIGINT PRIMARY KEY, NAZWA VARCHAR(100));" +
+                "CREATE TABLE ETAP (ID_ETAP BIGINT PRIMARY KEY, ID_ZLECENIE BIGINT, NAZWA VARCHAR(100));" +
+                "CREATE TABLE ZADANIE (ID_ZADANIE BIGINT PRIMARY KEY, ID_ETAP BIGINT, NAZWA VARCHAR(100));" +
+                "INSERT INTO ZLECENIE VALUES (1, 'Remont');" +
+                "INSERT INTO ETAP VALUES (1, 5, 'Inny etap'), (2, 1, 'Malowanie');" +
+                "INSERT INTO ZADANIE VALUES (1, 1, 'Zadanie innego etapu'), (2, 2, 'Gruntowanie')");
+            Open();
+            DataBase.DataSet.Tables["ZLECENIE"].ChildRelations.Add(DataBase.DataSet.Tables["ZLECENIE"].Columns["ID_ZLECENIE"], DataBase.DataSet.Tables["ETAP"].Columns["ID_ZLECENIE"]);
+            DataBase.DataSet.Tables["ETAP"].ChildRelations.Add(DataBase.DataSet.Tables["ETAP"].Columns["ID_ETAP"], DataBase.DataSet.Tables["ZADANIE"].Columns["ID_ETAP"]);
+
+            long kopia = Clipboard.Clone("ZLECENIE", 1);
+            long etap = Utils.ToLong(DataBase.SimpleSelect("ID_ETAP", "ETAP", "ID_ZLECENIE = " + kopia));
+            DataTable zadania = DataBase.Select("*", "ZADANIE", "ID_ETAP = " + etap);
+            Assert.Single(zadania.Rows);
+            Assert.Equal("Gruntowanie", zadania.Rows[0]["NAZWA"]);
+            DataBase.Close();
+        }
+
+        [Fact]
         public void TranslatesTheAccessFunctionsTheCodeUses()
         {
             Assert.Equal("SELECT  * FROM A WHERE X = (SELECT  B FROM C ORDER BY D LIMIT 2) LIMIT 1",
