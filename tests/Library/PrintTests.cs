@@ -115,6 +115,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TextAfterTheLastPageBreakGetsItsOwnPage()
+        {
+            int pages = WithSettings(() =>
+            {
+                PrintManager printManager = new PrintManager();
+                printManager.Printer = new PrinterPDF();
+                printManager.Add(new PrintText(printManager.Printer, "Strona pierwsza", 100));
+                printManager.NextPage();
+                printManager.Add(new PrintText(printManager.Printer, "Strona druga", 100));
+                return printManager.PageCount;
+            });
+            Assert.Equal(2, pages);
+        }
+
+        [Fact]
         public void DocumentFileNameIsThePatternFilledFromTheRow()
         {
             string fileName = Path.Combine(Path.GetTempPath(), "PrintTests-" + Guid.NewGuid().ToString("N") + ".pdf");
