@@ -1,3 +1,7 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.Threading;
 using Galnevex.Library;
 using Xunit;
 
@@ -20,6 +24,27 @@ namespace Tests
             finally
             {
                 Utils.IsWinForms = winForms;
+            }
+        }
+
+        [Fact]
+        public void SearchFindsADecimalAndADateUnderPolishNumbers()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("KWOTA", typeof(decimal));
+            table.Columns.Add("DATA", typeof(DateTime));
+            table.Rows.Add(10m, new DateTime(2026, 1, 2));
+            table.Rows.Add(12.5m, new DateTime(2026, 3, 4));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+            try
+            {
+                Assert.Same(table.Rows[1], DataFunctions.Search(table, "KWOTA", 12.5m));
+                Assert.Same(table.Rows[1], DataFunctions.Search(table, "DATA", new DateTime(2026, 3, 4)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
     }
