@@ -189,7 +189,7 @@ namespace TalroVia.Faktura
                             {
                                 LockNotify();
                                 this["ID_KONTRAHENT"].LockNotify = true;
-                                this["ID_KONTRAHENT"].Value = k["ID_KONTRAHENT"];
+                                this["ID_KONTRAHENT"].Value = k["ID_PODMIOT3"];
                                 this["NAZWA"].Value = k["PODMIOT3_NAZWA"];
                                 this["ADRES"].Value = k["PODMIOT3_ADRES"];
                                 this["KOD"].Value = k["PODMIOT3_KOD"];
