@@ -653,7 +653,7 @@ namespace TalroVia.Rachunek
 								if (naglowek != null)
 								{
 									LockNotify();
-									this["ID_PODMIOT3"].Value = naglowek["ID_KONTRAHENT"];
+									this["ID_PODMIOT3"].Value = naglowek["ID_PODMIOT3"];
 									this["PODMIOT3_NAZWA"].Value = naglowek["PODMIOT3_NAZWA"];
 									this["PODMIOT3_ADRES"].Value = naglowek["PODMIOT3_ADRES"];
 									this["PODMIOT3_KOD"].Value = naglowek["PODMIOT3_KOD"];
