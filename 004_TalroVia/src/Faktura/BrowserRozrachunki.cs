@@ -294,16 +294,16 @@ namespace TalroVia.Faktura
 
     public override void Delete()
     {
-      if (Row != null)
+      foreach (DataRow row in SelectedRows)
       {
         // Rows built from invoices paid upfront have no ROZRACHUNKI record of their own, so
         // deleting them is refused.
-        if (RodzajeRozrachunkow.Oplacony(Row["ID_ROZRACHUNKI_RODZAJ"]))
+        if (RodzajeRozrachunkow.Oplacony(row["ID_ROZRACHUNKI_RODZAJ"]))
         {
           Controller.Warning("Nie można usunąć rozliczenia ponieważ dotyczy dokumentu rozliczonego z góry.");
           return;
         }
-        else if (DataFunctions.Count("SPLATA", "WPLATA_POCZATKOWA = TRUE AND ID_ROZRACHUNKI = " + Row["ID_ROZRACHUNKI"]?.ToString()) > 0)
+        else if (DataFunctions.Count("SPLATA", "WPLATA_POCZATKOWA = TRUE AND ID_ROZRACHUNKI = " + row["ID_ROZRACHUNKI"]?.ToString()) > 0)
         {
           Controller.Warning("Nie można usunąć rozliczenia ponieważ dotyczy wpłaty początkowej zdefiniowanej na dokumencie.");
           return;
