@@ -441,5 +441,36 @@ namespace Tests
             }
             finally { Close(); }
         }
+
+        [Fact]
+        public void DeletingAGoodsLineTogetherWithALineWithoutACardGivesTheStockBack()
+        {
+            Open("tests_stock_delete_lines");
+            try
+            {
+                Numeracja(TalroVia.Faktura.Dokument.DokumentMagazynWZ);
+                long towar = Towar("Kabel HDMI", 20m, 5);
+                long wz = Dokument(TalroVia.Faktura.Dokument.DokumentMagazynWZ, Dzis, (towar, 3, 20m));
+                var dokument = new EditorDokument();
+                dokument.Update(wz);
+                // A line typed by name, with no goods card.
+                var linia = new EditorPozycja { OwnerView = dokument.BrowserPozycje };
+                linia.Insert();
+                linia["NAZWA"].Value = "Transport";
+                linia["ILOSC"].Value = 1m;
+                linia["CENA"].Value = 10m;
+                linia.Commit();
+                Assert.Equal(2m, Stan(towar));
+
+                dokument.BrowserPozycje.Open();
+                foreach (DataRow wiersz in dokument.BrowserPozycje.DataTable.Rows)
+                    dokument.BrowserPozycje.SelectedRows.Add(wiersz);
+                dokument.BrowserPozycje.Delete();
+                dokument.Commit();
+                Assert.Equal(0L, DataFunctions.Count("POZYCJA", "ID_NAGLOWEK = " + wz));
+                Assert.Equal(5m, Stan(towar));
+            }
+            finally { Close(); }
+        }
     }
 }
