@@ -136,6 +136,36 @@ namespace Tests
         }
 
         [Fact]
+        public void AThirdPartyKnownOnlyFromAnEarlierInvoiceIsNotLinkedToThatInvoicesBuyer()
+        {
+            Open("svc_third_party", Aplikacja.FakturaVAT);
+            var numeracja = new EditorWyborNumeracji();
+            numeracja.Update(TalroVia.Faktura.Dokument.DokumentSprzedazFaktura);
+            numeracja["NUMERACJA"].Value = 3;
+            numeracja["NUMER"].Value = "1 / " + DateTime.Now.Year;
+            numeracja["WYLICZANIE"].Value = 1;
+            numeracja.Commit();
+            // An earlier invoice of a buyer, its third party (NIP none of the register) no saved contractor.
+            long nabywca = Convert.ToInt64(DataBase.Insert("KONTRAHENT", r => { r["NAZWA"] = "Nabywca Sp. z o.o."; r["NIP"] = "7740001454"; })["ID_KONTRAHENT"]);
+            DataBase.Insert("NAGLOWEK", r =>
+            {
+                r["ID_DOKUMENT"] = TalroVia.Faktura.Dokument.DokumentSprzedazFaktura;
+                r["ID_KONTRAHENT"] = nabywca;
+                r["PODMIOT3_NIP"] = "1132853869";
+                r["PODMIOT3_NAZWA"] = "Odbiorca S.A.";
+            });
+
+            var dokument = new EditorDokument();
+            dokument.CreateChoice();
+            dokument.Choice.Id = TalroVia.Faktura.Dokument.DokumentSprzedazFaktura;
+            dokument.Insert();
+            dokument["PODMIOT3_NIP"].Value = "1132853869";
+            Czekaj(() => dokument["PODMIOT3_NAZWA"].AsString != "");
+            Assert.Equal("Odbiorca S.A.", dokument["PODMIOT3_NAZWA"].AsString);
+            Assert.Equal(0L, dokument["ID_PODMIOT3"].AsLong);
+        }
+
+        [Fact]
         public void NbpRateOfTheDateGoesIntoTheCurrenciesACurrencyInvoiceAndItsPayment()
         {
             Open("svc_nbp", Aplikacja.FakturaVAT);
