@@ -526,5 +526,27 @@ namespace Tests
                 }
             });
         }
+
+        /// <summary>A document whose book period is closed is not posted, not even to the open VAT register.</summary>
+        [Fact]
+        public void ClosedBookPeriodPostsNoVatEntry()
+        {
+            string accounting = MakeAccounting((2026, 3, 1));
+            Run("tests_fposting_closed_book", Aplikacja.SprzedazMagazyn, new long[0], () =>
+            {
+                try
+                {
+                    long march = Document(Dokument.DokumentZakupFaktura, new DateTime(2026, 3, 12), "FZ/1/03", "Dostawca", "5260250274", ("Papier", 4, 20, "23%"));
+                    Accounting = KsiegowoscDb.Posting(typeof(Ksiegowanie), ProgramyKsiegowe.Ksiega, accounting);
+
+                    Assert.Equal(KsiegowanieStatusOperacji.OkresZamkniety, Ksiegowanie.Zaksieguj(march));
+                    Assert.Null(Accounting.TopSelect("*", "VATZAKUPY", "ID_NAGLOWEK = " + march));
+                }
+                finally
+                {
+                    KsiegowoscDb.NoPosting(typeof(Ksiegowanie));
+                }
+            });
+        }
     }
 }
