@@ -540,6 +540,24 @@ namespace Tests
             Close();
         }
 
+        [Fact]
+        public void CashEntryWithoutAPrefixIsNumberedAfterTheLastOfItsYear()
+        {
+            Open("tests_cash_no_prefix");
+            Settings.WriteInt("Rozrachunki", "Numeracja", 3);
+            Settings.WriteString("Rozrachunki", "PrzedrostekKP", "");
+            DateTime data = new DateTime(Rok, 2, 1);
+            DataBase.Insert("ROZRACHUNKI", r =>
+            {
+                r["ID_ROZRACHUNKI_RODZAJ"] = RodzajeRozrachunkow.KP;
+                r["DATA"] = data;
+                r["NUMER"] = "1 / " + Rok;
+                r["UKRYTY"] = false;
+            });
+            Assert.Equal("2 / " + Rok, new Rozrachunki().NadajNumer(0, RodzajeRozrachunkow.KP, data).Trim());
+            Close();
+        }
+
         /// <summary>
         /// A payment imported from a statement belongs to the contractor whose account it came
         /// from and settles that contractor's open invoices by their NIP, the one due first
