@@ -563,6 +563,56 @@ namespace Tests
         }
 
         [Fact]
+        public void EachPayersNoteChargesThatPayersOwnDocument()
+        {
+            Open("tests_faktura_interest_payers");
+            try
+            {
+                long pierwsza = Faktura(new DateTime(2025, 2, 3), 7, "Nabywca Sp. z o.o.", ("Usługa", 1, 100m));
+                long druga = Faktura(new DateTime(2025, 2, 10), 7, "Odbiorca S.A.", ("Usługa", 1, 200m));
+
+                PrintItem nota = PrintOf(new BrowserDokumenty(), "Nota odsetkowa", pierwsza, druga);
+                Parameters(nota, ("NotaOdsetkowa.RodzajOdsetek", EditorFieldType.Integer, (int)WydrukNotaOdsetkowaRodzajOdsetek.Handlowe));
+                string text = SaveToPdf(nota).Text;
+                foreach (string expected in new[] { "Kwota dokumentu: 123,00 zł", "Termin płatności: 2025-02-10", "Kwota dokumentu: 246,00 zł", "Termin płatności: 2025-02-17" })
+                    Assert.Contains(expected, text);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        [Fact]
+        public void SugarFeeChargesACaffeineDrinkTenGroszePerLitre()
+        {
+            Open("tests_faktura_sugar_fee", Aplikacja.SprzedazMagazyn);
+            try
+            {
+                long id = Faktura(new DateTime(2026, 5, 4), 7, "Nabywca Sp. z o.o.", ("Napój energetyczny", 6, 5m));
+                object napoj = DataBase.Insert("KARTOTEKA", r =>
+                {
+                    r["IDENTYFIKATOR"] = "NAPOJ";
+                    r["NAZWA"] = "Napój energetyczny";
+                    r["JEST_OPLATA_CUKROWA"] = true;
+                    r["JEST_KOFEINA"] = true;
+                    r["OBJETOSC_JM"] = 0.5m;
+                })["ID_KARTOTEKA"];
+                DataBase.Command("UPDATE POZYCJA SET ID_KARTOTEKA = " + napoj + " WHERE ID_NAGLOWEK = " + id);
+
+                // 6 cans of 0.5 l, 3 000 ml at 0.10 zł a litre.
+                PrintItem item = PrintOf(new BrowserDokumenty(), "Zestawienie opłaty cukrowej", id);
+                Parameters(item, ("WydrukOplataCukrowa.Rok", EditorFieldType.Integer, 2026), ("WydrukOplataCukrowa.Miesiac", EditorFieldType.Integer, 5));
+                string text = SaveToPdf(item).Text;
+                Assert.Contains("3 000,00 - - - 0,30 0,30", text);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        [Fact]
         public void AReportSumsTheSalesOfThePeriodWithoutCancelledDocuments()
         {
             Open("tests_faktura_report_sums");
