@@ -292,7 +292,7 @@ namespace TalroVia.KadryPlace
 
                     // A dismissed employee's data after the dismissal date is removed as well.
                     // This applies whatever the type of contract.
-                    if (Utils.ToBool(umowa["ZWOLNIONY"]))
+                    if (Utils.ToBool(umowa["ZWOLNIONY"]) && umowa["DATA_ZWOLNIENIA"] != DBNull.Value)
                     {
                         DataBase.Command(String.Format("DELETE FROM OBECNOSC_DZIEN WHERE ID_OBECNOSC IN (SELECT ID_OBECNOSC FROM OBECNOSC WHERE ID_UMOWA = {0}) AND DATA > {1}", umowa["ID_UMOWA"], Utils.ToOADateString(Utils.ToDate(umowa["DATA_ZWOLNIENIA"]).Date)));
                         DataBase.Command(String.Format("DELETE FROM OBECNOSC WHERE ID_UMOWA = {0} AND (ROK > {1} OR ROK = {2} AND MIESIAC > {3})", umowa["ID_UMOWA"], Utils.ToDate(umowa["DATA_ZWOLNIENIA"]).Year, Utils.ToDate(umowa["DATA_ZWOLNIENIA"]).Year, Utils.ToDate(umowa["DATA_ZWOLNIENIA"]).Month));
