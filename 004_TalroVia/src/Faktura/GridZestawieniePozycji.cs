@@ -27,8 +27,8 @@ namespace TalroVia.Faktura
 
       AddColumn("JM", "JM", GridColumnType.Left);
       // The column type is the PrecyzjaJM setting offset by 7, so the number of decimals follows
-      // that setting; with the default 0 the type value is 7.
-      AddColumn("Ilość", "ILOSC", (GridColumnType)(Settings.ReadInt("Ogolne", "PrecyzjaJM", 0) + 7));
+      // that setting; with the default 2, the same as in Odswiez, the type value is 9.
+      AddColumn("Ilość", "ILOSC", (GridColumnType)(Settings.ReadInt("Ogolne", "PrecyzjaJM", 2) + 7));
 
       IsInsert = false;
       IsDelete = false;
@@ -51,8 +51,6 @@ namespace TalroVia.Faktura
                                                   "((((POZYCJA " + DataFunctions.Alias("POZYCJA") + " LEFT OUTER JOIN NAGLOWEK " + DataFunctions.Alias("NAGLOWEK") + " ON " + DataFunctions.Alias("NAGLOWEK") + ".ID_NAGLOWEK = " + DataFunctions.Alias("POZYCJA") + ".ID_NAGLOWEK) LEFT OUTER JOIN DOKUMENT " + DataFunctions.Alias("DOKUMENT") + " ON " + DataFunctions.Alias("DOKUMENT") + ".ID_DOKUMENT = " + DataFunctions.Alias("NAGLOWEK") + ".ID_DOKUMENT) LEFT OUTER JOIN KONTRAHENT " + DataFunctions.Alias("KONTRAHENT") + " ON " + DataFunctions.Alias("KONTRAHENT") + ".ID_KONTRAHENT = " + DataFunctions.Alias("NAGLOWEK") + ".ID_KONTRAHENT) LEFT OUTER JOIN KARTOTEKA " + DataFunctions.Alias("KARTOTEKA") + " ON " + DataFunctions.Alias("KARTOTEKA") + ".ID_KARTOTEKA = " + DataFunctions.Alias("POZYCJA") + ".ID_KARTOTEKA)",
                                                   DataFunctions.And(browserZestawieniePozycji.Where, browserZestawieniePozycji.Warunek()),
                                                   DataFunctions.Alias("POZYCJA") + ".JM_IDENTYFIKATOR", DataFunctions.Alias("POZYCJA") + ".JM_IDENTYFIKATOR");
-      // Same setting as the column type, but read with a default of 2 here versus 0 in the
-      // constructor, so the two can differ when the setting is absent.
       int PrecyzjaJM = Settings.ReadInt("Ogolne", "PrecyzjaJM", 2);
 
       XMLBuilder XB = new XMLBuilder();
