@@ -154,7 +154,7 @@ namespace Tests
                 Assert.Contains("w okresie od 2024-01-01 - 2025-06-30", tekst);
                 Assert.Contains("Wypowiedzenie pracodawcy (art. 30 § 1 pkt 2 Kodeksu pracy)", tekst);
                 tekst = Tekst("Drukuj informację w sprawie przechowywania dokumentacji pracowniczej", aneks);
-                Assert.Contains("będzie przechowywana do 2025-06-30", tekst);
+                Assert.Contains("będzie przechowywana do 2035-12-31", tekst);
                 Assert.Contains("tj. do 2035-12-31", tekst);
                 tekst = Tekst("Skierowanie na badania", aneks);
                 Assert.Contains("SKIEROWANIE NA BADANIA LEKARSKIE", tekst);
