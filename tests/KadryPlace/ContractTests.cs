@@ -218,6 +218,26 @@ namespace Tests
             finally { MariaDb.CloseProgramDataBase(); }
         }
 
+        /// <summary>A contract marked as ended but with no date yet keeps its attendance.</summary>
+        [Fact]
+        public void AContractMarkedEndedWithoutADateKeepsItsAttendance()
+        {
+            KadryPlaceDb.Open(Db);
+            try
+            {
+                long nowak = Umowy.Pracownik("Nowak", "Anna", "85121616255", new DateTime(1985, 12, 16));
+                long umowa = Umowy.Umowa(nowak, 3, new DateTime(2024, 1, 1), null, 6000m);
+                Dni(nowak, umowa, new DateTime(2024, 2, 5), 2, 2, 2);
+
+                var editor = new EditorUmowaNowa(nowak);
+                editor.Update(umowa);
+                editor["ZWOLNIONY"].Value = true;
+                editor.Commit();
+                Assert.Equal(3, Utils.ToInt(DataBase.SimpleSelect("COUNT(*)", "OBECNOSC_DZIEN", "ID_OBECNOSC IN (SELECT ID_OBECNOSC FROM OBECNOSC WHERE ID_UMOWA = " + umowa + ")")));
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
+
         /// <summary>Attendance days from the date on, one of the kinds each, on the month's list of the contract.</summary>
         static void Dni(long pracownik, long umowa, DateTime od, params int[] rodzaje)
         {
