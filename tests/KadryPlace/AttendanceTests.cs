@@ -307,6 +307,28 @@ namespace Tests
             finally { MariaDb.CloseProgramDataBase(); }
         }
 
+        /// <summary>The yearly summary adds up the hours of every contract an employee has in a month.</summary>
+        [Fact]
+        public void TheYearlySummaryAddsTheHoursOfEachContractOfTheEmployee()
+        {
+            KadryPlaceDb.Open(Db);
+            try
+            {
+                long kowalski = Obecnosci.Pracownik("Kowalski", "Jan", "44051401359", KadryPlaceDb.UrzadSkarbowy());
+                long polowa = Obecnosci.Umowa(kowalski, new DateTime(2026, 11, 1), 1, 2);
+                long cwierc = Obecnosci.Umowa(kowalski, new DateTime(2026, 11, 1), 1, 4);
+                long k = Obecnosci.Miesiac(polowa, 2026, 12);
+                Obecnosci.Miesiac(cwierc, 2026, 12);
+                using (FormBrowser form = Obecnosci.Lista(2026, 12, out BrowserListyObecnosci browser))
+                {
+                    string tekst = Obecnosci.Pdf(browser, "Zbiorcza roczna ewidencja czasu pracy", k);
+                    Assert.Matches(@"Podstawowego wg normy\s+126:00", tekst);
+                    form.Close();
+                }
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
+
         [Fact]
         public void TheTimeRecordLeaveCardAndLeaveRequestPrintTheMonthsLeave()
         {
