@@ -27,7 +27,7 @@ namespace TalroVia.Ksiega
             DataRow drLata = DataBase.TopSelect("YEAR(MIN(" + filtr + ")) AS ROK_OD, YEAR(MAX(" + filtr + ")) AS ROK_DO", TableName);
             int rokOd = DateTime.Now.Year;
             int rokDo = DateTime.Now.Year;
-            if (drLata != null)
+            if (drLata != null && !(drLata["ROK_OD"] is DBNull) && !(drLata["ROK_DO"] is DBNull))
             {
                 rokOd = Utils.ToInt(drLata["ROK_OD"]);
                 rokDo = Utils.ToInt(drLata["ROK_DO"]);
