@@ -536,11 +536,16 @@ namespace TalroVia.Faktura
                 cert = (Org.BouncyCastle.X509.X509Certificate)pemReader.ReadObject();
             }
 
-            byte[] certDer = cert.GetEncoded();
-            // The fingerprint is the lowercase hex SHA-256 of the DER-encoded certificate, 64
-            // characters long, stored for both the online and the offline certificate.
-            byte[] digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
-            Settings.WriteString("KSeF.Certyfikat", "OdciskPalca", BitConverter.ToString(digest).Replace("-", "").ToLower());
+            byte[] certDer;
+            byte[] digest;
+            if (cert != null)
+            {
+                certDer = cert.GetEncoded();
+                // The fingerprint is the lowercase hex SHA-256 of the DER-encoded certificate, 64
+                // characters long, stored for both the online and the offline certificate.
+                digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
+                Settings.WriteString("KSeF.Certyfikat", "OdciskPalca", BitConverter.ToString(digest).Replace("-", "").ToLower());
+            }
 
             using (var sr2 = new System.IO.StringReader(Store.ReadString("KSeF.CertyfikatOffline.Certyfikat")))
             {
@@ -548,9 +553,12 @@ namespace TalroVia.Faktura
                 cert = (Org.BouncyCastle.X509.X509Certificate)pemReader.ReadObject();
             }
 
-            certDer = cert.GetEncoded();
-            digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
-            Settings.WriteString("KSeF.CertyfikatOffline", "OdciskPalca", BitConverter.ToString(digest).Replace("-", "").ToLower());
+            if (cert != null)
+            {
+                certDer = cert.GetEncoded();
+                digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
+                Settings.WriteString("KSeF.CertyfikatOffline", "OdciskPalca", BitConverter.ToString(digest).Replace("-", "").ToLower());
+            }
         }
 
         private void NormalizujDatySqlite()
