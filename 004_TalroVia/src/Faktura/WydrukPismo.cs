@@ -3,6 +3,7 @@ using System.Data;
 using System.Drawing;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 
 using Galnevex.Library;
@@ -233,10 +234,9 @@ namespace TalroVia.Faktura
 
       void InsertValues()
       {
-         // Parameters are replaced first, then the row's columns, then settings. Each tag is a
-         // plain substring replace, so a short name can overwrite the start of a longer one, for
-         // example @NAZWA inside @NAZWA_FIRMY. A value that contains @ can also be hit by a later
-         // tag.
+         // Parameters are replaced first, then the row's columns, then settings. A tag is replaced
+         // only where no letter, digit or underscore follows it, so @NAZWA leaves @NAZWA_FIRMY
+         // intact. A value that contains @ can also be hit by a later tag.
          foreach (EditorField field in Parameters.Fields)
          {
             if (GetParameter(field.ColumnName).EditorFieldType == EditorFieldType.DateTime)
@@ -266,7 +266,7 @@ namespace TalroVia.Faktura
             s = Galnevex.Library.Utils.ToCurrencyString(value, 2);
          else
             s = value.ToString();
-         tekst = tekst.Replace(tag, s);
+         tekst = Regex.Replace(tekst, Regex.Escape(tag) + @"(?!\w)", m => s);
       }
 
       public void InsertTable(int index, PrintTable table)
