@@ -166,6 +166,27 @@ namespace Tests
         }
 
         /// <summary>
+        /// Before June 2022 the scale was 17% with 5100 off: a base of 150000 in March 2022 gives
+        /// (150000 - 120000) x 32% + 120000 x 17% - 5100 = 9600 + 15300.
+        /// </summary>
+        [Fact]
+        public void BeforeJune2022TheAdvanceAboveTheThresholdRestsOnThe17PercentScale()
+        {
+            Open("ks1_pit_2022");
+            try
+            {
+                Wpis(1, new DateTime(2022, 3, 10), ("SPRZEDAZ", 150000m));
+                var editor = new EditorZaliczkaPIT();
+                editor.Insert();
+                Wpisz(editor, ("ROK", 2022), ("MIESIAC", 3));
+                editor.Commit();
+                DataRow row = DataBase.TopSelect("*", "PODATEK_DOCHODOWY", DataFunctions.WhereIdentity("PODATEK_DOCHODOWY", editor.Id));
+                Assert.Equal(new decimal[] { 150000, 24900 }, Kwoty(row, "PODSTAWA_OPODATKOWANIA", "KWOTA"));
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
+
+        /// <summary>
         /// March: 1000 at 17%, 2000 at 8,5%, 500 at 3% (an opening stock entry of 700 and
         /// February's 999 left out), the owner's contributions 700 and half of the health 400 off
         /// the base: 2600 x 355 / 3500 = 263,71, paid as 264. April: 500 less 700 and 200 leaves

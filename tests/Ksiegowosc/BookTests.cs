@@ -134,5 +134,22 @@ namespace Tests
             }
             finally { MariaDb.CloseProgramDataBase(); }
         }
+
+        [Fact]
+        public void AStockCountIsBookedOnTheDayItIsTakenOn()
+        {
+            Open("ks1_book");
+            try
+            {
+                var spis = new EditorKsiega();
+                spis.CreateChoice();
+                spis.Choice.Id = 3;
+                spis.Insert();
+                Wpisz(spis, ("DATA", new DateTime(2025, 4, 30)), ("ZAKUP", 5000m));
+                spis.Commit();
+                Assert.Equal(new DateTime(2025, 4, 30), Utils.ToDateTime(DataBase.SimpleSelect("DATA_UJECIA", "KSIEGA", "ID_KSIEGA = " + spis.Id)));
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
     }
 }

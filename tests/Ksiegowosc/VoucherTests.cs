@@ -134,6 +134,31 @@ namespace Tests
         }
 
         [Fact]
+        public void TheNotesListSumsCreditNotesAsIncomeAndDebitNotesAsExpenses()
+        {
+            Open(RodzajNumeracjiDokumentow.Miesieczna);
+            try
+            {
+                Entry(new EditorNotaKsiegowa(), RodzajNotyKsiegowej.Uznanie, new DateTime(2025, 3, 5),
+                    ("POZYCJA", "Rabat posprzedażowy"), ("ILOSC", 1m), ("JM", "usł."), ("CENA", 100m), ("PODPIS", "Anna Nowak"));
+                Entry(new EditorNotaKsiegowa(), RodzajNotyKsiegowej.Obciazenie, new DateTime(2025, 3, 6),
+                    ("POZYCJA", "Koszty transportu palet"), ("ILOSC", 1m), ("JM", "usł."), ("CENA", 30m), ("PODPIS", "Anna Nowak"));
+                var browser = new BrowserNotyKsiegowe();
+                browser.Open();
+                browser.GridSums.Calculate();
+                decimal Suma(string caption)
+                {
+                    foreach (GridSum sum in browser.GridSums)
+                        if (sum.Caption == caption)
+                            return sum.Value;
+                    return -1;
+                }
+                Assert.Equal((100m, 30m), (Suma("Suma przychodów"), Suma("Suma wydatków")));
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
+
+        [Fact]
         public void CorrectionNotesAreNumberedByYearAndPrintedWithBothParties()
         {
             Open(RodzajNumeracjiDokumentow.Brak);
