@@ -500,9 +500,7 @@ namespace TalroVia
                 {
                     DodajWypelnienie(6, "");
                     DodajOpis("Zaliczenie zwrotu podatku na poczet przyszłych zobowiązań podatkowych", 72);
-                    // P_59 is the box label here, and the constant "X tak" is passed where other
-                    // calls pass a field name.
-                    DodajTekst("P_59", "X tak", 22);
+                    DodajTekst("P_59", "P_59", 22);
                 }
                 KoniecWiersza();
                 PoczatekWiersza();
