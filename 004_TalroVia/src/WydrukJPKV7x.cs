@@ -305,8 +305,12 @@ namespace TalroVia
 			DodajKwota("P_42", "P_42", 22);
 			DodajKwota("P_43", "P_43", 22);
 			KoniecWiersza();
-			// P_44 is not printed in this subsection. The rows go straight from P_43 to P_45.
 			UtworzPodsekcje("D.3. PODATEK NALICZONY - DO ODLICZENIA");
+			PoczatekWiersza();
+			DodajWypelnienie(6);
+			DodajOpis("Wysokość podatku naliczonego z tytułu korekty podatku naliczonego od nabycia towarów i usług zaliczanych u podatnika do środków trwałych", 72);
+			DodajKwota("P_44", "P_44", 22);
+			KoniecWiersza();
 			PoczatekWiersza();
 			DodajWypelnienie(6);
 			DodajOpis("Wysokość podatku naliczonego z tytułu korekty podatku naliczonego od nabycia pozostałych towarów i usług", 72);
@@ -378,7 +382,7 @@ namespace TalroVia
 			DodajOpis("Zaliczenie zwrotu podatku na poczet przyszłych zobowiązań podatkowych", 72);
 			// The first argument is used as the label and the second as the bound field here,
 			// unlike the amount rows.
-			DodajTekst("P_59", "X tak", 22);
+			DodajTekst("P_59", "P_59", 22);
 			KoniecWiersza();
 			PoczatekWiersza();
 			DodajWypelnienie(6);
