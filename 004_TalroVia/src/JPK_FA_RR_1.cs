@@ -85,8 +85,8 @@ namespace TalroVia
         /// </summary>
         public void PodsumujEwidencje()
         {
-            // These start values mark the period as unset. With no invoices, DataOd stays after
-            // DataDo: 2100-12-31 to 1900-12-31.
+            // These start values mark the period as unset. With no invoices, the period is left as
+            // it was.
             DateTime valueA = new DateTime(2100, 12, 31);
             DateTime valueB = new DateTime(1900, 12, 31);
             foreach (DataRow row in (InternalDataCollectionBase)this.faktury.DataTable.Rows)
@@ -97,8 +97,11 @@ namespace TalroVia
                 if (Utils.ToDateTime((object)dateTime1) > valueB)
                     valueB = Utils.ToDateTime((object)dateTime1);
             }
-            this["#DataOd"].Value = (object)valueA;
-            this["#DataDo"].Value = (object)valueB;
+            if (this.faktury.DataTable.Rows.Count > 0)
+            {
+                this["#DataOd"].Value = (object)valueA;
+                this["#DataDo"].Value = (object)valueB;
+            }
             // The invoice control total is the sum of P_12_1, the gross amount, while the grid sum
             // caption refers to P_11_1.
             this["#WartoscFakturRR"].Value = (object)Utils.ToDecimal((object)DataFunctions.Sums(this.faktury.DataTable, "P_12_1", "")["P_12_1"]);
