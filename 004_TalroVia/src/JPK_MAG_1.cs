@@ -112,8 +112,8 @@ namespace TalroVia
         {
             IDictionary<string, decimal> s;
             // Start sentinels for the period scan: od begins far in the future and pocz far in the
-            // past, so the first document date replaces both. With no PZ, WZ or RW rows they are
-            // written unchanged, giving DataOd 2100-12-31 and DataDo 1900-12-31.
+            // past, so the first document date replaces both. With no PZ, WZ or RW rows the period
+            // is left as it was.
             DateTime od = new DateTime(2100, 12, 31);
             DateTime pocz = new DateTime(1900, 12, 31);
 
@@ -141,8 +141,11 @@ namespace TalroVia
 
             // Assigning these dates goes through the editor's field values, so it may raise
             // ValueChanged, which reopens every browser for the new range.
-            this["#DataOd"].Value = od;
-            this["#DataDo"].Value = pocz;
+            if (zestawienieWZ.DataTable.Rows.Count + zestawieniePZ.DataTable.Rows.Count + zestawienieRW.DataTable.Rows.Count > 0)
+            {
+                this["#DataOd"].Value = od;
+                this["#DataDo"].Value = pocz;
+            }
 
             // Each sum covers only the summary rows of its register, and each count is the number
             // of those rows. Line rows are not summed here.
