@@ -565,10 +565,10 @@ namespace TalroVia
             browserPodatekNalezny.GridSums[0].Value = this["#PodatekNalezny"].AsDecimal;
             browserPodatekNaliczony.GridSums[0].Value = this["#PodatekNaliczony"].AsDecimal;
 
-            // A declaration section exists only for monthly forms (3001), or for quarterly forms
-            // (4001) in the last month of a quarter. The same condition appears in UstawWidocznosc
-            // and BuildXML and must be kept identical in all three.
-            if (this["FORM_CODE"].AsInt == 3001 || (this["FORM_CODE"].AsInt == 4001 && (this["#Miesiac"].AsInt == 3 || this["#Miesiac"].AsInt == 6 || this["#Miesiac"].AsInt == 9 || this["#Miesiac"].AsInt == 12)))
+            // For quarterly forms (4001) in the last month of a quarter, the two previous months'
+            // stored registers are added, so the declaration covers the whole quarter. A monthly
+            // form (3001) covers its own month only.
+            if (this["FORM_CODE"].AsInt == 4001 && (this["#Miesiac"].AsInt == 3 || this["#Miesiac"].AsInt == 6 || this["#Miesiac"].AsInt == 9 || this["#Miesiac"].AsInt == 12))
             {
                 // Sprawdzanie korekt
 
@@ -681,8 +681,8 @@ namespace TalroVia
             if (naliczony < 0)
             {
                 this["#P_51"].Value = 0;
-                this["#P_53"].Value = -naliczony;
-                this["#P_62"].Value = -(naliczony + this["#P_54"].AsInt + this["#P_60"].AsInt);
+                this["#P_53"].Value = -naliczony + this["#P_52"].AsInt;
+                this["#P_62"].Value = -(naliczony - this["#P_52"].AsInt + this["#P_54"].AsInt + this["#P_60"].AsInt);
                 // A zero carry-forward is cleared rather than stored, so the element is left empty
                 // instead of written as 0.
                 if (this["#P_62"].AsInt == 0)
