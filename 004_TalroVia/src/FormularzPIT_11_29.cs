@@ -232,8 +232,9 @@ namespace TalroVia
             if (!Settings.ReadBool("DaneFirmy", "OsobowoscPrawna"))
             {
                 this["#OsobaFizyczna|NIP"].Value = Settings.ReadString("DaneFirmy", "NIP");
-                this["#OsobaFizyczna|ImiePierwsze"].Value = Settings.ReadString("Wlasciciel", "NazwiskoImie");
-                this["#OsobaFizyczna|Nazwisko"].Value = Settings.ReadString("Wlasciciel", "NazwiskoImie");
+                string[] nazwiskoImie = (Settings.ReadString("Wlasciciel", "NazwiskoImie") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                this["#OsobaFizyczna|ImiePierwsze"].Value = nazwiskoImie.Length > 1 ? nazwiskoImie[1] : "";
+                this["#OsobaFizyczna|Nazwisko"].Value = nazwiskoImie.Length > 0 ? nazwiskoImie[0] : "";
                 this["#OsobaFizyczna|DataUrodzenia"].Value = Settings.ReadDate("Wlasciciel", "DataUrodzenia", DateTime.Now);
             }
             else
