@@ -421,6 +421,31 @@ namespace Tests
         }
 
         /// <summary>
+        /// With more input tax than output tax, the cash-register amount typed into P_52 adds to the
+        /// excess (P_53) and to what is carried forward (P_62).
+        /// </summary>
+        [Fact]
+        public void JpkV7CashRegisterAmountAddsToTheExcess()
+        {
+            Run("tests_jpk_v7_p52", Aplikacja.SprzedazMagazyn, new long[] { Dokument.DokumentZakupFakturaRR }, () =>
+            {
+                JpkCompany();
+                Document(Dokument.DokumentZakupFakturaRR, new DateTime(2026, 3, 14), null, "Jan Rolnik", "", ("Pszenica", 100, 2.05m, "8%"));
+
+                XElement v7 = Stored(Jpk(KodFormularza.JPK_V7M_3, j =>
+                {
+                    j["#KodUrzedu"].Value = "1471";
+                    j["#Rok"].Value = 2026;
+                    j["#Miesiac"].Value = 3;
+                    j["#P_52"].Value = 100;
+                }, out _).Id);
+
+                decimal excess = Amount(One(v7, "P_48")) - Amount(One(v7, "P_38")) + 100;
+                Assert.Equal((excess, excess), (Amount(One(v7, "P_53")), Amount(One(v7, "P_62"))));
+            });
+        }
+
+        /// <summary>
         /// The Ksiegowosc program's database (made before the documents' database is opened) with
         /// the periods given (year, month, kind) closed.
         /// </summary>
