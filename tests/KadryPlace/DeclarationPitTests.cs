@@ -164,5 +164,22 @@ namespace Tests
                 MariaDb.CloseProgramDataBase();
             }
         }
+
+        /// <summary>The exempt income's legal basis ticked at poz. 119 is the one the PIT-11's XML carries.</summary>
+        [Fact]
+        public void ThePit11CarriesTheTickedBasisOfExemptIncome()
+        {
+            KadryDeklaracje.Firma("kp6_pit119");
+            try
+            {
+                Platnik();
+                XElement xml = Xml(Formularz(KodFormularza.PIT_11_29, "Kowalski", Adres.Append(("#P_119", (object)true)).ToArray()).Id);
+                Assert.Equal(new[] { "P_119" }, xml.Descendants().Select(e => e.Name.LocalName).Where(n => n == "P_118" || n == "P_119" || n == "P_120"));
+            }
+            finally
+            {
+                MariaDb.CloseProgramDataBase();
+            }
+        }
     }
 }
