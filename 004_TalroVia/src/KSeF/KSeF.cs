@@ -313,13 +313,13 @@ namespace TalroVia.KSeF
             // that moment are not missed; KSeF itself allows at most three months back.
             DateTime od = Settings.ReadDate("KSeF", "LastUpdate", DateTime.Now.AddMonths(-3)).AddDays(-1);
             DateTime @do = DateTime.Now;
-            ZapiszListe("Subject1", DokumentKSeFTyp.Sprzedaz, od, @do);
-            ZapiszListe("Subject2", DokumentKSeFTyp.Zakup, od, @do);
-            Settings.WriteDate("KSeF", "LastUpdate", @do);
+            bool pobrane = ZapiszListe("Subject1", DokumentKSeFTyp.Sprzedaz, od, @do);
+            if (ZapiszListe("Subject2", DokumentKSeFTyp.Zakup, od, @do) && pobrane)
+                Settings.WriteDate("KSeF", "LastUpdate", @do);
             UstawStan(false);
         }
 
-        private static void ZapiszListe(string strona, int rodzaj, DateTime od, DateTime @do)
+        private static bool ZapiszListe(string strona, int rodzaj, DateTime od, DateTime @do)
         {
             const int rozmiarStrony = 100;
             for (int numerStrony = 0; ; numerStrony++)
@@ -327,7 +327,7 @@ namespace TalroVia.KSeF
                 JsonNode odpowiedz = ksef.InvoicesQuery(token, strona, od, @do, rozmiarStrony, numerStrony);
                 JsonArray faktury = odpowiedz?["invoices"]?.AsArray();
                 if (faktury == null)
-                    return;
+                    return false;
                 foreach (JsonNode faktura in faktury)
                 {
                     string numerKSeF = faktura["ksefNumber"]?.ToString() ?? "";
@@ -338,7 +338,7 @@ namespace TalroVia.KSeF
                     DataBase.Post(wiersz);
                 }
                 if ((bool?)odpowiedz["hasMore"] != true)
-                    return;
+                    return true;
             }
         }
 
