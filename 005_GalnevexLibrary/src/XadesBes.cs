@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.XPath;
 using System.Linq;
 using System.Xml.Linq;
@@ -44,13 +45,13 @@ namespace Galnevex.Library
             // signature.
             string guid = Guid.NewGuid().ToString();
 
-            // Only this exact lowercase "utf-8" declaration is removed; any other spelling stays
-            // inside ds:Object and makes the template unparseable.
-            value = value.Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
+            // A leading XML declaration is removed, whatever its form, so that it does not stay
+            // inside ds:Object.
+            value = Regex.Replace(value, @"^\s*<\?xml\s[^>]*\?>", "");
 
             // The certificate lookup has no fallback, so an unmatched serial number leaves
             // certificate null and this line throws.
-            string signed = template.Replace("{Object}", value.Trim()).Replace("{Guid}", guid).Replace("{X509Certificate}", Split(Convert.ToBase64String(certificate.GetRawCertData()))).Replace("{Certificate}", Convert.ToBase64String(new SHA256Managed().ComputeHash(certificate.GetRawCertData()))).Replace("{X509SerialNumber}", HexToDecimal(certificate.SerialNumber)).Replace("{SigningTime}", DateTime.Now.ToString("s").Replace(' ', 'T') + "Z").Replace("{X509IssuerName}", certificate.Issuer);
+            string signed = template.Replace("{Object}", value.Trim()).Replace("{Guid}", guid).Replace("{X509Certificate}", Split(Convert.ToBase64String(certificate.GetRawCertData()))).Replace("{Certificate}", Convert.ToBase64String(new SHA256Managed().ComputeHash(certificate.GetRawCertData()))).Replace("{X509SerialNumber}", HexToDecimal(certificate.SerialNumber)).Replace("{SigningTime}", DateTime.UtcNow.ToString("s").Replace(' ', 'T') + "Z").Replace("{X509IssuerName}", certificate.Issuer);
 
             // The embedded object is parsed back out of the filled template so the digest covers
             // it with the namespace context it has inside ds:Signature, not the bare input string.
