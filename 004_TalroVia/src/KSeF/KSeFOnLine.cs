@@ -159,7 +159,7 @@ namespace TalroVia.KSeF {
             XadesBes x = new XadesBes();
             string signatureXML;
 
-            signatureXML = x.Sign(xml, certificate, DateTime.Now);
+            signatureXML = x.Sign(xml, certificate, DateTime.UtcNow);
 
             return AuthXades(signatureXML);
         }
