@@ -222,5 +222,12 @@ namespace Tests
                 Zamknij();
             }
         }
+
+        [Fact]
+        public void DataWhoseDeclarationNamesItsEncodingInCapitalsIsSigned()
+        {
+            string podpisany = new TalroVia.XadesBes().Sign("<?xml version=\"1.0\" encoding=\"UTF-8\"?><InitUpload />", Certyfikat());
+            Assert.Contains("MimeType=\"text/xml\"><InitUpload /></ds:Object>", podpisany);
+        }
     }
 }

@@ -446,5 +446,26 @@ namespace Tests
             }
             finally { Close(); }
         }
+
+        [Fact]
+        public void AnExemptItemWithoutQuantityCountsInTheNetTotalAnAdvanceKeepsItsRatesAndAnInvoiceOfOthersIsLeftOut()
+        {
+            FakturaDb.Open("ksef_import_zw", Aplikacja.FakturaVAT);
+            try
+            {
+                var import = new KSeFImport();
+                import.Import(FakturaXml("7740001454", "5260250274", "FV 21/2026").Replace("<P_15>310.80</P_15>", "<P_13_7>50.00</P_13_7><P_15>360.80</P_15>")
+                    .Replace("</FaWiersz><Platnosc>", "</FaWiersz><FaWiersz><NrWierszaFa>3</NrWierszaFa><P_7>Usługa</P_7><P_11>50.00</P_11><P_12>zw</P_12></FaWiersz><Platnosc>"), "7740001454-20260105-0000000000C3-03", "aGFzaA==");
+                import.Import(FakturaXml("7740001454", "5260250274", "FZAL 2/2026", "ZAL"), "7740001454-20260105-0000000000D4-04", "aGFzaA==");
+                import.Import(FakturaXml("7740001454", "1132854331", "FV 22/2026"), "7740001454-20260105-0000000000E5-05", "aGFzaA==");
+
+                DataRow[] dokumenty = DataBase.Select("*", "NAGLOWEK", "", "NUMER", "").Rows.Cast<DataRow>().ToArray();
+                Assert.Equal(new[] { "FV 21/2026", "FZAL 2/2026" }, dokumenty.Select(d => d["NUMER"].ToString()));
+                Assert.Equal((310m, 50.80m, 360.80m), (Convert.ToDecimal(dokumenty[0]["SUMA_NETTO"]), Convert.ToDecimal(dokumenty[0]["SUMA_VAT"]), Convert.ToDecimal(dokumenty[0]["SUMA_BRUTTO"])));
+                Assert.Equal(3, DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + dokumenty[0]["ID_NAGLOWEK"], "", "").Rows.Count);
+                Assert.Equal(new[] { 8m, 23m }, DataBase.Select("*", "ZESTAWIENIE_VAT", "RODZAJ = 4 AND ID_NAGLOWEK = " + dokumenty[1]["ID_NAGLOWEK"], "VAT_STAWKA", "").Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["VAT_STAWKA"])));
+            }
+            finally { Close(); }
+        }
     }
 }
