@@ -404,7 +404,7 @@ namespace TalroVia.KSeF {
             json.Add("certificateName", name, false);
             json.Add("certificateType", type, false);
             json.Add("csr", csr, false);
-            json.Add("validFrom", DateTime.Now.ToString("s").Replace(' ', 'T') + ".000+00:00", false);
+            json.Add("validFrom", DateTime.UtcNow.ToString("s").Replace(' ', 'T') + ".000+00:00", false);
 
             return ToJsonNode(Internet.Post(KSEF_URI + "/certificates/enrollments", json.ToString(), "application/json", Header(token)));
         }
