@@ -10,9 +10,10 @@
 -- DataBase.GetId), a link to table U is ID_U; yes/no columns are BOOLEAN, money is DECIMAL(19,4),
 -- rates and shares DECIMAL(19,6); a time is kept as hours X_G and minutes X_M. Every column but
 -- the identity takes NULL.
--- The reorganisation helpers of KadryPlace.Reorganization.cs and KadryPlace.3.cs (older column layouts moved
--- into this one) are called nowhere: KadryPlace has no DataBaseReorganization. The columns only
--- they touch (UMOWA.IMIE, PRACOWNIK.JEST_PPK, WYPLATA.PPK_PRACODAWCA_PROCENT...) are left out.
+-- The reorganisation helpers of KadryPlace.Reorganization.cs and KadryPlace.UpdateSettings.cs
+-- (older column layouts moved into this one) are called nowhere: KadryPlace has no
+-- DataBaseReorganization. The columns only they touch (UMOWA.IMIE, PRACOWNIK.JEST_PPK,
+-- WYPLATA.PPK_PRACODAWCA_PROCENT...) are left out.
 
 SET NAMES utf8mb4 COLLATE utf8mb4_polish_ci;
 
