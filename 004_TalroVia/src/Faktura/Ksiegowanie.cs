@@ -35,34 +35,34 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static bool Polacz()
 		{
-			string str = Settings.ReadString("Ksiegowanie", "BazaDanych", "");
-			bool flag = !Settings.ReadBool("Ksiegowanie", "Integracja", false);
-			if (!flag)
+			string bazaDanych = Settings.ReadString("Ksiegowanie", "BazaDanych", "");
+			bool brakIntegracji = !Settings.ReadBool("Ksiegowanie", "Integracja", false);
+			if (!brakIntegracji)
 			{
-				flag = Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == (long)0;
-				if (!flag)
+				brakIntegracji = Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == (long)0;
+				if (!brakIntegracji)
 				{
-					flag = str == "";
+					brakIntegracji = bazaDanych == "";
 				}
 			}
-			bool flag1 = flag;
+			bool flag1 = brakIntegracji;
 			bool result;
 			if (!flag1)
 			{
 				// The cached driver is reused only when it points to the same database name and
 				// the last open succeeded.
-				if (Ksiegowanie.ksiegowosc != null && Ksiegowanie.ksiegowosc.DataBaseName == str && Ksiegowanie.jestPolaczenie)
+				if (Ksiegowanie.ksiegowosc != null && Ksiegowanie.ksiegowosc.DataBaseName == bazaDanych && Ksiegowanie.jestPolaczenie)
 				{
 					result = true;
 					return result;
 				}
 				Ksiegowanie.ksiegowosc = DataBase.GetNewInstance();
 				Ksiegowanie.jestPolaczenie = false;
-				if (File.Exists(str) || DataBaseManager.DataBaseEngine == DataBaseEngine.MySQL)
+				if (File.Exists(bazaDanych) || DataBaseManager.DataBaseEngine == DataBaseEngine.MySQL)
 				{
 					try
 					{
-						Ksiegowanie.ksiegowosc.Open(str);
+						Ksiegowanie.ksiegowosc.Open(bazaDanych);
 						Ksiegowanie.ksiegowosc.CreateDataSet();
 						Ksiegowanie.jestPolaczenie = true;
 					}
@@ -88,20 +88,20 @@ namespace TalroVia.Faktura
 		{
 			if (Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == (long)0)
 			{
-				foreach (DataFieldListItem programiKsiegowe in new ProgramyKsiegowe())
+				foreach (DataFieldListItem programKsiegowy in new ProgramyKsiegowe())
 				{
-					string str = Ksiegowanie.Sciezka(programiKsiegowe.Id);
-					if (str.Length <= 0)
+					string sciezka = Ksiegowanie.Sciezka(programKsiegowy.Id);
+					if (sciezka.Length <= 0)
 					{
 						continue;
 					}
-					string str1 = Ksiegowanie.BazaDanych(str);
-					if (str1 == "")
+					string bazaDanych = Ksiegowanie.BazaDanych(sciezka);
+					if (bazaDanych == "")
 					{
 						continue;
 					}
-					Settings.WriteLong("Ksiegowanie", "ProgramKsiegowy", programiKsiegowe.Id);
-					Settings.WriteString("Ksiegowanie", "BazaDanych", str1);
+					Settings.WriteLong("Ksiegowanie", "ProgramKsiegowy", programKsiegowy.Id);
+					Settings.WriteString("Ksiegowanie", "BazaDanych", bazaDanych);
 					Settings.WriteBool("Ksiegowanie", "Integracja", true);
 				}
 			}
@@ -116,28 +116,28 @@ namespace TalroVia.Faktura
 		public static string BazaDanych(string sciezka)
 		{
 			string str;
-			string str1;
+			string nipBazy;
 			if (sciezka.Length != 0)
 			{
-				DataBaseDriver newInstance = DataBase.GetNewInstance();
-				string[] files = DataBaseManager.DataBaseEngine != DataBaseEngine.MySQL ? Directory.GetFiles(sciezka, "*.mdb")
+				DataBaseDriver baza = DataBase.GetNewInstance();
+				string[] pliki = DataBaseManager.DataBaseEngine != DataBaseEngine.MySQL ? Directory.GetFiles(sciezka, "*.mdb")
 					: File.Exists(Path.Combine(sciezka, "connection.xml")) ? new[] { DataBaseManager.SingleDataBaseNameIn(sciezka) } : new string[0];
-				for (int i = 0; i < (int)files.Length; i++)
+				for (int i = 0; i < (int)pliki.Length; i++)
 				{
-					string str2 = files[i];
-					if (Path.GetFileName(str2) != Path.GetFileName(DataBaseManager.TemplateFileName))
+					string plik = pliki[i];
+					if (Path.GetFileName(plik) != Path.GetFileName(DataBaseManager.TemplateFileName))
 					{
 						try
 						{
-							newInstance.Open(str2);
-							str1 = Utils.OnlyNumbers((object)Utils.ToString(newInstance.SimpleSelect("VAL", "_SETTING", "PATH = 'DaneFirmy.NIP'", "", "")));
-							string str3 = Utils.OnlyNumbers((object)Settings.ReadString("DaneFirmy", "NIP", ""));
-							newInstance.Close();
-							if (str1.Length <= 0 || !(str1 == str3))
+							baza.Open(plik);
+							nipBazy = Utils.OnlyNumbers((object)Utils.ToString(baza.SimpleSelect("VAL", "_SETTING", "PATH = 'DaneFirmy.NIP'", "", "")));
+							string nipFirmy = Utils.OnlyNumbers((object)Settings.ReadString("DaneFirmy", "NIP", ""));
+							baza.Close();
+							if (nipBazy.Length <= 0 || !(nipBazy == nipFirmy))
 							{
 								continue;
 							}
-							str = str2;
+							str = plik;
 							return str;
 						}
 						catch (Exception)
@@ -145,13 +145,13 @@ namespace TalroVia.Faktura
 						}
 					}
 				}
-				str1 = "";
+				nipBazy = "";
 			}
 			else
 			{
-				str1 = "";
+				nipBazy = "";
 			}
-			return str1;
+			return nipBazy;
 		}
 
 		/// <summary>
@@ -160,13 +160,13 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static int ProgramKsiegowy()
 		{
-			foreach (DataFieldListItem programiKsiegowe in new ProgramyKsiegowe())
+			foreach (DataFieldListItem programKsiegowy in new ProgramyKsiegowe())
 			{
-				if (Ksiegowanie.Sciezka(programiKsiegowe.Id) == "")
+				if (Ksiegowanie.Sciezka(programKsiegowy.Id) == "")
 				{
 					continue;
 				}
-				return (int)programiKsiegowe.Id;
+				return (int)programKsiegowy.Id;
 			}
 			return 0;
 		}
@@ -265,16 +265,16 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static bool OkresDochodowyZamkniety(long idNaglowek)
 		{
-			bool flag;
+			bool zamkniety;
 			if (Ksiegowanie.Polacz())
 			{
-				flag = Ksiegowanie.OkresDochodowyZamkniety(DataBase.SimpleSelect("DATA_WYSTAWIENIA", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", ""));
+				zamkniety = Ksiegowanie.OkresDochodowyZamkniety(DataBase.SimpleSelect("DATA_WYSTAWIENIA", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", ""));
 			}
 			else
 			{
-				flag = true;
+				zamkniety = true;
 			}
-			return flag;
+			return zamkniety;
 		}
 
 		/// <summary>
@@ -283,26 +283,26 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static bool OkresDochodowyZamkniety(object okres)
 		{
-			DateTime dateTime = Utils.ToDateTime(okres);
+			DateTime data = Utils.ToDateTime(okres);
 			if (Utils.ToInt(Konfiguracja("Ksiega", "Rodzaj")) != 0)
 			{
-				return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 1 AND ROK = ", dateTime.Year.ToString(), " AND KWARTAL = ", Utils.MonthToQuarter(dateTime.Month).ToString() }), "", "")) == 1;
+				return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 1 AND ROK = ", data.Year.ToString(), " AND KWARTAL = ", Utils.MonthToQuarter(data.Month).ToString() }), "", "")) == 1;
 			}
-			return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 1 AND ROK = ", dateTime.Year.ToString(), " AND MIESIAC = ", dateTime.Month.ToString() }), "", "")) == 1;
+			return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 1 AND ROK = ", data.Year.ToString(), " AND MIESIAC = ", data.Month.ToString() }), "", "")) == 1;
 		}
 
 		private static bool OkresVATZamkniety(long idNaglowek)
 		{
-			bool flag;
+			bool zamkniety;
 			if (Ksiegowanie.Polacz())
 			{
-				flag = Ksiegowanie.OkresVATZamkniety(DataBase.SimpleSelect("DATA_WYSTAWIENIA", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", ""));
+				zamkniety = Ksiegowanie.OkresVATZamkniety(DataBase.SimpleSelect("DATA_WYSTAWIENIA", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", ""));
 			}
 			else
 			{
-				flag = true;
+				zamkniety = true;
 			}
-			return flag;
+			return zamkniety;
 		}
 
 		/// <summary>
@@ -310,12 +310,12 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static bool OkresVATZamkniety(object okres)
 		{
-			DateTime dateTime = Utils.ToDateTime(okres);
+			DateTime data = Utils.ToDateTime(okres);
 			if (Utils.ToInt(Ksiegowanie.Konfiguracja("VAT", "Rodzaj")) != 0)
 			{
-				return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", dateTime.Year.ToString(), " AND KWARTAL = ", Utils.MonthToQuarter(dateTime.Month).ToString() }), "", "")) == 2;
+				return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", data.Year.ToString(), " AND KWARTAL = ", Utils.MonthToQuarter(data.Month).ToString() }), "", "")) == 2;
 			}
-			return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", dateTime.Year.ToString(), " AND MIESIAC = ", dateTime.Month.ToString() }), "", "")) == 2;
+			return Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("RODZAJ", "OKRES", string.Concat(new string[] { "RODZAJ = 2 AND ROK = ", data.Year.ToString(), " AND MIESIAC = ", data.Month.ToString() }), "", "")) == 2;
 		}
 
 		/// <summary>
@@ -359,159 +359,159 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static KsiegowanieStatusOperacji ZaksiegujRyczalt(DataRow naglowek, long idRejestrVAT, out long idRyczalt)
 		{
-			DataRow dataRow;
+			DataRow ewidencja;
 
-			decimal num = 0M;
-			decimal num1 = 0M;
-			decimal num2 = 0M;
-			decimal num3 = 0M;
-			decimal num4 = 0M;
-			decimal num5 = 0M;
-			decimal num6 = 0M;
-			decimal num7 = 0M;
-			decimal num8 = 0M;
-			decimal num9 = 0M;
-			string str = "";
-			decimal num10 = 0M;
+			decimal stawka55 = 0M;
+			decimal stawka85 = 0M;
+			decimal stawka100 = 0M;
+			decimal stawka120 = 0M;
+			decimal stawka125 = 0M;
+			decimal stawka140 = 0M;
+			decimal stawka150 = 0M;
+			decimal stawka170 = 0M;
+			decimal stawka200 = 0M;
+			decimal razem = 0M;
+			string uwagi = "";
+			decimal stawka30 = 0M;
 			foreach (DataRow row in DataBase.Select("*", "POZYCJA", string.Concat("SKLADNIK <> TRUE AND ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", "", 0, 0).Rows)
 			{
 				// Sign multiplier: the row multiplier times the header multiplier. For example, a
 				// row with 1 and a correction header with -1 turns 100.00 net into -100.00.
-				int num11 = Utils.ToInt(row["MNOZNIK"]) * Utils.ToInt(naglowek["MNOZNIK"]);
-				object obj = null;
+				int mnoznik = Utils.ToInt(row["MNOZNIK"]) * Utils.ToInt(naglowek["MNOZNIK"]);
+				object wartosc = null;
 				// Margin documents take gross minus VAT as the amount, instead of the net column.
 				if (!Dokument.Marza(naglowek["ID_DOKUMENT"]))
 				{
-					obj = Utils.ToDecimal(row["WARTOSC_NETTO_PLN"]) * num11;
+					wartosc = Utils.ToDecimal(row["WARTOSC_NETTO_PLN"]) * mnoznik;
 				}
 				else
 				{
-					obj = (Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) - Utils.ToDecimal(row["WARTOSC_VAT_PLN"])) * num11;
+					wartosc = (Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) - Utils.ToDecimal(row["WARTOSC_VAT_PLN"])) * mnoznik;
 				}
 				// A row with no flat-rate column of its own uses the default rate from the
 				// accounting program's integration settings.
-				int num12 = -1;
+				int kolumna = -1;
 				if (row["RYCZALT_KOLUMNA"] != DBNull.Value)
 				{
-					num12 = Utils.ToInt(row["RYCZALT_KOLUMNA"]);
+					kolumna = Utils.ToInt(row["RYCZALT_KOLUMNA"]);
 				}
 				else
 				{
-					num12 = StawkaRyczaltu.Stawka(Ksiegowanie.Konfiguracja("Integracja", "StawkaRyczaltu"));
+					kolumna = StawkaRyczaltu.Stawka(Ksiegowanie.Konfiguracja("Integracja", "StawkaRyczaltu"));
 				}
 				// Only the listed column numbers reach a rate total. Any other value is dropped
 				// from every column and from RAZEM.
-				switch (num12)
+				switch (kolumna)
 				{
 					case 1:
 					{
-						num10 += Convert.ToDecimal(obj);
+						stawka30 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 2:
 					{
-						num += Convert.ToDecimal(obj);
+						stawka55 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 3:
 					{
-						num1 += Convert.ToDecimal(obj);
+						stawka85 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 4:
 					{
-						num2 += Convert.ToDecimal(obj);
+						stawka100 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 10:
 					{
-						num3 += Convert.ToDecimal(obj);
+						stawka120 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 7:
 					{
-						num4 += Convert.ToDecimal(obj);
+						stawka125 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 9:
 					{
-						num5 += Convert.ToDecimal(obj);
+						stawka140 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 8:
 					{
-						num6 += Convert.ToDecimal(obj);
+						stawka150 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 5:
 					{
-						num7 += Convert.ToDecimal(obj);
+						stawka170 += Convert.ToDecimal(wartosc);
 						break;
 					}
 					case 6:
 					{
-						num8 += Convert.ToDecimal(obj);
+						stawka200 += Convert.ToDecimal(wartosc);
 						break;
 					}
 				}
 				// A remark is appended only if it is not already a substring of the text so far.
 				// An empty remark is always a substring, so it is never added.
-				if (str.IndexOf(row["RYCZALT_UWAGI"].ToString()) < 0)
+				if (uwagi.IndexOf(row["RYCZALT_UWAGI"].ToString()) < 0)
 				{
-					if (str.Length > 0)
+					if (uwagi.Length > 0)
 					{
-						str = string.Concat(str, ", ");
+						uwagi = string.Concat(uwagi, ", ");
 					}
-					str = string.Concat(str, row["RYCZALT_UWAGI"]?.ToString());
+					uwagi = string.Concat(uwagi, row["RYCZALT_UWAGI"]?.ToString());
 				}
 			}
 			// RAZEM is the plain sum of all ten rate totals.
-			num9 = num10 + num + num1 + num2 + num3 + num4 + num5 + num6 + num7 + num8;
+			razem = stawka30 + stawka55 + stawka85 + stawka100 + stawka120 + stawka125 + stawka140 + stawka150 + stawka170 + stawka200;
 			// The existing entry is matched either by header id or by the same non-empty KSeF
 			// number. This makes re-posting update the entry instead of adding a second one,
 			// including when the document was imported under another header.
-			dataRow = Ksiegowanie.ksiegowosc.TopSelect("*", "RYCZALT", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
-			if (dataRow == null)
+			ewidencja = Ksiegowanie.ksiegowosc.TopSelect("*", "RYCZALT", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
+			if (ewidencja == null)
 			{
-				dataRow = Ksiegowanie.ksiegowosc.Insert("RYCZALT", null);
-				dataRow["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
-				dataRow["ZRODLO_DOKUMENTU"] = 1;
-				dataRow["RODZAJ_WPISU"] = 1;
-				dataRow["NIEUWZGLEDNIAJ_ZDROWOTNE"] = false;
+				ewidencja = Ksiegowanie.ksiegowosc.Insert("RYCZALT", null);
+				ewidencja["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
+				ewidencja["ZRODLO_DOKUMENTU"] = 1;
+				ewidencja["RODZAJ_WPISU"] = 1;
+				ewidencja["NIEUWZGLEDNIAJ_ZDROWOTNE"] = false;
 				// A new entry's LP is the highest LP already used in the sale-date year, plus one.
 				// Updated entries keep their LP.
-				dataRow["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "RYCZALT", string.Concat("YEAR(DATA_PRZYCHODU) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
+				ewidencja["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "RYCZALT", string.Concat("YEAR(DATA_PRZYCHODU) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
 			}
 			else
 			{
-				dataRow.BeginEdit();
+				ewidencja.BeginEdit();
 			}
-			dataRow["DATA_WPISU"] = Utils.ToDateTime(naglowek["DATA_WYSTAWIENIA"]).Date;
-			dataRow["DATA_PRZYCHODU"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
-			dataRow["NUMER"] = naglowek["NUMER"];
+			ewidencja["DATA_WPISU"] = Utils.ToDateTime(naglowek["DATA_WYSTAWIENIA"]).Date;
+			ewidencja["DATA_PRZYCHODU"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+			ewidencja["NUMER"] = naglowek["NUMER"];
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
-                dataRow["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
+                ewidencja["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
             }
-            dataRow["NIP"] = naglowek["PLATNIK_NIP"];
-			dataRow["STAWKA30"] = num10;
-			dataRow["STAWKA55"] = num;
-			dataRow["STAWKA85"] = num1;
-			dataRow["STAWKA100"] = num2;
-			dataRow["STAWKA170"] = num7;
-			dataRow["STAWKA200"] = num8;
-			dataRow["STAWKA125"] = num4;
-			dataRow["STAWKA150"] = num6;
-			dataRow["STAWKA140"] = num5;
-			dataRow["STAWKA120"] = num3;
-			dataRow["RAZEM"] = num9;
-			dataRow["UWAGI"] = str;
-			dataRow["ZAPLACONO"] = naglowek["ROZLICZONY"];
-			dataRow["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
-			dataRow["ID_REJESTRVAT"] = idRejestrVAT;
+            ewidencja["NIP"] = naglowek["PLATNIK_NIP"];
+			ewidencja["STAWKA30"] = stawka30;
+			ewidencja["STAWKA55"] = stawka55;
+			ewidencja["STAWKA85"] = stawka85;
+			ewidencja["STAWKA100"] = stawka100;
+			ewidencja["STAWKA170"] = stawka170;
+			ewidencja["STAWKA200"] = stawka200;
+			ewidencja["STAWKA125"] = stawka125;
+			ewidencja["STAWKA150"] = stawka150;
+			ewidencja["STAWKA140"] = stawka140;
+			ewidencja["STAWKA120"] = stawka120;
+			ewidencja["RAZEM"] = razem;
+			ewidencja["UWAGI"] = uwagi;
+			ewidencja["ZAPLACONO"] = naglowek["ROZLICZONY"];
+			ewidencja["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
+			ewidencja["ID_REJESTRVAT"] = idRejestrVAT;
 			// The new row's id is available only after Post, so it is read afterwards.
-			Ksiegowanie.ksiegowosc.Post(dataRow);
-			idRyczalt = Utils.ToLong(dataRow["ID_RYCZALT"]);
+			Ksiegowanie.ksiegowosc.Post(ewidencja);
+			idRyczalt = Utils.ToLong(ewidencja["ID_RYCZALT"]);
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
                 // The matching e-invoice is marked as downloaded in the accounting database;
@@ -541,11 +541,11 @@ namespace TalroVia.Faktura
 			{
 				return KsiegowanieStatusOperacji.OkresZamkniety;
 			}
-            string str = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
-            Ksiegowanie.ksiegowosc.Delete("RYCZALT", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(str)));
-            if (str != "")
+            string ksef = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
+            Ksiegowanie.ksiegowosc.Delete("RYCZALT", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(ksef)));
+            if (ksef != "")
             {
-                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(str) + "'");
+                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(ksef) + "'");
             }
 
             DataBase.Command(string.Concat("UPDATE NAGLOWEK SET ZAKSIEGOWANY = 2 WHERE ID_NAGLOWEK = ", idNaglowek.ToString()));
@@ -562,64 +562,64 @@ namespace TalroVia.Faktura
 		{
 			string uwagi;
 			decimal sprzedaz;
-			decimal num;
+			decimal sprzedazInne;
 			decimal zakup;
-			decimal num1;
+			decimal zakupKoszty;
 			decimal wynagrodzenia;
 			decimal wydatki;
-			decimal num2;
+			decimal wydatkiInne;
 			decimal badaniaKoszt;
-			string str;
-			string str1;
-            string str2;
-            string str3;
-			long num3;
-			int num4;
-            DataRow dataRow;
+			string opisPrzychod;
+			string opisRozchod;
+            string uwagiPrzychod;
+            string uwagiRozchod;
+			long idRejestrVAT;
+			int rodzaj;
+            DataRow ewidencja;
             sprzedaz = 0M;
-			num = 0M;
+			sprzedazInne = 0M;
 			zakup = 0M;
-			num1 = 0M;
+			zakupKoszty = 0M;
 			wynagrodzenia = 0M;
 			wydatki = 0M;
-			num2 = 0M;
+			wydatkiInne = 0M;
 			badaniaKoszt = 0M;
-			str = "";
-			str1 = "";
-			str2 = "";
-			str3 = "";
-			num3 = (long)0;
-			num4 = 1;
+			opisPrzychod = "";
+			opisRozchod = "";
+			uwagiPrzychod = "";
+			uwagiRozchod = "";
+			idRejestrVAT = (long)0;
+			rodzaj = 1;
 			foreach (DataRow row in DataBase.Select("*", "POZYCJA", string.Concat("SKLADNIK <> TRUE AND ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", "", 0, 0).Rows)
 			{
-				int num5 = Utils.ToInt(row["MNOZNIK"]) * Utils.ToInt(naglowek["MNOZNIK"]);
-				object obj;
-				obj = null;
+				int mnoznik = Utils.ToInt(row["MNOZNIK"]) * Utils.ToInt(naglowek["MNOZNIK"]);
+				object wartosc;
+				wartosc = null;
 				if (Dokument.Sprzedaz(naglowek["ID_DOKUMENT"]))
 				{
 					if (!Dokument.Marza(naglowek["ID_DOKUMENT"]))
 					{
-						obj = Utils.ToDecimal(row["WARTOSC_NETTO_PLN"]) * num5;
+						wartosc = Utils.ToDecimal(row["WARTOSC_NETTO_PLN"]) * mnoznik;
 					}
 					else
 					{
-						obj = (Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) - Utils.ToDecimal(row["WARTOSC_VAT_PLN"])) * num5;
+						wartosc = (Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) - Utils.ToDecimal(row["WARTOSC_VAT_PLN"])) * mnoznik;
 					}
-					int num7 = Utils.ToInt(row["KSIEGA_KOLUMNA_PRZYCHOD"]);
-					if (num7 == 0)
+					int kolumnaPrzychod = Utils.ToInt(row["KSIEGA_KOLUMNA_PRZYCHOD"]);
+					if (kolumnaPrzychod == 0)
 					{
-						num7 = KolumnaPrzychoduKsiega.Kolumna(Utils.ToInt(Ksiegowanie.Konfiguracja("Integracja", "KolumnaPrzychod")));
+						kolumnaPrzychod = KolumnaPrzychoduKsiega.Kolumna(Utils.ToInt(Ksiegowanie.Konfiguracja("Integracja", "KolumnaPrzychod")));
 					}
-					switch (num7)
+					switch (kolumnaPrzychod)
 					{
 						case 1:
 						{
-							sprzedaz += Convert.ToDecimal(obj);
+							sprzedaz += Convert.ToDecimal(wartosc);
 							break;
 						}
 						case 2:
 						{
-							num += Convert.ToDecimal(obj);
+							sprzedazInne += Convert.ToDecimal(wartosc);
 							break;
 						}
 						default:
@@ -627,30 +627,30 @@ namespace TalroVia.Faktura
 							break;
 						}
 					}
-					if (str.IndexOf(row["KSIEGA_OPIS_PRZYCHOD"].ToString()) < 0)
+					if (opisPrzychod.IndexOf(row["KSIEGA_OPIS_PRZYCHOD"].ToString()) < 0)
 					{
-						if (str.Length > 0)
+						if (opisPrzychod.Length > 0)
 						{
-							str = string.Concat(str, ", ");
+							opisPrzychod = string.Concat(opisPrzychod, ", ");
 						}
-						str = string.Concat(str, row["KSIEGA_OPIS_PRZYCHOD"]?.ToString());
+						opisPrzychod = string.Concat(opisPrzychod, row["KSIEGA_OPIS_PRZYCHOD"]?.ToString());
 					}
 					// When no row gives a description, the default event text from the integration
 					// settings is used.
-					if (str == "")
+					if (opisPrzychod == "")
 					{
-						str = string.Concat(str, Ksiegowanie.Konfiguracja("Integracja", "Zdarzenie"));
+						opisPrzychod = string.Concat(opisPrzychod, Ksiegowanie.Konfiguracja("Integracja", "Zdarzenie"));
 					}
-					if (str2.IndexOf(row["KSIEGA_UWAGI_PRZYCHOD"].ToString()) < 0)
+					if (uwagiPrzychod.IndexOf(row["KSIEGA_UWAGI_PRZYCHOD"].ToString()) < 0)
 					{
-						if (str2.Length > 0)
+						if (uwagiPrzychod.Length > 0)
 						{
-							str2 = string.Concat(str2, ", ");
+							uwagiPrzychod = string.Concat(uwagiPrzychod, ", ");
 						}
-						str2 = string.Concat(str2, row["KSIEGA_UWAGI_PRZYCHOD"]?.ToString());
+						uwagiPrzychod = string.Concat(uwagiPrzychod, row["KSIEGA_UWAGI_PRZYCHOD"]?.ToString());
 					}
-					num3 = idVATSprzedaz;
-					num4 = 1;
+					idRejestrVAT = idVATSprzedaz;
+					rodzaj = 1;
 				}
 				// Cost basis: the purchase price for margin documents. Otherwise it is gross when
 				// the company is not a VAT payer in settings, because such a company cannot deduct
@@ -659,22 +659,22 @@ namespace TalroVia.Faktura
 				{
 					if (Dokument.Marza(naglowek["ID_DOKUMENT"]))
 					{
-						obj = Utils.ToDecimal(row["CENA_ZAKUPU"]) * num5;
+						wartosc = Utils.ToDecimal(row["CENA_ZAKUPU"]) * mnoznik;
 					}
 					else if (!Settings.ReadBool("DaneFirmy", "VAT", false))
 					{
-						obj = Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) * num5;
+						wartosc = Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) * mnoznik;
 					}
 					else
 					{
-						obj = (Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) - Utils.ToDecimal(row["WARTOSC_VAT_PLN"])) * num5;
+						wartosc = (Utils.ToDecimal(row["WARTOSC_BRUTTO_PLN"]) - Utils.ToDecimal(row["WARTOSC_VAT_PLN"])) * mnoznik;
 					}
-					int num6 = Utils.ToInt(row["KSIEGA_KOLUMNA_ROZCHOD"]);
-					if (num6 == 0)
+					int kolumnaRozchod = Utils.ToInt(row["KSIEGA_KOLUMNA_ROZCHOD"]);
+					if (kolumnaRozchod == 0)
 					{
-						num6 = KolumnaPrzychoduKsiega.Kolumna(Utils.ToInt(Ksiegowanie.Konfiguracja("Integracja", "KolumnaRozchod")));
+						kolumnaRozchod = KolumnaPrzychoduKsiega.Kolumna(Utils.ToInt(Ksiegowanie.Konfiguracja("Integracja", "KolumnaRozchod")));
 					}
-					switch (num6)
+					switch (kolumnaRozchod)
 					{
 						case 0:
 						{
@@ -682,32 +682,32 @@ namespace TalroVia.Faktura
 						}
 						case 1:
 						{
-							zakup += Convert.ToDecimal(obj);
+							zakup += Convert.ToDecimal(wartosc);
 							break;
 						}
 						case 2:
 						{
-							num1 += Convert.ToDecimal(obj);
+							zakupKoszty += Convert.ToDecimal(wartosc);
 							break;
 						}
 						case 3:
 						{
-							wynagrodzenia += Convert.ToDecimal(obj);
+							wynagrodzenia += Convert.ToDecimal(wartosc);
 							break;
 						}
 						case 4:
 						{
-							wydatki += Convert.ToDecimal(obj);
+							wydatki += Convert.ToDecimal(wartosc);
 							break;
 						}
 						case 5:
 						{
-							num2 += Convert.ToDecimal(obj);
+							wydatkiInne += Convert.ToDecimal(wartosc);
 							break;
 						}
 						case 6:
 						{
-							badaniaKoszt += Convert.ToDecimal(obj);
+							badaniaKoszt += Convert.ToDecimal(wartosc);
 							break;
 						}
 						default:
@@ -715,104 +715,104 @@ namespace TalroVia.Faktura
 							break;
 						}
 					}
-					if (str1.IndexOf(row["KSIEGA_OPIS_ROZCHOD"].ToString()) < 0)
+					if (opisRozchod.IndexOf(row["KSIEGA_OPIS_ROZCHOD"].ToString()) < 0)
 					{
-						if (str1.Length > 0)
+						if (opisRozchod.Length > 0)
 						{
-							str1 = string.Concat(str1, ", ");
+							opisRozchod = string.Concat(opisRozchod, ", ");
 						}
-						str1 = string.Concat(str1, row["KSIEGA_OPIS_ROZCHOD"]?.ToString());
+						opisRozchod = string.Concat(opisRozchod, row["KSIEGA_OPIS_ROZCHOD"]?.ToString());
 					}
-					if (str1 == "")
+					if (opisRozchod == "")
 					{
-						str1 = string.Concat(str1, Ksiegowanie.Konfiguracja("Integracja", "ZdarzenieRozchod"));
+						opisRozchod = string.Concat(opisRozchod, Ksiegowanie.Konfiguracja("Integracja", "ZdarzenieRozchod"));
 					}
-					if (str3.IndexOf(row["KSIEGA_UWAGI_ROZCHOD"].ToString()) < 0)
+					if (uwagiRozchod.IndexOf(row["KSIEGA_UWAGI_ROZCHOD"].ToString()) < 0)
 					{
-						if (str3.Length > 0)
+						if (uwagiRozchod.Length > 0)
 						{
-							str3 = string.Concat(str3, ", ");
+							uwagiRozchod = string.Concat(uwagiRozchod, ", ");
 						}
-						str3 = string.Concat(str3, row["KSIEGA_UWAGI_ROZCHOD"]?.ToString());
+						uwagiRozchod = string.Concat(uwagiRozchod, row["KSIEGA_UWAGI_ROZCHOD"]?.ToString());
 					}
 					// A margin document keeps the sales VAT link and RODZAJ 1 even though its cost
 					// columns are filled.
 					if (!Dokument.Marza(naglowek["ID_DOKUMENT"]))
 					{
-						num3 = idVATZakupy;
-						num4 = 2;
+						idRejestrVAT = idVATZakupy;
+						rodzaj = 2;
 					}
 				}
 			}
-			string str4 = str;
-			if (str4 != "" && str1 != "")
+			string opis = opisPrzychod;
+			if (opis != "" && opisRozchod != "")
 			{
-				str4 = string.Concat(str4, ", ");
+				opis = string.Concat(opis, ", ");
 			}
-			str4 = string.Concat(str4, str1);
-			uwagi = str2;
-			if (uwagi != "" && str3 != "")
+			opis = string.Concat(opis, opisRozchod);
+			uwagi = uwagiPrzychod;
+			if (uwagi != "" && uwagiRozchod != "")
 			{
 				uwagi = string.Concat(uwagi, ", ");
 			}
-			uwagi = string.Concat(uwagi, str3);
-			dataRow = Ksiegowanie.ksiegowosc.TopSelect("*", "KSIEGA", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
-			if (dataRow == null)
+			uwagi = string.Concat(uwagi, uwagiRozchod);
+			ewidencja = Ksiegowanie.ksiegowosc.TopSelect("*", "KSIEGA", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
+			if (ewidencja == null)
 			{
-				dataRow = Ksiegowanie.ksiegowosc.Insert("KSIEGA", null);
-				dataRow["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "KSIEGA", string.Concat("YEAR(DATA_UJECIA) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
+				ewidencja = Ksiegowanie.ksiegowosc.Insert("KSIEGA", null);
+				ewidencja["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "KSIEGA", string.Concat("YEAR(DATA_UJECIA) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
 			}
 			else
 			{
-				dataRow.BeginEdit();
+				ewidencja.BeginEdit();
 			}
 			// Under the cash PIT method, an unpaid document with no repayment is not booked, and
 			// idKsiega is 0.
 			if (!Dokument.MetodaKasowaPIT(naglowek["ID_DOKUMENT"]))
 			{
-				dataRow["DATA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
-				dataRow["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+				ewidencja["DATA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+				ewidencja["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
 			}
-			else if (!Ksiegowanie.UstawDatyKasowoPIT(naglowek, dataRow, false))
+			else if (!Ksiegowanie.UstawDatyKasowoPIT(naglowek, ewidencja, false))
 			{
 				idKsiega = (long)0;
 				return KsiegowanieStatusOperacji.DokumentNiepodlegaKsiegowaniu;
 			}
-			dataRow["NUMER"] = naglowek["NUMER"];
+			ewidencja["NUMER"] = naglowek["NUMER"];
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
-                dataRow["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
+                ewidencja["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
             }
-            dataRow["NIP"] = naglowek["PLATNIK_NIP"];
-			dataRow["FIRMA"] = naglowek["PLATNIK_NAZWA"];
+            ewidencja["NIP"] = naglowek["PLATNIK_NIP"];
+			ewidencja["FIRMA"] = naglowek["PLATNIK_NAZWA"];
 			// The address is composed as postal code, a space, the town, a comma and the street
 			// line.
-			dataRow["ADRES"] = string.Concat(new string[] { naglowek["PLATNIK_KOD"].ToString(), " ", naglowek["PLATNIK_MIEJSCOWOSC"].ToString(), ", ", naglowek["PLATNIK_ADRES"].ToString() });
-			dataRow["SPRZEDAZ"] = sprzedaz;
-			dataRow["SPRZEDAZ_INNE"] = num;
-			dataRow["RAZEM_PRZYCHOD"] = sprzedaz + num;
-			dataRow["ZAKUP"] = zakup;
-			dataRow["ZAKUP_KOSZTY"] = num1;
-			dataRow["WYNAGRODZENIA"] = wynagrodzenia;
-			dataRow["WYDATKI"] = wydatki;
+			ewidencja["ADRES"] = string.Concat(new string[] { naglowek["PLATNIK_KOD"].ToString(), " ", naglowek["PLATNIK_MIEJSCOWOSC"].ToString(), ", ", naglowek["PLATNIK_ADRES"].ToString() });
+			ewidencja["SPRZEDAZ"] = sprzedaz;
+			ewidencja["SPRZEDAZ_INNE"] = sprzedazInne;
+			ewidencja["RAZEM_PRZYCHOD"] = sprzedaz + sprzedazInne;
+			ewidencja["ZAKUP"] = zakup;
+			ewidencja["ZAKUP_KOSZTY"] = zakupKoszty;
+			ewidencja["WYNAGRODZENIA"] = wynagrodzenia;
+			ewidencja["WYDATKI"] = wydatki;
 			// RAZEM_WYDATKI adds only wages and other expenses. Purchase of goods and side costs
 			// are not part of it.
-			dataRow["RAZEM_WYDATKI"] = wynagrodzenia + wydatki;
-			dataRow["WYDATKI_INNE"] = num2;
-			dataRow["BADANIA_KOSZT"] = badaniaKoszt;
-			dataRow["ZAPLACONO"] = naglowek["ROZLICZONY"];
-			dataRow["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
-			dataRow["OPIS"] = str4;
-			dataRow["UWAGI"] = uwagi;
-			dataRow["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
-			dataRow["ZRODLO_DOKUMENTU"] = 1;
-			dataRow["RODZAJ"] = num4;
-			dataRow["RODZAJ_ZDARZENIA"] = 1;
-            dataRow["INWENTARYZACJA"] = false;
-            dataRow["NIEUWZGLEDNIAJ_ZDROWOTNE"] = false;
-            dataRow["ID_REJESTRVAT"] = num3;
-            Ksiegowanie.ksiegowosc.Post(dataRow);
-			idKsiega = Utils.ToLong(dataRow["ID_KSIEGA"]);
+			ewidencja["RAZEM_WYDATKI"] = wynagrodzenia + wydatki;
+			ewidencja["WYDATKI_INNE"] = wydatkiInne;
+			ewidencja["BADANIA_KOSZT"] = badaniaKoszt;
+			ewidencja["ZAPLACONO"] = naglowek["ROZLICZONY"];
+			ewidencja["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
+			ewidencja["OPIS"] = opis;
+			ewidencja["UWAGI"] = uwagi;
+			ewidencja["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
+			ewidencja["ZRODLO_DOKUMENTU"] = 1;
+			ewidencja["RODZAJ"] = rodzaj;
+			ewidencja["RODZAJ_ZDARZENIA"] = 1;
+            ewidencja["INWENTARYZACJA"] = false;
+            ewidencja["NIEUWZGLEDNIAJ_ZDROWOTNE"] = false;
+            ewidencja["ID_REJESTRVAT"] = idRejestrVAT;
+            Ksiegowanie.ksiegowosc.Post(ewidencja);
+			idKsiega = Utils.ToLong(ewidencja["ID_KSIEGA"]);
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
                 Ksiegowanie.ksiegowosc.Command(string.Format("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = TRUE WHERE KSEF_NUMBER = '{0}'", Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])));
@@ -838,11 +838,11 @@ namespace TalroVia.Faktura
 			{
 				return KsiegowanieStatusOperacji.OkresZamkniety;
 			}
-            string str = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
-            Ksiegowanie.ksiegowosc.Delete("KSIEGA", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(str)));
-            if (str != "")
+            string ksef = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
+            Ksiegowanie.ksiegowosc.Delete("KSIEGA", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(ksef)));
+            if (ksef != "")
             {
-                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(str) + "'");
+                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(ksef) + "'");
             }
 			DataBase.Command(string.Concat("UPDATE NAGLOWEK SET ZAKSIEGOWANY = 2 WHERE ID_NAGLOWEK = ", idNaglowek.ToString()));
 			return KsiegowanieStatusOperacji.Wyksiegowano;
@@ -855,8 +855,8 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static bool Dopasuj(object stawka, decimal procent)
 		{
-			string str = stawka.ToString();
-			return str == string.Concat(procent.ToString(), "%") || str == string.Concat(procent.ToString(), " %") || str == procent.ToString();
+			string identyfikator = stawka.ToString();
+			return identyfikator == string.Concat(procent.ToString(), "%") || identyfikator == string.Concat(procent.ToString(), " %") || identyfikator == procent.ToString();
 		}
 
 		/// <summary>
@@ -867,13 +867,13 @@ namespace TalroVia.Faktura
 		private static bool Dopasuj(object stawka, string oznaczenie)
 		{
 			oznaczenie = oznaczenie.ToUpper();
-			string str = stawka.ToString().ToUpper();
-			string str1 = "";
+			string identyfikator = stawka.ToString().ToUpper();
+			string zKropkami = "";
 			for (int i = 0; i < oznaczenie.Length; i++)
 			{
-				str1 = string.Concat(str1, oznaczenie[i].ToString(), ".");
+				zKropkami = string.Concat(zKropkami, oznaczenie[i].ToString(), ".");
 			}
-			return str == oznaczenie || str == string.Concat(oznaczenie, ".") || str == str1;
+			return identyfikator == oznaczenie || identyfikator == string.Concat(oznaczenie, ".") || identyfikator == zKropkami;
 		}
 
 		/// <summary>
@@ -885,8 +885,8 @@ namespace TalroVia.Faktura
 		{
 			if (!Utils.ToBool(naglowek["ZAPLACONO"]))
 			{
-				DataRow dataRow = DataBase.TopSelect("DATA", "SPLATA", string.Concat("ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "DATA DESC", "");
-				if (dataRow == null)
+				DataRow splata = DataBase.TopSelect("DATA", "SPLATA", string.Concat("ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "DATA DESC", "");
+				if (splata == null)
 				{
 					if (!wymuszony)
 					{
@@ -896,7 +896,7 @@ namespace TalroVia.Faktura
 				}
 				else
 				{
-					rejestr["DATA_UJECIA"] = Utils.ToDateTime(dataRow["DATA"]).Date;
+					rejestr["DATA_UJECIA"] = Utils.ToDateTime(splata["DATA"]).Date;
 				}
 			}
 			else
@@ -914,8 +914,8 @@ namespace TalroVia.Faktura
 		{
 			if (!Utils.ToBool(naglowek["ZAPLACONO"]))
 			{
-				DataRow dataRow = DataBase.TopSelect("DATA", "SPLATA", string.Concat("ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "DATA DESC", "");
-				if (dataRow == null)
+				DataRow splata = DataBase.TopSelect("DATA", "SPLATA", string.Concat("ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "DATA DESC", "");
+				if (splata == null)
 				{
 					if (!wymuszony)
 					{
@@ -926,8 +926,8 @@ namespace TalroVia.Faktura
 				}
 				else
 				{
-					ewidencja["DATA"] = Utils.ToDateTime(dataRow["DATA"]).Date;
-					ewidencja["DATA_UJECIA"] = Utils.ToDateTime(dataRow["DATA"]).Date;
+					ewidencja["DATA"] = Utils.ToDateTime(splata["DATA"]).Date;
+					ewidencja["DATA_UJECIA"] = Utils.ToDateTime(splata["DATA"]).Date;
 				}
 			}
 			else
@@ -947,9 +947,9 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static bool CzyStawkaVatOSS(DataRow sumy, DataRow naglowek)
 		{
-			decimal vATSTAWKA = Utils.ToDecimal(sumy["VAT_STAWKA"]);
-			string str = naglowek["PLATNIK_KRAJ"].ToString().Trim().ToUpper();
-			return (str == "POLSKA" ? true : str == "") ? false : Ksiegowanie.slownikVAT.Select(string.Concat(new string[] { "STAWKA = ", vATSTAWKA.ToString(CultureInfo.InvariantCulture), " AND KRAJ LIKE '", Ksiegowanie.Cytuj(str), "'" })).Length != 0;
+			decimal stawka = Utils.ToDecimal(sumy["VAT_STAWKA"]);
+			string kraj = naglowek["PLATNIK_KRAJ"].ToString().Trim().ToUpper();
+			return (kraj == "POLSKA" ? true : kraj == "") ? false : Ksiegowanie.slownikVAT.Select(string.Concat(new string[] { "STAWKA = ", stawka.ToString(CultureInfo.InvariantCulture), " AND KRAJ LIKE '", Ksiegowanie.Cytuj(kraj), "'" })).Length != 0;
 		}
 
 		/// <summary>
@@ -960,154 +960,154 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static KsiegowanieStatusOperacji ZaksiegujVATSprzedaz(DataRow naglowek, out long idVATSprzedaz)
 		{
-			decimal num;
-			decimal num1;
-			string str;
-			string str1;
-			bool flag;
-			bool flag1;
-            DataRow dataRow = Ksiegowanie.ksiegowosc.TopSelect("*", "VATSPRZEDAZ", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
-            if (dataRow == null)
+			decimal uslugi;
+			decimal towary;
+			string kraj;
+			string nip;
+			bool nabywcaOSS;
+			bool jestStawkaOSS;
+            DataRow rejestr = Ksiegowanie.ksiegowosc.TopSelect("*", "VATSPRZEDAZ", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
+            if (rejestr == null)
             {
-                dataRow = Ksiegowanie.ksiegowosc.Insert("VATSPRZEDAZ", null);
-                dataRow["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
-                dataRow["ID_VATSPRZEDAZ_RODZAJ"] = Dokument.Glowny(naglowek["ID_DOKUMENT"]);
-                dataRow["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "VATSPRZEDAZ", string.Concat("YEAR(DATA_UJECIA) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
+                rejestr = Ksiegowanie.ksiegowosc.Insert("VATSPRZEDAZ", null);
+                rejestr["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
+                rejestr["ID_VATSPRZEDAZ_RODZAJ"] = Dokument.Glowny(naglowek["ID_DOKUMENT"]);
+                rejestr["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "VATSPRZEDAZ", string.Concat("YEAR(DATA_UJECIA) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
             }
             else
             {
                 // Re-posting clears every rate column first, so a rate dropped from the invoice
                 // does not keep its old amount in the register.
-                dataRow.BeginEdit();
-                dataRow["NETTO23"] = DBNull.Value;
-                dataRow["VAT23"] = DBNull.Value;
-                dataRow["BRUTTO23"] = DBNull.Value;
-                dataRow["NETTO8"] = DBNull.Value;
-                dataRow["VAT8"] = DBNull.Value;
-                dataRow["BRUTTO8"] = DBNull.Value;
-                dataRow["NETTO5"] = DBNull.Value;
-                dataRow["VAT5"] = DBNull.Value;
-                dataRow["BRUTTO5"] = DBNull.Value;
-                dataRow["EKSPORT0"] = DBNull.Value;
-                dataRow["KRAJOWA0"] = DBNull.Value;
-                dataRow["SPRZEDAZ_ZWOLNIONA"] = DBNull.Value;
-                dataRow["ODWROTNE_OBCIAZENIE"] = DBNull.Value;
-                dataRow["WDT"] = DBNull.Value;
-                dataRow["WSU"] = DBNull.Value;
+                rejestr.BeginEdit();
+                rejestr["NETTO23"] = DBNull.Value;
+                rejestr["VAT23"] = DBNull.Value;
+                rejestr["BRUTTO23"] = DBNull.Value;
+                rejestr["NETTO8"] = DBNull.Value;
+                rejestr["VAT8"] = DBNull.Value;
+                rejestr["BRUTTO8"] = DBNull.Value;
+                rejestr["NETTO5"] = DBNull.Value;
+                rejestr["VAT5"] = DBNull.Value;
+                rejestr["BRUTTO5"] = DBNull.Value;
+                rejestr["EKSPORT0"] = DBNull.Value;
+                rejestr["KRAJOWA0"] = DBNull.Value;
+                rejestr["SPRZEDAZ_ZWOLNIONA"] = DBNull.Value;
+                rejestr["ODWROTNE_OBCIAZENIE"] = DBNull.Value;
+                rejestr["WDT"] = DBNull.Value;
+                rejestr["WSU"] = DBNull.Value;
             }
-            dataRow["DATA_WYSTAWIENIA"] = Utils.ToDateTime(naglowek["DATA_WYSTAWIENIA"]).Date;
-            dataRow["DATA_SPRZEDAZY"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+            rejestr["DATA_WYSTAWIENIA"] = Utils.ToDateTime(naglowek["DATA_WYSTAWIENIA"]).Date;
+            rejestr["DATA_SPRZEDAZY"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
             if (!Dokument.MetodaKasowaVAT(naglowek["ID_DOKUMENT"]))
             {
                 if (!Dokument.Zaliczka(naglowek["ID_DOKUMENT"]))
                 {
-                    dataRow["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+                    rejestr["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
                 }
                 else
                 {
                     // For an advance invoice, the register date is the advance date rather than
                     // the sale date.
-                    dataRow["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_ZALICZKI"]).Date;
+                    rejestr["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_ZALICZKI"]).Date;
                 }
             }
-            else if (!Ksiegowanie.UstawDateUjeciaKasowoVAT(naglowek, dataRow, false))
+            else if (!Ksiegowanie.UstawDateUjeciaKasowoVAT(naglowek, rejestr, false))
             {
                 idVATSprzedaz = (long)0;
                 return KsiegowanieStatusOperacji.DokumentNiepodlegaKsiegowaniu;
             }
-            dataRow["NUMER"] = naglowek["NUMER"];
+            rejestr["NUMER"] = naglowek["NUMER"];
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
-                dataRow["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
+                rejestr["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
             }
-            dataRow["FIRMA"] = naglowek["PLATNIK_NAZWA"];
-            dataRow["ADRES"] = string.Concat(new string[] { naglowek["PLATNIK_KOD"].ToString(), " ", naglowek["PLATNIK_MIEJSCOWOSC"].ToString(), ", ", naglowek["PLATNIK_ADRES"].ToString() });
-            dataRow["NIP"] = naglowek["PLATNIK_NIP"];
-            dataRow["PODATEK_NALEZNY"] = naglowek["SUMA_VAT_PLN"];
-            dataRow["SPRZEDAZ_BRUTTO"] = naglowek["SUMA_BRUTTO_PLN"];
-            dataRow["SPLIT_PAYMENT"] = naglowek["SPLIT_PAYMENT"];
-            dataRow["ZAPLACONO"] = naglowek["ROZLICZONY"];
-            dataRow["JEST_WNT"] = Dokument.NabycieWewnatrzwspolnotowe(naglowek["ID_DOKUMENT"]);
-            dataRow["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
-            dataRow["JEST_VATOSS"] = false;
-            dataRow["JEST_KOREKTA_OSS"] = false;
-            dataRow["OZNACZENIA_GTU"] = naglowek["GTU"];
-            dataRow["OZNACZENIA_PROCEDUR"] = naglowek["PROCEDURA"];
-            dataRow["OZNACZENIE_SPRZEDAZY"] = naglowek["OZNACZENIE_SPRZEDAZY"];
-            num = new decimal(0);
-            num1 = new decimal(0);
+            rejestr["FIRMA"] = naglowek["PLATNIK_NAZWA"];
+            rejestr["ADRES"] = string.Concat(new string[] { naglowek["PLATNIK_KOD"].ToString(), " ", naglowek["PLATNIK_MIEJSCOWOSC"].ToString(), ", ", naglowek["PLATNIK_ADRES"].ToString() });
+            rejestr["NIP"] = naglowek["PLATNIK_NIP"];
+            rejestr["PODATEK_NALEZNY"] = naglowek["SUMA_VAT_PLN"];
+            rejestr["SPRZEDAZ_BRUTTO"] = naglowek["SUMA_BRUTTO_PLN"];
+            rejestr["SPLIT_PAYMENT"] = naglowek["SPLIT_PAYMENT"];
+            rejestr["ZAPLACONO"] = naglowek["ROZLICZONY"];
+            rejestr["JEST_WNT"] = Dokument.NabycieWewnatrzwspolnotowe(naglowek["ID_DOKUMENT"]);
+            rejestr["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
+            rejestr["JEST_VATOSS"] = false;
+            rejestr["JEST_KOREKTA_OSS"] = false;
+            rejestr["OZNACZENIA_GTU"] = naglowek["GTU"];
+            rejestr["OZNACZENIA_PROCEDUR"] = naglowek["PROCEDURA"];
+            rejestr["OZNACZENIE_SPRZEDAZY"] = naglowek["OZNACZENIE_SPRZEDAZY"];
+            uslugi = new decimal(0);
+            towary = new decimal(0);
             if (Dokument.Walutowy(naglowek["ID_DOKUMENT"]) || Dokument.OdwrotneObciazenie(naglowek["ID_DOKUMENT"]))
             {
                 // In warehouse-sale mode, goods and services are told apart by the card's USLUGA
-                // flag; otherwise by card category 1 versus 2. num1 holds the first total and num
-                // the second.
+                // flag; otherwise by card category 1 versus 2. towary holds the first total and
+                // uslugi the second.
                 if (!Faktura.JestSprzedazMagazyn)
                 {
-                    num1 = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.ID_KARTOTEKA_KATEGORIA = 1 AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
-                    num = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.ID_KARTOTEKA_KATEGORIA = 2 AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
+                    towary = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.ID_KARTOTEKA_KATEGORIA = 1 AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
+                    uslugi = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.ID_KARTOTEKA_KATEGORIA = 2 AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
                 }
                 else
                 {
-                    num1 = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.USLUGA <> TRUE AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
-                    num = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.USLUGA = TRUE AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
+                    towary = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.USLUGA <> TRUE AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
+                    uslugi = Utils.ToDecimal(DataBase.SimpleSelect("SUM(P.WARTOSC_NETTO_PLN)", "(POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK) LEFT OUTER JOIN KARTOTEKA K ON K.ID_KARTOTEKA = P.ID_KARTOTEKA", string.Concat("K.USLUGA = TRUE AND N.ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", ""));
                 }
                 // RODZAJ_OO is set to 1 when any services are present and to 0 when there are only
                 // goods. If both totals are zero the column is left as it was. Documents that are
                 // neither in foreign currency nor reverse charge always get -1.
-                if (num != new decimal(0))
+                if (uslugi != new decimal(0))
                 {
-                    dataRow["RODZAJ_OO"] = 1;
+                    rejestr["RODZAJ_OO"] = 1;
                 }
-                else if (num1 != new decimal(0))
+                else if (towary != new decimal(0))
                 {
-                    dataRow["RODZAJ_OO"] = 0;
+                    rejestr["RODZAJ_OO"] = 0;
                 }
             }
             else
             {
-                dataRow["RODZAJ_OO"] = -1;
+                rejestr["RODZAJ_OO"] = -1;
             }
-            DataTable dataTable = DataBase.Select("*", "ZESTAWIENIE_VAT", string.Concat("RODZAJ = 1 AND ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", "", 0, 0);
+            DataTable zestawienieVAT = DataBase.Select("*", "ZESTAWIENIE_VAT", string.Concat("RODZAJ = 1 AND ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", "", 0, 0);
             // The VAT dictionary must be loaded before the loop, because CzyStawkaVatOSS reads it.
             // It is reloaded on every sales posting, so dictionary changes made between postings
             // are picked up.
             Ksiegowanie.slownikVAT = DataBase.Select("*", "VAT", "", "", "", 0, 0);
-            foreach (DataRow rows in dataTable.Rows)
+            foreach (DataRow wierszVAT in zestawienieVAT.Rows)
             {
                 // A 23, 8 or 5 rate that belongs to OSS is kept out of the domestic rate columns
                 // and falls through to the later branches.
-                if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], new decimal(23)) && !Ksiegowanie.CzyStawkaVatOSS(rows, naglowek))
+                if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], new decimal(23)) && !Ksiegowanie.CzyStawkaVatOSS(wierszVAT, naglowek))
                 {
-                    dataRow["VAT23"] = rows["WARTOSC_VAT_PLN"];
-                    dataRow["NETTO23"] = rows["WARTOSC_NETTO_PLN"];
-                    dataRow["BRUTTO23"] = rows["WARTOSC_BRUTTO_PLN"];
+                    rejestr["VAT23"] = wierszVAT["WARTOSC_VAT_PLN"];
+                    rejestr["NETTO23"] = wierszVAT["WARTOSC_NETTO_PLN"];
+                    rejestr["BRUTTO23"] = wierszVAT["WARTOSC_BRUTTO_PLN"];
                 }
-                else if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], new decimal(8)) && !Ksiegowanie.CzyStawkaVatOSS(rows, naglowek))
+                else if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], new decimal(8)) && !Ksiegowanie.CzyStawkaVatOSS(wierszVAT, naglowek))
                 {
-                    dataRow["VAT8"] = rows["WARTOSC_VAT_PLN"];
-                    dataRow["NETTO8"] = rows["WARTOSC_NETTO_PLN"];
-                    dataRow["BRUTTO8"] = rows["WARTOSC_BRUTTO_PLN"];
+                    rejestr["VAT8"] = wierszVAT["WARTOSC_VAT_PLN"];
+                    rejestr["NETTO8"] = wierszVAT["WARTOSC_NETTO_PLN"];
+                    rejestr["BRUTTO8"] = wierszVAT["WARTOSC_BRUTTO_PLN"];
                 }
-                else if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], new decimal(5)) && !Ksiegowanie.CzyStawkaVatOSS(rows, naglowek))
+                else if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], new decimal(5)) && !Ksiegowanie.CzyStawkaVatOSS(wierszVAT, naglowek))
                 {
-                    dataRow["VAT5"] = rows["WARTOSC_VAT_PLN"];
-                    dataRow["NETTO5"] = rows["WARTOSC_NETTO_PLN"];
-                    dataRow["BRUTTO5"] = rows["WARTOSC_BRUTTO_PLN"];
+                    rejestr["VAT5"] = wierszVAT["WARTOSC_VAT_PLN"];
+                    rejestr["NETTO5"] = wierszVAT["WARTOSC_NETTO_PLN"];
+                    rejestr["BRUTTO5"] = wierszVAT["WARTOSC_BRUTTO_PLN"];
                 }
-                else if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], new decimal(0)) || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "np") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "np i") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "np ii") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0% kraj") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0 kr") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0 wdt") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0% wdt") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0 ex") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0% exp"))
+                else if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], new decimal(0)) || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "np") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "np i") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "np ii") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0% kraj") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0 kr") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0 wdt") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0% wdt") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0 ex") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0% exp"))
                 {
                     if (Dokument.Walutowy(naglowek["ID_DOKUMENT"]))
                     {
                         if (Dokument.DostawaWewnatrzwspolnotowa(naglowek["ID_DOKUMENT"]))
                         {
-                            if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "np ii"))
+                            if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "np ii"))
                             {
-                                dataRow["ART100"] = true;
-                                dataRow["WSU"] = rows["WARTOSC_NETTO_PLN"];
+                                rejestr["ART100"] = true;
+                                rejestr["WSU"] = wierszVAT["WARTOSC_NETTO_PLN"];
                             }
-                            else if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0 wdt") || Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "0% wdt"))
+                            else if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0 wdt") || Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "0% wdt"))
                             {
-                                dataRow["WDT"] = rows["WARTOSC_NETTO_PLN"];
+                                rejestr["WDT"] = wierszVAT["WARTOSC_NETTO_PLN"];
                             }
                             else
                             {
@@ -1116,78 +1116,78 @@ namespace TalroVia.Faktura
                                 // services totals computed above. When both totals are zero, for
                                 // example when no item has a category or service flag, the whole
                                 // row net goes to WDT.
-                                dataRow["ART100"] = true;
-                                dataRow["WDT"] = num1;
-                                dataRow["WSU"] = num;
-                                if (num == new decimal(0) && num1 == new decimal(0))
+                                rejestr["ART100"] = true;
+                                rejestr["WDT"] = towary;
+                                rejestr["WSU"] = uslugi;
+                                if (uslugi == new decimal(0) && towary == new decimal(0))
                                 {
-                                    dataRow["WDT"] = rows["WARTOSC_NETTO_PLN"];
+                                    rejestr["WDT"] = wierszVAT["WARTOSC_NETTO_PLN"];
                                 }
                             }
                         }
                         else if (!Dokument.Eksport(naglowek["ID_DOKUMENT"]))
                         {
-                            string item = naglowek["PLATNIK_KRAJ"].ToString();
-                            if (item == "" || item.ToUpper() == "POLSKA")
+                            string krajPlatnika = naglowek["PLATNIK_KRAJ"].ToString();
+                            if (krajPlatnika == "" || krajPlatnika.ToUpper() == "POLSKA")
                             {
-                                dataRow["KRAJOWA0"] = rows["WARTOSC_NETTO_PLN"];
+                                rejestr["KRAJOWA0"] = wierszVAT["WARTOSC_NETTO_PLN"];
                             }
                             else
                             {
-                                dataRow["EKSPORT0"] = rows["WARTOSC_NETTO_PLN"];
+                                rejestr["EKSPORT0"] = wierszVAT["WARTOSC_NETTO_PLN"];
                             }
                         }
                         else
                         {
-                            dataRow["EKSPORT0"] = rows["WARTOSC_NETTO_PLN"];
+                            rejestr["EKSPORT0"] = wierszVAT["WARTOSC_NETTO_PLN"];
                         }
                     }
                     else
                     {
-                        dataRow["KRAJOWA0"] = rows["WARTOSC_NETTO_PLN"];
+                        rejestr["KRAJOWA0"] = wierszVAT["WARTOSC_NETTO_PLN"];
                     }
                 }
-                else if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "zw"))
+                else if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "zw"))
                 {
-                    dataRow["SPRZEDAZ_ZWOLNIONA"] = rows["WARTOSC_NETTO_PLN"];
+                    rejestr["SPRZEDAZ_ZWOLNIONA"] = wierszVAT["WARTOSC_NETTO_PLN"];
                 }
-                else if (Ksiegowanie.Dopasuj(rows["VAT_IDENTYFIKATOR"], "oo"))
+                else if (Ksiegowanie.Dopasuj(wierszVAT["VAT_IDENTYFIKATOR"], "oo"))
                 {
-                    dataRow["ODWROTNE_OBCIAZENIE"] = rows["WARTOSC_NETTO_PLN"];
+                    rejestr["ODWROTNE_OBCIAZENIE"] = wierszVAT["WARTOSC_NETTO_PLN"];
                 }
             }
-            str = naglowek["PLATNIK_KRAJ"].ToString().Trim();
-            str1 = naglowek["PLATNIK_NIP"].ToString().Trim();
+            kraj = naglowek["PLATNIK_KRAJ"].ToString().Trim();
+            nip = naglowek["PLATNIK_NIP"].ToString().Trim();
             // OSS treatment applies only when all of these hold: the buyer's country is in the EU
             // and is not Poland, the buyer has no NIP, and the document is neither an
             // intra-community supply nor an export. At least one VAT row must also match an OSS
             // rate for that country; otherwise the entry is posted as a plain domestic one.
-            flag = Utils.IsUECountry(str) && !str.Equals("POLSKA", StringComparison.OrdinalIgnoreCase) && string.IsNullOrWhiteSpace(str1) && !Dokument.DostawaWewnatrzwspolnotowa(naglowek["ID_DOKUMENT"]) && !Dokument.Eksport(naglowek["ID_DOKUMENT"]);
-            flag1 = false;
-            if (flag)
+            nabywcaOSS = Utils.IsUECountry(kraj) && !kraj.Equals("POLSKA", StringComparison.OrdinalIgnoreCase) && string.IsNullOrWhiteSpace(nip) && !Dokument.DostawaWewnatrzwspolnotowa(naglowek["ID_DOKUMENT"]) && !Dokument.Eksport(naglowek["ID_DOKUMENT"]);
+            jestStawkaOSS = false;
+            if (nabywcaOSS)
             {
-                foreach (DataRow dataRow5 in dataTable.Rows)
+                foreach (DataRow wierszVAT in zestawienieVAT.Rows)
                 {
-                    if (!Ksiegowanie.CzyStawkaVatOSS(dataRow5, naglowek))
+                    if (!Ksiegowanie.CzyStawkaVatOSS(wierszVAT, naglowek))
                     {
                         continue;
                     }
-                    flag1 = true;
+                    jestStawkaOSS = true;
                     break;
                 }
             }
-            if (!flag || !flag1)
+            if (!nabywcaOSS || !jestStawkaOSS)
             {
-                Ksiegowanie.ksiegowosc.Post(dataRow);
+                Ksiegowanie.ksiegowosc.Post(rejestr);
             }
             else
             {
                 KalkulatorCen kalkulatorCen = new KalkulatorCen();
-                dataRow["JEST_VATOSS"] = true;
-                dataRow["JEST_KOREKTA_OSS"] = Dokument.Korekta(naglowek["ID_DOKUMENT"]);
+                rejestr["JEST_VATOSS"] = true;
+                rejestr["JEST_KOREKTA_OSS"] = Dokument.Korekta(naglowek["ID_DOKUMENT"]);
                 // The sales entry is posted before any VAT_OSS rows are written, because those
                 // rows are keyed by ID_VATSPRZEDAZ and the key exists only after Post.
-                Ksiegowanie.ksiegowosc.Post(dataRow);
+                Ksiegowanie.ksiegowosc.Post(rejestr);
                 decimal przelicznik;
                 // The conversion rate defaults to the invoice's own rate, which is already EUR
                 // when the invoice is in EUR. For any other currency, the NBP table A mid rate for
@@ -1196,45 +1196,45 @@ namespace TalroVia.Faktura
                 przelicznik = Utils.ToDecimal(naglowek["WALUTA_KURS"]);
                 if (naglowek["WALUTA_IDENTYFIKATOR"].ToString() != "EUR")
                 {
-                    RateA rateA = (new REST()).NBPA(Utils.BeforeWorkingDay(Utils.ToDate(naglowek["WALUTA_DATA"])), "EUR");
-                    if (rateA != null)
+                    RateA kursEUR = (new REST()).NBPA(Utils.BeforeWorkingDay(Utils.ToDate(naglowek["WALUTA_DATA"])), "EUR");
+                    if (kursEUR != null)
                     {
-                        przelicznik = rateA.Mid;
+                        przelicznik = kursEUR.Mid;
                     }
                 }
-                foreach (DataRow dataRow6 in dataTable.Rows)
+                foreach (DataRow wierszVAT in zestawienieVAT.Rows)
                 {
-                    if (!Ksiegowanie.CzyStawkaVatOSS(dataRow6, naglowek))
+                    if (!Ksiegowanie.CzyStawkaVatOSS(wierszVAT, naglowek))
                     {
                         continue;
                     }
                     // The accounting database's STAWKA_VAT entry for this identifier and buyer
                     // country is created on first use. Its PODSTAWOWA flag is copied from the
                     // invoicing VAT dictionary for the same identifier and country.
-                    DataTable dataTables = Ksiegowanie.ksiegowosc.Select("*", "STAWKA_VAT", string.Format("IDENTYFIKATOR = '{0}' AND KRAJ = '{1}'", Ksiegowanie.Cytuj(dataRow6["VAT_IDENTYFIKATOR"]), Ksiegowanie.Cytuj(naglowek["PLATNIK_KRAJ"])), "", "", 0, 0);
-                    DataRow dataRow7 = null;
-                    if (dataTables.Rows.Count != 0)
+                    DataTable stawkiVAT = Ksiegowanie.ksiegowosc.Select("*", "STAWKA_VAT", string.Format("IDENTYFIKATOR = '{0}' AND KRAJ = '{1}'", Ksiegowanie.Cytuj(wierszVAT["VAT_IDENTYFIKATOR"]), Ksiegowanie.Cytuj(naglowek["PLATNIK_KRAJ"])), "", "", 0, 0);
+                    DataRow stawkaVAT = null;
+                    if (stawkiVAT.Rows.Count != 0)
                     {
-                        dataRow7 = dataTables.Rows[0];
+                        stawkaVAT = stawkiVAT.Rows[0];
                     }
                     else
                     {
-                        dataRow7 = Ksiegowanie.ksiegowosc.Insert("STAWKA_VAT", (DataRow stawka) =>
+                        stawkaVAT = Ksiegowanie.ksiegowosc.Insert("STAWKA_VAT", (DataRow stawka) =>
                         {
-                            stawka["IDENTYFIKATOR"] = dataRow6["VAT_IDENTYFIKATOR"];
-                            stawka["STAWKA"] = dataRow6["VAT_STAWKA"];
+                            stawka["IDENTYFIKATOR"] = wierszVAT["VAT_IDENTYFIKATOR"];
+                            stawka["STAWKA"] = wierszVAT["VAT_STAWKA"];
                             stawka["KRAJ"] = naglowek["PLATNIK_KRAJ"];
-                            stawka["PODSTAWOWA"] = Utils.ToBool(DataBase.SimpleSelect("PODSTAWOWA", "VAT", string.Format("IDENTYFIKATOR = '{0}' AND KRAJ = '{1}'", Ksiegowanie.Cytuj(dataRow6["VAT_IDENTYFIKATOR"]), Ksiegowanie.Cytuj(naglowek["PLATNIK_KRAJ"])), "", ""));
+                            stawka["PODSTAWOWA"] = Utils.ToBool(DataBase.SimpleSelect("PODSTAWOWA", "VAT", string.Format("IDENTYFIKATOR = '{0}' AND KRAJ = '{1}'", Ksiegowanie.Cytuj(wierszVAT["VAT_IDENTYFIKATOR"]), Ksiegowanie.Cytuj(naglowek["PLATNIK_KRAJ"])), "", ""));
                             stawka["AKTYWNA"] = true;
                         });
                     }
                     // There is at most one VAT_OSS line per sales entry and rate. An existing line
                     // is recalculated in place rather than duplicated.
-                    DataTable dataTables1 = Ksiegowanie.ksiegowosc.Select("*", "VAT_OSS", string.Format("ID_VATSPRZEDAZ = {0} AND ID_STAWKA_VAT = {1}", dataRow["ID_VATSPRZEDAZ"], dataRow7["ID_STAWKA_VAT"]), "", "", 0, 0);
-                    if (dataTables1.Rows.Count != 0)
+                    DataTable istniejaceOSS = Ksiegowanie.ksiegowosc.Select("*", "VAT_OSS", string.Format("ID_VATSPRZEDAZ = {0} AND ID_STAWKA_VAT = {1}", rejestr["ID_VATSPRZEDAZ"], stawkaVAT["ID_STAWKA_VAT"]), "", "", 0, 0);
+                    if (istniejaceOSS.Rows.Count != 0)
                     {
-                        DataRow dataRow8 = dataTables1.Rows[0];
-                        dataRow8.BeginEdit();
+                        DataRow istniejacaOSS = istniejaceOSS.Rows[0];
+                        istniejacaOSS.BeginEdit();
                         // WYLICZANIE = 1 means the document was calculated from net, so net is
                         // converted first and VAT and gross are derived from it. Any other value
                         // is calculated from gross.
@@ -1244,51 +1244,51 @@ namespace TalroVia.Faktura
                             // places, then VAT and net are derived from it. For example, 1230.00
                             // PLN at 4.00 gives 307.50 EUR gross, from which VAT and net are
                             // computed at the row's rate.
-                            dataRow8["BRUTTO"] = Utils.Round2((Utils.ToDecimal(dataRow6["WARTOSC_BRUTTO_PLN"]) / przelicznik));
-                            dataRow8["VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(dataRow8["BRUTTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
-                            dataRow8["NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(dataRow8["BRUTTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
+                            istniejacaOSS["BRUTTO"] = Utils.Round2((Utils.ToDecimal(wierszVAT["WARTOSC_BRUTTO_PLN"]) / przelicznik));
+                            istniejacaOSS["VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(istniejacaOSS["BRUTTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
+                            istniejacaOSS["NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(istniejacaOSS["BRUTTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
                         }
                         else
                         {
-                            dataRow8["NETTO"] = Utils.Round2((Utils.ToDecimal(dataRow6["WARTOSC_NETTO_PLN"]) / przelicznik));
-                            dataRow8["VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(dataRow8["NETTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
-                            dataRow8["BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(dataRow8["NETTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
+                            istniejacaOSS["NETTO"] = Utils.Round2((Utils.ToDecimal(wierszVAT["WARTOSC_NETTO_PLN"]) / przelicznik));
+                            istniejacaOSS["VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(istniejacaOSS["NETTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
+                            istniejacaOSS["BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(istniejacaOSS["NETTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
                         }
-                        Ksiegowanie.ksiegowosc.Post(dataRow8);
+                        Ksiegowanie.ksiegowosc.Post(istniejacaOSS);
                     }
                     else
                     {
                         Ksiegowanie.ksiegowosc.Insert("VAT_OSS", (DataRow oss) =>
                         {
-                            oss["ID_VATSPRZEDAZ"] = dataRow["ID_VATSPRZEDAZ"];
-                            oss["ID_STAWKA_VAT"] = dataRow7["ID_STAWKA_VAT"];
+                            oss["ID_VATSPRZEDAZ"] = rejestr["ID_VATSPRZEDAZ"];
+                            oss["ID_STAWKA_VAT"] = stawkaVAT["ID_STAWKA_VAT"];
                             if (Utils.ToInt(naglowek["WYLICZANIE"]) != 1)
                             {
-                                oss["BRUTTO"] = Utils.Round2((Utils.ToDecimal(dataRow6["WARTOSC_BRUTTO_PLN"]) / przelicznik));
-                                oss["VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(oss["BRUTTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
-                                oss["NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(oss["BRUTTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
+                                oss["BRUTTO"] = Utils.Round2((Utils.ToDecimal(wierszVAT["WARTOSC_BRUTTO_PLN"]) / przelicznik));
+                                oss["VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(oss["BRUTTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
+                                oss["NETTO"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(oss["BRUTTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
                                 return;
                             }
-                            oss["NETTO"] = Utils.Round2((Utils.ToDecimal(dataRow6["WARTOSC_NETTO_PLN"]) / przelicznik));
-                            oss["VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(oss["NETTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
-                            oss["BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(oss["NETTO"]), Utils.ToDecimal(dataRow6["VAT_STAWKA"]), 2);
+                            oss["NETTO"] = Utils.Round2((Utils.ToDecimal(wierszVAT["WARTOSC_NETTO_PLN"]) / przelicznik));
+                            oss["VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(oss["NETTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
+                            oss["BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(oss["NETTO"]), Utils.ToDecimal(wierszVAT["VAT_STAWKA"]), 2);
                         });
                     }
                 }
                 // VAT_OSS lines whose rate identifier no longer appears in the document's VAT
                 // summary are deleted. Without this, a rate removed from the invoice would keep
                 // its old OSS line on re-posting.
-                DataTable dataTables2 = Ksiegowanie.ksiegowosc.Select("O.ID_VAT_OSS, V.IDENTYFIKATOR", "VAT_OSS O LEFT OUTER JOIN STAWKA_VAT V ON O.ID_STAWKA_VAT = V.ID_STAWKA_VAT", string.Format("O.ID_VATSPRZEDAZ = {0}", dataRow["ID_VATSPRZEDAZ"]), "", "", 0, 0);
-                foreach (DataRow dataRow9 in dataTables2.Rows)
+                DataTable pozycjeOSS = Ksiegowanie.ksiegowosc.Select("O.ID_VAT_OSS, V.IDENTYFIKATOR", "VAT_OSS O LEFT OUTER JOIN STAWKA_VAT V ON O.ID_STAWKA_VAT = V.ID_STAWKA_VAT", string.Format("O.ID_VATSPRZEDAZ = {0}", rejestr["ID_VATSPRZEDAZ"]), "", "", 0, 0);
+                foreach (DataRow pozycjaOSS in pozycjeOSS.Rows)
                 {
-                    if (dataTable.Select(string.Format("VAT_IDENTYFIKATOR = '{0}'", Ksiegowanie.Cytuj(dataRow9["IDENTYFIKATOR"]))).Length != 0)
+                    if (zestawienieVAT.Select(string.Format("VAT_IDENTYFIKATOR = '{0}'", Ksiegowanie.Cytuj(pozycjaOSS["IDENTYFIKATOR"]))).Length != 0)
                     {
                         continue;
                     }
-                    Ksiegowanie.ksiegowosc.Delete("VAT_OSS", Utils.ToLong(dataRow9["ID_VAT_OSS"]));
+                    Ksiegowanie.ksiegowosc.Delete("VAT_OSS", Utils.ToLong(pozycjaOSS["ID_VAT_OSS"]));
                 }
             }
-            idVATSprzedaz = Utils.ToLong(dataRow["ID_VATSPRZEDAZ"]);
+            idVATSprzedaz = Utils.ToLong(rejestr["ID_VATSPRZEDAZ"]);
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
                 Ksiegowanie.ksiegowosc.Command(string.Format("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = TRUE WHERE KSEF_NUMBER = '{0}'", Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])));
@@ -1310,13 +1310,13 @@ namespace TalroVia.Faktura
 			{
 				return KsiegowanieStatusOperacji.OkresZamkniety;
 			}
-            string str = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
-            long num = Utils.ToLong(Ksiegowanie.ksiegowosc.SimpleSelect("ID_VATSPRZEDAZ", "VATSPRZEDAZ", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(str)), "", ""));
-            Ksiegowanie.ksiegowosc.Delete("VAT_OSS", string.Concat("ID_VATSPRZEDAZ = ", num.ToString()));
-			Ksiegowanie.ksiegowosc.Delete("VATSPRZEDAZ", string.Concat("ID_VATSPRZEDAZ = ", num.ToString()));
-            if (str != "")
+            string ksef = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
+            long idVATSprzedaz = Utils.ToLong(Ksiegowanie.ksiegowosc.SimpleSelect("ID_VATSPRZEDAZ", "VATSPRZEDAZ", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(ksef)), "", ""));
+            Ksiegowanie.ksiegowosc.Delete("VAT_OSS", string.Concat("ID_VATSPRZEDAZ = ", idVATSprzedaz.ToString()));
+			Ksiegowanie.ksiegowosc.Delete("VATSPRZEDAZ", string.Concat("ID_VATSPRZEDAZ = ", idVATSprzedaz.ToString()));
+            if (ksef != "")
             {
-                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(str) + "'");
+                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(ksef) + "'");
             }
 
             DataBase.Command(string.Concat("UPDATE NAGLOWEK SET ZAKSIEGOWANY = 2 WHERE ID_NAGLOWEK = ", idNaglowek.ToString()));
@@ -1330,111 +1330,111 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private static KsiegowanieStatusOperacji ZaksiegujVATZakupy(DataRow naglowek, out long idVATZakupy)
 		{
-			DataRow dataRow = Ksiegowanie.ksiegowosc.TopSelect("*", "VATZAKUPY", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
-			if (dataRow == null)
+			DataRow rejestr = Ksiegowanie.ksiegowosc.TopSelect("*", "VATZAKUPY", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", naglowek["ID_NAGLOWEK"], Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])), "", "");
+			if (rejestr == null)
 			{
-				dataRow = Ksiegowanie.ksiegowosc.Insert("VATZAKUPY", null);
-				dataRow["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
-				dataRow["ID_VATZAKUPY_RODZAJ"] = Dokument.Glowny(naglowek["ID_DOKUMENT"]);
-				dataRow["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "VATZAKUPY", string.Concat("YEAR(DATA_UJECIA) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
+				rejestr = Ksiegowanie.ksiegowosc.Insert("VATZAKUPY", null);
+				rejestr["ID_NAGLOWEK"] = naglowek["ID_NAGLOWEK"];
+				rejestr["ID_VATZAKUPY_RODZAJ"] = Dokument.Glowny(naglowek["ID_DOKUMENT"]);
+				rejestr["LP"] = Utils.ToInt(Ksiegowanie.ksiegowosc.SimpleSelect("MAX(LP)", "VATZAKUPY", string.Concat("YEAR(DATA_UJECIA) = ", Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Year.ToString()), "", "")) + 1;
 			}
 			else
 			{
 				// Clearing the rate columns before refilling stops a dropped rate from keeping its
 				// amount.
-				dataRow.BeginEdit();
-				dataRow["NETTO23_WPISANE"] = DBNull.Value;
-				dataRow["VAT23_WPISANE"] = DBNull.Value;
-				dataRow["BRUTTO23_WPISANE"] = DBNull.Value;
-				dataRow["NETTO23"] = DBNull.Value;
-				dataRow["VAT23"] = DBNull.Value;
-				dataRow["BRUTTO23"] = DBNull.Value;
-				dataRow["NETTO8_WPISANE"] = DBNull.Value;
-				dataRow["VAT8_WPISANE"] = DBNull.Value;
-				dataRow["BRUTTO8_WPISANE"] = DBNull.Value;
-				dataRow["NETTO8"] = DBNull.Value;
-				dataRow["VAT8"] = DBNull.Value;
-				dataRow["BRUTTO8"] = DBNull.Value;
-				dataRow["NETTO7"] = DBNull.Value;
-				dataRow["VAT7"] = DBNull.Value;
-				dataRow["BRUTTO7"] = DBNull.Value;
-				dataRow["NETTO5_WPISANE"] = DBNull.Value;
-				dataRow["VAT5_WPISANE"] = DBNull.Value;
-				dataRow["BRUTTO5_WPISANE"] = DBNull.Value;
-				dataRow["NETTO5"] = DBNull.Value;
-				dataRow["VAT5"] = DBNull.Value;
-				dataRow["BRUTTO5"] = DBNull.Value;
-				dataRow["ZAKUPY0"] = DBNull.Value;
+				rejestr.BeginEdit();
+				rejestr["NETTO23_WPISANE"] = DBNull.Value;
+				rejestr["VAT23_WPISANE"] = DBNull.Value;
+				rejestr["BRUTTO23_WPISANE"] = DBNull.Value;
+				rejestr["NETTO23"] = DBNull.Value;
+				rejestr["VAT23"] = DBNull.Value;
+				rejestr["BRUTTO23"] = DBNull.Value;
+				rejestr["NETTO8_WPISANE"] = DBNull.Value;
+				rejestr["VAT8_WPISANE"] = DBNull.Value;
+				rejestr["BRUTTO8_WPISANE"] = DBNull.Value;
+				rejestr["NETTO8"] = DBNull.Value;
+				rejestr["VAT8"] = DBNull.Value;
+				rejestr["BRUTTO8"] = DBNull.Value;
+				rejestr["NETTO7"] = DBNull.Value;
+				rejestr["VAT7"] = DBNull.Value;
+				rejestr["BRUTTO7"] = DBNull.Value;
+				rejestr["NETTO5_WPISANE"] = DBNull.Value;
+				rejestr["VAT5_WPISANE"] = DBNull.Value;
+				rejestr["BRUTTO5_WPISANE"] = DBNull.Value;
+				rejestr["NETTO5"] = DBNull.Value;
+				rejestr["VAT5"] = DBNull.Value;
+				rejestr["BRUTTO5"] = DBNull.Value;
+				rejestr["ZAKUPY0"] = DBNull.Value;
 			}
-			dataRow["DATA_WYSTAWIENIA"] = Utils.ToDateTime(naglowek["DATA_WYSTAWIENIA"]).Date;
-			dataRow["DATA_OTRZYMANIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+			rejestr["DATA_WYSTAWIENIA"] = Utils.ToDateTime(naglowek["DATA_WYSTAWIENIA"]).Date;
+			rejestr["DATA_OTRZYMANIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
 			if (!Dokument.MetodaKasowaVAT(naglowek["ID_DOKUMENT"]))
 			{
-				dataRow["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
+				rejestr["DATA_UJECIA"] = Utils.ToDateTime(naglowek["DATA_SPRZEDAZY"]).Date;
 			}
-			else if (!Ksiegowanie.UstawDateUjeciaKasowoVAT(naglowek, dataRow, false))
+			else if (!Ksiegowanie.UstawDateUjeciaKasowoVAT(naglowek, rejestr, false))
 			{
 				idVATZakupy = (long)0;
 				return KsiegowanieStatusOperacji.DokumentNiepodlegaKsiegowaniu;
 			}
-			dataRow["NUMER"] = naglowek["NUMER"];
+			rejestr["NUMER"] = naglowek["NUMER"];
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
-                dataRow["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
+                rejestr["KSEF"] = naglowek["KSEF_REFERENCE_NUMBER"];
             }
-            dataRow["FIRMA"] = naglowek["PLATNIK_NAZWA"];
-			dataRow["ADRES"] = string.Concat(new string[] { naglowek["PLATNIK_KOD"].ToString(), " ", naglowek["PLATNIK_MIEJSCOWOSC"].ToString(), ", ", naglowek["PLATNIK_ADRES"].ToString() });
-			dataRow["NIP"] = naglowek["PLATNIK_NIP"];
-			dataRow["WARTOSC_BRUTTO"] = naglowek["SUMA_BRUTTO_PLN"];
-			dataRow["ODLICZENIE"] = naglowek["SUMA_VAT_PLN"];
-			dataRow["JEST_WNT"] = Dokument.NabycieWewnatrzwspolnotowe(naglowek["ID_DOKUMENT"]);
-			dataRow["ZAPLACONO"] = naglowek["ROZLICZONY"];
-			dataRow["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
-			dataRow["SPLIT_PAYMENT"] = naglowek["SPLIT_PAYMENT"];
-			dataRow["OZNACZENIE_ZAKUPU"] = naglowek["OZNACZENIE_SPRZEDAZY"];
-			dataRow["SPLIT_PAYMENT"] = naglowek["SPLIT_PAYMENT"];
+            rejestr["FIRMA"] = naglowek["PLATNIK_NAZWA"];
+			rejestr["ADRES"] = string.Concat(new string[] { naglowek["PLATNIK_KOD"].ToString(), " ", naglowek["PLATNIK_MIEJSCOWOSC"].ToString(), ", ", naglowek["PLATNIK_ADRES"].ToString() });
+			rejestr["NIP"] = naglowek["PLATNIK_NIP"];
+			rejestr["WARTOSC_BRUTTO"] = naglowek["SUMA_BRUTTO_PLN"];
+			rejestr["ODLICZENIE"] = naglowek["SUMA_VAT_PLN"];
+			rejestr["JEST_WNT"] = Dokument.NabycieWewnatrzwspolnotowe(naglowek["ID_DOKUMENT"]);
+			rejestr["ZAPLACONO"] = naglowek["ROZLICZONY"];
+			rejestr["DATA_TERMIN"] = Utils.ToDateTime(naglowek["DATA_TERMIN"]).Date;
+			rejestr["SPLIT_PAYMENT"] = naglowek["SPLIT_PAYMENT"];
+			rejestr["OZNACZENIE_ZAKUPU"] = naglowek["OZNACZENIE_SPRZEDAZY"];
+			rejestr["SPLIT_PAYMENT"] = naglowek["SPLIT_PAYMENT"];
 			foreach (DataRow row in DataBase.Select("*", "ZESTAWIENIE_VAT", string.Concat("RODZAJ = 1 AND ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", "", 0, 0).Rows)
 			{
 				if (Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], new decimal(23)))
 				{
-					dataRow["NETTO23_WPISANE"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT23_WPISANE"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO23_WPISANE"] = row["WARTOSC_BRUTTO_PLN"];
-					dataRow["NETTO23"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT23"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO23"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO23_WPISANE"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT23_WPISANE"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO23_WPISANE"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO23"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT23"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO23"] = row["WARTOSC_BRUTTO_PLN"];
 				}
 				else if (Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], new decimal(8)))
 				{
-					dataRow["NETTO8_WPISANE"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT8_WPISANE"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO8_WPISANE"] = row["WARTOSC_BRUTTO_PLN"];
-					dataRow["NETTO8"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT8"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO8"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO8_WPISANE"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT8_WPISANE"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO8_WPISANE"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO8"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT8"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO8"] = row["WARTOSC_BRUTTO_PLN"];
 				}
 				else if (Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], new decimal(7)))
 				{
-					dataRow["NETTO7"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT7"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO7"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO7"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT7"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO7"] = row["WARTOSC_BRUTTO_PLN"];
 				}
 				else if (Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], new decimal(5)))
 				{
-					dataRow["NETTO5_WPISANE"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT5_WPISANE"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO5_WPISANE"] = row["WARTOSC_BRUTTO_PLN"];
-					dataRow["NETTO5"] = row["WARTOSC_NETTO_PLN"];
-					dataRow["VAT5"] = row["WARTOSC_VAT_PLN"];
-					dataRow["BRUTTO5"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO5_WPISANE"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT5_WPISANE"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO5_WPISANE"] = row["WARTOSC_BRUTTO_PLN"];
+					rejestr["NETTO5"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["VAT5"] = row["WARTOSC_VAT_PLN"];
+					rejestr["BRUTTO5"] = row["WARTOSC_BRUTTO_PLN"];
 				}
 				else if (Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], new decimal(0)) || Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], "zw") || Ksiegowanie.Dopasuj(row["VAT_IDENTYFIKATOR"], "np"))
 				{
-					dataRow["ZAKUPY0"] = row["WARTOSC_NETTO_PLN"];
+					rejestr["ZAKUPY0"] = row["WARTOSC_NETTO_PLN"];
 				}
 			}
-			Ksiegowanie.ksiegowosc.Post(dataRow);
-			idVATZakupy = Utils.ToLong(dataRow["ID_VATZAKUPY"]);
+			Ksiegowanie.ksiegowosc.Post(rejestr);
+			idVATZakupy = Utils.ToLong(rejestr["ID_VATZAKUPY"]);
             if (Utils.ToString(naglowek["KSEF_REFERENCE_NUMBER"]) != "")
             {
                 Ksiegowanie.ksiegowosc.Command(string.Format("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = TRUE WHERE KSEF_NUMBER = '{0}'", Ksiegowanie.Cytuj(naglowek["KSEF_REFERENCE_NUMBER"])));
@@ -1459,11 +1459,11 @@ namespace TalroVia.Faktura
 			{
 				return KsiegowanieStatusOperacji.OkresZamkniety;
 			}
-            string str = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
-            Ksiegowanie.ksiegowosc.Delete("VATZAKUPY", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(str)));
-            if (str != "")
+            string ksef = Utils.ToString(DataBase.SimpleSelect("KSEF_REFERENCE_NUMBER", "NAGLOWEK", string.Format("ID_NAGLOWEK = {0}", idNaglowek), "", ""));
+            Ksiegowanie.ksiegowosc.Delete("VATZAKUPY", string.Format("ID_NAGLOWEK = {0} OR (KSEF = '{1}' AND NOT KSEF IS NULL AND KSEF <> '')", idNaglowek, Ksiegowanie.Cytuj(ksef)));
+            if (ksef != "")
             {
-                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(str) + "'");
+                Ksiegowanie.ksiegowosc.Command("UPDATE _KSEF_DOCUMENT SET DOWNLOADED = FALSE WHERE KSEF_NUMBER = '" + Ksiegowanie.Cytuj(ksef) + "'");
             }
 
             DataBase.Command(string.Concat("UPDATE NAGLOWEK SET ZAKSIEGOWANY = 2 WHERE ID_NAGLOWEK = ", idNaglowek.ToString()));
@@ -1488,74 +1488,74 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static KsiegowanieStatusOperacji Zaksieguj(long idNaglowek)
 		{
-			long num;
-			long num1;
-			long num2;
-			long num3;
-			KsiegowanieStatusOperacji ksiegowanieStatusOperacji;
+			long idVATSprzedaz;
+			long idVATZakupy;
+			long idKsiega;
+			long idRyczalt;
+			KsiegowanieStatusOperacji status;
 			try
 			{
 				if (!Ksiegowanie.Polacz())
 				{
-					ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.BrakPolaczenia;
+					status = KsiegowanieStatusOperacji.BrakPolaczenia;
 				}
 				else
 				{
-					DataRow dataRow = DataBase.TopSelect("*", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", "");
-					num = (long)0;
-					num1 = (long)0;
-					num2 = (long)0;
-					num3 = (long)0;
-					if (((Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(dataRow["ID_DOKUMENT"]))) || (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(dataRow["ID_DOKUMENT"])))) && Ksiegowanie.OkresDochodowyZamkniety(dataRow["DATA_SPRZEDAZY"]))
+					DataRow naglowek = DataBase.TopSelect("*", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", "");
+					idVATSprzedaz = (long)0;
+					idVATZakupy = (long)0;
+					idKsiega = (long)0;
+					idRyczalt = (long)0;
+					if (((Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(naglowek["ID_DOKUMENT"]))) || (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(naglowek["ID_DOKUMENT"])))) && Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 					{
-						ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.OkresZamkniety;
-						return ksiegowanieStatusOperacji;
+						status = KsiegowanieStatusOperacji.OkresZamkniety;
+						return status;
 					}
 					if (Ksiegowanie.JestVAT())
 					{
-						if (Ksiegowanie.OkresVATZamkniety(dataRow["DATA_REJESTR"]))
+						if (Ksiegowanie.OkresVATZamkniety(naglowek["DATA_REJESTR"]))
 						{
-							ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.OkresZamkniety;
-							return ksiegowanieStatusOperacji;
+							status = KsiegowanieStatusOperacji.OkresZamkniety;
+							return status;
 						}
-						if (Ksiegowanie.PodlegaVATSprzedaz(Utils.ToLong(dataRow["ID_DOKUMENT"])))
+						if (Ksiegowanie.PodlegaVATSprzedaz(Utils.ToLong(naglowek["ID_DOKUMENT"])))
 						{
-							Ksiegowanie.ZaksiegujVATSprzedaz(dataRow, out num);
+							Ksiegowanie.ZaksiegujVATSprzedaz(naglowek, out idVATSprzedaz);
 						}
-						if (Ksiegowanie.PodlegaVATZakupy(Utils.ToLong(dataRow["ID_DOKUMENT"])))
+						if (Ksiegowanie.PodlegaVATZakupy(Utils.ToLong(naglowek["ID_DOKUMENT"])))
 						{
-							Ksiegowanie.ZaksiegujVATZakupy(dataRow, out num1);
+							Ksiegowanie.ZaksiegujVATZakupy(naglowek, out idVATZakupy);
 						}
 					}
-					if (Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(dataRow["ID_DOKUMENT"])))
+					if (Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(naglowek["ID_DOKUMENT"])))
 					{
-						if (Ksiegowanie.OkresDochodowyZamkniety(dataRow["DATA_SPRZEDAZY"]))
+						if (Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 						{
-							ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.OkresZamkniety;
-							return ksiegowanieStatusOperacji;
+							status = KsiegowanieStatusOperacji.OkresZamkniety;
+							return status;
 						}
-						Ksiegowanie.ZaksiegujKsiega(dataRow, num, num1, out num2);
+						Ksiegowanie.ZaksiegujKsiega(naglowek, idVATSprzedaz, idVATZakupy, out idKsiega);
 					}
-					if (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(dataRow["ID_DOKUMENT"])))
+					if (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(naglowek["ID_DOKUMENT"])))
 					{
-						if (Ksiegowanie.OkresDochodowyZamkniety(dataRow["DATA_SPRZEDAZY"]))
+						if (Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 						{
-							ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.OkresZamkniety;
-							return ksiegowanieStatusOperacji;
+							status = KsiegowanieStatusOperacji.OkresZamkniety;
+							return status;
 						}
-						Ksiegowanie.ZaksiegujRyczalt(dataRow, num, out num3);
+						Ksiegowanie.ZaksiegujRyczalt(naglowek, idVATSprzedaz, out idRyczalt);
 					}
-					dataRow.BeginEdit();
-					dataRow["ZAKSIEGOWANY"] = 1;
-					DataBase.Post(dataRow);
-					ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.Zaksiegowano;
+					naglowek.BeginEdit();
+					naglowek["ZAKSIEGOWANY"] = 1;
+					DataBase.Post(naglowek);
+					status = KsiegowanieStatusOperacji.Zaksiegowano;
 				}
 			}
 			catch (Exception)
 			{
-				ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.Blad;
+				status = KsiegowanieStatusOperacji.Blad;
 			}
-			return ksiegowanieStatusOperacji;
+			return status;
 		}
 
 		/// <summary>
@@ -1564,7 +1564,7 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static KsiegowanieStatusOperacji Wyksieguj(long idNaglowek)
 		{
-			KsiegowanieStatusOperacji ksiegowanieStatusOperacji;
+			KsiegowanieStatusOperacji status;
 			try
 			{
 				if (Ksiegowanie.JestKsiega())
@@ -1588,13 +1588,13 @@ namespace TalroVia.Faktura
 					return KsiegowanieStatusOperacji.OkresZamkniety;
 				}
 				Ksiegowanie.WyksiegujVAT(idNaglowek);
-				ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.Wyksiegowano;
+				status = KsiegowanieStatusOperacji.Wyksiegowano;
 			}
 			catch (Exception)
 			{
-				ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.Blad;
+				status = KsiegowanieStatusOperacji.Blad;
 			}
-			return ksiegowanieStatusOperacji;
+			return status;
 		}
 
 		/// <summary>
@@ -1604,74 +1604,74 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static KsiegowanieStatusOperacji ZapiszKontrahenta(long idKontrahent)
 		{
-			KsiegowanieStatusOperacji ksiegowanieStatusOperacji;
+			KsiegowanieStatusOperacji status;
 			try
 			{
 				if (!Ksiegowanie.Polacz())
 				{
-					ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.BrakPolaczenia;
+					status = KsiegowanieStatusOperacji.BrakPolaczenia;
 				}
 				else
 				{
-					DataRow dataRow = DataBase.TopSelect("*", "KONTRAHENT", string.Concat("ID_KONTRAHENT = ", idKontrahent.ToString()), "", "");
-					DataRow dataRow1 = Ksiegowanie.ksiegowosc.TopSelect("*", "KONTRAHENT", string.Concat("ID_KONTRAHENT_ZEWN = ", idKontrahent.ToString()), "", "");
-					if (dataRow1 == null)
+					DataRow kontrahentFaktura = DataBase.TopSelect("*", "KONTRAHENT", string.Concat("ID_KONTRAHENT = ", idKontrahent.ToString()), "", "");
+					DataRow kontrahentKsiegowosc = Ksiegowanie.ksiegowosc.TopSelect("*", "KONTRAHENT", string.Concat("ID_KONTRAHENT_ZEWN = ", idKontrahent.ToString()), "", "");
+					if (kontrahentKsiegowosc == null)
 					{
 						DataBase.Post(Ksiegowanie.ksiegowosc.Insert("KONTRAHENT", (DataRow kontrahent) => {
-							kontrahent["ID_KONTRAHENT_KATEGORIA"] = dataRow["ID_KONTRAHENT_KATEGORIA"];
+							kontrahent["ID_KONTRAHENT_KATEGORIA"] = kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"];
 							kontrahent["ID_KONTRAHENT_ZEWN"] = idKontrahent;
-							kontrahent["ID_KONTRAHENT_KATEGORIA"] = dataRow["ID_KONTRAHENT_KATEGORIA"];
-							kontrahent["IDENTYFIKATOR"] = dataRow["IDENTYFIKATOR"];
-							kontrahent["NAZWA"] = dataRow["NAZWA"];
-							kontrahent["OSOBA_KONTAKTOWA"] = dataRow["OSOBA_KONTAKTOWA"];
-							kontrahent["NIP"] = dataRow["NIP"];
-							kontrahent["ADRES"] = dataRow["ADRES"];
-							kontrahent["KOD"] = dataRow["KOD"];
-							kontrahent["MIEJSCOWOSC"] = dataRow["MIEJSCOWOSC"];
-							kontrahent["KONTO"] = dataRow["KONTO"];
-							kontrahent["TELEFON"] = dataRow["TELEFON"];
-							kontrahent["FAKS"] = dataRow["FAKS"];
-							kontrahent["EMAIL"] = dataRow["EMAIL"];
-							kontrahent["WWW"] = dataRow["WWW"];
-							kontrahent["UWAGI"] = dataRow["UWAGI"];
-							kontrahent["RODZAJ_DOSTAWCA"] = (Utils.ToLong(dataRow["ID_KONTRAHENT_KATEGORIA"]) == (long)1);
-							kontrahent["RODZAJ_ODBIORCA"] = (Utils.ToLong(dataRow["RODZAJ_ODBIORCA"]) == (long)1);
-							kontrahent["RODZAJ_URZAD"] = (Utils.ToLong(dataRow["RODZAJ_ODBIORCA"]) == (long)2000);
-							kontrahent["PODMIOT_POWIAZANY"] = Utils.ToBool(dataRow["PODMIOT_POWIAZANY"]);
+							kontrahent["ID_KONTRAHENT_KATEGORIA"] = kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"];
+							kontrahent["IDENTYFIKATOR"] = kontrahentFaktura["IDENTYFIKATOR"];
+							kontrahent["NAZWA"] = kontrahentFaktura["NAZWA"];
+							kontrahent["OSOBA_KONTAKTOWA"] = kontrahentFaktura["OSOBA_KONTAKTOWA"];
+							kontrahent["NIP"] = kontrahentFaktura["NIP"];
+							kontrahent["ADRES"] = kontrahentFaktura["ADRES"];
+							kontrahent["KOD"] = kontrahentFaktura["KOD"];
+							kontrahent["MIEJSCOWOSC"] = kontrahentFaktura["MIEJSCOWOSC"];
+							kontrahent["KONTO"] = kontrahentFaktura["KONTO"];
+							kontrahent["TELEFON"] = kontrahentFaktura["TELEFON"];
+							kontrahent["FAKS"] = kontrahentFaktura["FAKS"];
+							kontrahent["EMAIL"] = kontrahentFaktura["EMAIL"];
+							kontrahent["WWW"] = kontrahentFaktura["WWW"];
+							kontrahent["UWAGI"] = kontrahentFaktura["UWAGI"];
+							kontrahent["RODZAJ_DOSTAWCA"] = (Utils.ToLong(kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"]) == (long)1);
+							kontrahent["RODZAJ_ODBIORCA"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)1);
+							kontrahent["RODZAJ_URZAD"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)2000);
+							kontrahent["PODMIOT_POWIAZANY"] = Utils.ToBool(kontrahentFaktura["PODMIOT_POWIAZANY"]);
 						}));
 					}
 					else
 					{
-						dataRow1.BeginEdit();
-						dataRow1["ID_KONTRAHENT_ZEWN"] = idKontrahent;
-						dataRow1["ID_KONTRAHENT_KATEGORIA"] = dataRow["ID_KONTRAHENT_KATEGORIA"];
-						dataRow1["IDENTYFIKATOR"] = dataRow["IDENTYFIKATOR"];
-						dataRow1["NAZWA"] = dataRow["NAZWA"];
-						dataRow1["OSOBA_KONTAKTOWA"] = dataRow["OSOBA_KONTAKTOWA"];
-						dataRow1["NIP"] = dataRow["NIP"];
-						dataRow1["ADRES"] = dataRow["ADRES"];
-						dataRow1["KOD"] = dataRow["KOD"];
-						dataRow1["MIEJSCOWOSC"] = dataRow["MIEJSCOWOSC"];
-						dataRow1["KONTO"] = dataRow["KONTO"];
-						dataRow1["TELEFON"] = dataRow["TELEFON"];
-						dataRow1["FAKS"] = dataRow["FAKS"];
-						dataRow1["EMAIL"] = dataRow["EMAIL"];
-						dataRow1["WWW"] = dataRow["WWW"];
-						dataRow1["UWAGI"] = dataRow["UWAGI"];
-						dataRow1["RODZAJ_DOSTAWCA"] = (Utils.ToLong(dataRow["ID_KONTRAHENT_KATEGORIA"]) == (long)1);
-						dataRow1["RODZAJ_ODBIORCA"] = (Utils.ToLong(dataRow["RODZAJ_ODBIORCA"]) == (long)1);
-						dataRow1["RODZAJ_URZAD"] = (Utils.ToLong(dataRow["RODZAJ_ODBIORCA"]) == (long)2000);
-						dataRow1["PODMIOT_POWIAZANY"] = Utils.ToBool(dataRow["PODMIOT_POWIAZANY"]);
-						Ksiegowanie.ksiegowosc.Post(dataRow1);
+						kontrahentKsiegowosc.BeginEdit();
+						kontrahentKsiegowosc["ID_KONTRAHENT_ZEWN"] = idKontrahent;
+						kontrahentKsiegowosc["ID_KONTRAHENT_KATEGORIA"] = kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"];
+						kontrahentKsiegowosc["IDENTYFIKATOR"] = kontrahentFaktura["IDENTYFIKATOR"];
+						kontrahentKsiegowosc["NAZWA"] = kontrahentFaktura["NAZWA"];
+						kontrahentKsiegowosc["OSOBA_KONTAKTOWA"] = kontrahentFaktura["OSOBA_KONTAKTOWA"];
+						kontrahentKsiegowosc["NIP"] = kontrahentFaktura["NIP"];
+						kontrahentKsiegowosc["ADRES"] = kontrahentFaktura["ADRES"];
+						kontrahentKsiegowosc["KOD"] = kontrahentFaktura["KOD"];
+						kontrahentKsiegowosc["MIEJSCOWOSC"] = kontrahentFaktura["MIEJSCOWOSC"];
+						kontrahentKsiegowosc["KONTO"] = kontrahentFaktura["KONTO"];
+						kontrahentKsiegowosc["TELEFON"] = kontrahentFaktura["TELEFON"];
+						kontrahentKsiegowosc["FAKS"] = kontrahentFaktura["FAKS"];
+						kontrahentKsiegowosc["EMAIL"] = kontrahentFaktura["EMAIL"];
+						kontrahentKsiegowosc["WWW"] = kontrahentFaktura["WWW"];
+						kontrahentKsiegowosc["UWAGI"] = kontrahentFaktura["UWAGI"];
+						kontrahentKsiegowosc["RODZAJ_DOSTAWCA"] = (Utils.ToLong(kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"]) == (long)1);
+						kontrahentKsiegowosc["RODZAJ_ODBIORCA"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)1);
+						kontrahentKsiegowosc["RODZAJ_URZAD"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)2000);
+						kontrahentKsiegowosc["PODMIOT_POWIAZANY"] = Utils.ToBool(kontrahentFaktura["PODMIOT_POWIAZANY"]);
+						Ksiegowanie.ksiegowosc.Post(kontrahentKsiegowosc);
 					}
-					ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.Zaksiegowano;
+					status = KsiegowanieStatusOperacji.Zaksiegowano;
 				}
 			}
 			catch (Exception)
 			{
-				ksiegowanieStatusOperacji = KsiegowanieStatusOperacji.Blad;
+				status = KsiegowanieStatusOperacji.Blad;
 			}
-			return ksiegowanieStatusOperacji;
+			return status;
 		}
 
 		/// <summary>
