@@ -39,7 +39,7 @@ namespace TalroVia.Faktura
 			bool brakIntegracji = !Settings.ReadBool("Ksiegowanie", "Integracja", false);
 			if (!brakIntegracji)
 			{
-				brakIntegracji = Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == (long)0;
+				brakIntegracji = Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", 0) == 0;
 				if (!brakIntegracji)
 				{
 					brakIntegracji = bazaDanych == "";
@@ -86,7 +86,7 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static void Detekcja()
 		{
-			if (Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == (long)0)
+			if (Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", 0) == 0)
 			{
 				foreach (DataFieldListItem programKsiegowy in new ProgramyKsiegowe())
 				{
@@ -122,7 +122,7 @@ namespace TalroVia.Faktura
 				DataBaseDriver baza = DataBase.GetNewInstance();
 				string[] pliki = DataBaseManager.DataBaseEngine != DataBaseEngine.MySQL ? Directory.GetFiles(sciezka, "*.mdb")
 					: File.Exists(Path.Combine(sciezka, "connection.xml")) ? new[] { DataBaseManager.SingleDataBaseNameIn(sciezka) } : new string[0];
-				for (int i = 0; i < (int)pliki.Length; i++)
+				for (int i = 0; i < pliki.Length; i++)
 				{
 					string plik = pliki[i];
 					if (Path.GetFileName(plik) != Path.GetFileName(DataBaseManager.TemplateFileName))
@@ -130,8 +130,8 @@ namespace TalroVia.Faktura
 						try
 						{
 							baza.Open(plik);
-							nipBazy = Utils.OnlyNumbers((object)Utils.ToString(baza.SimpleSelect("VAL", "_SETTING", "PATH = 'DaneFirmy.NIP'", "", "")));
-							string nipFirmy = Utils.OnlyNumbers((object)Settings.ReadString("DaneFirmy", "NIP", ""));
+							nipBazy = Utils.OnlyNumbers(Utils.ToString(baza.SimpleSelect("VAL", "_SETTING", "PATH = 'DaneFirmy.NIP'", "", "")));
+							string nipFirmy = Utils.OnlyNumbers(Settings.ReadString("DaneFirmy", "NIP", ""));
 							baza.Close();
 							if (nipBazy.Length <= 0 || !(nipBazy == nipFirmy))
 							{
@@ -177,7 +177,7 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static string Sciezka(long programKsiegowy)
 		{
-			if (programKsiegowy == (long)1)
+			if (programKsiegowy == 1)
 			{
 				if (File.Exists("..\\Ksiega\\Ksiega.exe"))
 				{
@@ -188,7 +188,7 @@ namespace TalroVia.Faktura
 					return "C:\\Ksiega";
 				}
 			}
-			else if (programKsiegowy == (long)2)
+			else if (programKsiegowy == 2)
 			{
 				if (File.Exists("..\\Ryczalt\\Ryczalt.exe"))
 				{
@@ -199,7 +199,7 @@ namespace TalroVia.Faktura
 					return "C:\\Ryczalt";
 				}
 			}
-			else if (programKsiegowy == (long)3)
+			else if (programKsiegowy == 3)
 			{
 				if (File.Exists("..\\MalaKsiegowosc\\Biuro.exe"))
 				{
@@ -244,7 +244,7 @@ namespace TalroVia.Faktura
 			{
 				return false;
 			}
-			return Konfiguracja("Program", "Name").ToUpper() == "RYCZALT.EXE" || Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == 2;
+			return Konfiguracja("Program", "Name").ToUpper() == "RYCZALT.EXE" || Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", 0) == 2;
 		}
 
 		/// <summary>
@@ -257,7 +257,7 @@ namespace TalroVia.Faktura
 			{
 				return false;
 			}
-			return Konfiguracja("Program", "Name").ToUpper() == "KSIEGA.EXE" || Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", (long)0) == 1;
+			return Konfiguracja("Program", "Name").ToUpper() == "KSIEGA.EXE" || Settings.ReadInt("Ksiegowanie", "ProgramKsiegowy", 0) == 1;
 		}
 
 		/// <summary>
@@ -378,7 +378,7 @@ namespace TalroVia.Faktura
 				// Sign multiplier: the row multiplier times the header multiplier. For example, a
 				// row with 1 and a correction header with -1 turns 100.00 net into -100.00.
 				int mnoznik = Utils.ToInt(row["MNOZNIK"]) * Utils.ToInt(naglowek["MNOZNIK"]);
-				object wartosc = null;
+				decimal wartosc;
 				// Margin documents take gross minus VAT as the amount, instead of the net column.
 				if (!Dokument.Marza(naglowek["ID_DOKUMENT"]))
 				{
@@ -405,52 +405,52 @@ namespace TalroVia.Faktura
 				{
 					case 1:
 					{
-						stawka30 += Convert.ToDecimal(wartosc);
+						stawka30 += wartosc;
 						break;
 					}
 					case 2:
 					{
-						stawka55 += Convert.ToDecimal(wartosc);
+						stawka55 += wartosc;
 						break;
 					}
 					case 3:
 					{
-						stawka85 += Convert.ToDecimal(wartosc);
+						stawka85 += wartosc;
 						break;
 					}
 					case 4:
 					{
-						stawka100 += Convert.ToDecimal(wartosc);
+						stawka100 += wartosc;
 						break;
 					}
 					case 10:
 					{
-						stawka120 += Convert.ToDecimal(wartosc);
+						stawka120 += wartosc;
 						break;
 					}
 					case 7:
 					{
-						stawka125 += Convert.ToDecimal(wartosc);
+						stawka125 += wartosc;
 						break;
 					}
 					case 9:
 					{
-						stawka140 += Convert.ToDecimal(wartosc);
+						stawka140 += wartosc;
 						break;
 					}
 					case 8:
 					{
-						stawka150 += Convert.ToDecimal(wartosc);
+						stawka150 += wartosc;
 						break;
 					}
 					case 5:
 					{
-						stawka170 += Convert.ToDecimal(wartosc);
+						stawka170 += wartosc;
 						break;
 					}
 					case 6:
 					{
-						stawka200 += Convert.ToDecimal(wartosc);
+						stawka200 += wartosc;
 						break;
 					}
 				}
@@ -588,13 +588,12 @@ namespace TalroVia.Faktura
 			opisRozchod = "";
 			uwagiPrzychod = "";
 			uwagiRozchod = "";
-			idRejestrVAT = (long)0;
+			idRejestrVAT = 0;
 			rodzaj = 1;
 			foreach (DataRow row in DataBase.Select("*", "POZYCJA", string.Concat("SKLADNIK <> TRUE AND ID_NAGLOWEK = ", naglowek["ID_NAGLOWEK"]?.ToString()), "", "", 0, 0).Rows)
 			{
 				int mnoznik = Utils.ToInt(row["MNOZNIK"]) * Utils.ToInt(naglowek["MNOZNIK"]);
-				object wartosc;
-				wartosc = null;
+				decimal wartosc;
 				if (Dokument.Sprzedaz(naglowek["ID_DOKUMENT"]))
 				{
 					if (!Dokument.Marza(naglowek["ID_DOKUMENT"]))
@@ -614,12 +613,12 @@ namespace TalroVia.Faktura
 					{
 						case 1:
 						{
-							sprzedaz += Convert.ToDecimal(wartosc);
+							sprzedaz += wartosc;
 							break;
 						}
 						case 2:
 						{
-							sprzedazInne += Convert.ToDecimal(wartosc);
+							sprzedazInne += wartosc;
 							break;
 						}
 						default:
@@ -682,32 +681,32 @@ namespace TalroVia.Faktura
 						}
 						case 1:
 						{
-							zakup += Convert.ToDecimal(wartosc);
+							zakup += wartosc;
 							break;
 						}
 						case 2:
 						{
-							zakupKoszty += Convert.ToDecimal(wartosc);
+							zakupKoszty += wartosc;
 							break;
 						}
 						case 3:
 						{
-							wynagrodzenia += Convert.ToDecimal(wartosc);
+							wynagrodzenia += wartosc;
 							break;
 						}
 						case 4:
 						{
-							wydatki += Convert.ToDecimal(wartosc);
+							wydatki += wartosc;
 							break;
 						}
 						case 5:
 						{
-							wydatkiInne += Convert.ToDecimal(wartosc);
+							wydatkiInne += wartosc;
 							break;
 						}
 						case 6:
 						{
-							badaniaKoszt += Convert.ToDecimal(wartosc);
+							badaniaKoszt += wartosc;
 							break;
 						}
 						default:
@@ -775,7 +774,7 @@ namespace TalroVia.Faktura
 			}
 			else if (!Ksiegowanie.UstawDatyKasowoPIT(naglowek, ewidencja, false))
 			{
-				idKsiega = (long)0;
+				idKsiega = 0;
 				return KsiegowanieStatusOperacji.DokumentNiepodlegaKsiegowaniu;
 			}
 			ewidencja["NUMER"] = naglowek["NUMER"];
@@ -1012,7 +1011,7 @@ namespace TalroVia.Faktura
             }
             else if (!Ksiegowanie.UstawDateUjeciaKasowoVAT(naglowek, rejestr, false))
             {
-                idVATSprzedaz = (long)0;
+                idVATSprzedaz = 0;
                 return KsiegowanieStatusOperacji.DokumentNiepodlegaKsiegowaniu;
             }
             rejestr["NUMER"] = naglowek["NUMER"];
@@ -1374,7 +1373,7 @@ namespace TalroVia.Faktura
 			}
 			else if (!Ksiegowanie.UstawDateUjeciaKasowoVAT(naglowek, rejestr, false))
 			{
-				idVATZakupy = (long)0;
+				idVATZakupy = 0;
 				return KsiegowanieStatusOperacji.DokumentNiepodlegaKsiegowaniu;
 			}
 			rejestr["NUMER"] = naglowek["NUMER"];
@@ -1502,10 +1501,10 @@ namespace TalroVia.Faktura
 				else
 				{
 					DataRow naglowek = DataBase.TopSelect("*", "NAGLOWEK", string.Concat("ID_NAGLOWEK = ", idNaglowek.ToString()), "", "");
-					idVATSprzedaz = (long)0;
-					idVATZakupy = (long)0;
-					idKsiega = (long)0;
-					idRyczalt = (long)0;
+					idVATSprzedaz = 0;
+					idVATZakupy = 0;
+					idKsiega = 0;
+					idRyczalt = 0;
 					if (((Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(naglowek["ID_DOKUMENT"]))) || (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(naglowek["ID_DOKUMENT"])))) && Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 					{
 						status = KsiegowanieStatusOperacji.OkresZamkniety;
@@ -1634,9 +1633,9 @@ namespace TalroVia.Faktura
 							kontrahent["EMAIL"] = kontrahentFaktura["EMAIL"];
 							kontrahent["WWW"] = kontrahentFaktura["WWW"];
 							kontrahent["UWAGI"] = kontrahentFaktura["UWAGI"];
-							kontrahent["RODZAJ_DOSTAWCA"] = (Utils.ToLong(kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"]) == (long)1);
-							kontrahent["RODZAJ_ODBIORCA"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)1);
-							kontrahent["RODZAJ_URZAD"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)2000);
+							kontrahent["RODZAJ_DOSTAWCA"] = (Utils.ToLong(kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"]) == 1);
+							kontrahent["RODZAJ_ODBIORCA"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == 1);
+							kontrahent["RODZAJ_URZAD"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == 2000);
 							kontrahent["PODMIOT_POWIAZANY"] = Utils.ToBool(kontrahentFaktura["PODMIOT_POWIAZANY"]);
 						}));
 					}
@@ -1658,9 +1657,9 @@ namespace TalroVia.Faktura
 						kontrahentKsiegowosc["EMAIL"] = kontrahentFaktura["EMAIL"];
 						kontrahentKsiegowosc["WWW"] = kontrahentFaktura["WWW"];
 						kontrahentKsiegowosc["UWAGI"] = kontrahentFaktura["UWAGI"];
-						kontrahentKsiegowosc["RODZAJ_DOSTAWCA"] = (Utils.ToLong(kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"]) == (long)1);
-						kontrahentKsiegowosc["RODZAJ_ODBIORCA"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)1);
-						kontrahentKsiegowosc["RODZAJ_URZAD"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == (long)2000);
+						kontrahentKsiegowosc["RODZAJ_DOSTAWCA"] = (Utils.ToLong(kontrahentFaktura["ID_KONTRAHENT_KATEGORIA"]) == 1);
+						kontrahentKsiegowosc["RODZAJ_ODBIORCA"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == 1);
+						kontrahentKsiegowosc["RODZAJ_URZAD"] = (Utils.ToLong(kontrahentFaktura["RODZAJ_ODBIORCA"]) == 2000);
 						kontrahentKsiegowosc["PODMIOT_POWIAZANY"] = Utils.ToBool(kontrahentFaktura["PODMIOT_POWIAZANY"]);
 						Ksiegowanie.ksiegowosc.Post(kontrahentKsiegowosc);
 					}
