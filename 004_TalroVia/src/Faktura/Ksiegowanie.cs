@@ -45,16 +45,14 @@ namespace TalroVia.Faktura
 					brakIntegracji = bazaDanych == "";
 				}
 			}
-			bool flag1 = brakIntegracji;
 			bool result;
-			if (!flag1)
+			if (!brakIntegracji)
 			{
 				// The cached driver is reused only when it points to the same database name and
 				// the last open succeeded.
 				if (Ksiegowanie.ksiegowosc != null && Ksiegowanie.ksiegowosc.DataBaseName == bazaDanych && Ksiegowanie.jestPolaczenie)
 				{
-					result = true;
-					return result;
+					return true;
 				}
 				Ksiegowanie.ksiegowosc = DataBase.GetNewInstance();
 				Ksiegowanie.jestPolaczenie = false;
@@ -115,7 +113,6 @@ namespace TalroVia.Faktura
 		/// </summary>
 		public static string BazaDanych(string sciezka)
 		{
-			string str;
 			string nipBazy;
 			if (sciezka.Length != 0)
 			{
@@ -137,8 +134,7 @@ namespace TalroVia.Faktura
 							{
 								continue;
 							}
-							str = plik;
-							return str;
+							return plik;
 						}
 						catch (Exception)
 						{
@@ -1507,15 +1503,13 @@ namespace TalroVia.Faktura
 					idRyczalt = 0;
 					if (((Ksiegowanie.JestKsiega() && Ksiegowanie.PodlegaKsiega(Utils.ToLong(naglowek["ID_DOKUMENT"]))) || (Ksiegowanie.JestRyczalt() && Ksiegowanie.PodlegaRyczalt(Utils.ToLong(naglowek["ID_DOKUMENT"])))) && Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 					{
-						status = KsiegowanieStatusOperacji.OkresZamkniety;
-						return status;
+						return KsiegowanieStatusOperacji.OkresZamkniety;
 					}
 					if (Ksiegowanie.JestVAT())
 					{
 						if (Ksiegowanie.OkresVATZamkniety(naglowek["DATA_REJESTR"]))
 						{
-							status = KsiegowanieStatusOperacji.OkresZamkniety;
-							return status;
+							return KsiegowanieStatusOperacji.OkresZamkniety;
 						}
 						if (Ksiegowanie.PodlegaVATSprzedaz(Utils.ToLong(naglowek["ID_DOKUMENT"])))
 						{
@@ -1530,8 +1524,7 @@ namespace TalroVia.Faktura
 					{
 						if (Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 						{
-							status = KsiegowanieStatusOperacji.OkresZamkniety;
-							return status;
+							return KsiegowanieStatusOperacji.OkresZamkniety;
 						}
 						Ksiegowanie.ZaksiegujKsiega(naglowek, idVATSprzedaz, idVATZakupy, out idKsiega);
 					}
@@ -1539,8 +1532,7 @@ namespace TalroVia.Faktura
 					{
 						if (Ksiegowanie.OkresDochodowyZamkniety(naglowek["DATA_SPRZEDAZY"]))
 						{
-							status = KsiegowanieStatusOperacji.OkresZamkniety;
-							return status;
+							return KsiegowanieStatusOperacji.OkresZamkniety;
 						}
 						Ksiegowanie.ZaksiegujRyczalt(naglowek, idVATSprzedaz, out idRyczalt);
 					}
