@@ -197,8 +197,9 @@ namespace TalroVia.Rachunek
         public override void AfterDelete()
         {
             // Numbers restart at 1 in LP, MNOZNIK DESC order. On a corrective document LP advances
-            // only after the ROZNICOWA row, so the two rows of a pair, which sort with ROZNICOWA
-            // second, end up with the same number.
+            // only after the non-ROZNICOWA row, so the two rows of a pair, which sort with the
+            // ROZNICOWA copy (MNOZNIK 1) first and the item (MNOZNIK -1) second, end up with the
+            // same number.
             int lp = 1;
             foreach (DataRow pozycja in DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + this.Naglowek.Id.ToString(), "LP, MNOZNIK DESC", "", 0, 0).Rows)
             {
