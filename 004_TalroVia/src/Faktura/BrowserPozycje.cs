@@ -105,58 +105,58 @@ namespace TalroVia.Faktura
             }
             else
             {
-                // The same actions are registered twice: once in the "Opcje" drop-down (options1)
+                // The same actions are registered twice: once in the "Opcje" drop-down (opcje)
                 // and once as toolbar options. A condition added on one side must be repeated on
                 // the other.
-                Options options1 = new Options();
-                AddOption(options1, "Opcje", "opcje.png", "", "", "", false);
-                options1.Add(CzynnyPodatnikClick, "Sprawdź czy kontrahent jest czynnym podatnikiem VAT...", "check.png", "", "T,Control", "", false);
+                Options opcje = new Options();
+                AddOption(opcje, "Opcje", "opcje.png", "", "", "", false);
+                opcje.Add(CzynnyPodatnikClick, "Sprawdź czy kontrahent jest czynnym podatnikiem VAT...", "check.png", "", "T,Control", "", false);
                 // The white-list check is offered only for income documents that are not warehouse
                 // documents. The check sends the header's KONTO along with the NIP.
                 if (Dokument.Przychod(Naglowek["ID_DOKUMENT"].AsLong) && !Dokument.Magazyn(Naglowek["ID_DOKUMENT"].AsLong))
-                    options1.Add(BialaListaClick, "Sprawdź czy kontrahent znajduje się na białej liście podatników VAT...", "bialalista.png", "", "B,Control", "", false);
-                options1.Add(DokumentyKontrahentaClick, "Pokaż dokumenty kontrahenta...", "kontrahenci.png", "", "F,Control", "", false);
-                options1.AddSeparator();
+                    opcje.Add(BialaListaClick, "Sprawdź czy kontrahent znajduje się na białej liście podatników VAT...", "bialalista.png", "", "B,Control", "", false);
+                opcje.Add(DokumentyKontrahentaClick, "Pokaż dokumenty kontrahenta...", "kontrahenci.png", "", "F,Control", "", false);
+                opcje.AddSeparator();
                 AddOption(CzynnyPodatnikClick, "CZYNNY_PODATNIK", "check.png", "Sprawdź czy kontrahent jest czynnym podatnikiem VAT...", "T,Control", "", false);
                 if (Dokument.Przychod(Naglowek["ID_DOKUMENT"].AsLong) && !Dokument.Magazyn(Naglowek["ID_DOKUMENT"].AsLong))
                     AddOption(BialaListaClick, "BIALA_LISTA", "bialalista.png", "Sprawdź czy kontrahent znajduje się na białej liście podatników VAT...", "B,Control", "", false);
                 AddOption(DokumentyKontrahentaClick, "DOKUMENTY_KONTRAHENTA", "kontrahenci.png", "Pokaż dokumenty kontrahenta...", "F,Control", "", false);
                 AddOptionSeparator();
-                Options options2 = new Options();
-                wyliczanieNetto = options2.Add(WyliczanieNettoClick, "Od netto", "", "", "", "", false);
-                wyliczanieBrutto = options2.Add(WyliczanieBruttoClick, "Od brutto", "", "", "", "", false);
+                Options opcjeWyliczania = new Options();
+                wyliczanieNetto = opcjeWyliczania.Add(WyliczanieNettoClick, "Od netto", "", "", "", "", false);
+                wyliczanieBrutto = opcjeWyliczania.Add(WyliczanieBruttoClick, "Od brutto", "", "", "", "", false);
                 // The net/gross submenu exists only for document types where
                 // Dokument.JestBruttoNetto is true. wyliczanieNetto and wyliczanieBrutto are still
                 // created either way, so line 138 can always set them.
                 if (Dokument.JestBruttoNetto(Naglowek["ID_DOKUMENT"].AsLong))
-                    options1.Add(options2, "Sposób wyliczania cen", "wyliczaniecen.png", "", "", "", false);
+                    opcje.Add(opcjeWyliczania, "Sposób wyliczania cen", "wyliczaniecen.png", "", "", "", false);
                 if (Dokument.Zakup(Naglowek["ID_DOKUMENT"].AsLong) && !Dokument.FakturaRR(Naglowek["ID_DOKUMENT"].AsLong))
                 {
-                    options1.AddSeparator();
-                    options1.Add(UtworzKartotekeClick, "Utwórz z pozycji powiązaną kartotekę magazynową...", "insert.png", "", "L,Control", "", true);
-                    options1.Add(PrzypiszKartotekeClick, "Powiąż pozycję z kartoteką magazynową...", "powiaz.png", "", "M,Control", "", true);
-                    options1.Add(UsunKartotekeClick, "Usuń powiązanie pozycji z kartoteką magazynową...", "clear.png", "", "E,Control", "", true);
+                    opcje.AddSeparator();
+                    opcje.Add(UtworzKartotekeClick, "Utwórz z pozycji powiązaną kartotekę magazynową...", "insert.png", "", "L,Control", "", true);
+                    opcje.Add(PrzypiszKartotekeClick, "Powiąż pozycję z kartoteką magazynową...", "powiaz.png", "", "M,Control", "", true);
+                    opcje.Add(UsunKartotekeClick, "Usuń powiązanie pozycji z kartoteką magazynową...", "clear.png", "", "E,Control", "", true);
                 }
-                options1.AddSeparator();
+                opcje.AddSeparator();
                 if (!Dokument.NotaObciazeniowa(Naglowek["ID_DOKUMENT"].AsLong))
                 {
-                    options1.Add(typeof(EditorPozycjaRabat), OptionActions.Open, "Ustaw rabat na zaznaczone pozycje...", "przecena.png", "", "R,Control", "", false);
+                    opcje.Add(typeof(EditorPozycjaRabat), OptionActions.Open, "Ustaw rabat na zaznaczone pozycje...", "przecena.png", "", "R,Control", "", false);
                     // Parent is set so that the discount editor opens against this list and its
                     // selected rows.
-                    options1[options1.Count - 1].Parent = this;
+                    opcje[opcje.Count - 1].Parent = this;
                 }
-                options1.Add(typeof(EditorPozycjaPoprawWartosci), OptionActions.Open, "Popraw wartości...", "update.png", "", "W,Control", "", true);
+                opcje.Add(typeof(EditorPozycjaPoprawWartosci), OptionActions.Open, "Popraw wartości...", "update.png", "", "W,Control", "", true);
                 if (Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong))
-                    options1.Add(UsunNadmiarowePozycjeClick, "Usuń pozycje niezmieniające wartości korekty...", "usunnadmiar.png", "", "U,Control", "", true);
+                    opcje.Add(UsunNadmiarowePozycjeClick, "Usuń pozycje niezmieniające wartości korekty...", "usunnadmiar.png", "", "U,Control", "", true);
                 if (Faktura.JestSprzedazMagazyn)
                 {
-                    options1.AddSeparator();
-                    options1.Add(HistoriaObrotowClick, "Historia obrotu towarem...", "historiaobrotow.png", "", "H,Control", "", true);
-                    options1.Add(HistoriaDostawClick, "Historia ostatnich dostaw...", "historiadostaw.png", "", "D,Control", "", true);
+                    opcje.AddSeparator();
+                    opcje.Add(HistoriaObrotowClick, "Historia obrotu towarem...", "historiaobrotow.png", "", "H,Control", "", true);
+                    opcje.Add(HistoriaDostawClick, "Historia ostatnich dostaw...", "historiadostaw.png", "", "D,Control", "", true);
                 }
-                options1[options1.Count - 1].Parent = this;
+                opcje[opcje.Count - 1].Parent = this;
                 if (Dokument.JestBruttoNetto(Naglowek["ID_DOKUMENT"].AsLong))
-                    AddOption(options2, "WYLICZANIE", "wyliczaniecen.png", "Sposób wyliczania cen", "", "", false);
+                    AddOption(opcjeWyliczania, "WYLICZANIE", "wyliczaniecen.png", "Sposób wyliczania cen", "", "", false);
                 AddOptionSeparator();
                 // WYLICZANIE 1 means prices are calculated from net, 2 from gross. Any other value
                 // leaves both menu items unchecked.
@@ -209,16 +209,16 @@ namespace TalroVia.Faktura
 
         private void CzynnyPodatnikClick(object sender, EventArgs e)
         {
-            CzynnyPodatnikVAT cPodatnik = new CzynnyPodatnikVAT();
+            CzynnyPodatnikVAT czynnyPodatnik = new CzynnyPodatnikVAT();
             // The currency flag is passed so the check can treat foreign-currency documents
             // differently. The second argument is always empty here.
-            cPodatnik.Weryfikacja(Naglowek["PLATNIK_NIP"].AsString, "", Dokument.Walutowy(Naglowek["ID_DOKUMENT"].AsLong));
+            czynnyPodatnik.Weryfikacja(Naglowek["PLATNIK_NIP"].AsString, "", Dokument.Walutowy(Naglowek["ID_DOKUMENT"].AsLong));
         }
 
         private void BialaListaClick(object sender, EventArgs e)
         {
-            BialaLista bLista = new BialaLista();
-            bLista.Weryfikacja(Naglowek["PLATNIK_NIP"].AsString, Naglowek["KONTO"].AsString);
+            BialaLista bialaLista = new BialaLista();
+            bialaLista.Weryfikacja(Naglowek["PLATNIK_NIP"].AsString, Naglowek["KONTO"].AsString);
         }
 
         private void DokumentyKontrahentaClick(object sender, EventArgs e)
@@ -256,21 +256,21 @@ namespace TalroVia.Faktura
             // The same rows are read twice so that every row can be compared with every other row.
             // Deletions run against the database, not against these tables, so the loops are not
             // disturbed by them.
-            DataTable dataTable1 = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + (object)Naglowek.Id, "", "", 0);
-            DataTable dataTable2 = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + (object)Naglowek.Id, "", "", 0);
-            foreach (DataRow dataRow1 in dataTable1.Rows)
+            DataTable pozycje = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + (object)Naglowek.Id, "", "", 0);
+            DataTable porownywane = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + (object)Naglowek.Id, "", "", 0);
+            foreach (DataRow pozycja in pozycje.Rows)
             {
-                foreach (DataRow dataRow2 in dataTable2.Rows)
+                foreach (DataRow porownywana in porownywane.Rows)
                 {
                     // A pair is treated as a no-change pair when one row is the difference row and
                     // the other is not, and name, quantity, net and gross price, VAT rate, VAT
                     // identifier and unit are all equal. Such a pair adds nothing to the
                     // correction's value. Each pair is found twice, once from each side, so the
                     // same deletes run again.
-                    if ((Utils.ToBool(dataRow1["ROZNICOWA"]) != Utils.ToBool(dataRow2["ROZNICOWA"])) && (Utils.ToString(dataRow1["NAZWA"]) == Utils.ToString(dataRow2["NAZWA"]) && (Utils.ToDecimal(dataRow1["ILOSC"]) == Utils.ToDecimal(dataRow2["ILOSC"]) && Utils.ToDecimal(dataRow1["CENA"]) == Utils.ToDecimal(dataRow2["CENA"])) && (Utils.ToDecimal(dataRow1["CENA_BRUTTO"]) == Utils.ToDecimal(dataRow2["CENA_BRUTTO"]) && Utils.ToDecimal(dataRow1["VAT_STAWKA"]) == Utils.ToDecimal(dataRow2["VAT_STAWKA"])) && (Utils.ToString(dataRow1["VAT_IDENTYFIKATOR"]) == Utils.ToString(dataRow2["VAT_IDENTYFIKATOR"]) && Utils.ToString(dataRow1["JM_IDENTYFIKATOR"]) == Utils.ToString(dataRow2["JM_IDENTYFIKATOR"]))))
+                    if ((Utils.ToBool(pozycja["ROZNICOWA"]) != Utils.ToBool(porownywana["ROZNICOWA"])) && (Utils.ToString(pozycja["NAZWA"]) == Utils.ToString(porownywana["NAZWA"]) && (Utils.ToDecimal(pozycja["ILOSC"]) == Utils.ToDecimal(porownywana["ILOSC"]) && Utils.ToDecimal(pozycja["CENA"]) == Utils.ToDecimal(porownywana["CENA"])) && (Utils.ToDecimal(pozycja["CENA_BRUTTO"]) == Utils.ToDecimal(porownywana["CENA_BRUTTO"]) && Utils.ToDecimal(pozycja["VAT_STAWKA"]) == Utils.ToDecimal(porownywana["VAT_STAWKA"])) && (Utils.ToString(pozycja["VAT_IDENTYFIKATOR"]) == Utils.ToString(porownywana["VAT_IDENTYFIKATOR"]) && Utils.ToString(pozycja["JM_IDENTYFIKATOR"]) == Utils.ToString(porownywana["JM_IDENTYFIKATOR"]))))
                     {
-                        DataBase.Delete("POZYCJA", "ID_POZYCJA = " + dataRow1["ID_POZYCJA"]);
-                        DataBase.Delete("POZYCJA", "ID_POZYCJA = " + dataRow2["ID_POZYCJA"]);
+                        DataBase.Delete("POZYCJA", "ID_POZYCJA = " + pozycja["ID_POZYCJA"]);
+                        DataBase.Delete("POZYCJA", "ID_POZYCJA = " + porownywana["ID_POZYCJA"]);
                     }
                 }
             }
@@ -313,119 +313,119 @@ namespace TalroVia.Faktura
             // Otherwise they are read from the NAGLOWEK row given by FilterId. If that row is
             // missing, the defaults are: not a correction, "zł", and discount columns off.
             base.AfterOpen();
-            bool flag1;
-            string str1;
-            bool flag2;
-            DataRow dataRow = null;
+            bool korekta;
+            string symbolWaluty;
+            bool cenyPoRabacie;
+            DataRow naglowek = null;
             if (Naglowek != null)
             {
-                flag1 = Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong);
-                str1 = Naglowek["WALUTA_SYMBOL"].AsString;
-                // flag2 is true when the discount is not applied to the value. Only then do the
-                // "after discount" price columns make sense.
-                flag2 = !Naglowek["RABAT_OD_WARTOSCI"].AsBoolean;
+                korekta = Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong);
+                symbolWaluty = Naglowek["WALUTA_SYMBOL"].AsString;
+                // cenyPoRabacie is true when the discount is not applied to the value. Only then do
+                // the "after discount" price columns make sense.
+                cenyPoRabacie = !Naglowek["RABAT_OD_WARTOSCI"].AsBoolean;
             }
             else
             {
-                dataRow = DataBase.TopSelect("*", "NAGLOWEK", "ID_NAGLOWEK = " + FilterId, "", "");
-                if (dataRow != null)
+                naglowek = DataBase.TopSelect("*", "NAGLOWEK", "ID_NAGLOWEK = " + FilterId, "", "");
+                if (naglowek != null)
                 {
-                    flag1 = Dokument.Korekta(dataRow["ID_DOKUMENT"]);
-                    str1 = dataRow["WALUTA_SYMBOL"].ToString();
-                    flag2 = !Utils.ToBool(dataRow["RABAT_OD_WARTOSCI"]);
+                    korekta = Dokument.Korekta(naglowek["ID_DOKUMENT"]);
+                    symbolWaluty = naglowek["WALUTA_SYMBOL"].ToString();
+                    cenyPoRabacie = !Utils.ToBool(naglowek["RABAT_OD_WARTOSCI"]);
                 }
                 else
                 {
-                    flag1 = false;
-                    str1 = "zł";
-                    flag2 = false;
+                    korekta = false;
+                    symbolWaluty = "zł";
+                    cenyPoRabacie = false;
                 }
             }
-            bool flag3 = false;
-            bool flag4 = false;
-            bool flag5 = false;
-            bool flag6 = false;
-            bool flag7 = false;
-            bool flag8 = false;
-            bool flag9 = false;
-            bool flag10 = false;
+            bool gtin = false;
+            bool kod = false;
+            bool ean = false;
+            bool pkwiu = false;
+            bool pkob = false;
+            bool gtu = false;
+            bool procedura = false;
+            bool rabat = false;
             if (Naglowek != null)
             {
-                foreach (DataRow dataRow1 in DataTable.Rows)
+                foreach (DataRow pozycja in DataTable.Rows)
                 {
                     // In a correction, the LP of the difference row is cleared in the loaded table
                     // only, so each before/after pair shows one number. The change is never
                     // posted.
-                    if (flag1 && Utils.ToBool(dataRow1["ROZNICOWA"]))
-                        dataRow1["LP"] = DBNull.Value;
-                    flag3 |= dataRow1["GTIN"].ToString().Length > 0;
-                    flag4 |= dataRow1["KOD"].ToString().Length > 0;
-                    flag5 |= dataRow1["EAN"].ToString().Length > 0;
-                    flag6 |= dataRow1["PKWIU"].ToString().Length > 0;
-                    flag7 |= dataRow1["PKOB"].ToString().Length > 0;
+                    if (korekta && Utils.ToBool(pozycja["ROZNICOWA"]))
+                        pozycja["LP"] = DBNull.Value;
+                    gtin |= pozycja["GTIN"].ToString().Length > 0;
+                    kod |= pozycja["KOD"].ToString().Length > 0;
+                    ean |= pozycja["EAN"].ToString().Length > 0;
+                    pkwiu |= pozycja["PKWIU"].ToString().Length > 0;
+                    pkob |= pozycja["PKOB"].ToString().Length > 0;
                     // A column becomes visible as soon as any single row has a non-empty or
                     // non-zero value in it.
-                    flag10 |= (Utils.ToDouble(dataRow1["RABAT"]) > 0.0);
-                    flag8 |= Utils.ToLong(dataRow1["GTU"]) != 0L;
-                    flag9 |= Utils.ToLong(dataRow1["PROCEDURA"]) != 0L;
+                    rabat |= (Utils.ToDouble(pozycja["RABAT"]) > 0.0);
+                    gtu |= Utils.ToLong(pozycja["GTU"]) != 0L;
+                    procedura |= Utils.ToLong(pozycja["PROCEDURA"]) != 0L;
                     // Rows that refer to a whole document have no meaningful unit price or
                     // quantity. They are blanked for display only.
-                    if (Utils.ToBool(dataRow1["DOTYCZY_DOKUMENTU"]))
+                    if (Utils.ToBool(pozycja["DOTYCZY_DOKUMENTU"]))
                     {
-                        dataRow1["CENA"] = DBNull.Value;
-                        dataRow1["CENA_BRUTTO"] = DBNull.Value;
-                        dataRow1["ILOSC"] = DBNull.Value;
+                        pozycja["CENA"] = DBNull.Value;
+                        pozycja["CENA_BRUTTO"] = DBNull.Value;
+                        pozycja["ILOSC"] = DBNull.Value;
                     }
                 }
-                GridColumns["GTIN"].Visible = flag3;
-                GridColumns["KOD"].Visible = flag4;
-                GridColumns["EAN"].Visible = flag5;
-                GridColumns["PKWIU"].Visible = flag6;
-                GridColumns["PKOB"].Visible = flag7;
-                GridColumns["RABAT"].Visible = flag10;
-                GridColumns["GTU"].Visible = flag8;
-                GridColumns["PROCEDURA"].Visible = flag9;
+                GridColumns["GTIN"].Visible = gtin;
+                GridColumns["KOD"].Visible = kod;
+                GridColumns["EAN"].Visible = ean;
+                GridColumns["PKWIU"].Visible = pkwiu;
+                GridColumns["PKOB"].Visible = pkob;
+                GridColumns["RABAT"].Visible = rabat;
+                GridColumns["GTU"].Visible = gtu;
+                GridColumns["PROCEDURA"].Visible = procedura;
             }
             else
                 GridColumns["RABAT"].Visible = true;
-            GridColumns["CENA"].Caption = "Cena netto [" + str1 + "]";
-            GridColumns["CENA_BRUTTO"].Caption = "Cena brutto [" + str1 + "]";
-            GridColumns["CENA_NETTO_RABAT"].Caption = "Cena netto po rabacie [" + str1 + "]";
-            GridColumns["CENA_BRUTTO_RABAT"].Caption = "Cena brutto po rabacie [" + str1 + "]";
-            GridColumns["WARTOSC_NETTO"].Caption = "Wartość netto [" + str1 + "]";
-            GridColumns["WARTOSC_VAT"].Caption = "Wartość VAT [" + str1 + "]";
-            GridColumns["WARTOSC_BRUTTO"].Caption = "Wartość brutto [" + str1 + "]";
+            GridColumns["CENA"].Caption = "Cena netto [" + symbolWaluty + "]";
+            GridColumns["CENA_BRUTTO"].Caption = "Cena brutto [" + symbolWaluty + "]";
+            GridColumns["CENA_NETTO_RABAT"].Caption = "Cena netto po rabacie [" + symbolWaluty + "]";
+            GridColumns["CENA_BRUTTO_RABAT"].Caption = "Cena brutto po rabacie [" + symbolWaluty + "]";
+            GridColumns["WARTOSC_NETTO"].Caption = "Wartość netto [" + symbolWaluty + "]";
+            GridColumns["WARTOSC_VAT"].Caption = "Wartość VAT [" + symbolWaluty + "]";
+            GridColumns["WARTOSC_BRUTTO"].Caption = "Wartość brutto [" + symbolWaluty + "]";
             if (Naglowek != null)
             {
-                bool flag11 = Dokument.JestZestawienieVAT(Naglowek["ID_DOKUMENT"].AsLong);
-                bool flag12 = Dokument.OdwrotneObciazenie(Naglowek["ID_DOKUMENT"].AsLong);
+                bool zestawienieVAT = Dokument.JestZestawienieVAT(Naglowek["ID_DOKUMENT"].AsLong);
+                bool odwrotneObciazenie = Dokument.OdwrotneObciazenie(Naglowek["ID_DOKUMENT"].AsLong);
                 GridSums[0].Value = Naglowek["SUMA_BRUTTO"].AsDecimal;
                 GridSums[0].Unit = Naglowek["WALUTA_SYMBOL"].AsString;
                 // For documents with a VAT summary, the net or gross price columns follow the
                 // WYLICZANIE setting. Discounted prices are shown only when some row has a
                 // discount and the discount is not applied to the value.
-                if (flag11)
+                if (zestawienieVAT)
                 {
                     GridColumns["CENA"].Visible = Naglowek["WYLICZANIE"].AsInt == 1;
                     GridColumns["CENA_BRUTTO"].Visible = Naglowek["WYLICZANIE"].AsInt == 2;
-                    GridColumns["CENA_NETTO_RABAT"].Visible = ((Naglowek["WYLICZANIE"].AsInt == 1) & flag10 & flag2);
-                    GridColumns["CENA_BRUTTO_RABAT"].Visible = ((Naglowek["WYLICZANIE"].AsInt == 2) & flag10 & flag2);
+                    GridColumns["CENA_NETTO_RABAT"].Visible = ((Naglowek["WYLICZANIE"].AsInt == 1) & rabat & cenyPoRabacie);
+                    GridColumns["CENA_BRUTTO_RABAT"].Visible = ((Naglowek["WYLICZANIE"].AsInt == 2) & rabat & cenyPoRabacie);
                 }
                 else
                 {
                     // Without a VAT summary, reverse-charge documents show net prices, and all
                     // others show gross prices only.
-                    GridColumns["CENA"].Visible = flag12;
-                    GridColumns["CENA_BRUTTO"].Visible = !flag12;
-                    GridColumns["CENA_NETTO_RABAT"].Visible = ((flag12 ? 1 : 0) & (flag10 ? 1 : 0) & (flag2 ? 1 : 0)) != 0;
-                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (flag12 ? 0 : (flag10 ? 1 : 0) & (flag2 ? 1 : 0)) != 0;
+                    GridColumns["CENA"].Visible = odwrotneObciazenie;
+                    GridColumns["CENA_BRUTTO"].Visible = !odwrotneObciazenie;
+                    GridColumns["CENA_NETTO_RABAT"].Visible = ((odwrotneObciazenie ? 1 : 0) & (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
+                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (odwrotneObciazenie ? 0 : (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
                 }
                 // Net value is shown for VAT-summary or reverse-charge documents. Gross value is
                 // hidden only for reverse charge.
-                GridColumns["WARTOSC_NETTO"].Visible = flag11 | flag12;
-                GridColumns["WARTOSC_BRUTTO"].Visible = !flag12;
-                GridColumns["WARTOSC_VAT"].Visible = flag11;
-                GridColumns["VAT_IDENTYFIKATOR"].Visible = flag11;
+                GridColumns["WARTOSC_NETTO"].Visible = zestawienieVAT | odwrotneObciazenie;
+                GridColumns["WARTOSC_BRUTTO"].Visible = !odwrotneObciazenie;
+                GridColumns["WARTOSC_VAT"].Visible = zestawienieVAT;
+                GridColumns["VAT_IDENTYFIKATOR"].Visible = zestawienieVAT;
                 // A debit note has no goods data, so quantity, codes and prices are hidden and the
                 // captions are renamed for charges. ILOSC and JM must be shown again in the other
                 // branch, because earlier opens may have hidden them.
@@ -442,7 +442,7 @@ namespace TalroVia.Faktura
                     GridColumns["ILOSC"].Visible = false;
                     GridColumns["JM_IDENTYFIKATOR"].Visible = false;
                     GridColumns["CENA_BRUTTO"].Visible = false;
-                    GridColumns["WARTOSC_BRUTTO"].Caption = "Kwota obciążenia [" + str1 + "]";
+                    GridColumns["WARTOSC_BRUTTO"].Caption = "Kwota obciążenia [" + symbolWaluty + "]";
                     GridColumns["NAZWA"].Caption = "Tytuł obciążenia";
                     GridSums[0].Caption = "Suma obciążeń";
                 }
@@ -452,31 +452,31 @@ namespace TalroVia.Faktura
                     GridColumns["JM_IDENTYFIKATOR"].Visible = true;
                 }
             }
-            else if (dataRow != null)
+            else if (naglowek != null)
             {
                 // The header-less branch repeats the rules above from the NAGLOWEK row. It has no
-                // sum to fill, and flag10 stays false here because no rows were scanned.
-                bool flag11 = Dokument.JestZestawienieVAT(dataRow["ID_DOKUMENT"]);
-                bool flag12 = Dokument.OdwrotneObciazenie(dataRow["ID_DOKUMENT"]);
-                if (flag11)
+                // sum to fill, and rabat stays false here because no rows were scanned.
+                bool zestawienieVAT = Dokument.JestZestawienieVAT(naglowek["ID_DOKUMENT"]);
+                bool odwrotneObciazenie = Dokument.OdwrotneObciazenie(naglowek["ID_DOKUMENT"]);
+                if (zestawienieVAT)
                 {
-                    GridColumns["CENA"].Visible = Utils.ToInt(dataRow["WYLICZANIE"]) == 1;
-                    GridColumns["CENA_BRUTTO"].Visible = Utils.ToInt(dataRow["WYLICZANIE"]) == 2;
-                    GridColumns["CENA_NETTO_RABAT"].Visible = ((Utils.ToInt(dataRow["WYLICZANIE"]) == 1) & flag10 & flag2);
-                    GridColumns["CENA_BRUTTO_RABAT"].Visible = ((Utils.ToInt(dataRow["WYLICZANIE"]) == 2) & flag10 & flag2);
+                    GridColumns["CENA"].Visible = Utils.ToInt(naglowek["WYLICZANIE"]) == 1;
+                    GridColumns["CENA_BRUTTO"].Visible = Utils.ToInt(naglowek["WYLICZANIE"]) == 2;
+                    GridColumns["CENA_NETTO_RABAT"].Visible = ((Utils.ToInt(naglowek["WYLICZANIE"]) == 1) & rabat & cenyPoRabacie);
+                    GridColumns["CENA_BRUTTO_RABAT"].Visible = ((Utils.ToInt(naglowek["WYLICZANIE"]) == 2) & rabat & cenyPoRabacie);
                 }
                 else
                 {
-                    GridColumns["CENA"].Visible = flag12;
-                    GridColumns["CENA_BRUTTO"].Visible = !flag12;
-                    GridColumns["CENA_NETTO_RABAT"].Visible = ((flag12 ? 1 : 0) & (flag10 ? 1 : 0) & (flag2 ? 1 : 0)) != 0;
-                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (flag12 ? 0 : (flag10 ? 1 : 0) & (flag2 ? 1 : 0)) != 0;
+                    GridColumns["CENA"].Visible = odwrotneObciazenie;
+                    GridColumns["CENA_BRUTTO"].Visible = !odwrotneObciazenie;
+                    GridColumns["CENA_NETTO_RABAT"].Visible = ((odwrotneObciazenie ? 1 : 0) & (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
+                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (odwrotneObciazenie ? 0 : (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
                 }
-                GridColumns["WARTOSC_NETTO"].Visible = flag11 | flag12;
-                GridColumns["WARTOSC_BRUTTO"].Visible = !flag12;
-                GridColumns["WARTOSC_VAT"].Visible = flag11;
-                GridColumns["VAT_IDENTYFIKATOR"].Visible = flag11;
-                if (Dokument.NotaObciazeniowa(dataRow["ID_DOKUMENT"]))
+                GridColumns["WARTOSC_NETTO"].Visible = zestawienieVAT | odwrotneObciazenie;
+                GridColumns["WARTOSC_BRUTTO"].Visible = !odwrotneObciazenie;
+                GridColumns["WARTOSC_VAT"].Visible = zestawienieVAT;
+                GridColumns["VAT_IDENTYFIKATOR"].Visible = zestawienieVAT;
+                if (Dokument.NotaObciazeniowa(naglowek["ID_DOKUMENT"]))
                 {
                     GridColumns["GTIN"].Visible = false;
                     GridColumns["KOD"].Visible = false;
@@ -489,7 +489,7 @@ namespace TalroVia.Faktura
                     GridColumns["ILOSC"].Visible = false;
                     GridColumns["JM_IDENTYFIKATOR"].Visible = false;
                     GridColumns["CENA_BRUTTO"].Visible = false;
-                    GridColumns["WARTOSC_BRUTTO"].Caption = "Kwota obciążenia [" + str1 + "]";
+                    GridColumns["WARTOSC_BRUTTO"].Caption = "Kwota obciążenia [" + symbolWaluty + "]";
                     GridColumns["NAZWA"].Caption = "Tytuł obciążenia";
                 }
                 else
@@ -535,16 +535,16 @@ namespace TalroVia.Faktura
                     // For each component of a set item, a hidden component row is inserted and
                     // linked to the pasted row by ID_POZYCJA_DOTYCZY. Delete later removes these
                     // component rows through that link.
-                    foreach (DataRow dataRow1 in DataBase.Select("*", "KARTOTEKA_SKLADNIK", string.Format("ID_KARTOTEKA = {0}", actualRow["ID_KARTOTEKA"]), "", "", 0).Rows)
+                    foreach (DataRow skladnik in DataBase.Select("*", "KARTOTEKA_SKLADNIK", string.Format("ID_KARTOTEKA = {0}", actualRow["ID_KARTOTEKA"]), "", "", 0).Rows)
                     {
                         EditorPozycja editorPozycja = new EditorPozycja();
                         editorPozycja.Naglowek = Naglowek;
                         editorPozycja["ID_NAGLOWEK"].Value = Naglowek.Id;
                         editorPozycja.Insert();
-                        editorPozycja["ID_KARTOTEKA"].Value = dataRow1["ID_SKLADNIK"];
+                        editorPozycja["ID_KARTOTEKA"].Value = skladnik["ID_SKLADNIK"];
                         // The component quantity is the quantity per set times the pasted
                         // quantity, for example 2 per set × 3 sets = 6.
-                        editorPozycja["ILOSC"].Value = Utils.ToFloat(dataRow1["ILOSC"]) * Utils.ToFloat(actualRow["ILOSC"]);
+                        editorPozycja["ILOSC"].Value = Utils.ToFloat(skladnik["ILOSC"]) * Utils.ToFloat(actualRow["ILOSC"]);
                         editorPozycja["SKLADNIK"].Value = true;
                         editorPozycja["ID_POZYCJA_DOTYCZY"].Value = identity;
                         // A component with no price gets 0, so it adds nothing to the totals.
@@ -571,39 +571,39 @@ namespace TalroVia.Faktura
         /// </summary>
         public override void Delete()
         {
-            string str1 = "";
-            string str2 = "";
-            string str3 = "";
+            string identyfikatory = "";
+            string idKartotek = "";
+            string numeryLp = "";
             // Ids, stock links and LPs must be read before base.Delete removes the rows. After
             // that they can no longer be queried.
-            str1 = DataFunctions.GetIdentities(SelectedRows);
+            identyfikatory = DataFunctions.GetIdentities(SelectedRows);
             if (Faktura.JestSprzedazMagazyn || (Naglowek != null && Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong)))
             {
-                foreach (DataRow dataRow in DataBase.Select("ID_KARTOTEKA, LP", "POZYCJA", DataFunctions.In("ID_POZYCJA", str1), "", "", 0).Rows)
+                foreach (DataRow pozycja in DataBase.Select("ID_KARTOTEKA, LP", "POZYCJA", DataFunctions.In("ID_POZYCJA", identyfikatory), "", "", 0).Rows)
                 {
-                    if (Utils.ToLong(dataRow["ID_KARTOTEKA"]) != 0L)
+                    if (Utils.ToLong(pozycja["ID_KARTOTEKA"]) != 0L)
                     {
-                        if (str2.Length > 0)
-                            str2 += ", ";
-                        str2 += dataRow["ID_KARTOTEKA"].ToString();
+                        if (idKartotek.Length > 0)
+                            idKartotek += ", ";
+                        idKartotek += pozycja["ID_KARTOTEKA"].ToString();
                     }
-                    if (str3.Length > 0)
-                        str3 += ", ";
-                    str3 += dataRow["LP"].ToString();
+                    if (numeryLp.Length > 0)
+                        numeryLp += ", ";
+                    numeryLp += pozycja["LP"].ToString();
                 }
             }
-            if (str3.Length > 0 && Naglowek != null && Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong))
+            if (numeryLp.Length > 0 && Naglowek != null && Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong))
             {
                 // In a correction, deleting by LP also removes the paired row that shares the
                 // number with the selected one.
-                DataBase.Delete("POZYCJA", string.Format("ID_NAGLOWEK = {0} AND LP IN ({1})", Naglowek["ID_NAGLOWEK"].AsLong, str3));
+                DataBase.Delete("POZYCJA", string.Format("ID_NAGLOWEK = {0} AND LP IN ({1})", Naglowek["ID_NAGLOWEK"].AsLong, numeryLp));
             }
-            if (str1.Length > 0)
-                DataBase.Delete("POZYCJA", DataFunctions.In("ID_POZYCJA_DOTYCZY", str1));
+            if (identyfikatory.Length > 0)
+                DataBase.Delete("POZYCJA", DataFunctions.In("ID_POZYCJA_DOTYCZY", identyfikatory));
             base.Delete();
-            // Stock levels are recalculated after the rows are gone. str2 stays empty unless
-            // warehouse sales are on or the document is a correction.
-            Magazyn.PrzeliczStanyMagazynowe(str2, false, 0L, DateTime.Now);
+            // Stock levels are recalculated after the rows are gone. idKartotek stays empty
+            // unless warehouse sales are on or the document is a correction.
+            Magazyn.PrzeliczStanyMagazynowe(idKartotek, false, 0L, DateTime.Now);
         }
 
         /// <summary>
@@ -611,18 +611,18 @@ namespace TalroVia.Faktura
         /// </summary>
         public override void AfterDelete()
         {
-            int num = 1;
+            int lp = 1;
             // Rows are renumbered 1..n in their current LP order. Within the same LP, the higher
             // MNOZNIK comes first.
-            foreach (DataRow dataRow in DataBase.Select("*", "POZYCJA", "(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = " + (object)Naglowek.Id, "LP, MNOZNIK DESC", "", 0).Rows)
+            foreach (DataRow pozycja in DataBase.Select("*", "POZYCJA", "(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = " + (object)Naglowek.Id, "LP, MNOZNIK DESC", "", 0).Rows)
             {
-                dataRow.BeginEdit();
-                dataRow["LP"] = num;
-                DataBase.Post(dataRow);
+                pozycja.BeginEdit();
+                pozycja["LP"] = lp;
+                DataBase.Post(pozycja);
                 // In a correction, the counter moves on only after a difference row, so a before
                 // row and its difference row share one LP.
-                if (!Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) || Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) && Utils.ToBool(dataRow["ROZNICOWA"]))
-                    ++num;
+                if (!Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) || Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) && Utils.ToBool(pozycja["ROZNICOWA"]))
+                    ++lp;
             }
             Naglowek.ObliczFPPRS();
             Naglowek.ObliczZestawienieVAT(true);
@@ -651,16 +651,16 @@ namespace TalroVia.Faktura
             else
                 kierunek = !(kierunek == "") ? "" : "DESC";
             kolumna = columnName;
-            int num = 1;
+            int lp = 1;
             // The chosen order is made permanent by rewriting LP. The locked sort on LP then shows
             // rows in that order after Open.
-            foreach (DataRow dataRow in DataBase.Select("*", "POZYCJA", string.Format("(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = {0}", Naglowek.Id), kolumna + " " + kierunek + ", MNOZNIK DESC", "", 0).Rows)
+            foreach (DataRow pozycja in DataBase.Select("*", "POZYCJA", string.Format("(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = {0}", Naglowek.Id), kolumna + " " + kierunek + ", MNOZNIK DESC", "", 0).Rows)
             {
-                dataRow.BeginEdit();
-                dataRow["LP"] = num;
-                DataBase.Post(dataRow);
-                if (!Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) || Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) && !Utils.ToBool(dataRow["ROZNICOWA"]))
-                    ++num;
+                pozycja.BeginEdit();
+                pozycja["LP"] = lp;
+                DataBase.Post(pozycja);
+                if (!Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) || Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong) && !Utils.ToBool(pozycja["ROZNICOWA"]))
+                    ++lp;
             }
             Open();
         }
@@ -689,60 +689,60 @@ namespace TalroVia.Faktura
             if (Utils.ToLong(Row["ID_KARTOTEKA"]) != 0L && !Controller.QuestionYesNo("Pozycja dokumentu ma już powiązanie. Czy na pewno chcesz utworzyć dla niej nową kartotekę z nią powiązaną?"))
                 return;
             long idJM = Utils.ToLong(DataBase.SimpleSelect("ID_JM", "JM", string.Format("IDENTYFIKATOR = '{0}'", Row["JM_IDENTYFIKATOR"].ToString().Replace("'", "''")), "", ""));
-            bool flag1 = false;
-            // A missing unit is created from the item's unit text. flag1 records this so the unit
+            bool nowaJM = false;
+            // A missing unit is created from the item's unit text. nowaJM records this so the unit
             // can be removed again if the card is cancelled.
             if (idJM == 0L)
             {
-                DataRow dataRow = DataBase.Insert("JM");
-                dataRow["IDENTYFIKATOR"] = Row["JM_IDENTYFIKATOR"].ToString();
-                dataRow["NAZWA"] = Row["JM_IDENTYFIKATOR"].ToString();
-                DataBase.Post(dataRow);
-                idJM = Utils.ToLong(dataRow["ID_JM"]);
-                flag1 = true;
+                DataRow jm = DataBase.Insert("JM");
+                jm["IDENTYFIKATOR"] = Row["JM_IDENTYFIKATOR"].ToString();
+                jm["NAZWA"] = Row["JM_IDENTYFIKATOR"].ToString();
+                DataBase.Post(jm);
+                idJM = Utils.ToLong(jm["ID_JM"]);
+                nowaJM = true;
             }
             // When stock identifiers must be unique, an existing card with the item's name is
             // offered for linking instead of creating a duplicate. Declining leaves the item
             // unchanged.
             if (Settings.ReadBool("Ogolne", "KartotekaNiePozwalajIdentyfikator", false))
             {
-                DataRow row = DataBase.TopSelect("*", "KARTOTEKA", DataFunctions.WhereEquals("IDENTYFIKATOR", Row["NAZWA"].ToString()), "", "");
-                if (row != null)
+                DataRow istniejaca = DataBase.TopSelect("*", "KARTOTEKA", DataFunctions.WhereEquals("IDENTYFIKATOR", Row["NAZWA"].ToString()), "", "");
+                if (istniejaca != null)
                 {
                     if (Controller.QuestionYesNo(string.Format("Towar o identyfikatorze \"{0}\" istnieje już w bazie towarów i usług. Czy chcesz dokonać powiązania?", Row["NAZWA"])))
                     {
-                        long long2 = Utils.ToLong(row["ID_KARTOTEKA"]);
-                        DataBase.Command(string.Format("UPDATE POZYCJA SET ID_KARTOTEKA = {0} WHERE ID_POZYCJA = {1}", long2, Id));
-                        Magazyn.PrzeliczStanMagazynowy(long2, true, Naglowek["ID_DOKUMENT"].AsLong, Naglowek["DATA_SPRZEDAZY"].AsDateTime);
+                        long idIstniejacej = Utils.ToLong(istniejaca["ID_KARTOTEKA"]);
+                        DataBase.Command(string.Format("UPDATE POZYCJA SET ID_KARTOTEKA = {0} WHERE ID_POZYCJA = {1}", idIstniejacej, Id));
+                        Magazyn.PrzeliczStanMagazynowy(idIstniejacej, true, Naglowek["ID_DOKUMENT"].AsLong, Naglowek["DATA_SPRZEDAZY"].AsDateTime);
                         Open();
                     }
                     return;
                 }
             }
-            DataRow dataRow1 = DataBase.Insert("KARTOTEKA", dataRow =>
+            DataRow kartoteka = DataBase.Insert("KARTOTEKA", wiersz =>
             {
                 // New cards go into the "Towary" category when it exists. Otherwise they go into
                 // the first category the query returns.
                 long idKategoria = Utils.ToLong(DataBase.SimpleSelect("ID_KARTOTEKA_KATEGORIA", "KARTOTEKA_KATEGORIA", "IDENTYFIKATOR = 'Towary'", "", ""));
                 if (idKategoria == 0L)
                     idKategoria = Utils.ToLong(DataBase.SimpleSelect("ID_KARTOTEKA_KATEGORIA", "KARTOTEKA_KATEGORIA", "", "", ""));
-                dataRow["USLUGA"] = false;
-                dataRow["ID_KARTOTEKA_KATEGORIA"] = idKategoria;
-                dataRow["IDENTYFIKATOR"] = (object)Row["NAZWA"];
-                dataRow["KOD"] = (object)Row["KOD"];
-                dataRow["GTIN"] = (object)Row["GTIN"];
-                dataRow["PKWIU"] = (object)Row["PKWIU"];
-                dataRow["PKOB"] = (object)Row["PKOB"];
-                dataRow["EAN"] = (object)Row["EAN"];
-                dataRow["NAZWA"] = (object)Row["NAZWA"];
+                wiersz["USLUGA"] = false;
+                wiersz["ID_KARTOTEKA_KATEGORIA"] = idKategoria;
+                wiersz["IDENTYFIKATOR"] = (object)Row["NAZWA"];
+                wiersz["KOD"] = (object)Row["KOD"];
+                wiersz["GTIN"] = (object)Row["GTIN"];
+                wiersz["PKWIU"] = (object)Row["PKWIU"];
+                wiersz["PKOB"] = (object)Row["PKOB"];
+                wiersz["EAN"] = (object)Row["EAN"];
+                wiersz["NAZWA"] = (object)Row["NAZWA"];
                 // The VAT rate is looked up by its identifier. When nothing matches, the stored
                 // value comes from Utils.ToDBValue.
-                dataRow["ID_VAT"] = Utils.ToDBValue(DataBase.SimpleSelect("ID_VAT", "VAT", string.Format("IDENTYFIKATOR = '{0}'", Row["VAT_IDENTYFIKATOR"].ToString().Replace("'", "''")), "", ""));
-                dataRow["ID_JM"] = idJM;
-                dataRow["DATA"] = Naglowek["DATA_SPRZEDAZY"].AsDateTime;
+                wiersz["ID_VAT"] = Utils.ToDBValue(DataBase.SimpleSelect("ID_VAT", "VAT", string.Format("IDENTYFIKATOR = '{0}'", Row["VAT_IDENTYFIKATOR"].ToString().Replace("'", "''")), "", ""));
+                wiersz["ID_JM"] = idJM;
+                wiersz["DATA"] = Naglowek["DATA_SPRZEDAZY"].AsDateTime;
             }
             );
-            long idKartoteka = Utils.ToLong(dataRow1["ID_KARTOTEKA"]);
+            long idKartoteka = Utils.ToLong(kartoteka["ID_KARTOTEKA"]);
             // The card is linked only if the user confirms it in the card editor.
             if (Controller.Update(new EditorKartoteka(), idKartoteka))
             {
@@ -756,7 +756,7 @@ namespace TalroVia.Faktura
                 // On cancel, the new card is deleted, along with the unit if this method created
                 // it.
                 DataBase.Delete("KARTOTEKA", idKartoteka);
-                if (!flag1)
+                if (!nowaJM)
                     return;
                 DataBase.Delete("JM", idJM);
             }
@@ -768,9 +768,9 @@ namespace TalroVia.Faktura
             // Cancelling the selection leaves the link unchanged.
             if (!Controller.BrowserOpen(browserKartoteki, true))
                 return;
-            long long1 = Utils.ToLong(browserKartoteki.Row["ID_KARTOTEKA"]);
-            DataBase.Command(string.Format("UPDATE POZYCJA SET ID_KARTOTEKA = {0} WHERE ID_POZYCJA = {1}", long1, Id));
-            Magazyn.PrzeliczStanMagazynowy(long1, true, Naglowek["ID_DOKUMENT"].AsLong, Naglowek["DATA_SPRZEDAZY"].AsDateTime);
+            long idKartoteka = Utils.ToLong(browserKartoteki.Row["ID_KARTOTEKA"]);
+            DataBase.Command(string.Format("UPDATE POZYCJA SET ID_KARTOTEKA = {0} WHERE ID_POZYCJA = {1}", idKartoteka, Id));
+            Magazyn.PrzeliczStanMagazynowy(idKartoteka, true, Naglowek["ID_DOKUMENT"].AsLong, Naglowek["DATA_SPRZEDAZY"].AsDateTime);
             Open();
             Naglowek.Modified = true;
         }
@@ -781,9 +781,9 @@ namespace TalroVia.Faktura
                 return;
             // The old stock id is read before unlinking, so that card's stock level can be
             // recalculated without this item.
-            long long1 = Utils.ToLong(Row["ID_KARTOTEKA"]);
+            long idKartoteka = Utils.ToLong(Row["ID_KARTOTEKA"]);
             DataBase.Command(string.Format("UPDATE POZYCJA SET ID_KARTOTEKA = NULL WHERE ID_POZYCJA = {0}", Id));
-            Magazyn.PrzeliczStanMagazynowy(long1, true, Naglowek["ID_DOKUMENT"].AsLong, Naglowek["DATA_SPRZEDAZY"].AsDateTime);
+            Magazyn.PrzeliczStanMagazynowy(idKartoteka, true, Naglowek["ID_DOKUMENT"].AsLong, Naglowek["DATA_SPRZEDAZY"].AsDateTime);
             Open();
             Naglowek.Modified = true;
         }
