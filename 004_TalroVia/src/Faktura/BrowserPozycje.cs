@@ -256,8 +256,8 @@ namespace TalroVia.Faktura
             // The same rows are read twice so that every row can be compared with every other row.
             // Deletions run against the database, not against these tables, so the loops are not
             // disturbed by them.
-            DataTable pozycje = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + (object)Naglowek.Id, "", "", 0);
-            DataTable porownywane = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + (object)Naglowek.Id, "", "", 0);
+            DataTable pozycje = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + Naglowek.Id, "", "", 0);
+            DataTable porownywane = DataBase.Select("*", "POZYCJA", "ID_NAGLOWEK = " + Naglowek.Id, "", "", 0);
             foreach (DataRow pozycja in pozycje.Rows)
             {
                 foreach (DataRow porownywana in porownywane.Rows)
@@ -508,7 +508,7 @@ namespace TalroVia.Faktura
             // The next free LP is taken before the base paste inserts rows, so the pasted rows
             // continue after the current highest visible number. Component rows are left out of
             // the maximum.
-            nastepnyLp = Utils.ToInt(DataFunctions.Max("LP", "POZYCJA", "(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = " + (object)Naglowek.Id)) + 1;
+            nastepnyLp = Utils.ToInt(DataFunctions.Max("LP", "POZYCJA", "(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = " + Naglowek.Id)) + 1;
             base.Paste();
         }
 
@@ -614,7 +614,7 @@ namespace TalroVia.Faktura
             int lp = 1;
             // Rows are renumbered 1..n in their current LP order. Within the same LP, the higher
             // MNOZNIK comes first.
-            foreach (DataRow pozycja in DataBase.Select("*", "POZYCJA", "(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = " + (object)Naglowek.Id, "LP, MNOZNIK DESC", "", 0).Rows)
+            foreach (DataRow pozycja in DataBase.Select("*", "POZYCJA", "(SKLADNIK = FALSE OR SKLADNIK IS NULL) AND ID_NAGLOWEK = " + Naglowek.Id, "LP, MNOZNIK DESC", "", 0).Rows)
             {
                 pozycja.BeginEdit();
                 pozycja["LP"] = lp;
@@ -728,13 +728,13 @@ namespace TalroVia.Faktura
                     idKategoria = Utils.ToLong(DataBase.SimpleSelect("ID_KARTOTEKA_KATEGORIA", "KARTOTEKA_KATEGORIA", "", "", ""));
                 wiersz["USLUGA"] = false;
                 wiersz["ID_KARTOTEKA_KATEGORIA"] = idKategoria;
-                wiersz["IDENTYFIKATOR"] = (object)Row["NAZWA"];
-                wiersz["KOD"] = (object)Row["KOD"];
-                wiersz["GTIN"] = (object)Row["GTIN"];
-                wiersz["PKWIU"] = (object)Row["PKWIU"];
-                wiersz["PKOB"] = (object)Row["PKOB"];
-                wiersz["EAN"] = (object)Row["EAN"];
-                wiersz["NAZWA"] = (object)Row["NAZWA"];
+                wiersz["IDENTYFIKATOR"] = Row["NAZWA"];
+                wiersz["KOD"] = Row["KOD"];
+                wiersz["GTIN"] = Row["GTIN"];
+                wiersz["PKWIU"] = Row["PKWIU"];
+                wiersz["PKOB"] = Row["PKOB"];
+                wiersz["EAN"] = Row["EAN"];
+                wiersz["NAZWA"] = Row["NAZWA"];
                 // The VAT rate is looked up by its identifier. When nothing matches, the stored
                 // value comes from Utils.ToDBValue.
                 wiersz["ID_VAT"] = Utils.ToDBValue(DataBase.SimpleSelect("ID_VAT", "VAT", string.Format("IDENTYFIKATOR = '{0}'", Row["VAT_IDENTYFIKATOR"].ToString().Replace("'", "''")), "", ""));
