@@ -417,8 +417,8 @@ namespace TalroVia.Faktura
                     // others show gross prices only.
                     GridColumns["CENA"].Visible = odwrotneObciazenie;
                     GridColumns["CENA_BRUTTO"].Visible = !odwrotneObciazenie;
-                    GridColumns["CENA_NETTO_RABAT"].Visible = ((odwrotneObciazenie ? 1 : 0) & (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
-                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (odwrotneObciazenie ? 0 : (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
+                    GridColumns["CENA_NETTO_RABAT"].Visible = (odwrotneObciazenie & rabat & cenyPoRabacie);
+                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (!odwrotneObciazenie & rabat & cenyPoRabacie);
                 }
                 // Net value is shown for VAT-summary or reverse-charge documents. Gross value is
                 // hidden only for reverse charge.
@@ -469,8 +469,8 @@ namespace TalroVia.Faktura
                 {
                     GridColumns["CENA"].Visible = odwrotneObciazenie;
                     GridColumns["CENA_BRUTTO"].Visible = !odwrotneObciazenie;
-                    GridColumns["CENA_NETTO_RABAT"].Visible = ((odwrotneObciazenie ? 1 : 0) & (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
-                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (odwrotneObciazenie ? 0 : (rabat ? 1 : 0) & (cenyPoRabacie ? 1 : 0)) != 0;
+                    GridColumns["CENA_NETTO_RABAT"].Visible = (odwrotneObciazenie & rabat & cenyPoRabacie);
+                    GridColumns["CENA_BRUTTO_RABAT"].Visible = (!odwrotneObciazenie & rabat & cenyPoRabacie);
                 }
                 GridColumns["WARTOSC_NETTO"].Visible = zestawienieVAT | odwrotneObciazenie;
                 GridColumns["WARTOSC_BRUTTO"].Visible = !odwrotneObciazenie;
