@@ -571,12 +571,11 @@ namespace TalroVia.Faktura
         /// </summary>
         public override void Delete()
         {
-            string identyfikatory = "";
             string idKartotek = "";
             string numeryLp = "";
             // Ids, stock links and LPs must be read before base.Delete removes the rows. After
             // that they can no longer be queried.
-            identyfikatory = DataFunctions.GetIdentities(SelectedRows);
+            string identyfikatory = DataFunctions.GetIdentities(SelectedRows);
             if (Faktura.JestSprzedazMagazyn || (Naglowek != null && Dokument.Korekta(Naglowek["ID_DOKUMENT"].AsLong)))
             {
                 foreach (DataRow pozycja in DataBase.Select("ID_KARTOTEKA, LP", "POZYCJA", DataFunctions.In("ID_POZYCJA", identyfikatory), "", "", 0).Rows)
