@@ -127,7 +127,8 @@ namespace TalroVia.Faktura
                 wyliczanieBrutto = opcjeWyliczania.Add(WyliczanieBruttoClick, "Od brutto", "", "", "", "", false);
                 // The net/gross submenu exists only for document types where
                 // Dokument.JestBruttoNetto is true. wyliczanieNetto and wyliczanieBrutto are still
-                // created either way, so line 138 can always set them.
+                // created either way, so the check marks set from WYLICZANIE below always have a
+                // target.
                 if (Dokument.JestBruttoNetto(Naglowek["ID_DOKUMENT"].AsLong))
                     opcje.Add(opcjeWyliczania, "Sposób wyliczania cen", "wyliczaniecen.png", "", "", "", false);
                 if (Dokument.Zakup(Naglowek["ID_DOKUMENT"].AsLong) && !Dokument.FakturaRR(Naglowek["ID_DOKUMENT"].AsLong))
