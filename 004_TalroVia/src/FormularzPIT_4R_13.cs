@@ -318,29 +318,30 @@ namespace TalroVia
             {
                 // Rows with a positive advance whose contract type is not 5, 6 or 7. A payout with
                 // no matching UMOWA row has a NULL type, so NOT IN yields unknown in SQL and the
-                // row is dropped here and in dataRow2. It still counts in dataRow3 and dataRow4.
-                System.Data.DataRow dataRow = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.POBRANA_ZALICZKA > 0 AND NOT U.ID_ZATRUDNIENIE IN (5, 6, 7) AND W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
+                // row is dropped here and in zaliczkiC3. It still counts in wszystkieZaliczki and
+                // wszystkieWyplaty.
+                System.Data.DataRow zaliczkiC1 = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.POBRANA_ZALICZKA > 0 AND NOT U.ID_ZATRUDNIENIE IN (5, 6, 7) AND W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
                 // Only positive advances on contract types 5, 6 and 7. These feed the C.3 fields
                 // P_46 to P_57.
-                System.Data.DataRow dataRow2 = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.POBRANA_ZALICZKA > 0 AND U.ID_ZATRUDNIENIE IN (5, 6, 7) AND W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
+                System.Data.DataRow zaliczkiC3 = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.POBRANA_ZALICZKA > 0 AND U.ID_ZATRUDNIENIE IN (5, 6, 7) AND W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
                 // All positive advances in the month, whatever the contract. This sum fills the
                 // totals and every amount to be paid.
-                System.Data.DataRow dataRow3 = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.POBRANA_ZALICZKA > 0 AND W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
+                System.Data.DataRow wszystkieZaliczki = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.POBRANA_ZALICZKA > 0 AND W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
                 // Every payout in the month, including zero or negative advances. It is used only
                 // to tell a month with no payroll from a month whose advances are all zero.
-                System.Data.DataRow dataRow4 = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
+                System.Data.DataRow wszystkieWyplaty = Galnevex.Library.DataBase.TopSelect("COUNT(*) AS ILOSC, ROUND(SUM(W.POBRANA_ZALICZKA), 2) AS PODATEK", "WYPLATA W LEFT OUTER JOIN UMOWA U ON U.ID_UMOWA = W.ID_UMOWA", string.Format("W.ROK = {0} AND W.MIESIAC = {1}", this["#Rok"].AsInt, i));
                 
                 if (i <= 6)
                 {
                     // A month with no payouts at all gets empty fields, and DodajPole then leaves
                     // them out of the XML. A month with payouts but no positive advance gets a
                     // count of 0 instead.
-                    if (Galnevex.Library.Utils.ToInt(dataRow4["ILOSC"]) > 0)
+                    if (Galnevex.Library.Utils.ToInt(wszystkieWyplaty["ILOSC"]) > 0)
                     {
                         // For i from 1 to 6 this fills counts P_10 to P_15 and amounts P_16 to
                         // P_21. For example, i = 3 writes P_12 and P_18.
-                        this[string.Format("#P_{0}", 9 + i)].Value = dataRow["ILOSC"];
-                        this[string.Format("#P_{0}", 15 + i)].Value = Zaokraglij(dataRow["PODATEK"], false);
+                        this[string.Format("#P_{0}", 9 + i)].Value = zaliczkiC1["ILOSC"];
+                        this[string.Format("#P_{0}", 15 + i)].Value = Zaokraglij(zaliczkiC1["PODATEK"], false);
                     }
                     else
                     {
@@ -350,12 +351,12 @@ namespace TalroVia
                 }
                 else
                 {
-                    if (Galnevex.Library.Utils.ToInt(dataRow4["ILOSC"]) > 0)
+                    if (Galnevex.Library.Utils.ToInt(wszystkieWyplaty["ILOSC"]) > 0)
                     {
                         // For i from 7 to 12 this fills counts P_22 to P_27 and amounts P_28 to
                         // P_33. For example, i = 7 writes P_22 and P_28.
-                        this[string.Format("#P_{0}", 15 + i)].Value = dataRow["ILOSC"];
-                        this[string.Format("#P_{0}", 21 + i)].Value = Zaokraglij(dataRow["PODATEK"], false);
+                        this[string.Format("#P_{0}", 15 + i)].Value = zaliczkiC1["ILOSC"];
+                        this[string.Format("#P_{0}", 21 + i)].Value = Zaokraglij(zaliczkiC1["PODATEK"], false);
                     }
                     else
                     {
@@ -366,27 +367,27 @@ namespace TalroVia
                 
                 // Gives P_46 to P_57 (45 + i). A zero count leaves the field empty rather than 0,
                 // so it is omitted from the XML.
-                if (Galnevex.Library.Utils.ToInt(dataRow2["ILOSC"]) != 0)
-                    this[string.Format("#P_{0}", 45 + i)].Value = Zaokraglij(dataRow2["PODATEK"], false);
+                if (Galnevex.Library.Utils.ToInt(zaliczkiC3["ILOSC"]) != 0)
+                    this[string.Format("#P_{0}", 45 + i)].Value = Zaokraglij(zaliczkiC3["PODATEK"], false);
                 else
                     this[string.Format("#P_{0}", 45 + i)].Value = DBNull.Value;
 
-                // Gives P_70 to P_81 (69 + i). The sum comes from dataRow3, which also holds
-                // payouts without a contract, while the emptiness test only counts rows from
-                // dataRow and dataRow2.
-                if (Galnevex.Library.Utils.ToInt(dataRow["ILOSC"]) + Galnevex.Library.Utils.ToInt(dataRow2["ILOSC"]) != 0)
-                    this[string.Format("#P_{0}", 69 + i)].Value = Zaokraglij(dataRow3["PODATEK"], false);
+                // Gives P_70 to P_81 (69 + i). The sum comes from wszystkieZaliczki, which also
+                // holds payouts without a contract, while the emptiness test only counts rows from
+                // zaliczkiC1 and zaliczkiC3.
+                if (Galnevex.Library.Utils.ToInt(zaliczkiC1["ILOSC"]) + Galnevex.Library.Utils.ToInt(zaliczkiC3["ILOSC"]) != 0)
+                    this[string.Format("#P_{0}", 69 + i)].Value = Zaokraglij(wszystkieZaliczki["PODATEK"], false);
                 else
                     this[string.Format("#P_{0}", 69 + i)].Value = DBNull.Value;
 
                 // Fields P_122 to P_133 are always written for every month, even one with no
                 // payroll. They depend on whatever Zaokraglij returns for an empty sum.
-                this[string.Format("#P_{0}", 121 + i)].Value = Zaokraglij(dataRow3["PODATEK"], false);
+                this[string.Format("#P_{0}", 121 + i)].Value = Zaokraglij(wszystkieZaliczki["PODATEK"], false);
                 // P_146 to P_157 are the only fields here that call Zaokraglij with true. Because
                 // they are required in Create, they get a value for all twelve months.
-                this[string.Format("#P_{0}", 145 + i)].Value = Zaokraglij(dataRow3["PODATEK"], true);
+                this[string.Format("#P_{0}", 145 + i)].Value = Zaokraglij(wszystkieZaliczki["PODATEK"], true);
                 // P_171 to P_182, for example i = 12 gives P_182.
-                this[string.Format("#P_{0}", 170 + i)].Value = Zaokraglij(dataRow3["PODATEK"], false);
+                this[string.Format("#P_{0}", 170 + i)].Value = Zaokraglij(wszystkieZaliczki["PODATEK"], false);
                 // Set on every pass, so P_158 is always true after a recalculation, and BuildXML
                 // writes it as a boolean for variant 13.
                 this["#P_158"].Value = true;
