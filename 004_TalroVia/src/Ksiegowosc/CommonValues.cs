@@ -120,21 +120,21 @@ namespace TalroVia.Ksiegowosc
 				OkresKsiegowy okresKsiegowy = BiezacyOkresKsiegowy;
 				// The default is the current month, or for quarters the current quarter: May gives
 				// (5-1)/3+1 = 2.
-				int num = ((okresKsiegowy == OkresKsiegowy.Kwartalny) ? ((DateTime.Now.Month - 1) / 3 + 1) : DateTime.Now.Month);
-				int num2 = Settings.ReadInt("VAT", "Okres" + okresKsiegowy.ToString(), num);
+				int domyslnyOkres = ((okresKsiegowy == OkresKsiegowy.Kwartalny) ? ((DateTime.Now.Month - 1) / 3 + 1) : DateTime.Now.Month);
+				int zapisanyOkres = Settings.ReadInt("VAT", "Okres" + okresKsiegowy.ToString(), domyslnyOkres);
 				// A stored period outside 1–4 for quarters or 1–12 for months reverts to the
 				// current one, so the DateTime constructors below get a valid month.
-				if (okresKsiegowy == OkresKsiegowy.Kwartalny && (num2 < 1 || num2 > 4))
+				if (okresKsiegowy == OkresKsiegowy.Kwartalny && (zapisanyOkres < 1 || zapisanyOkres > 4))
 				{
-					return num;
+					return domyslnyOkres;
 				}
 				// For any kind other than quarterly and the default value, the stored period is
 				// returned without a range check.
-				if (okresKsiegowy == default(OkresKsiegowy) && (num2 < 1 || num2 > 12))
+				if (okresKsiegowy == default(OkresKsiegowy) && (zapisanyOkres < 1 || zapisanyOkres > 12))
 				{
-					return num;
+					return domyslnyOkres;
 				}
-				return num2;
+				return zapisanyOkres;
 			}
 		}
 
