@@ -108,8 +108,7 @@ namespace TalroVia.Ksiegowosc
 		{
 			get
 			{
-				OkresKsiegowy biezacyOkresKsiegowy = BiezacyOkresKsiegowy;
-				return Settings.ReadInt("VAT", "Rok" + biezacyOkresKsiegowy.ToString(), DateTime.Now.Year);
+				return Settings.ReadInt("VAT", "Rok" + BiezacyOkresKsiegowy.ToString(), DateTime.Now.Year);
 			}
 		}
 
@@ -159,21 +158,13 @@ namespace TalroVia.Ksiegowosc
 			switch (okresKsiegowy)
 			{
 			case OkresKsiegowy.Miesieczny:
-			{
 				// Stepping to the first of the next month and back one day gives the month's last
 				// day, including 28 or 29 February.
-				DateTime dateTime2 = new DateTime(rok, okres, 1);
-				dateTime2 = dateTime2.AddMonths(1);
-				return dateTime2.AddDays(-1.0);
-			}
+				return new DateTime(rok, okres, 1).AddMonths(1).AddDays(-1.0);
 			case OkresKsiegowy.Kwartalny:
-			{
 				// The quarter's last month is 3q; quarter 4 builds 1 December, then 1 January of
 				// the next year, then 31 December.
-				DateTime dateTime = new DateTime(rok, okres * 3, 1);
-				dateTime = dateTime.AddMonths(1);
-				return dateTime.AddDays(-1.0);
-			}
+				return new DateTime(rok, okres * 3, 1).AddMonths(1).AddDays(-1.0);
 			default:
 				return new DateTime(rok, 12, 31);
 			}
