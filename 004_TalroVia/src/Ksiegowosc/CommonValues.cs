@@ -127,9 +127,9 @@ namespace TalroVia.Ksiegowosc
 				{
 					return domyslnyOkres;
 				}
-				// For any kind other than quarterly and the default value, the stored period is
-				// returned without a range check.
-				if (okresKsiegowy == default(OkresKsiegowy) && (zapisanyOkres < 1 || zapisanyOkres > 12))
+				// Only the monthly kind is checked against 1–12; for the yearly or any other kind the
+				// stored period is returned without a range check.
+				if (okresKsiegowy == OkresKsiegowy.Miesieczny && (zapisanyOkres < 1 || zapisanyOkres > 12))
 				{
 					return domyslnyOkres;
 				}
