@@ -76,13 +76,13 @@ namespace TalroVia.Ksiegowosc
 			int okres = Okres;
 			switch (Settings.ReadInt("Preferencje", "PodpowiadajDaty", 0L))
 			{
-			case 0:
+			case SposobPodpowiadaniaDat.Ostatnia:
 				// Before any date has been entered, the first day of the current period is the
 				// fallback.
 				return Settings.ReadDate("Ksiega", "OstatniaWpisanaData", PierwszyDzienOkresu(biezacyOkresKsiegowy, rok, okres));
-			case 2:
+			case SposobPodpowiadaniaDat.PierwszyDzien:
 				return PierwszyDzienOkresu(biezacyOkresKsiegowy, rok, okres);
-			case 3:
+			case SposobPodpowiadaniaDat.OstatniDzien:
 				return OstatniDzienOkresu(biezacyOkresKsiegowy, rok, okres);
 			default:
 				return DateTime.Now.Date;
@@ -263,9 +263,9 @@ namespace TalroVia.Ksiegowosc
 		/// </summary>
 		public static bool JestWplata(int rodzaj)
 		{
-			if (rodzaj != 1)
+			if (rodzaj != PrzelewPrzychodzacy)
 			{
-				return rodzaj == 3;
+				return rodzaj == WplataGotowkowa;
 			}
 			return true;
 		}
