@@ -851,9 +851,8 @@ namespace TalroVia.Faktura
 
         public static bool JestTerminPlatnosci(object idDokument)
         {
-            // 14 is DokumentZakupNotaKorygujaca. Stock documents and that note have no payment
-            // term.
-            return !Magazyn(Galnevex.Library.Utils.ToLong(idDokument)) && !(Galnevex.Library.Utils.ToLong(idDokument) == 14);
+            // Stock documents and the correction note have no payment term.
+            return !Magazyn(Galnevex.Library.Utils.ToLong(idDokument)) && !(Galnevex.Library.Utils.ToLong(idDokument) == DokumentZakupNotaKorygujaca);
         }
 
         public static bool JestAdresat(object idDokument)
