@@ -614,7 +614,7 @@ namespace TalroVia.Faktura
 					t.Add(PrintFunctions.Text(translator.Translate(Settings.ReadString("Wydruk", "OznaczenieSprzedawca", ""), false, false) + ":", 50, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
 				}
 			}
-			else if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+			else if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 			{
 				t.Add(PrintFunctions.Text(translator.Translate("Wystawca noty", false, false) + " (" + translator.Translate(Settings.ReadString("Wydruk", "OznaczenieNabywca", ""), false, false) + "):", 50, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
 			}
@@ -844,7 +844,7 @@ namespace TalroVia.Faktura
 					t.Add(PrintFunctions.Text(translator.Translate(Settings.ReadString("Wydruk", "OznaczenieNabywca", ""), false, false) + ":", 50, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
 				}
 			}
-			else if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+			else if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 			{
 				t.Add(PrintFunctions.Text(translator.Translate("Wystawca faktury", false, false) + " (" + translator.Translate(Settings.ReadString("Wydruk", "OznaczenieSprzedawca", ""), false, false) + "):", 50, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
 			}
@@ -1162,7 +1162,7 @@ namespace TalroVia.Faktura
 
 						// Document types 15, 22 and 23 get their own wording. Later checks look at
 						// the linked document type, not this one.
-						if (Utils.ToInt(naglowek["ID_DOKUMENT"]) == 15)
+						if (Utils.ToInt(naglowek["ID_DOKUMENT"]) == Dokument.DokumentSprzedazFakturaDoParagonu)
 						{
 							opis = "Dotyczy paragonu nr";
 						}
@@ -1170,11 +1170,11 @@ namespace TalroVia.Faktura
 						{
 							opis = "Dotyczy dostawy wewnątrzwspólnotowej nr";
 						}
-						else if (Utils.ToInt(naglowek["ID_DOKUMENT"]) == 22)
+						else if (Utils.ToInt(naglowek["ID_DOKUMENT"]) == Dokument.DokumentSprzedazFakturaDoWZ)
 						{
 							opis = "Dotyczy wydania na zewnątrz nr";
 						}
-						else if (Utils.ToInt(naglowek["ID_DOKUMENT"]) == 23)
+						else if (Utils.ToInt(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupFakturaDoPZ)
 						{
 							opis = "Dotyczy przyjęcia z zewnątrz nr";
 						}
@@ -1305,7 +1305,7 @@ namespace TalroVia.Faktura
 		private PrintTable Platnosc()
 		{
 			PrintTable t = PrintFunctions.Cross();
-			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) != 14 && naglowek["PLATNOSC_IDENTYFIKATOR"].ToString() != "")
+			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) != Dokument.DokumentZakupNotaKorygujaca && naglowek["PLATNOSC_IDENTYFIKATOR"].ToString() != "")
 			{
 				t.NewRow();
 				t.Add(PrintFunctions.DoubleText(translator.Translate("Forma płatności", false, false), translator.Translate(naglowek["PLATNOSC_IDENTYFIKATOR"].ToString(), false, false), 50, StringAlignment.Far, 8, false));
@@ -1372,7 +1372,7 @@ namespace TalroVia.Faktura
 		{
 			PrintTable t = PrintFunctions.Table();
 			t.NewRow();
-			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) != 14)
+			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) != Dokument.DokumentZakupNotaKorygujaca)
 			{
 				foreach (DataRow k in kolumny.Rows)
 				{
@@ -1494,7 +1494,7 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private PrintTable Podsumowanie(int rodzaj, WidokZestawieniaVAT widokZestawieniaVAT)
 		{
-			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 			{
 				return null;
 			}
@@ -1541,7 +1541,7 @@ namespace TalroVia.Faktura
 		/// </summary>
 		private PrintTable DoZaplaty()
 		{
-			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+			if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 			{
 				return null;
 			}
@@ -1903,7 +1903,7 @@ namespace TalroVia.Faktura
 			
 			if (Settings.ReadBool("Wydruk", "DrukujOdbiorce", false))
 			{
-				if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+				if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 				{
 					lewyPodpis += "Zgadzam się z treścią noty korygującej\n";
 				}
@@ -1914,7 +1914,7 @@ namespace TalroVia.Faktura
 			}
 			if (Settings.ReadBool("Wydruk", "DrukujWystawce", false))
 			{
-				if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+				if (Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 				{
 					// A blank line keeps the issuer signature level with the extra consent line on
 					// the left for document type 14.
@@ -2413,7 +2413,7 @@ namespace TalroVia.Faktura
 		{
 			PrintTable t = PrintFunctions.Cross();
 			t.NewRow();
-			if (Dokument.Rozchod(naglowek["ID_DOKUMENT"]) || Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+			if (Dokument.Rozchod(naglowek["ID_DOKUMENT"]) || Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 			{
 				t.Add(Sprzedawca());
 			}
@@ -2440,7 +2440,7 @@ namespace TalroVia.Faktura
 			t.Add(PrintFunctions.Space());
 			t.Add(PrintFunctions.Space());
 			t.NewRow();
-			if ((JestNabywca() && Dokument.Rozchod(naglowek["ID_DOKUMENT"])) || Utils.ToLong(naglowek["ID_DOKUMENT"]) == 14)
+			if ((JestNabywca() && Dokument.Rozchod(naglowek["ID_DOKUMENT"])) || Utils.ToLong(naglowek["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 			{
 				t.Add(Nabywca());
 			}
