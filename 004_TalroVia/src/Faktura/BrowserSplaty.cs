@@ -284,7 +284,7 @@ namespace TalroVia.Faktura
 
 			// nie można zaznaczać dokumentów korygujących
 
-			if (Galnevex.Library.Utils.ToInt(dokument["ID_DOKUMENT"]) == 14)
+			if (Galnevex.Library.Utils.ToInt(dokument["ID_DOKUMENT"]) == Dokument.DokumentZakupNotaKorygujaca)
 				Abort("Noty korygujące nie podlegają rozliczeniu.");
 
 			// nie można zaznaczać proform
