@@ -626,9 +626,9 @@ private string FakturaExport(System.Data.DataRow naglowek) {
     else
         XML.Add("tns:RodzajFaktury", "VAT");
 
-    // Document type 15 is the only one that gets the FP marker. The check compares the raw
-    // ID_DOKUMENT against the literal 15.
-    if (Library.Utils.ToLong(naglowek["ID_DOKUMENT"]) == 15) {
+    // The invoice for a receipt is the only type that gets the FP marker. The check compares
+    // the raw ID_DOKUMENT against its type number.
+    if (Library.Utils.ToLong(naglowek["ID_DOKUMENT"]) == TalroVia.Faktura.Dokument.DokumentSprzedazFakturaDoParagonu) {
         XML.Add("tns:FP", 1);
     }
 
