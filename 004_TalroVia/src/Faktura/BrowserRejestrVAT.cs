@@ -157,7 +157,7 @@ namespace TalroVia.Faktura
 
       SQL.Clear();
       // Daily totals: NUMER is the date as a number, so 2024-03-05 becomes 20240305.
-      if (idDokument == 10000)
+      if (idDokument == Dokument.DokumentSprzedazDobowyRaportFiskalny)
       {
         SQL.AppendLine("SELECT");
         SQL.AppendLine("YEAR(N.DATA_REJESTR) * 10000 + MONTH(N.DATA_REJESTR) * 100 + DAY(N.DATA_REJESTR) AS NUMER,");
@@ -187,7 +187,7 @@ namespace TalroVia.Faktura
         SortColumn = "YEAR(N.DATA_REJESTR) * 10000 + MONTH(N.DATA_REJESTR) * 100 + DAY(N.DATA_REJESTR), DATEVALUE(N.DATA_REJESTR)";
         SortLocked = true;
       }
-      else if (idDokument == 10010)
+      else if (idDokument == Dokument.DokumentSprzedazMiesiecznyRaportFiskalny)
       {
         SQL.AppendLine("SELECT");
         // Monthly totals: NUMER is year*100+month, so March 2024 becomes 202403.
@@ -299,11 +299,11 @@ namespace TalroVia.Faktura
 
       // A positive id other than the two fiscal-report modes filters a single document type. An id
       // of 0 means all VAT documents of the register.
-      if (idDokument > 0 && idDokument != 10000 && idDokument != 10010)
+      if (idDokument > 0 && idDokument != Dokument.DokumentSprzedazDobowyRaportFiskalny && idDokument != Dokument.DokumentSprzedazMiesiecznyRaportFiskalny)
         Where.AppendLine("N.ID_DOKUMENT = " + idDokument.ToString());
       else if (this is BrowserRejestrVATSprzedaz)
       {
-        if (idDokument == 10000 || idDokument == 10010)
+        if (idDokument == Dokument.DokumentSprzedazDobowyRaportFiskalny || idDokument == Dokument.DokumentSprzedazMiesiecznyRaportFiskalny)
           Where.AppendLine("N.ID_DOKUMENT IN (20, 160)");
         else
           Where.AppendLine("N.ID_DOKUMENT IN (" + Dokument.DokumentyPodlegajaceVATSprzedaz() + ")");
@@ -475,9 +475,9 @@ namespace TalroVia.Faktura
         SetInformation("Okres", miesiac.MonthToQuarter().ToQuarterString());
       if (idDokument > 0)
       {
-        if (idDokument == 10000)
+        if (idDokument == Dokument.DokumentSprzedazDobowyRaportFiskalny)
           SetInformation("Rodzaj rejestru", "Dobowe raporty fiskalne");
-        else if (idDokument == 10010)
+        else if (idDokument == Dokument.DokumentSprzedazMiesiecznyRaportFiskalny)
           SetInformation("Rodzaj rejestru", "Miesięczne raporty fiskalne");
         else
           SetInformation("Rodzaj rejestru", DataBase.SimpleSelect("NAZWA", "DOKUMENT", "ID_DOKUMENT = " + idDokument.ToString(), "", "").ToString());
@@ -713,9 +713,9 @@ namespace TalroVia.Faktura
 
       if (idDokument == 0)
         S += "wszystkie dokumenty";
-      else if (idDokument == 10000)
+      else if (idDokument == Dokument.DokumentSprzedazDobowyRaportFiskalny)
         S += "dobowe raporty fiskalne";
-      else if (idDokument == 10010)
+      else if (idDokument == Dokument.DokumentSprzedazMiesiecznyRaportFiskalny)
         S += "miesięczne raporty fiskalne";
       else
         S += DataBase.SimpleSelect("NAZWA", "DOKUMENT", "ID_DOKUMENT = " + idDokument.ToString(), "", "").ToString();
