@@ -111,7 +111,7 @@ namespace TalroVia.Faktura
 
       // The upfront-paid sales invoices are appended only when kind 5 is selected in the lower
       // tree or nothing is selected there; picking any other kind leaves them out of the list.
-      if (((TreeLeftBottom != null) && (TreeLeftBottom.Row != null) && (Utils.ToLong(TreeLeftBottom.Row["ID_ROZRACHUNKI_RODZAJ"]) == 5)) || ((TreeLeftBottom != null) && (TreeLeftBottom.Row == null)))
+      if (((TreeLeftBottom != null) && (TreeLeftBottom.Row != null) && (Utils.ToLong(TreeLeftBottom.Row["ID_ROZRACHUNKI_RODZAJ"]) == RodzajeRozrachunkow.OplaconyDokumentSprzedazy)) || ((TreeLeftBottom != null) && (TreeLeftBottom.Row == null)))
       {
         SQL.AppendLine("UNION");
         SQL.AppendLine("SELECT");
@@ -174,7 +174,7 @@ namespace TalroVia.Faktura
 
       // Same rule as above for upfront-paid purchase invoices, kind 6; these go to the outgoing
       // columns, so they reduce the difference total.
-      if (((TreeLeftBottom != null) && (TreeLeftBottom.Row != null) && (Utils.ToLong(TreeLeftBottom.Row["ID_ROZRACHUNKI_RODZAJ"]) == 6)) || ((TreeLeftBottom != null) && (TreeLeftBottom.Row == null)))
+      if (((TreeLeftBottom != null) && (TreeLeftBottom.Row != null) && (Utils.ToLong(TreeLeftBottom.Row["ID_ROZRACHUNKI_RODZAJ"]) == RodzajeRozrachunkow.OplaconyDokumentZakupu)) || ((TreeLeftBottom != null) && (TreeLeftBottom.Row == null)))
       {
         SQL.AppendLine("UNION");
         SQL.AppendLine("SELECT");
@@ -379,7 +379,7 @@ namespace TalroVia.Faktura
       // kind stops it with no file written.
       foreach (DataRow dataRow in SelectedRows)
       {
-        if (Utils.ToLong(dataRow["ID_ROZRACHUNKI_RODZAJ"]) != 4)
+        if (Utils.ToLong(dataRow["ID_ROZRACHUNKI_RODZAJ"]) != RodzajeRozrachunkow.BW)
         {
           Controller.Warning("Co najmniej jedno zaznaczone rozliczenie nie jest przelewem wychodzącym.");
           return;
