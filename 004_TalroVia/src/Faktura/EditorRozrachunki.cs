@@ -36,7 +36,7 @@ namespace TalroVia.Faktura
             AddChoiceSection
             (
                 "Rodzaj rozliczenia",
-                (Collection<DataFieldListItem>)new RodzajeRozrachunkow(3)
+                new RodzajeRozrachunkow(3)
             );
         }
 
