@@ -36,7 +36,7 @@ namespace TalroVia.Faktura
             AddChoiceSection
             (
                 "Rodzaj rozliczenia",
-                new RodzajeRozrachunkow(3)
+                new RodzajeRozrachunkow(RodzajeRozrachunkow.Wszystkie)
             );
         }
 
