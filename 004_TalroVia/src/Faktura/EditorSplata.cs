@@ -42,14 +42,14 @@ namespace TalroVia.Faktura
                 return;
             }
             this.SetChoice("Dodaj", "ID_ROZRACHUNKI_RODZAJ", "rozliczenia.png");
-            // Sales documents get payment kinds of group 1, all others group 2.
+            // Sales documents get the incoming payment kinds, all others the outgoing ones.
             if (Dokument.Sprzedaz(dokument["ID_DOKUMENT"]))
             {
-                this.AddChoiceSection("Rodzaj rozliczenia", new RodzajeRozrachunkow(1));
+                this.AddChoiceSection("Rodzaj rozliczenia", new RodzajeRozrachunkow(RodzajeRozrachunkow.TylkoWplaty));
             }
             else
             {
-                this.AddChoiceSection("Rodzaj rozliczenia", new RodzajeRozrachunkow(2));
+                this.AddChoiceSection("Rodzaj rozliczenia", new RodzajeRozrachunkow(RodzajeRozrachunkow.TylkoWyplaty));
             }
         }
 
