@@ -23,7 +23,7 @@ namespace TalroVia.Rachunek
         {
             // 1 counts monthly, 2 yearly, 3 fills the user mask; any other value only zeroes the
             // counters and leaves Numer as it was.
-            int numeracja = Settings.ReadInt("Dokumenty", "Numeracja.1", (long)0);
+            int numeracja = Settings.ReadInt("Dokumenty", "Numeracja.1", 0);
 
             // The header being numbered is excluded, so renumbering an existing document does not
             // count its own number.
@@ -89,7 +89,7 @@ namespace TalroVia.Rachunek
                 }
                 else
                 {
-                    kolejny = Settings.ReadInt("Dokumenty", "Kolejny.1", (long)0);
+                    kolejny = Settings.ReadInt("Dokumenty", "Kolejny.1", 0);
                 }
 
                 if (numeracja == 2)
