@@ -33,7 +33,7 @@ namespace TalroVia.Rachunek
             int miesiac = dataWystawienia.Month;
             int dzien = dataWystawienia.Day;
 
-            if (numeracja == 1 || numeracja == 2)
+            if (numeracja == RodzajNumeracji.Miesieczna || numeracja == RodzajNumeracji.Roczna)
             {
                 int kolejny = 0;
                 // With no headers at all, the start value stored as Kolejny.1 is used instead of
@@ -41,7 +41,7 @@ namespace TalroVia.Rachunek
                 if (DataFunctions.Count("NAGLOWEK", "") > 0)
                 {
                     warunek = warunek + " AND YEAR(DATA_WYSTAWIENIA) = " + rok.ToString();
-                    if (numeracja == 1)
+                    if (numeracja == RodzajNumeracji.Miesieczna)
                     {
                         warunek = warunek + " AND MONTH(DATA_WYSTAWIENIA) = " + miesiac.ToString();
                     }
@@ -92,7 +92,7 @@ namespace TalroVia.Rachunek
                     kolejny = Settings.ReadInt("Dokumenty", "Kolejny.1", 0);
                 }
 
-                if (numeracja == 2)
+                if (numeracja == RodzajNumeracji.Roczna)
                 {
                     numer = kolejny.ToString() + " / " + rok.ToString();
                     numerMiesiac = 0;
@@ -112,7 +112,7 @@ namespace TalroVia.Rachunek
 
                 numerDzien = 0;
             }
-            else if (numeracja == 3)
+            else if (numeracja == RodzajNumeracji.Wlasna)
             {
                 // Each counter restarts in its own period, day, month or year, but all three share
                 // the rest of the condition.
