@@ -134,7 +134,7 @@ namespace TalroVia.Rachunek
     /// </summary>
     public static string Sciezka(long programKsiegowy)
       {
-      if (programKsiegowy == 1)
+      if (programKsiegowy == ProgramyKsiegowe.Ksiega)
         {
         if (File.Exists("..\\Ksiega\\Ksiega.exe"))
           return "..\\Ksiega";
@@ -142,7 +142,7 @@ namespace TalroVia.Rachunek
         if (File.Exists("C:\\Ksiega\\Ksiega.exe"))
           return @"C:\Ksiega";
         }
-      else if (programKsiegowy == 2)
+      else if (programKsiegowy == ProgramyKsiegowe.Ryczalt)
         {
         if (File.Exists("..\\Ryczalt\\Ryczalt.exe"))
           return "..\\Ryczalt";
@@ -150,7 +150,7 @@ namespace TalroVia.Rachunek
         if (File.Exists("C:\\Ryczalt\\Ryczalt.exe"))
           return "C:\\Ryczalt";
         }
-      else if (programKsiegowy == 3)
+      else if (programKsiegowy == ProgramyKsiegowe.MalaKsiegowosc)
         {
         if (File.Exists("..\\MalaKsiegowosc\\Biuro.exe"))
           return "..\\MalaKsiegowosc";
