@@ -250,43 +250,43 @@ namespace TalroVia.Rachunek
         // code not listed here adds nothing to any rate or the total.
         switch (stawka)
           {
-          case 1:
+          case StawkaRyczaltu.Stawka30:
             stawka30  += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 2:
+          case StawkaRyczaltu.Stawka55:
             stawka55  += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 3:
+          case StawkaRyczaltu.Stawka85:
             stawka85  += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 4:
+          case StawkaRyczaltu.Stawka100:
             stawka100 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 10:
+          case StawkaRyczaltu.Stawka120:
             stawka120 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 7:
+          case StawkaRyczaltu.Stawka125:
             stawka125 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 9:
+          case StawkaRyczaltu.Stawka140:
             stawka140 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 8:
+          case StawkaRyczaltu.Stawka150:
             stawka150 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 5:
+          case StawkaRyczaltu.Stawka170:
             stawka170 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 6:
+          case StawkaRyczaltu.Stawka200:
             stawka200 += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
           }
@@ -420,11 +420,11 @@ namespace TalroVia.Rachunek
 
         switch (kolumna)
           {
-          case 1:
+          case KolumnaPrzychoduKsiega.WartoscSprzedanychTowarowUslug:
             sprzedaz     += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
 
-          case 2:
+          case KolumnaPrzychoduKsiega.PozostalePrzychody:
             sprzedazInne += (decimal) pozycja["WARTOSC"] * mnoznik;
             break;
           }
