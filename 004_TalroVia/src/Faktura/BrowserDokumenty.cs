@@ -889,7 +889,7 @@ namespace TalroVia.Faktura
                         break;
                 }
             }
-            else if (TalroVia.Faktura.Ksiegowanie.ProgramKsiegowy() == 0)
+            else if (TalroVia.Faktura.Ksiegowanie.ProgramKsiegowy() == ProgramyKsiegowe.Brak)
             {
                 if (Controller.QuestionYesNo("W systemie brak zainstalowanego programu do księgowości. Czy chcesz pobrać oprogramowanie do prowadzenia księgowości?"))
                 {
