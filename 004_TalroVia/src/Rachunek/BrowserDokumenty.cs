@@ -509,7 +509,7 @@ namespace TalroVia.Rachunek
 		/// </summary>
 		private void KsiegowanieClick(object sender, EventArgs e)
 		{
-			if (Ksiegowanie.ProgramKsiegowy() == 0)
+			if (Ksiegowanie.ProgramKsiegowy() == ProgramyKsiegowe.Brak)
 			{
 				if (Controller.QuestionYesNo("W systemie brak zainstalowanego programu do księgowości. Czy chcesz pobrać oprogramowanie do prowadzenia księgowości?"))
 				{
