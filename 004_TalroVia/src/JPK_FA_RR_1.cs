@@ -29,10 +29,10 @@ namespace TalroVia
         {
             this.AddSection("JPK_FA_RR");
             this.AddSeparator("MIEJSCE I CEL SKŁADANIA JPK");
-            this.AddDataField("Cel złożenia", "#CelZlozenia", (Collection<DataFieldListItem>)new CelZlozenia(), true, (object)null);
+            this.AddDataField("Cel złożenia", "#CelZlozenia", new CelZlozenia(), true, null);
             this.AddDataField("Data początkowa", "#DataOd", EditorFieldType.Date);
             this.AddDataField("Data końcowa", "#DataDo", EditorFieldType.Date);
-            this.AddDataField("Urząd skarbowy", "#KodUrzedu", "KOD", "NAZWA", "URZAD_SKARBOWY", "", "NAZWA", true, (Type)null, "", false);
+            this.AddDataField("Urząd skarbowy", "#KodUrzedu", "KOD", "NAZWA", "URZAD_SKARBOWY", "", "NAZWA", true, null, "", false);
             this.AddSeparator("DANE IDENTYFIKACYJNE PODATNIKA");
             this.AddDataField("NIP", "#NIP", EditorFieldType.Nip);
             // The last argument is the maximum length of the field, matching the limits of the
@@ -46,8 +46,8 @@ namespace TalroVia
             this.AddDataField("Numer lokalu", "#NrLokalu", EditorFieldType.Text, false, 10);
             this.AddDataField("Nazwa miejscowości", "#Miejscowosc", EditorFieldType.Text, true, 56);
             this.AddDataField("Kod pocztowy", "#KodPocztowy", EditorFieldType.Text, true, 8);
-            this.AddSection("Faktury RR", (Grid)this.faktury, false);
-            this.AddSection("Wiersze faktur RR", (Grid)this.wiersze, false);
+            this.AddSection("Faktury RR", this.faktury, false);
+            this.AddSection("Wiersze faktur RR", this.wiersze, false);
             this.AddSection("Podsumowanie");
             this.AddDataField("Liczba faktur, w okresie którego dotyczy JPK_FA_RR", "#LiczbaFakturRR", EditorFieldType.Counter);
             this.AddDataField("Łączna wartość kolumny P_12_1 w okresie, którego dotyczy JPK_FA_RR", "#WartoscFakturRR", EditorFieldType.MoneyPLN);
@@ -64,19 +64,19 @@ namespace TalroVia
             // Street, building and flat numbers are split out of the single company address
             // setting; the other address parts come from their own settings.
             ParserAdres parserAdres = new ParserAdres(Settings.ReadString("DaneFirmy", "Adres", ""));
-            this["#CelZlozenia"].Value = (object)1;
-            this["#NIP"].Value = (object)Utils.OnlyNumbers((object)Settings.ReadString("DaneFirmy", "NIP", ""));
-            this["#PelnaNazwa"].Value = (object)Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
-            this["#KodKraju"].Value = (object)"PL";
-            this["#Wojewodztwo"].Value = (object)Settings.ReadString("DaneFirmy", "Wojewodztwo", "");
-            this["#Powiat"].Value = (object)Settings.ReadString("DaneFirmy", "Powiat", "");
-            this["#Gmina"].Value = (object)Settings.ReadString("DaneFirmy", "Gmina", "");
-            this["#Ulica"].Value = (object)parserAdres.Ulica;
-            this["#NrDomu"].Value = (object)parserAdres.Budynek;
-            this["#NrLokalu"].Value = (object)parserAdres.Lokal;
-            this["#Miejscowosc"].Value = (object)Settings.ReadString("DaneFirmy", "Miejscowosc", "");
-            this["#KodPocztowy"].Value = (object)Settings.ReadString("DaneFirmy", "Kod", "");
-            this["#Poczta"].Value = (object)Settings.ReadString("DaneFirmy", "Miejscowosc", "");
+            this["#CelZlozenia"].Value = 1;
+            this["#NIP"].Value = Utils.OnlyNumbers(Settings.ReadString("DaneFirmy", "NIP", ""));
+            this["#PelnaNazwa"].Value = Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
+            this["#KodKraju"].Value = "PL";
+            this["#Wojewodztwo"].Value = Settings.ReadString("DaneFirmy", "Wojewodztwo", "");
+            this["#Powiat"].Value = Settings.ReadString("DaneFirmy", "Powiat", "");
+            this["#Gmina"].Value = Settings.ReadString("DaneFirmy", "Gmina", "");
+            this["#Ulica"].Value = parserAdres.Ulica;
+            this["#NrDomu"].Value = parserAdres.Budynek;
+            this["#NrLokalu"].Value = parserAdres.Lokal;
+            this["#Miejscowosc"].Value = Settings.ReadString("DaneFirmy", "Miejscowosc", "");
+            this["#KodPocztowy"].Value = Settings.ReadString("DaneFirmy", "Kod", "");
+            this["#Poczta"].Value = Settings.ReadString("DaneFirmy", "Miejscowosc", "");
         }
 
         /// <summary>
@@ -89,25 +89,25 @@ namespace TalroVia
             // it was.
             DateTime valueA = new DateTime(2100, 12, 31);
             DateTime valueB = new DateTime(1900, 12, 31);
-            foreach (DataRow row in (InternalDataCollectionBase)this.faktury.DataTable.Rows)
+            foreach (DataRow row in this.faktury.DataTable.Rows)
             {
                 DateTime dateTime1 = Utils.ToDateTime(row["P_4A"]);
-                if (Utils.ToDateTime((object)dateTime1) < valueA)
-                    valueA = Utils.ToDateTime((object)dateTime1);
-                if (Utils.ToDateTime((object)dateTime1) > valueB)
-                    valueB = Utils.ToDateTime((object)dateTime1);
+                if (Utils.ToDateTime(dateTime1) < valueA)
+                    valueA = Utils.ToDateTime(dateTime1);
+                if (Utils.ToDateTime(dateTime1) > valueB)
+                    valueB = Utils.ToDateTime(dateTime1);
             }
             if (this.faktury.DataTable.Rows.Count > 0)
             {
-                this["#DataOd"].Value = (object)valueA;
-                this["#DataDo"].Value = (object)valueB;
+                this["#DataOd"].Value = valueA;
+                this["#DataDo"].Value = valueB;
             }
             // The invoice control total is the sum of P_12_1, the gross amount, while the grid sum
             // caption refers to P_11_1.
-            this["#WartoscFakturRR"].Value = (object)Utils.ToDecimal((object)DataFunctions.Sums(this.faktury.DataTable, "P_12_1", "")["P_12_1"]);
-            this["#LiczbaFakturRR"].Value = (object)this.faktury.DataTable.Rows.Count;
-            this["#WartoscWierszyFakturRR"].Value = (object)Utils.ToDecimal((object)DataFunctions.Sums(this.wiersze.DataTable, "P_8", "")["P_8"]);
-            this["#LiczbaWierszyFakturRR"].Value = (object)this.wiersze.DataTable.Rows.Count;
+            this["#WartoscFakturRR"].Value = Utils.ToDecimal(DataFunctions.Sums(this.faktury.DataTable, "P_12_1", "")["P_12_1"]);
+            this["#LiczbaFakturRR"].Value = this.faktury.DataTable.Rows.Count;
+            this["#WartoscWierszyFakturRR"].Value = Utils.ToDecimal(DataFunctions.Sums(this.wiersze.DataTable, "P_8", "")["P_8"]);
+            this["#LiczbaWierszyFakturRR"].Value = this.wiersze.DataTable.Rows.Count;
             // Grid captions are refreshed from the values just stored, so they always follow the
             // recalculation.
             this.PrzeliczDeklaracje();
@@ -146,30 +146,30 @@ namespace TalroVia
         {
             xml.Open("tns:JPK", "xmlns", "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2018/08/24/eD/DefinicjeTypy/", "xmlns:tns", "http://jpk.mf.gov.pl/wzor/2019/08/12/08121/");
             xml.Open("tns:Naglowek");
-            xml.Add("tns:KodFormularza", (object)"JPK_FA_RR", "kodSystemowy", "JPK_FA_RR (1)", "wersjaSchemy", "1-0");
-            xml.Add("tns:WariantFormularza", (object)1);
-            xml.Add("tns:CelZlozenia", (object)this["#CelZlozenia"].AsString);
-            xml.Add("tns:DataWytworzeniaJPK", (object)Utils.ToDateTimeJPKString());
-            xml.Add("tns:DataOd", (object)Utils.ToDateString((object)this["#DataOd"].AsDateTime));
-            xml.Add("tns:DataDo", (object)Utils.ToDateString((object)this["#DataDo"].AsDateTime));
-            xml.Add("tns:DomyslnyKodWaluty", (object)"PLN");
-            xml.Add("tns:KodUrzedu", (object)this["#KodUrzedu"].AsString);
+            xml.Add("tns:KodFormularza", "JPK_FA_RR", "kodSystemowy", "JPK_FA_RR (1)", "wersjaSchemy", "1-0");
+            xml.Add("tns:WariantFormularza", 1);
+            xml.Add("tns:CelZlozenia", this["#CelZlozenia"].AsString);
+            xml.Add("tns:DataWytworzeniaJPK", Utils.ToDateTimeJPKString());
+            xml.Add("tns:DataOd", Utils.ToDateString(this["#DataOd"].AsDateTime));
+            xml.Add("tns:DataDo", Utils.ToDateString(this["#DataDo"].AsDateTime));
+            xml.Add("tns:DomyslnyKodWaluty", "PLN");
+            xml.Add("tns:KodUrzedu", this["#KodUrzedu"].AsString);
             xml.Close("tns:Naglowek");
             xml.Open("tns:Podmiot1");
             xml.Open("tns:IdentyfikatorPodmiotu");
-            xml.Add("NIP", (object)this["#NIP"].AsString);
-            xml.Add("PelnaNazwa", (object)this["#PelnaNazwa"].AsString);
+            xml.Add("NIP", this["#NIP"].AsString);
+            xml.Add("PelnaNazwa", this["#PelnaNazwa"].AsString);
             xml.Close("tns:IdentyfikatorPodmiotu");
             xml.Open("tns:AdresPodmiotu");
-            xml.Add("KodKraju", (object)"PL");
-            xml.Add("Wojewodztwo", (object)this["#Wojewodztwo"].AsString);
-            xml.Add("Powiat", (object)this["#Powiat"].AsString);
-            xml.Add("Gmina", (object)this["#Gmina"].AsString);
-            xml.Add("Ulica", (object)this["#Ulica"].AsString);
-            xml.Add("NrDomu", (object)this["#NrDomu"].AsString);
-            xml.Add("NrLokalu", (object)this["#NrLokalu"].AsString);
-            xml.Add("Miejscowosc", (object)this["#Miejscowosc"].AsString);
-            xml.Add("KodPocztowy", (object)this["#KodPocztowy"].AsString);
+            xml.Add("KodKraju", "PL");
+            xml.Add("Wojewodztwo", this["#Wojewodztwo"].AsString);
+            xml.Add("Powiat", this["#Powiat"].AsString);
+            xml.Add("Gmina", this["#Gmina"].AsString);
+            xml.Add("Ulica", this["#Ulica"].AsString);
+            xml.Add("NrDomu", this["#NrDomu"].AsString);
+            xml.Add("NrLokalu", this["#NrLokalu"].AsString);
+            xml.Add("Miejscowosc", this["#Miejscowosc"].AsString);
+            xml.Add("KodPocztowy", this["#KodPocztowy"].AsString);
             xml.Close("tns:AdresPodmiotu");
             xml.Close("tns:Podmiot1");
 
@@ -188,32 +188,32 @@ namespace TalroVia
                 // The signature elements reuse the supplier and buyer names, with fixed serial
                 // numbers 1 and 2.
                 xml.Open("tns:P_3A");
-                xml.Add("tns:NumerSeryjny", (object)"1");
+                xml.Add("tns:NumerSeryjny", "1");
                 xml.Add("tns:Wystawca", row["P_1A"]);
                 xml.Add("tns:Posiadacz", row["P_1A"]);
                 xml.Close("tns:P_3A");
                 xml.Open("tns:P_3B");
-                xml.Add("tns:NumerSeryjny", (object)"2");
+                xml.Add("tns:NumerSeryjny", "2");
                 xml.Add("tns:Wystawca", row["P_1C"]);
                 xml.Add("tns:Posiadacz", row["P_1C"]);
                 xml.Close("tns:P_3B");
-                xml.Add("tns:P_4A", (object)Utils.ToDateString(row["P_4A"]));
-                xml.Add("tns:P_4B", (object)Utils.ToDateString(row["P_4B"]));
+                xml.Add("tns:P_4A", Utils.ToDateString(row["P_4A"]));
+                xml.Add("tns:P_4B", Utils.ToDateString(row["P_4B"]));
                 xml.Add("tns:P_4C1", row["P_4C1"]);
                 // Amounts are written with a dot decimal separator and two decimal places,
                 // whatever the current culture is.
-                xml.Add("tns:P_11_1", (object)Utils.ToDoubleStringDot(row["P_11_1"], 2));
-                xml.Add("tns:P_11_2", (object)Utils.ToDoubleStringDot(row["P_11_2"], 2));
-                xml.Add("tns:P_12_1", (object)Utils.ToDoubleStringDot(row["P_12_1"], 2));
+                xml.Add("tns:P_11_1", Utils.ToDoubleStringDot(row["P_11_1"], 2));
+                xml.Add("tns:P_11_2", Utils.ToDoubleStringDot(row["P_11_2"], 2));
+                xml.Add("tns:P_12_1", Utils.ToDoubleStringDot(row["P_12_1"], 2));
                 xml.Add("tns:P_12_2", row["P_12_2"]);
-                xml.Add("tns:P_116_3", (object)Utils.ToBoolString(row["P_116_3"]));
+                xml.Add("tns:P_116_3", Utils.ToBoolString(row["P_116_3"]));
                 xml.Add("tns:RodzajFaktury", row["RodzajFaktury"]);
                 xml.Close("tns:FakturaRR");
             }
 
             xml.Open("tns:FakturaRRCtrl");
-            xml.Add("tns:LiczbaFakturRR", (object)this["#LiczbaFakturRR"].AsString);
-            xml.Add("tns:WartoscFakturRR", (object)Utils.ToDoubleStringDot((object)this["#WartoscFakturRR"].Value, 2));
+            xml.Add("tns:LiczbaFakturRR", this["#LiczbaFakturRR"].AsString);
+            xml.Add("tns:WartoscFakturRR", Utils.ToDoubleStringDot(this["#WartoscFakturRR"].Value, 2));
             xml.Close("tns:FakturaRRCtrl");
 
             foreach (var x in wiersze.DataTable.Rows)
@@ -223,7 +223,7 @@ namespace TalroVia
                 xml.Open("tns:FakturaRRWiersz", "typ", "G");
                 xml.Add("tns:P_4C2", row["P_4C2"]);
                 // The product name is cut to 255 characters before it is written.
-                xml.Add("tns:P_5", (object)Utils.Substring(row["P_5"], 255));
+                xml.Add("tns:P_5", Utils.Substring(row["P_5"], 255));
                 xml.Add("tns:P_6A", row["P_6A"]);
                 xml.Add("tns:P_6B", row["P_6B"]);
                 // P_6C is written from the P_6C column in the grid.
@@ -238,8 +238,8 @@ namespace TalroVia
             }
 
             xml.Open("tns:FakturaRRWierszCtrl");
-            xml.Add("tns:LiczbaWierszyFakturRR", (object)this["#LiczbaWierszyFakturRR"].AsString);
-            xml.Add("tns:WartoscWierszyFakturRR", (object)Utils.ToDoubleStringDot((object)this["#WartoscWierszyFakturRR"].Value, 2));
+            xml.Add("tns:LiczbaWierszyFakturRR", this["#LiczbaWierszyFakturRR"].AsString);
+            xml.Add("tns:WartoscWierszyFakturRR", Utils.ToDoubleStringDot(this["#WartoscWierszyFakturRR"].Value, 2));
             xml.Close("tns:FakturaRRWierszCtrl");
             xml.Close("tns:JPK");
         }
