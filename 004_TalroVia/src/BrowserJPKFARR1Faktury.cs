@@ -36,7 +36,7 @@ namespace TalroVia
             this.AddColumn("P_12_1: Kwota należności ogółem wraz z kwotą zryczałtowanego zwrotu podatku, wyrażona cyfrowo", "P_12_1", GridColumnType.Amount);
             this.AddColumn("P_12_2: Kwota należności ogółem wraz z kwotą zryczałtowanego zwrotu podatku, wyrażona słownie", "P_12_2", GridColumnType.String);
             this.AddColumn("P_116_3: Oświadczenie dostawcy", "P_116_3", GridColumnType.Boolean);
-            this.AddColumn("RodzajFaktury: RodzajFaktury", "RodzajFaktury", (Collection<DataFieldListItem>)new RodzajFakturyRR());
+            this.AddColumn("RodzajFaktury: RodzajFaktury", "RodzajFaktury", new RodzajFakturyRR());
             this.AddOption(new EventHandler(this.WybierzDokument), "Wczytaj", "dokumenty.png", "Wczytaj dokumenty...", "Control,D", "Kliknij, aby wczytać dokumenty...");
             this.SetDefaultVisible("P_1A, P_4A, P_4C1, P_11_1, RodzajFaktury");
             this.AddSum("Wartość faktur", "P_11_1", "zł");
@@ -56,31 +56,31 @@ namespace TalroVia
                 row2["P_1A"] = row1["PLATNIK_NAZWA"];
                 // A missing address, postcode or town still leaves its separators, e.g. empty
                 // address and town with postcode "00-000" gives ", 00-000 ".
-                row2["P_1B"] = (object)(row1["PLATNIK_ADRES"]?.ToString() + ", " + row1["PLATNIK_KOD"]?.ToString() + " " + row1["PLATNIK_MIEJSCOWOSC"]?.ToString());
-                row2["P_1C"] = (object)Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
-                row2["P_1D"] = (object)(Settings.ReadString("DaneFirmy", "Adres", "") + ", " + Settings.ReadString("DaneFirmy", "Kod", "") + " " + Settings.ReadString("DaneFirmy", "Miejscowosc", ""));
+                row2["P_1B"] = row1["PLATNIK_ADRES"]?.ToString() + ", " + row1["PLATNIK_KOD"]?.ToString() + " " + row1["PLATNIK_MIEJSCOWOSC"]?.ToString();
+                row2["P_1C"] = Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
+                row2["P_1D"] = Settings.ReadString("DaneFirmy", "Adres", "") + ", " + Settings.ReadString("DaneFirmy", "Kod", "") + " " + Settings.ReadString("DaneFirmy", "Miejscowosc", "");
                 // NIP wins over PESEL; if both are empty, P_2A is left unset.
                 if (row1["PLATNIK_NIP"].ToString().Length > 0)
                     row2["P_2A"] = row1["PLATNIK_NIP"];
                 else if (row1["PLATNIK_PESEL"].ToString().Length > 0)
                     row2["P_2A"] = row1["PLATNIK_PESEL"];
-                row2["P_2B"] = (object)Utils.OnlyNumbers((object)Settings.ReadString("DaneFirmy", "NIP", ""));
-                row2["P_4A"] = (object)Utils.ToDateString(row1["DATA_SPRZEDAZY"]);
-                row2["P_4B"] = (object)Utils.ToDateString(row1["DATA_WYSTAWIENIA"]);
+                row2["P_2B"] = Utils.OnlyNumbers(Settings.ReadString("DaneFirmy", "NIP", ""));
+                row2["P_4A"] = Utils.ToDateString(row1["DATA_SPRZEDAZY"]);
+                row2["P_4B"] = Utils.ToDateString(row1["DATA_WYSTAWIENIA"]);
                 row2["P_4C1"] = row1["NUMER"];
                 row2["P_11_1"] = row1["SUMA_NETTO_PLN"];
                 row2["P_11_2"] = row1["SUMA_VAT_PLN"];
                 row2["P_12_1"] = row1["SUMA_BRUTTO_PLN"];
                 // The amount in words is built from the gross total, the same value as P_12_1, so
                 // the figure and the words always agree.
-                row2["P_12_2"] = (object)Utils.ToAmountInWords(Utils.ToDecimal(row1["SUMA_BRUTTO_PLN"]), "PLN", true);
-                row2["P_116_3"] = (object)true;
+                row2["P_12_2"] = Utils.ToAmountInWords(Utils.ToDecimal(row1["SUMA_BRUTTO_PLN"]), "PLN", true);
+                row2["P_116_3"] = true;
                 // The report type follows the source document: corrections become KOREKTA_RR,
                 // everything else VAT_RR.
                 if (!Faktura.Dokument.Korekta(row1["ID_DOKUMENT"]))
-                    row2["RodzajFaktury"] = (object)"VAT_RR";
+                    row2["RodzajFaktury"] = "VAT_RR";
                 else
-                    row2["RodzajFaktury"] = (object)"KOREKTA_RR";
+                    row2["RodzajFaktury"] = "KOREKTA_RR";
                 this.DataTable.Rows.Add(row2);
             }
             // Lines are read in a second query over the same IDs, so each line carries its invoice
@@ -130,7 +130,7 @@ namespace TalroVia
         {
             Faktura.BrowserDokumentyZakupu browserDokumentyZakupu = new Faktura.BrowserDokumentyZakupu();
             browserDokumentyZakupu.SetWhere(16, "T730393937.ID_DOKUMENT IN (16, 90)");
-            if (!Controller.BrowserOpen((Browser)browserDokumentyZakupu, true))
+            if (!Controller.BrowserOpen(browserDokumentyZakupu, true))
                 return;
             this.DodajDokument(browserDokumentyZakupu.SelectedRowsIds);
         }
