@@ -92,10 +92,10 @@ namespace TalroVia
             foreach (DataRow row in this.faktury.DataTable.Rows)
             {
                 DateTime dateTime1 = Utils.ToDateTime(row["P_4A"]);
-                if (Utils.ToDateTime(dateTime1) < valueA)
-                    valueA = Utils.ToDateTime(dateTime1);
-                if (Utils.ToDateTime(dateTime1) > valueB)
-                    valueB = Utils.ToDateTime(dateTime1);
+                if (dateTime1 < valueA)
+                    valueA = dateTime1;
+                if (dateTime1 > valueB)
+                    valueB = dateTime1;
             }
             if (this.faktury.DataTable.Rows.Count > 0)
             {
