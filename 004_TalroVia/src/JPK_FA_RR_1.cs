@@ -87,20 +87,20 @@ namespace TalroVia
         {
             // These start values mark the period as unset. With no invoices, the period is left as
             // it was.
-            DateTime valueA = new DateTime(2100, 12, 31);
-            DateTime valueB = new DateTime(1900, 12, 31);
+            DateTime dataOd = new DateTime(2100, 12, 31);
+            DateTime dataDo = new DateTime(1900, 12, 31);
             foreach (DataRow row in this.faktury.DataTable.Rows)
             {
-                DateTime dateTime1 = Utils.ToDateTime(row["P_4A"]);
-                if (dateTime1 < valueA)
-                    valueA = dateTime1;
-                if (dateTime1 > valueB)
-                    valueB = dateTime1;
+                DateTime dataNabycia = Utils.ToDateTime(row["P_4A"]);
+                if (dataNabycia < dataOd)
+                    dataOd = dataNabycia;
+                if (dataNabycia > dataDo)
+                    dataDo = dataNabycia;
             }
             if (this.faktury.DataTable.Rows.Count > 0)
             {
-                this["#DataOd"].Value = valueA;
-                this["#DataDo"].Value = valueB;
+                this["#DataOd"].Value = dataOd;
+                this["#DataDo"].Value = dataDo;
             }
             // The invoice control total is the sum of P_12_1, the gross amount, while the grid sum
             // caption refers to P_11_1.
