@@ -173,8 +173,7 @@ namespace TalroVia
 			reader3.MoveToContent();
 			string signedInfoC14n = reader3.ReadOuterXml();
 			string signature4 = signature3.Replace("{19}", SignatureValue(signedInfoC14n, certificate, useEcdsa));
-			string signature5 = signature4.Replace("{20}", Convert.ToBase64String(certificate.GetRawCertData()));
-			return signature5;
+			return signature4.Replace("{20}", Convert.ToBase64String(certificate.GetRawCertData()));
 		}
         /// <summary>
         /// value is hashed with SHA-256 after C14N, and the signing call receives only that hash.
