@@ -225,26 +225,26 @@ namespace TalroVia.Rachunek
 		/// </summary>
 		private DateTime KolejnaData(string pole, DateTime data, long idNaglowek, long idInwentaryzacjaNaglowek)
 		{
-			object obj;
+			object dataDokumentu;
 			if (idNaglowek != 0)
 			{
-				obj = DataBase.SimpleSelect("MAX(" + pole + ")", "NAGLOWEK", "ID_NAGLOWEK <> " + idNaglowek.ToString() + " AND YEAR(" + pole + ") = " + data.Year.ToString() + " AND MONTH(" + pole + ") = " + data.Month.ToString() + " AND DAY(" + pole + ") = " + data.Day.ToString());
+				dataDokumentu = DataBase.SimpleSelect("MAX(" + pole + ")", "NAGLOWEK", "ID_NAGLOWEK <> " + idNaglowek.ToString() + " AND YEAR(" + pole + ") = " + data.Year.ToString() + " AND MONTH(" + pole + ") = " + data.Month.ToString() + " AND DAY(" + pole + ") = " + data.Day.ToString());
 			}
 			else
 			{
-				obj = DataBase.SimpleSelect("MAX(" + pole + ")", "NAGLOWEK", "YEAR(" + pole + ") = " + data.Year.ToString() + " AND MONTH(" + pole + ") = " + data.Month.ToString() + " AND DAY(" + pole + ") = " + data.Day.ToString());
+				dataDokumentu = DataBase.SimpleSelect("MAX(" + pole + ")", "NAGLOWEK", "YEAR(" + pole + ") = " + data.Year.ToString() + " AND MONTH(" + pole + ") = " + data.Month.ToString() + " AND DAY(" + pole + ") = " + data.Day.ToString());
 			}
-			DateTime dateTime;
-			if (obj != DBNull.Value)
+			DateTime dataNajwieksza;
+			if (dataDokumentu != DBNull.Value)
 			{
-				dateTime = Utils.ToDateTime(obj);
+				dataNajwieksza = Utils.ToDateTime(dataDokumentu);
 			}
 			else
 			{
-				dateTime = data;
+				dataNajwieksza = data;
 			}
 			// Example: the latest issue on that day is 10:00:05, so this returns 10:00:06.
-			return dateTime.AddSeconds(1.0);
+			return dataNajwieksza.AddSeconds(1.0);
 		}
 
 		protected override void SetDefault()
