@@ -38,7 +38,7 @@ namespace TalroVia.Faktura
 
             // Scheme 2 gives monthly "n / m / yyyy" and scheme 3 gives yearly "n / yyyy". Scheme 4
             // fills in a mask, and any other value yields an empty number.
-            if (numeracja == 2 || numeracja == 3)
+            if (numeracja == RodzajNumeracji.Miesieczna || numeracja == RodzajNumeracji.Roczna)
             {
                 int liczba = 0;
 
@@ -50,7 +50,7 @@ namespace TalroVia.Faktura
                 {
                     warunek += " AND YEAR(DATA_WYSTAWIENIA) = " + rok;
 
-                    if (numeracja == 2)
+                    if (numeracja == RodzajNumeracji.Miesieczna)
                     {
                         warunek += " AND MONTH(DATA_WYSTAWIENIA) = " + miesiac;
                     }
@@ -106,7 +106,7 @@ namespace TalroVia.Faktura
                     liczba = Settings.ReadInt("Dokument", "Numer", 0L);
                 }
 
-                if (numeracja == 3)
+                if (numeracja == RodzajNumeracji.Roczna)
                 {
                     numer = liczba + " / " + rok;
 
@@ -130,7 +130,7 @@ namespace TalroVia.Faktura
 
                 numerDzien = 0;
             }
-            else if (numeracja == 4)
+            else if (numeracja == RodzajNumeracji.Wlasna)
             {
                 int dzienTmp = Utils.ToInt(DataBase.SimpleSelect("MAX(NUMER_DZIEN)", "NAGLOWEK", warunek + " AND YEAR(DATA_WYSTAWIENIA) = " + rok + " AND MONTH(DATA_WYSTAWIENIA) = " + miesiac + " AND DAY(DATA_WYSTAWIENIA) = " + dzien));
                 int miesiacTmp = Utils.ToInt(DataBase.SimpleSelect("MAX(NUMER_MIESIAC)", "NAGLOWEK", warunek + " AND YEAR(DATA_WYSTAWIENIA) = " + rok + " AND MONTH(DATA_WYSTAWIENIA) = " + miesiac));
