@@ -391,7 +391,7 @@ namespace TalroVia.Faktura
                 prefix = Settings.ReadString("Rozrachunki", "PrzedrostekKW");
 
             DataTable rozrachunki;
-            if (numeracja == 2)
+            if (numeracja == RodzajNumeracji.Miesieczna)
             {
                 rozrachunki = DataBase.Select("NUMER", "ROZRACHUNKI", "ID_ROZRACHUNKI <> " + idRozrachunki.ToString() + " AND ID_ROZRACHUNKI_RODZAJ = " + idRozrachunkiRodzaj.ToString() + " AND YEAR(DATA) = " + data.Year.ToString() + " AND MONTH(DATA) = " + data.Month.ToString(), "", "", 0, 0);
             }
@@ -421,7 +421,7 @@ namespace TalroVia.Faktura
             // The new number is one above the highest found, not the count of entries, so gaps in
             // the sequence are never reused.
             prefix = prefix + " " + (numer = numer + 1).ToString();
-            if (numeracja == 2)
+            if (numeracja == RodzajNumeracji.Miesieczna)
                 prefix = prefix + " / " + data.Month.ToString();
 
             prefix = prefix + " / " + data.Year.ToString();
