@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Job F17 of Faktura (SprzedazMagazyn): Allegro orders, downloaded from the marketplace's stand-in after the sign-in,
+    /// Faktura (SprzedazMagazyn): Allegro orders, downloaded from the marketplace's stand-in after the sign-in,
     /// made sales documents; then a sign-in refused.
     /// </summary>
     public class AllegroTests : IDisposable

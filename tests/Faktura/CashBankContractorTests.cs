@@ -15,9 +15,9 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs F8 (cash and bank: KP/KW, a bank statement imported, the cash report and the bank
-    /// statement printed) and F9 (contractors with their price agreements, the balance
-    /// confirmation, the verification) of the Faktura program, Sprzedaż i magazyn, then the rules
+    /// Cash and bank (KP/KW, a bank statement imported, the cash report and the bank statement
+    /// printed) and contractors (their price agreements, the balance confirmation, the
+    /// verification) of the Faktura program, Sprzedaż i magazyn, then the rules
     /// they rest on: the cash report's balance, an imported payment settling the payer's
     /// documents, an agreed price on a document line.
     /// </summary>

@@ -13,9 +13,9 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs F19 (the dictionaries under "Słowniki"), F20 (company data and "Konfiguracja"), F6 (a
-    /// fiscal receipt through the device stand-in) and F14 (KSeF: the FA(3) XML, sending up to the
-    /// login, the KSeF window) of the Faktura program, then the rules they rest on.
+    /// The dictionaries under "Słowniki", company data and "Konfiguracja", a fiscal receipt through
+    /// the device stand-in and KSeF (the FA(3) XML, sending up to the login, the KSeF window) of the
+    /// Faktura program, then the rules they rest on.
     /// </summary>
     public class DictionaryConfigurationTests
     {

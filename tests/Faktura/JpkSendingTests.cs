@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Job F15's sending: a JPK file of the JPK window sent with "Wyślij" (EditorAutoryzacjaDokumentu, WysylkaJPK) to
+    /// Sending JPK files: a JPK file of the JPK window sent with "Wyślij" (EditorAutoryzacjaDokumentu, WysylkaJPK) to
     /// the stand-in of the ministry's gateway (stubs/Services/JPK.cs), its status refreshed with "Odśwież" and its UPO
     /// printed (WydrukUPO).
     /// </summary>

@@ -17,9 +17,9 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs F5 (a document and the letters beside it printed, saved as PDF and mailed), F7
-    /// (receivables: settling a document by payments, the demand and the interest note) and F18
-    /// (reports for a period) of the Faktura program, then the rules they rest on: a part payment
+    /// Prints (a document and the letters beside it printed, saved as PDF and mailed), receivables
+    /// (settling a document by payments, the demand and the interest note) and reports for a period
+    /// of the Faktura program, then the rules they rest on: a part payment
     /// leaves the rest open, the interest of a note, a report's sums.
     /// </summary>
     public class PrintReceivablesReportTests

@@ -14,8 +14,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs F2 (purchase documents), F13 (VAT registers), F15 (JPK files) and F16 (posting to the
-    /// accounting program's database) of the Faktura program.
+    /// Purchase documents, VAT registers, JPK files and posting to the accounting program's database
+    /// of the Faktura program.
     /// </summary>
     public class PurchaseVatJpkTests
     {

@@ -13,8 +13,8 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs F1 (a sales invoice with several items), F3 (a correction, a realised proforma) and
-    /// F4 (an order realised into an invoice, Sprzedaż i magazyn) of the Faktura program through
+    /// A sales invoice with several items, a correction, a realised proforma and an order realised
+    /// into an invoice (Sprzedaż i magazyn) of the Faktura program through
     /// its document list and forms, then the rules they rest on: totals and VAT by rate, a
     /// correction's differences, a currency invoice's amounts in złoty, numbering.
     /// </summary>

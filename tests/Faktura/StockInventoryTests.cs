@@ -15,9 +15,8 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs F10 (goods and services: the card, repricing, labels, stock on a day), F11 (warehouse
-    /// documents and stock) and F12 (stock-taking) of the Sprzedaż i magazyn edition, then the
-    /// rules they rest on.
+    /// Goods and services (the card, repricing, labels, stock on a day), warehouse documents and stock,
+    /// and stock-taking of the Sprzedaż i magazyn edition, then the rules they rest on.
     /// </summary>
     public class StockInventoryTests
     {

@@ -10,7 +10,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// The rules K3 rests on: the norm of a month with its holidays, leave and sickness counted in
+    /// The rules the attendance rests on: the norm of a month with its holidays, leave and sickness counted in
     /// days, the leave limits, the sick pay the employer pays, and the entries the code refuses.
     /// </summary>
     public class AttendanceRulesTests

@@ -119,7 +119,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// Job K3 of the KadryPlace program: the attendance of December 2026 (24 to 26 December are
+    /// The KadryPlace program: the attendance of December 2026 (24 to 26 December are
     /// holidays, the 26th a Saturday) for a full-time and a half-time employee.
     /// </summary>
     public class AttendanceTests

@@ -9,7 +9,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job K8 of the KadryPlace program: a contract template (Wzorce umów) made and used by a new
+    /// The KadryPlace program: a contract template (Wzorce umów) made and used by a new
     /// contract; then what a template of each kind gives the contract made from it.
     /// </summary>
     public class ContractTemplateTests

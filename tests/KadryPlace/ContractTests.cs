@@ -13,7 +13,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job K2 of the KadryPlace program: a contract added, annexed and ended from the contracts
+    /// The KadryPlace program: a contract added, annexed and ended from the contracts
     /// list, its work certificate filled in, and the HR prints of the list; then the rules they
     /// rest on: the certificate's periods, the kinds an annex may take, the contract's checks.
     /// </summary>

@@ -14,7 +14,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job K7 of the KadryPlace program: PIT-11, PIT-4R and IFT-1R made from the payroll in "E-deklaracje"
+    /// The KadryPlace program: PIT-11, PIT-4R and IFT-1R made from the payroll in "E-deklaracje"
     /// (EditorEdeklaracje and the forms), their XML saved with "Zapisz XML" and printed with "Drukuj dokument".
     /// </summary>
     public class DeclarationPitTests

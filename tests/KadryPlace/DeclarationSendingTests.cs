@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Issue 16's KadryPlace job: a PIT-4R and an employee's PIT-11 made in "E-deklaracje" sent with "Wyślij"
+    /// The KadryPlace program: a PIT-4R and an employee's PIT-11 made in "E-deklaracje" sent with "Wyślij"
     /// (EditorAutoryzacjaDokumentu, WysylkaDeklaracje, the gateway's SOAP client) to the stand-in of the e-Deklaracje
     /// gateway (stubs/Services/EDeklaracje.cs), unsigned with the income data and signed, their status refreshed with
     /// "Odśwież" (BrowserEdeklaracje) and the UPO printed.

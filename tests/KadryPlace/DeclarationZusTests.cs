@@ -70,7 +70,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// Job K6 of the KadryPlace program: the ZUS declarations of "Deklaracje ZUS" (EditorDeklaracjaZUS, KEDU) made
+    /// The KadryPlace program: the ZUS declarations of "Deklaracje ZUS" (EditorDeklaracjaZUS, KEDU) made
     /// from the payroll and written with "Zapisz" as the Płatnik's KEDU file.
     /// </summary>
     public class DeclarationZusTests

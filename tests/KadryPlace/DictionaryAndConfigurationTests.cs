@@ -10,8 +10,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs K10 (the dictionaries under "Słowniki") and K11 (company data and "Konfiguracja") of
-    /// the KadryPlace program.
+    /// The dictionaries under "Słowniki", company data and "Konfiguracja" of the KadryPlace program.
     /// </summary>
     public class KadryPlaceDictionaryAndConfigurationTests
     {

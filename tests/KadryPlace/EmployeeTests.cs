@@ -9,7 +9,7 @@ using static Tests.Forms;
 
 namespace Tests
 {
-    /// <summary>Job K1 of the KadryPlace program: employees added, changed, found and deleted.</summary>
+    /// <summary>The KadryPlace program: employees added, changed, found and deleted.</summary>
     public class EmployeeTests
     {
         const string Db = "kp_employees";

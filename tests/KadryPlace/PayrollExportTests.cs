@@ -14,7 +14,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job K5 of the KadryPlace program: the payroll list's bank transfer file, PPK file and posting
+    /// The KadryPlace program: the payroll list's bank transfer file, PPK file and posting
     /// into the accounting program's database (as the Rachunek posting test reaches it).
     /// </summary>
     public class PayrollExportTests

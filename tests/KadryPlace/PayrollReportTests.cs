@@ -10,7 +10,7 @@ using static Tests.Forms;
 
 namespace Tests
 {
-    /// <summary>Job K9 of the KadryPlace program: the reports ("Zestawienia") and the pay calculator.</summary>
+    /// <summary>The KadryPlace program: the reports ("Zestawienia") and the pay calculator.</summary>
     public class PayrollReportTests
     {
         static string[] Wiersze(Reports zestawienia, string tytul, DateTime od, DateTime doo)

@@ -107,7 +107,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// Job K4 of the KadryPlace program: a month's pay for an employment contract and a contract of
+    /// The KadryPlace program: a month's pay for an employment contract and a contract of
     /// mandate, changed in the pay editor, refused in a closed month, and the payroll prints.
     /// </summary>
     public class PayrollTests

@@ -9,7 +9,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q6 of the Ksiegowosc program: fixed assets with their improvements, depreciated when
+    /// The Ksiegowosc program: fixed assets with their improvements, depreciated when
     /// their register opens for the month the books show, and the equipment.
     /// </summary>
     public class AssetTests

@@ -11,7 +11,7 @@ using static Tests.Forms;
 
 namespace Tests
 {
-    /// <summary>Job Q2 of the Ksiegowosc program: the lump-sum register (Ryczałt), its entries and opening values.</summary>
+    /// <summary>The Ksiegowosc program: the lump-sum register (Ryczałt), its entries and opening values.</summary>
     public class BookLumpSumTests
     {
         [Fact]

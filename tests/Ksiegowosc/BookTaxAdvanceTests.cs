@@ -12,7 +12,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Part of job Q7 of the Ksiegowosc program: the income tax (PIT) advance from the book and the
+    /// The Ksiegowosc program: the income tax (PIT) advance from the book and the
     /// lump-sum advance from the register, computed for a month; the rules they rest on.
     /// </summary>
     public class BookTaxAdvanceTests

@@ -14,7 +14,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q1 of the Ksiegowosc program: the revenue and expense book (KPiR), its entries of
+    /// The Ksiegowosc program: the revenue and expense book (KPiR), its entries of
     /// income and costs, its opening values and its detailed and summary prints.
     /// </summary>
     public class BookTests

@@ -10,7 +10,7 @@ using static Tests.VatRegistersTests;
 namespace Tests
 {
     /// <summary>
-    /// Job Q4 of the Ksiegowosc program: the cash and bank book, the mileage log of the company's
+    /// The Ksiegowosc program: the cash and bank book, the mileage log of the company's
     /// cars with their routes, and the cars' running costs.
     /// </summary>
     public class CashMileageTests

@@ -13,7 +13,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q8 of the Ksiegowosc program: the company's invoices in KSeF (the stand-in, started by the tests) downloaded
+    /// The Ksiegowosc program: the company's invoices in KSeF (the stand-in, started by the tests) downloaded
     /// into the books with the token of Konfiguracja ▸ KSeF, one shown from its book entry, one settled in the KSeF window.
     /// </summary>
     public class KSeFBooksTests : IDisposable

@@ -11,7 +11,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q9 of the Ksiegowosc program: the reports (Zestawienia), the dictionaries under
+    /// The Ksiegowosc program: the reports (Zestawienia), the dictionaries under
     /// "Słowniki" and the configuration.
     /// </summary>
     public class ReportsDictionariesConfigurationTests

@@ -10,7 +10,7 @@ using static Tests.VatRegistersTests;
 namespace Tests
 {
     /// <summary>
-    /// Job Q7 (part) of the Ksiegowosc program: the VAT payable for a month, from the output VAT
+    /// The Ksiegowosc program: the VAT payable for a month, from the output VAT
     /// of the sales register and the input VAT of the purchase register, entered under "Podatek VAT".
     /// </summary>
     public class VatPayableTests

@@ -13,7 +13,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q3 of the Ksiegowosc program: the VAT sales and purchase registers, their sums and
+    /// The Ksiegowosc program: the VAT sales and purchase registers, their sums and
     /// prints; a bill posted from Rachunek and an invoice posted from Faktura in its lists.
     /// </summary>
     public class VatRegistersTests

@@ -11,7 +11,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q5 of the Ksiegowosc program: internal vouchers, accounting notes and correction notes
+    /// The Ksiegowosc program: internal vouchers, accounting notes and correction notes
     /// with their prints.
     /// </summary>
     public class VoucherTests

@@ -9,7 +9,7 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Job Q7 of the Ksiegowosc program, in part: the ZUS contributions of each month and the
+    /// The Ksiegowosc program: the ZUS contributions of each month and the
     /// annual settlement of the health contribution.
     /// </summary>
     public class ZusTests

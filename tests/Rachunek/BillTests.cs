@@ -13,8 +13,8 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs R1 (a bill with items) and R2 (a correction, a realised proforma) of the Rachunek
-    /// program, through its editors and, for R2, its document forms.
+    /// A bill with items, a correction and a realised proforma of the Rachunek program, through its
+    /// editors and, for the correction and the proforma, its document forms.
     /// </summary>
     public class BillTests
     {

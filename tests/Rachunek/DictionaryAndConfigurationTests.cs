@@ -15,8 +15,8 @@ using static Tests.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Jobs R9 (contractors and goods), R11 (the dictionaries under "Słowniki") and R12 (company
-    /// data and "Konfiguracja") of the Rachunek program, then the rules they rest on.
+    /// Contractors and goods, the dictionaries under "Słowniki", company data and "Konfiguracja" of
+    /// the Rachunek program, then the rules they rest on.
     /// </summary>
     public class DictionaryAndConfigurationTests
     {

@@ -14,8 +14,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs R4 (a fiscal receipt through the device stand-in) and R6 (KSeF: the KSeF window and
-    /// the FA(3) XML of a bill) of the Rachunek program, from its documents list.
+    /// A fiscal receipt through the device stand-in and KSeF (the KSeF window and the FA(3) XML of
+    /// a bill) of the Rachunek program, from its documents list.
     /// </summary>
     public class FiscalAndKSeFTests
     {

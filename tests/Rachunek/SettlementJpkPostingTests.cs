@@ -12,8 +12,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs R5 (settling a bill in the receivables), R7 (JPK_FA from chosen bills) and R8 (posting
-    /// a bill into the accounting program's database) of the Rachunek program.
+    /// Settling a bill in the receivables, JPK_FA from chosen bills and posting a bill into the
+    /// accounting program's database, in the Rachunek program.
     /// </summary>
     public class SettlementJpkPostingTests
     {
