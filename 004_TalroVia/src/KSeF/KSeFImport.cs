@@ -10,7 +10,7 @@ namespace TalroVia.KSeF
   {
     private DataTable kontrahenci;
 
-    public KSeFImport() => this.kontrahenci = (DataTable) null;
+    public KSeFImport() => this.kontrahenci = null;
 
     /// <summary>
     /// Finds the stock card matching the item's name, code or GTIN, where any of them may match.
@@ -49,7 +49,7 @@ namespace TalroVia.KSeF
       if (kandydaci.Rows.Count == 1)
         return kandydaci.Rows[0];
       if (kandydaci.Rows.Count == 0)
-        return (DataRow) null;
+        return null;
       DataRow kartoteka = this.JednoznacznaKartoteka(kandydaci, "KOD", kod, "GTIN", gtin);
       if (kartoteka != null)
         return kartoteka;
@@ -77,14 +77,14 @@ namespace TalroVia.KSeF
       string wartosc2)
     {
       if (wartosc1 == "" || wartosc2 == "")
-        return (DataRow) null;
-      DataRow jednoznacznaKartoteka = (DataRow) null;
+        return null;
+      DataRow jednoznacznaKartoteka = null;
       foreach (DataRow row in kandydaci.Rows)
       {
         if (Utils.ToString(row[pole1]) == wartosc1 && Utils.ToString(row[pole2]) == wartosc2)
         {
           if (jednoznacznaKartoteka != null)
-            return (DataRow) null;
+            return null;
           jednoznacznaKartoteka = row;
         }
       }
@@ -98,14 +98,14 @@ namespace TalroVia.KSeF
     private DataRow JednoznacznaKartoteka(DataTable kandydaci, string pole, string wartosc)
     {
       if (wartosc == "")
-        return (DataRow) null;
-      DataRow jednoznacznaKartoteka = (DataRow) null;
+        return null;
+      DataRow jednoznacznaKartoteka = null;
       foreach (DataRow row in kandydaci.Rows)
       {
         if (Utils.ToString(row[pole]) == wartosc)
         {
           if (jednoznacznaKartoteka != null)
-            return (DataRow) null;
+            return null;
           jednoznacznaKartoteka = row;
         }
       }
@@ -212,23 +212,23 @@ namespace TalroVia.KSeF
         return;
       // The summary row is keyed by kind, header and rate identifier. Importing the same invoice
       // again updates the existing row instead of adding a duplicate.
-      DataBase.Post(DataFunctions.InsertUpdateIfExists("ZESTAWIENIE_VAT", string.Format("RODZAJ = {0} AND ID_NAGLOWEK = {1} AND VAT_IDENTYFIKATOR = '{2}'", (object) rodzaj, idNaglowek, (object) identyfikator), (SetDataRowDelegate) (zestawienieVAT =>
+      DataBase.Post(DataFunctions.InsertUpdateIfExists("ZESTAWIENIE_VAT", string.Format("RODZAJ = {0} AND ID_NAGLOWEK = {1} AND VAT_IDENTYFIKATOR = '{2}'", rodzaj, idNaglowek, identyfikator), zestawienieVAT =>
       {
         zestawienieVAT["ID_NAGLOWEK"] = idNaglowek;
-        zestawienieVAT["RODZAJ"] = (object) rodzaj;
-        zestawienieVAT["VAT_STAWKA"] = (object) stawka;
-        zestawienieVAT["VAT_IDENTYFIKATOR"] = (object) identyfikator;
-        zestawienieVAT["WARTOSC_NETTO_PLN"] = (object) kwotaNetto;
-        zestawienieVAT["WARTOSC_VAT_PLN"] = (object) kwotaVat;
-        zestawienieVAT["WARTOSC_BRUTTO_PLN"] = (object) (kwotaNetto + kwotaVat);
+        zestawienieVAT["RODZAJ"] = rodzaj;
+        zestawienieVAT["VAT_STAWKA"] = stawka;
+        zestawienieVAT["VAT_IDENTYFIKATOR"] = identyfikator;
+        zestawienieVAT["WARTOSC_NETTO_PLN"] = kwotaNetto;
+        zestawienieVAT["WARTOSC_VAT_PLN"] = kwotaVat;
+        zestawienieVAT["WARTOSC_BRUTTO_PLN"] = kwotaNetto + kwotaVat;
         // When a foreign-currency VAT amount is given and differs from the PLN amount, only the
         // currency VAT is stored, and the currency net and gross are left at 0. Otherwise the
         // currency columns copy the PLN ones.
         if (kwotaVatWaluta != new Decimal(0) && kwotaVat != kwotaVatWaluta)
         {
-          zestawienieVAT["WARTOSC_NETTO"] = (object) 0;
-          zestawienieVAT["WARTOSC_VAT"] = (object) kwotaVatWaluta;
-          zestawienieVAT["WARTOSC_BRUTTO"] = (object) 0;
+          zestawienieVAT["WARTOSC_NETTO"] = 0;
+          zestawienieVAT["WARTOSC_VAT"] = kwotaVatWaluta;
+          zestawienieVAT["WARTOSC_BRUTTO"] = 0;
         }
         else
         {
@@ -236,7 +236,7 @@ namespace TalroVia.KSeF
           zestawienieVAT["WARTOSC_VAT"] = zestawienieVAT["WARTOSC_VAT_PLN"];
           zestawienieVAT["WARTOSC_BRUTTO"] = zestawienieVAT["WARTOSC_BRUTTO_PLN"];
         }
-      })));
+      }));
     }
 
     /// <summary>
@@ -309,8 +309,8 @@ namespace TalroVia.KSeF
     private long UstalDokument(XMLParser parser)
     {
       parser.Reset();
-      bool firmaSprzedawca = parser.GetNextPart("Podmiot1") && Utils.OnlyNumbers(parser["NIP"]) == Utils.OnlyNumbers((object) Settings.ReadString("DaneFirmy", "NIP", ""));
-      bool firmaNabywca = parser.GetNextPart("Podmiot2") && Utils.OnlyNumbers(parser["NIP"]) == Utils.OnlyNumbers((object) Settings.ReadString("DaneFirmy", "NIP", ""));
+      bool firmaSprzedawca = parser.GetNextPart("Podmiot1") && Utils.OnlyNumbers(parser["NIP"]) == Utils.OnlyNumbers(Settings.ReadString("DaneFirmy", "NIP", ""));
+      bool firmaNabywca = parser.GetNextPart("Podmiot2") && Utils.OnlyNumbers(parser["NIP"]) == Utils.OnlyNumbers(Settings.ReadString("DaneFirmy", "NIP", ""));
       parser.Reset();
       // The parser is reset so the invoice-level fields are read from the start and not from
       // inside a party section.
@@ -439,17 +439,17 @@ namespace TalroVia.KSeF
     private void PrzepiszPodmioty(DataRow naglowek, DataRow dokument, XMLParser parser)
     {
       parser.Reset();
-      naglowek["FIRMA_NAZWA"] = (object) Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
-      naglowek["FIRMA_ADRES"] = (object) Settings.ReadString("DaneFirmy", "Adres", "");
-      naglowek["FIRMA_NIP"] = (object) Settings.ReadString("DaneFirmy", "NIP", "");
-      naglowek["FIRMA_REGON"] = (object) Settings.ReadString("DaneFirmy", "REGON", "");
-      naglowek["FIRMA_KRS"] = (object) Settings.ReadString("DaneFirmy", "KRS", "");
-      naglowek["FIRMA_KOD"] = (object) Settings.ReadString("DaneFirmy", "Kod", "");
-      naglowek["FIRMA_MIEJSCOWOSC"] = (object) Settings.ReadString("DaneFirmy", "Miejscowosc", "");
-      naglowek["FIRMA_BDO"] = (object) Settings.ReadString("DaneFirmy", "BDO", "");
-      naglowek["FIRMA_EORI"] = (object) Settings.ReadString("DaneFirmy", "EORI", "");
-      naglowek["FIRMA_REX"] = (object) Settings.ReadString("DaneFirmy", "REX", "");
-      naglowek["FIRMA_KAPITAL"] = (object) Settings.ReadString("DaneFirmy", "Kapital", "");
+      naglowek["FIRMA_NAZWA"] = Settings.ReadString("DaneFirmy", "NazwaFirmy", "");
+      naglowek["FIRMA_ADRES"] = Settings.ReadString("DaneFirmy", "Adres", "");
+      naglowek["FIRMA_NIP"] = Settings.ReadString("DaneFirmy", "NIP", "");
+      naglowek["FIRMA_REGON"] = Settings.ReadString("DaneFirmy", "REGON", "");
+      naglowek["FIRMA_KRS"] = Settings.ReadString("DaneFirmy", "KRS", "");
+      naglowek["FIRMA_KOD"] = Settings.ReadString("DaneFirmy", "Kod", "");
+      naglowek["FIRMA_MIEJSCOWOSC"] = Settings.ReadString("DaneFirmy", "Miejscowosc", "");
+      naglowek["FIRMA_BDO"] = Settings.ReadString("DaneFirmy", "BDO", "");
+      naglowek["FIRMA_EORI"] = Settings.ReadString("DaneFirmy", "EORI", "");
+      naglowek["FIRMA_REX"] = Settings.ReadString("DaneFirmy", "REX", "");
+      naglowek["FIRMA_KAPITAL"] = Settings.ReadString("DaneFirmy", "Kapital", "");
       if (Dokument.Sprzedaz(dokument["ID_DOKUMENT"]))
         parser.GetNextPart("Podmiot2");
       if (!Dokument.Sprzedaz(dokument["ID_DOKUMENT"]))
@@ -462,7 +462,7 @@ namespace TalroVia.KSeF
       else
       {
         string nip = Utils.OnlyNumbers(parser["NIP"]);
-        naglowek["PLATNIK_NIP"] = (object) nip;
+        naglowek["PLATNIK_NIP"] = nip;
         naglowek["PLATNIK_NAZWA"] = parser["Nazwa"];
         // The contractor list is loaded once for each instance and reused for every invoice
         // imported through it. The first contractor whose digits-only NIP matches is linked.
@@ -484,47 +484,47 @@ namespace TalroVia.KSeF
       string adres;
       if (this.RozbijAdres(linia1, linia2, out kod, out miejscowosc, out adres))
       {
-        naglowek["PLATNIK_KOD"] = (object) kod;
-        naglowek["PLATNIK_MIEJSCOWOSC"] = (object) miejscowosc;
-        naglowek["PLATNIK_ADRES"] = (object) adres;
+        naglowek["PLATNIK_KOD"] = kod;
+        naglowek["PLATNIK_MIEJSCOWOSC"] = miejscowosc;
+        naglowek["PLATNIK_ADRES"] = adres;
       }
       else if (this.ZnajdzKodMiejscowosc(linia1, out kod, out miejscowosc))
       {
-        naglowek["PLATNIK_KOD"] = (object) kod;
-        naglowek["PLATNIK_MIEJSCOWOSC"] = (object) miejscowosc;
-        naglowek["PLATNIK_ADRES"] = (object) linia2;
+        naglowek["PLATNIK_KOD"] = kod;
+        naglowek["PLATNIK_MIEJSCOWOSC"] = miejscowosc;
+        naglowek["PLATNIK_ADRES"] = linia2;
       }
       else if (this.ZnajdzKodMiejscowosc(linia2, out kod, out miejscowosc))
       {
-        naglowek["PLATNIK_KOD"] = (object) kod;
-        naglowek["PLATNIK_MIEJSCOWOSC"] = (object) miejscowosc;
-        naglowek["PLATNIK_ADRES"] = (object) linia1;
+        naglowek["PLATNIK_KOD"] = kod;
+        naglowek["PLATNIK_MIEJSCOWOSC"] = miejscowosc;
+        naglowek["PLATNIK_ADRES"] = linia1;
       }
       else
       {
         // When no postcode is found in either line, both lines are appended to the payer name so
         // the address text is not lost.
-        naglowek["PLATNIK_NAZWA"] = (object) (naglowek["PLATNIK_NAZWA"]?.ToString() + "\r\n" + linia1 + "\r\n" + linia2);
+        naglowek["PLATNIK_NAZWA"] = naglowek["PLATNIK_NAZWA"]?.ToString() + "\r\n" + linia1 + "\r\n" + linia2;
       }
-      naglowek["PLATNIK_RABAT"] = (object) 0;
-      naglowek["PLATNIK_CENA"] = (object) 0;
-      naglowek["ADRESAT_EMAIL"] = (object) parser["Email"];
+      naglowek["PLATNIK_RABAT"] = 0;
+      naglowek["PLATNIK_CENA"] = 0;
+      naglowek["ADRESAT_EMAIL"] = parser["Email"];
     }
 
     public void PrzepiszWalute(DataRow naglowek, XMLParser parser)
     {
       parser.Reset();
       naglowek["WALUTA_IDENTYFIKATOR"] = parser["KodWaluty"];
-      naglowek["WALUTA_SYMBOL"] = (object) Waluta.SymbolWaluty(parser["KodWaluty"].ToString());
-      naglowek["WALUTA_KURS"] = (object) Utils.ToDecimal(parser["KursWalutyZ"]);
-      naglowek["WALUTA_PRZELICZNIK"] = (object) 1;
+      naglowek["WALUTA_SYMBOL"] = Waluta.SymbolWaluty(parser["KodWaluty"].ToString());
+      naglowek["WALUTA_KURS"] = Utils.ToDecimal(parser["KursWalutyZ"]);
+      naglowek["WALUTA_PRZELICZNIK"] = 1;
       naglowek["WALUTA_KURS_KOREKTA"] = naglowek["WALUTA_KURS"];
       naglowek["WALUTA_PRZELICZNIK_KOREKTA"] = naglowek["WALUTA_PRZELICZNIK"];
       // A zero rate would zero every PLN amount computed from it, so it falls back to 1.
-      if ((double) Utils.ToFloat(naglowek["WALUTA_KURS"]) == 0.0)
-        naglowek["WALUTA_KURS"] = (object) 1;
-      if ((double) Utils.ToFloat(naglowek["WALUTA_KURS_KOREKTA"]) == 0.0)
-        naglowek["WALUTA_KURS_KOREKTA"] = (object) 1;
+      if (Utils.ToFloat(naglowek["WALUTA_KURS"]) == 0.0)
+        naglowek["WALUTA_KURS"] = 1;
+      if (Utils.ToFloat(naglowek["WALUTA_KURS_KOREKTA"]) == 0.0)
+        naglowek["WALUTA_KURS_KOREKTA"] = 1;
       // The rate is fetched from the NBP table A only for a non-PLN currency whose rate is still
       // 1. A missing or zero KursWalutyZ was turned into 1 just above. The date used is the
       // working day before the issue date. If no rate comes back, the value 1 is kept.
@@ -534,8 +534,8 @@ namespace TalroVia.KSeF
       RateA rateA = new REST().NBPA(date, naglowek["WALUTA_IDENTYFIKATOR"].ToString());
       if (rateA == null)
         return;
-      naglowek["WALUTA_KURS"] = (object) rateA.Mid;
-      naglowek["WALUTA_DATA"] = (object) date;
+      naglowek["WALUTA_KURS"] = rateA.Mid;
+      naglowek["WALUTA_DATA"] = date;
     }
 
     /// <summary>
@@ -554,7 +554,7 @@ namespace TalroVia.KSeF
           str += "\r\n";
         str += parser["StopkaFaktury"];
       }
-      naglowek["UWAGI"] = (object) str;
+      naglowek["UWAGI"] = str;
     }
 
     private void ImportFA3(string dane, string KSeFNumber, string invoiceHash)
@@ -569,12 +569,12 @@ namespace TalroVia.KSeF
       // The header is looked up by reference number, so importing the same invoice twice updates
       // the existing header. An empty or null number matches no existing row and always inserts a
       // new one. Quotes are doubled because the value is placed directly into the filter text.
-      DataRow naglowek1 = DataFunctions.InsertUpdateIfExists("NAGLOWEK", "NOT KSEF_REFERENCE_NUMBER IS NULL AND KSEF_REFERENCE_NUMBER <> '' AND KSEF_REFERENCE_NUMBER = '" + (KSeFNumber ?? "").Replace("'", "''") + "'", (SetDataRowDelegate) (naglowek =>
+      DataRow naglowek1 = DataFunctions.InsertUpdateIfExists("NAGLOWEK", "NOT KSEF_REFERENCE_NUMBER IS NULL AND KSEF_REFERENCE_NUMBER <> '' AND KSEF_REFERENCE_NUMBER = '" + (KSeFNumber ?? "").Replace("'", "''") + "'", naglowek =>
       {
-        naglowek["KSEF_REFERENCE_NUMBER"] = (object) KSeFNumber;
-        naglowek["STATUS_KSEF"] = (object) 200;
-        naglowek["KSEF_HASH"] = (object) invoiceHash;
-        naglowek["WYSLANY_DO_KSEF"] = (object) true;
+        naglowek["KSEF_REFERENCE_NUMBER"] = KSeFNumber;
+        naglowek["STATUS_KSEF"] = 200;
+        naglowek["KSEF_HASH"] = invoiceHash;
+        naglowek["WYSLANY_DO_KSEF"] = true;
         this.PrzepiszDokument(naglowek, dokument);
         this.PrzepiszPodmioty(naglowek, dokument, parser);
         parser.Reset();
@@ -588,7 +588,7 @@ namespace TalroVia.KSeF
         else
           naglowek["MIEJSCE_WYSTAWIENIA"] = naglowek["FIRMA_MIEJSCOWOSC"];
         naglowek["NUMER"] = parser["P_2"];
-        naglowek["RABAT_OD_WARTOSCI"] = (object) true;
+        naglowek["RABAT_OD_WARTOSCI"] = true;
         if (parser["P_6"].ToString() != "")
           naglowek["DATA_SPRZEDAZY"] = parser["P_6"];
         else
@@ -606,12 +606,12 @@ namespace TalroVia.KSeF
         }
         // The payment fields below are read from the Platnosc section when it exists.
         parser.GetNextPart("Platnosc");
-        naglowek["ZAPLACONO"] = (object) Utils.ToBool(parser["Zaplacono"]);
+        naglowek["ZAPLACONO"] = Utils.ToBool(parser["Zaplacono"]);
         naglowek["ROZLICZONY"] = naglowek["ZAPLACONO"];
         if (Utils.ToBool(naglowek["ROZLICZONY"]))
         {
           if (parser["DataZaplaty"] != "")
-            naglowek["DATA_ROZLICZENIA"] = (object) Utils.ToDateString(parser["DataZaplaty"]);
+            naglowek["DATA_ROZLICZENIA"] = Utils.ToDateString(parser["DataZaplaty"]);
           else
             naglowek["DATA_ROZLICZENIA"] = naglowek["DATA_WYSTAWIENIA"];
         }
@@ -621,39 +621,39 @@ namespace TalroVia.KSeF
         // leaves the method unset.
         if (Utils.ToBool(parser["PlatnoscInna"]))
         {
-          naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) parser["OpisPlatnosci"];
+          naglowek["PLATNOSC_IDENTYFIKATOR"] = parser["OpisPlatnosci"];
         }
         else
         {
           switch (Utils.ToInt(parser["FormaPlatnosci"]))
           {
             case 1:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Gotówka";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Gotówka";
               break;
             case 2:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Karta";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Karta";
               break;
             case 3:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Bon";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Bon";
               break;
             case 4:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Czek";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Czek";
               break;
             case 5:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Kredyt";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Kredyt";
               break;
             case 6:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Przelew";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Przelew";
               break;
             case 7:
-              naglowek["PLATNOSC_IDENTYFIKATOR"] = (object) "Mobilna";
+              naglowek["PLATNOSC_IDENTYFIKATOR"] = "Mobilna";
               break;
           }
         }
         parser.Reset();
         if (parser.GetNextPart("RachunekBankowy"))
         {
-          naglowek["KONTO"] = (object) Utils.FormatIBAN(parser["NrRB"].ToString());
+          naglowek["KONTO"] = Utils.FormatIBAN(parser["NrRB"].ToString());
           naglowek["SWIFT"] = parser["SWIFT"];
           naglowek["BANK"] = parser["NazwaBanku"];
         }
@@ -662,28 +662,28 @@ namespace TalroVia.KSeF
           naglowek["DATA_TERMIN"] = parser["Termin"];
         parser.Reset();
         this.PrzepiszUwagi(naglowek, parser);
-      }));
+      });
       parser.Reset();
       // The net total adds rates 1 to 4 with the zero-rated and exempt amounts, and the VAT total
       // adds rates 1 to 4. PLN values are the currency
       // amounts times the rate, so with a rate of 1 they are equal.
-      naglowek1["SUMA_NETTO"] = (object) (Utils.ToDecimal(parser["P_13_1"]) + Utils.ToDecimal(parser["P_13_2"]) + Utils.ToDecimal(parser["P_13_3"]) + Utils.ToDecimal(parser["P_13_4"]) + Utils.ToDecimal(parser["P_13_6_1"]) + Utils.ToDecimal(parser["P_13_6_2"]) + Utils.ToDecimal(parser["P_13_6_3"]) + Utils.ToDecimal(parser["P_13_7"]));
-      naglowek1["SUMA_VAT"] = (object) (Utils.ToDecimal(parser["P_14_1"]) + Utils.ToDecimal(parser["P_14_2"]) + Utils.ToDecimal(parser["P_14_3"]) + Utils.ToDecimal(parser["P_14_4"]));
-      naglowek1["SUMA_BRUTTO"] = (object) Utils.ToDecimal(parser["P_15"]);
-      naglowek1["SUMA_NETTO_PLN"] = (object) (Utils.ToDecimal(naglowek1["SUMA_NETTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
-      naglowek1["SUMA_VAT_PLN"] = (object) (Utils.ToDecimal(naglowek1["SUMA_VAT"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
-      naglowek1["SUMA_BRUTTO_PLN"] = (object) (Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
+      naglowek1["SUMA_NETTO"] = Utils.ToDecimal(parser["P_13_1"]) + Utils.ToDecimal(parser["P_13_2"]) + Utils.ToDecimal(parser["P_13_3"]) + Utils.ToDecimal(parser["P_13_4"]) + Utils.ToDecimal(parser["P_13_6_1"]) + Utils.ToDecimal(parser["P_13_6_2"]) + Utils.ToDecimal(parser["P_13_6_3"]) + Utils.ToDecimal(parser["P_13_7"]);
+      naglowek1["SUMA_VAT"] = Utils.ToDecimal(parser["P_14_1"]) + Utils.ToDecimal(parser["P_14_2"]) + Utils.ToDecimal(parser["P_14_3"]) + Utils.ToDecimal(parser["P_14_4"]);
+      naglowek1["SUMA_BRUTTO"] = Utils.ToDecimal(parser["P_15"]);
+      naglowek1["SUMA_NETTO_PLN"] = Utils.ToDecimal(naglowek1["SUMA_NETTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
+      naglowek1["SUMA_VAT_PLN"] = Utils.ToDecimal(naglowek1["SUMA_VAT"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
+      naglowek1["SUMA_BRUTTO_PLN"] = Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
       parser.Reset();
       // When DoZaplaty is missing or zero, the amount due falls back to the gross total.
       if (Utils.ToDecimal(parser["DoZaplaty"]) != new Decimal(0))
       {
-        naglowek1["DO_ZAPLATY"] = (object) Utils.ToDecimal(parser["DoZaplaty"]);
-        naglowek1["DO_ZAPLATY_PLN"] = (object) (Utils.ToDecimal(parser["DoZaplaty"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
+        naglowek1["DO_ZAPLATY"] = Utils.ToDecimal(parser["DoZaplaty"]);
+        naglowek1["DO_ZAPLATY_PLN"] = Utils.ToDecimal(parser["DoZaplaty"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
       }
       else
       {
-        naglowek1["DO_ZAPLATY"] = (object) Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]);
-        naglowek1["DO_ZAPLATY_PLN"] = (object) (Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
+        naglowek1["DO_ZAPLATY"] = Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]);
+        naglowek1["DO_ZAPLATY_PLN"] = Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
       }
       // A settled invoice is recorded as fully paid. An unsettled one has the full amount still
       // outstanding.
@@ -691,13 +691,13 @@ namespace TalroVia.KSeF
       {
         naglowek1["KWOTA_ZAPLACONO"] = naglowek1["DO_ZAPLATY"];
         naglowek1["KWOTA_ZAPLACONO_PLN"] = naglowek1["DO_ZAPLATY_PLN"];
-        naglowek1["KWOTA_POZOSTALO"] = (object) 0;
-        naglowek1["KWOTA_POZOSTALO_PLN"] = (object) 0;
+        naglowek1["KWOTA_POZOSTALO"] = 0;
+        naglowek1["KWOTA_POZOSTALO_PLN"] = 0;
       }
       else
       {
-        naglowek1["KWOTA_ZAPLACONO"] = (object) 0;
-        naglowek1["KWOTA_ZAPLACONO_PLN"] = (object) 0;
+        naglowek1["KWOTA_ZAPLACONO"] = 0;
+        naglowek1["KWOTA_ZAPLACONO_PLN"] = 0;
         naglowek1["KWOTA_POZOSTALO"] = naglowek1["DO_ZAPLATY"];
         naglowek1["KWOTA_POZOSTALO_PLN"] = naglowek1["DO_ZAPLATY_PLN"];
       }
@@ -706,13 +706,13 @@ namespace TalroVia.KSeF
         naglowek1["ZALICZKA"] = naglowek1["DO_ZAPLATY"];
         naglowek1["ZALICZKA_PLN"] = naglowek1["DO_ZAPLATY_PLN"];
       }
-      naglowek1["POTRACENIA"] = (object) 0;
+      naglowek1["POTRACENIA"] = 0;
       parser.Reset();
       // WYLICZANIE is 1 when net unit prices (P_9A) are present and 2 otherwise.
       if (parser["P_9A"] != "")
-        naglowek1["WYLICZANIE"] = (object) 1;
+        naglowek1["WYLICZANIE"] = 1;
       else
-        naglowek1["WYLICZANIE"] = (object) 2;
+        naglowek1["WYLICZANIE"] = 2;
       KalkulatorCen kalkulatorCen = new KalkulatorCen();
       // The header is posted before the lines so that its ID_NAGLOWEK is available to them.
       DataBase.Post(naglowek1);
@@ -723,7 +723,7 @@ namespace TalroVia.KSeF
       DataBase.Delete("POZYCJA", string.Format("ID_NAGLOWEK = {0}", naglowek1["ID_NAGLOWEK"]));
       while (parser.GetNextPart("FaWiersz"))
       {
-        DataBase.Post(DataBase.Insert("POZYCJA", (SetDataRowDelegate) (pozycja =>
+        DataBase.Post(DataBase.Insert("POZYCJA", pozycja =>
         {
           // Every matched stock card is collected so stock levels can be recalculated after the
           // import.
@@ -731,29 +731,29 @@ namespace TalroVia.KSeF
           if (idKartoteki != 0L)
             kartoteki.Add(idKartoteki);
           pozycja["ID_NAGLOWEK"] = naglowek1["ID_NAGLOWEK"];
-          pozycja["ID_KARTOTEKA"] = (object) idKartoteki;
+          pozycja["ID_KARTOTEKA"] = idKartoteki;
           pozycja["LP"] = parser["NrWierszaFa"];
-          pozycja["MNOZNIK"] = (object) Utils.ToInt(naglowek1["MNOZNIK"]);
+          pozycja["MNOZNIK"] = Utils.ToInt(naglowek1["MNOZNIK"]);
           pozycja["NAZWA"] = parser["P_7"];
           pozycja["KOD"] = parser["Indeks"];
           pozycja["GTIN"] = parser["GTIN"];
-          pozycja["PKWIU"] = (object) (parser["PKWiU"] + " " + parser["CN"]).Trim();
+          pozycja["PKWIU"] = (parser["PKWiU"] + " " + parser["CN"]).Trim();
           if (pozycja.Table.Columns.Contains("PKOB"))
             pozycja["PKOB"] = parser["PKOB"];
           pozycja["JM_IDENTYFIKATOR"] = parser["P_8A"];
-          pozycja["VAT_IDENTYFIKATOR"] = (object) this.VATIdentyfikator(parser["P_12"]);
-          pozycja["VAT_STAWKA"] = (object) this.VATStawka(parser["P_12"]);
-          pozycja["ILOSC"] = (object) Utils.ToDecimal(parser["P_8B"]);
-          pozycja["ROZNICOWA"] = (object) false;
+          pozycja["VAT_IDENTYFIKATOR"] = this.VATIdentyfikator(parser["P_12"]);
+          pozycja["VAT_STAWKA"] = this.VATStawka(parser["P_12"]);
+          pozycja["ILOSC"] = Utils.ToDecimal(parser["P_8B"]);
+          pozycja["ROZNICOWA"] = false;
           if (parser["P_9A"] != "")
           {
-            pozycja["CENA"] = (object) Utils.ToDecimal(parser["P_9A"]);
-            pozycja["CENA_BRUTTO"] = (object) kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(parser["P_9A"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+            pozycja["CENA"] = Utils.ToDecimal(parser["P_9A"]);
+            pozycja["CENA_BRUTTO"] = kalkulatorCen.ObliczBruttoOdNetto(Utils.ToDecimal(parser["P_9A"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
           }
           else if (parser["P_9B"] != "")
           {
-            pozycja["CENA_BRUTTO"] = (object) Utils.ToDecimal(parser["P_9B"]);
-            pozycja["CENA"] = (object) kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(parser["P_9B"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+            pozycja["CENA_BRUTTO"] = Utils.ToDecimal(parser["P_9B"]);
+            pozycja["CENA"] = kalkulatorCen.ObliczNettoOdBrutto(Utils.ToDecimal(parser["P_9B"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
           }
           int znak = 1;
           // On a correction, a line with StanPrzed = 1 is the "before" state. It gets the opposite
@@ -763,33 +763,33 @@ namespace TalroVia.KSeF
           {
             if (Utils.ToInt(parser["StanPrzed"]) == 1)
             {
-              pozycja["MNOZNIK"] = (object) -Utils.ToInt(pozycja["MNOZNIK"]);
+              pozycja["MNOZNIK"] = -Utils.ToInt(pozycja["MNOZNIK"]);
               znak = -1;
             }
             else
-              pozycja["ROZNICOWA"] = (object) true;
+              pozycja["ROZNICOWA"] = true;
           }
-          pozycja["WARTOSC_NETTO"] = (object) (Utils.ToDecimal(parser["P_11"]) * (Decimal) znak);
-          pozycja["WARTOSC_VAT"] = (object) (Utils.ToDecimal(parser["P_11Vat"]) * (Decimal) znak);
-          pozycja["WARTOSC_BRUTTO"] = (object) (Utils.ToDecimal(parser["P_11A"]) * (Decimal) znak);
+          pozycja["WARTOSC_NETTO"] = Utils.ToDecimal(parser["P_11"]) * znak;
+          pozycja["WARTOSC_VAT"] = Utils.ToDecimal(parser["P_11Vat"]) * znak;
+          pozycja["WARTOSC_BRUTTO"] = Utils.ToDecimal(parser["P_11A"]) * znak;
           // When VAT is missing but net or gross is known and the rate is above 0, the VAT is
           // computed from that value. Net is tried before gross.
           if (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) != new Decimal(0) && Utils.ToDecimal(pozycja["WARTOSC_VAT"]) == new Decimal(0) && Utils.ToDecimal(pozycja["VAT_STAWKA"]) > new Decimal(0))
-            pozycja["WARTOSC_VAT"] = (object) kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+            pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdNetto(Utils.ToDecimal(pozycja["WARTOSC_NETTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
           else if (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) != new Decimal(0) && Utils.ToDecimal(pozycja["WARTOSC_VAT"]) == new Decimal(0) && Utils.ToDecimal(pozycja["VAT_STAWKA"]) > new Decimal(0))
-            pozycja["WARTOSC_VAT"] = (object) kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
+            pozycja["WARTOSC_VAT"] = kalkulatorCen.ObliczVATOdBrutto(Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]), Utils.ToDecimal(pozycja["VAT_STAWKA"]), 2);
           // A missing net or gross value is then filled from the other one and the VAT.
           if (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) != new Decimal(0) && Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) == new Decimal(0))
-            pozycja["WARTOSC_BRUTTO"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) + Utils.ToDecimal(pozycja["WARTOSC_VAT"]));
+            pozycja["WARTOSC_BRUTTO"] = Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) + Utils.ToDecimal(pozycja["WARTOSC_VAT"]);
           else if (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) == new Decimal(0) && Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) != new Decimal(0))
-            pozycja["WARTOSC_NETTO"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) - Utils.ToDecimal(pozycja["WARTOSC_VAT"]));
-          pozycja["WARTOSC_NETTO_PLN"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
-          pozycja["WARTOSC_VAT_PLN"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_VAT"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
-          pozycja["WARTOSC_BRUTTO_PLN"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]));
+            pozycja["WARTOSC_NETTO"] = Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) - Utils.ToDecimal(pozycja["WARTOSC_VAT"]);
+          pozycja["WARTOSC_NETTO_PLN"] = Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
+          pozycja["WARTOSC_VAT_PLN"] = Utils.ToDecimal(pozycja["WARTOSC_VAT"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
+          pozycja["WARTOSC_BRUTTO_PLN"] = Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) * Utils.ToDecimal(naglowek1["WALUTA_KURS"]);
           if (parser["GTU"] != "")
-            pozycja["GTU"] = (object) Faktura.GTU.Symbol(parser["GTU"].ToString());
+            pozycja["GTU"] = Faktura.GTU.Symbol(parser["GTU"].ToString());
           if (parser["Procedura"] != "")
-            pozycja["PROCEDURA"] = (object) Procedura.Symbol(parser["Procedura"].ToString());
+            pozycja["PROCEDURA"] = Procedura.Symbol(parser["Procedura"].ToString());
           // Each line sets one bit for its GTU and one for its procedure code, so the header ends
           // up holding the union over all lines. An unset code converts to 0 and sets bit 0. For
           // example, lines with codes 0, 3 and 3 give 1 | 8 | 8 = 9.
@@ -802,33 +802,33 @@ namespace TalroVia.KSeF
             // zero denominator would divide by zero, so that case is recorded as a full 100%
             // discount.
             if (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) + Utils.ToDecimal(parser["P_10"]) != new Decimal(0))
-              pozycja["RABAT"] = (object) (new Decimal(100) - Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) * new Decimal(100) / (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) + Utils.ToDecimal(parser["P_10"])));
+              pozycja["RABAT"] = new Decimal(100) - Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) * new Decimal(100) / (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) + Utils.ToDecimal(parser["P_10"]));
             else
-              pozycja["RABAT"] = (object) 100;
+              pozycja["RABAT"] = 100;
           }
           else if (parser["P_9B"] != "" && parser["P_10"] != "")
           {
             // This branch works the same way on gross values, because the price was given gross
             // (P_9B) rather than net.
             if (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) + Utils.ToDecimal(parser["P_10"]) != new Decimal(0))
-              pozycja["RABAT"] = (object) (new Decimal(100) - Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) * new Decimal(100) / (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) + Utils.ToDecimal(parser["P_10"])));
+              pozycja["RABAT"] = new Decimal(100) - Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) * new Decimal(100) / (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) + Utils.ToDecimal(parser["P_10"]));
             else
-              pozycja["RABAT"] = (object) 100;
+              pozycja["RABAT"] = 100;
           }
           // A unit price read from P_9A or P_9B has already been set above, so the method returns
           // here. Only when neither price is present and ILOSC is not 0 is the price derived from
           // the value divided by ILOSC.
           if (!(parser["P_9A"] == "") || !(parser["P_9B"] == "") || Utils.ToDecimal(pozycja["ILOSC"]) == new Decimal(0))
             return;
-          pozycja["CENA"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) / Utils.ToDecimal(pozycja["ILOSC"]));
-          pozycja["CENA_BRUTTO"] = (object) (Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) / Utils.ToDecimal(pozycja["ILOSC"]));
-        })));
+          pozycja["CENA"] = Utils.ToDecimal(pozycja["WARTOSC_NETTO"]) / Utils.ToDecimal(pozycja["ILOSC"]);
+          pozycja["CENA_BRUTTO"] = Utils.ToDecimal(pozycja["WARTOSC_BRUTTO"]) / Utils.ToDecimal(pozycja["ILOSC"]);
+        }));
       }
       // The GTU and procedure bitmasks are only known after all lines are inserted, so the header
       // is posted a second time.
       naglowek1.BeginEdit();
-      naglowek1["GTU"] = (object) gtu;
-      naglowek1["PROCEDURA"] = (object) procedura;
+      naglowek1["GTU"] = gtu;
+      naglowek1["PROCEDURA"] = procedura;
       DataBase.Post(naglowek1);
       parser.Reset();
       this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(23), "23%", parser["P_13_1"], parser["P_14_1"], parser["P_14_1W"]);
@@ -837,9 +837,9 @@ namespace TalroVia.KSeF
       this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(4), "4%", parser["P_13_4"], parser["P_14_4"], parser["P_14_4W"]);
       // All three zero-rate fields (P_13_6_1 to P_13_6_3) are combined into a single 0% summary
       // row.
-      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "0%", (object) (Utils.ToDecimal(parser["P_13_6_1"]) + Utils.ToDecimal(parser["P_13_6_2"]) + Utils.ToDecimal(parser["P_13_6_3"])), (object) 0, (object) 0);
-      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "zw.", parser["P_13_7"], (object) 0, (object) 0);
-      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "o.o.", parser["P_13_10"], (object) 0, (object) 0);
+      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "0%", Utils.ToDecimal(parser["P_13_6_1"]) + Utils.ToDecimal(parser["P_13_6_2"]) + Utils.ToDecimal(parser["P_13_6_3"]), 0, 0);
+      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "zw.", parser["P_13_7"], 0, 0);
+      this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 1, new Decimal(0), "o.o.", parser["P_13_10"], 0, 0);
       if (Dokument.Korekta(naglowek1["ID_DOKUMENT"]) || Dokument.Zaliczka(naglowek1["ID_DOKUMENT"]) || Dokument.Koncowa(naglowek1["ID_DOKUMENT"]))
       {
         Decimal roznicaNetto = 0M;
@@ -893,35 +893,35 @@ namespace TalroVia.KSeF
         naglowek1.BeginEdit();
         if (Dokument.Korekta(naglowek1["ID_DOKUMENT"]))
         {
-          naglowek1["ROZNICA_NETTO"] = (object) roznicaNetto;
-          naglowek1["ROZNICA_VAT"] = (object) roznicaVat;
-          naglowek1["ROZNICA_BRUTTO"] = (object) roznicaBrutto;
-          naglowek1["ROZNICA_NETTO_PLN"] = (object) roznicaNettoPln;
-          naglowek1["ROZNICA_VAT_PLN"] = (object) roznicaVatPln;
-          naglowek1["ROZNICA_BRUTTO_PLN"] = (object) roznicaBruttoPln;
-          naglowek1["PRZED_NETTO"] = (object) przedNetto;
-          naglowek1["PRZED_VAT"] = (object) przedVat;
-          naglowek1["PRZED_BRUTTO"] = (object) przedBrutto;
-          naglowek1["PRZED_NETTO_PLN"] = (object) przedNettoPln;
-          naglowek1["PRZED_VAT_PLN"] = (object) przedVatPln;
-          naglowek1["PRZED_BRUTTO_PLN"] = (object) przedBruttoPln;
+          naglowek1["ROZNICA_NETTO"] = roznicaNetto;
+          naglowek1["ROZNICA_VAT"] = roznicaVat;
+          naglowek1["ROZNICA_BRUTTO"] = roznicaBrutto;
+          naglowek1["ROZNICA_NETTO_PLN"] = roznicaNettoPln;
+          naglowek1["ROZNICA_VAT_PLN"] = roznicaVatPln;
+          naglowek1["ROZNICA_BRUTTO_PLN"] = roznicaBruttoPln;
+          naglowek1["PRZED_NETTO"] = przedNetto;
+          naglowek1["PRZED_VAT"] = przedVat;
+          naglowek1["PRZED_BRUTTO"] = przedBrutto;
+          naglowek1["PRZED_NETTO_PLN"] = przedNettoPln;
+          naglowek1["PRZED_VAT_PLN"] = przedVatPln;
+          naglowek1["PRZED_BRUTTO_PLN"] = przedBruttoPln;
         }
         else
         {
-          naglowek1["SUMA_NETTO_PRZED"] = (object) sumaNetto;
-          naglowek1["SUMA_VAT_PRZED"] = (object) sumaVat;
-          naglowek1["SUMA_BRUTTO_PRZED"] = (object) sumaBrutto;
-          naglowek1["SUMA_NETTO_PRZED_PLN"] = (object) sumaNettoPln;
-          naglowek1["SUMA_VAT_PRZED_PLN"] = (object) sumaVatPln;
-          naglowek1["SUMA_BRUTTO_PRZED_PLN"] = (object) sumaBruttoPln;
+          naglowek1["SUMA_NETTO_PRZED"] = sumaNetto;
+          naglowek1["SUMA_VAT_PRZED"] = sumaVat;
+          naglowek1["SUMA_BRUTTO_PRZED"] = sumaBrutto;
+          naglowek1["SUMA_NETTO_PRZED_PLN"] = sumaNettoPln;
+          naglowek1["SUMA_VAT_PRZED_PLN"] = sumaVatPln;
+          naglowek1["SUMA_BRUTTO_PRZED_PLN"] = sumaBruttoPln;
         }
         if (Dokument.Koncowa(naglowek1["ID_DOKUMENT"]))
         {
           // For a final invoice, the advance equals everything invoiced across all lines minus
           // what this invoice itself totals. For example, SUMA_BRUTTO_PRZED 1000 and SUMA_BRUTTO
           // 600 give an advance of 400.
-          naglowek1["ZALICZKA"] = (object) (Utils.ToDecimal(naglowek1["SUMA_BRUTTO_PRZED"]) - Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]));
-          naglowek1["ZALICZKA_PLN"] = (object) (Utils.ToDecimal(naglowek1["SUMA_BRUTTO_PRZED_PLN"]) - Utils.ToDecimal(naglowek1["SUMA_BRUTTO_PLN"]));
+          naglowek1["ZALICZKA"] = Utils.ToDecimal(naglowek1["SUMA_BRUTTO_PRZED"]) - Utils.ToDecimal(naglowek1["SUMA_BRUTTO"]);
+          naglowek1["ZALICZKA_PLN"] = Utils.ToDecimal(naglowek1["SUMA_BRUTTO_PRZED_PLN"]) - Utils.ToDecimal(naglowek1["SUMA_BRUTTO_PLN"]);
         }
         DataBase.Post(naglowek1);
         if (Dokument.Zaliczka(naglowek1["ID_DOKUMENT"]) || Dokument.Koncowa(naglowek1["ID_DOKUMENT"]))
@@ -929,7 +929,7 @@ namespace TalroVia.KSeF
           // The VAT summary for advance and final invoices (kind 4) is rebuilt from the stored
           // lines, grouped by rate. The stored rate is written as it is.
           foreach (DataRow row in DataBase.Select("VAT_IDENTYFIKATOR, VAT_STAWKA, SUM(WARTOSC_NETTO_PLN) AS NETTO_PLN, SUM(WARTOSC_VAT_PLN) AS VAT_PLN, SUM(WARTOSC_VAT) AS VAT", "POZYCJA", string.Format("ID_NAGLOWEK = {0}", naglowek1["ID_NAGLOWEK"]), "", "VAT_IDENTYFIKATOR, VAT_STAWKA", 0, 0).Rows)
-            this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 4, Utils.ToDecimal(row["VAT_STAWKA"]), row["VAT_IDENTYFIKATOR"].ToString(), (object) Utils.ToDecimal(row["NETTO_PLN"]), (object) Utils.ToDecimal(row["VAT_PLN"]), (object) Utils.ToDecimal(row["VAT"]));
+            this.DodajZestawienieVAT(naglowek1["ID_NAGLOWEK"], 4, Utils.ToDecimal(row["VAT_STAWKA"]), row["VAT_IDENTYFIKATOR"].ToString(), Utils.ToDecimal(row["NETTO_PLN"]), Utils.ToDecimal(row["VAT_PLN"]), Utils.ToDecimal(row["VAT"]));
         }
       }
       parser.Reset();
@@ -937,10 +937,10 @@ namespace TalroVia.KSeF
       DataBase.Delete("DODATKOWY_OPIS", string.Format("ID_NAGLOWEK = {0}", naglowek1["ID_NAGLOWEK"]));
       while (parser.GetNextPart("DodatkowyOpis"))
       {
-        DataRow row = DataBase.Insert("DODATKOWY_OPIS", (SetDataRowDelegate) null);
+        DataRow row = DataBase.Insert("DODATKOWY_OPIS", null);
         row["ID_NAGLOWEK"] = naglowek1["ID_NAGLOWEK"];
         if (parser["NrWiersza"] != null)
-          row["LP"] = (object) Utils.ToInt(parser["NrWiersza"]);
+          row["LP"] = Utils.ToInt(parser["NrWiersza"]);
         row["KLUCZ"] = parser["Klucz"];
         row["WARTOSC"] = parser["Wartosc"];
         DataBase.Post(row);
