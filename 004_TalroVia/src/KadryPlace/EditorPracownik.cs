@@ -148,7 +148,7 @@ namespace TalroVia.KadryPlace
                 // Looks up the postcode through a REST call. Address fields change only when a
                 // city comes back, so an unknown code keeps what the user typed.
                 PostCode postcode = new REST().PostCode(editorField.Value.ToString());
-                if ((object)postcode != null && Utils.ToString(postcode.City) != "")
+                if (postcode != null && Utils.ToString(postcode.City) != "")
                 {
                     if (editorField.ColumnName == "KOD_POCZTOWY")
                     {
