@@ -2093,7 +2093,7 @@ namespace TalroVia.KadryPlace
                 // is rounded to whole units after that deduction.
                 wyplata["ZALICZKA_PODATEK"].Value = zaliczka;
 
-                zaliczka = (decimal)Utils.Round(zaliczka - wyplata["ODLICZENIE_SKLADKI_ZDROWOTNEJ"].AsDecimal);
+                zaliczka = Utils.Round(zaliczka - wyplata["ODLICZENIE_SKLADKI_ZDROWOTNEJ"].AsDecimal);
 
                 if (zaliczka < 0)
                     zaliczka = 0;
