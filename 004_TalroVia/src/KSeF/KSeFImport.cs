@@ -19,16 +19,16 @@ namespace TalroVia.KSeF
     /// </summary>
     private long IdKartoteki(string nazwa, string kod, string gtin)
     {
-      string str = "";
+      string warunek = "";
       if (nazwa != "")
-        str = DataFunctions.Or(str, DataFunctions.WhereEquals("NAZWA", nazwa));
+        warunek = DataFunctions.Or(warunek, DataFunctions.WhereEquals("NAZWA", nazwa));
       if (kod != "")
-        str = DataFunctions.Or(str, DataFunctions.WhereEquals("KOD", kod));
+        warunek = DataFunctions.Or(warunek, DataFunctions.WhereEquals("KOD", kod));
       if (gtin != "")
-        str = DataFunctions.Or(str, DataFunctions.WhereEquals("GTIN", gtin));
-      if (str == "")
+        warunek = DataFunctions.Or(warunek, DataFunctions.WhereEquals("GTIN", gtin));
+      if (warunek == "")
         return 0;
-      DataTable dataTable = DataBase.Select("ID_KARTOTEKA, NAZWA, KOD, GTIN", "KARTOTEKA", str, "", "", 0, 0);
+      DataTable dataTable = DataBase.Select("ID_KARTOTEKA, NAZWA, KOD, GTIN", "KARTOTEKA", warunek, "", "", 0, 0);
       DataRow kartoteka = this.WybierzKartoteke(dataTable, nazwa, kod, gtin);
       if (kartoteka != null)
         return Utils.ToLong(kartoteka["ID_KARTOTEKA"]);
@@ -544,17 +544,17 @@ namespace TalroVia.KSeF
     /// </summary>
     public void PrzepiszUwagi(DataRow naglowek, XMLParser parser)
     {
-      string str = "";
+      string uwagi = "";
       parser.Reset();
       parser.GetNextPart("Stopka");
       parser.Back();
       while (parser.GetNextPart("Informacje"))
       {
-        if (str.Length > 0)
-          str += "\r\n";
-        str += parser["StopkaFaktury"];
+        if (uwagi.Length > 0)
+          uwagi += "\r\n";
+        uwagi += parser["StopkaFaktury"];
       }
-      naglowek["UWAGI"] = str;
+      naglowek["UWAGI"] = uwagi;
     }
 
     private void ImportFA3(string dane, string KSeFNumber, string invoiceHash)
