@@ -214,17 +214,17 @@ namespace TalroVia.Ksiegowosc
             // The duplicate search skips this record's own Id. Without that, editing an existing
             // entry would always find itself as a duplicate. Only the year of the sale date is
             // compared, so the same number in a different year passes.
-            string str = DataFunctions.And("ID_VATSPRZEDAZ <> " + base.Id.ToString(), DataFunctions.WhereEquals("NUMER", base["NUMER"].AsString), string.Format("YEAR(DATA_SPRZEDAZY) = {0}", base["DATA_SPRZEDAZY"].AsDateTime.Year));
+            string filter = DataFunctions.And("ID_VATSPRZEDAZ <> " + base.Id.ToString(), DataFunctions.WhereEquals("NUMER", base["NUMER"].AsString), string.Format("YEAR(DATA_SPRZEDAZY) = {0}", base["DATA_SPRZEDAZY"].AsDateTime.Year));
 
             // When a tax number is present, a duplicate must also match it. Without a tax number,
             // any entry with the same invoice number in that year counts.
             if (!string.IsNullOrWhiteSpace(base["NIP"].AsString))
             {
-                str = DataFunctions.And(str, DataFunctions.WhereEquals("NIP", base["NIP"].AsString));
+                filter = DataFunctions.And(filter, DataFunctions.WhereEquals("NIP", base["NIP"].AsString));
             }
 
             // A duplicate only warns. The user can still save by answering yes.
-            if (DataBase.TopSelect("*", "VATSPRZEDAZ", str, "", "")!=null && !Controller.QuestionYesNo("Wpis o takim numerze faktury istnieje już w rejestrze VAT sprzedaży w tym roku. Czy mimo to zapisać dokument?"))
+            if (DataBase.TopSelect("*", "VATSPRZEDAZ", filter, "", "")!=null && !Controller.QuestionYesNo("Wpis o takim numerze faktury istnieje już w rejestrze VAT sprzedaży w tym roku. Czy mimo to zapisać dokument?"))
             {
                 message = "Zapis anulowano.";
                 return false;
