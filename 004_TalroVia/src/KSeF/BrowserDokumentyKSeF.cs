@@ -241,16 +241,16 @@ namespace TalroVia.KSeF
 					// minuty".
 					if (delay > 60)
 					{
-						string str;
+						string czas;
 						if (delay > 120)
 						{
-							str = (delay / 60).ToString() + " minuty";
+							czas = (delay / 60).ToString() + " minuty";
 						}
 						else
 						{
-							str = delay.ToString() + " sekund";
+							czas = delay.ToString() + " sekund";
 						}
-						if (Controller.QuestionYesNo("Z uwagi na limity możliwość pobierania dokumentów została zablokowana przez KSeF na " + str + ". Czy chcesz przerwać dalsze pobieranie?"))
+						if (Controller.QuestionYesNo("Z uwagi na limity możliwość pobierania dokumentów została zablokowana przez KSeF na " + czas + ". Czy chcesz przerwać dalsze pobieranie?"))
 						{
 							break;
 						}
