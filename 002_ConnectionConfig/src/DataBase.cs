@@ -500,9 +500,8 @@ namespace ConnectionConfig
                         progressDelegate.Invoke((progress * 100) / total, "Tworzenie tabeli " + tableName, true, false);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string message = e.Message;
                 }
                 progress++;
             }
@@ -601,9 +600,8 @@ namespace ConnectionConfig
                             // toward progress.
                             command.ExecuteNonQuery();
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
-                            string message = e.Message;
                         }
                         command.Dispose();
                         command = null;
@@ -612,9 +610,8 @@ namespace ConnectionConfig
                     dataTable.Dispose();
                     dataTable = null;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string message = e.Message;
                 }
             }
             if (progressDelegate != null)
