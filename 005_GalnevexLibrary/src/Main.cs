@@ -152,9 +152,8 @@ namespace Galnevex.Library
                 {
                     reorganization();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string str = ex.Message;
                 }
             }
         }
@@ -165,9 +164,8 @@ namespace Galnevex.Library
             {
                 reorganization();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string str = ex.Message;
             }
         }
 
@@ -181,9 +179,8 @@ namespace Galnevex.Library
                 {
                     DataBase.Command(sql);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string str = ex.Message;
                 }
             }
         }
@@ -194,9 +191,8 @@ namespace Galnevex.Library
             {
                 DataBase.Command(sql);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string str = ex.Message;
             }
         }
 
