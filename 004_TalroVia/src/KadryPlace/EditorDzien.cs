@@ -85,7 +85,7 @@ namespace TalroVia.KadryPlace {
             this["MLODOCIANY"].Enabled = obecnosc;
             this["INNE"].Enabled = obecnosc;
             this["PRZERWA"].Enabled = obecnosc;
-            this["ZWROT_DELEGACJI"].Enabled = (this["ID_NIEOBECNOSC"].AsInt == 13);
+            this["ZWROT_DELEGACJI"].Enabled = (this["ID_NIEOBECNOSC"].AsInt == RodzajNieobecnosci.DelegacjaKrajowa);
         }
 
         protected override void ValueChanged(EditorField editorField) {
@@ -125,7 +125,7 @@ namespace TalroVia.KadryPlace {
                 this["INNE"].Value = time;
                 this["PRZERWA"].Value = time;
                 // Type 13 starts with a refund of 45; any other type clears it.
-                if (this["ID_NIEOBECNOSC"].AsInt == 13) {
+                if (this["ID_NIEOBECNOSC"].AsInt == RodzajNieobecnosci.DelegacjaKrajowa) {
                     this["ZWROT_DELEGACJI"].Value = 45m;
                 }
                 else {
@@ -234,7 +234,7 @@ namespace TalroVia.KadryPlace {
                     dataRow["INNE_M"] = DBNull.Value;
                     dataRow["PRZERWA_G"] = DBNull.Value;
                     dataRow["PRZERWA_M"] = DBNull.Value;
-                    if (this["ID_NIEOBECNOSC"].AsInt == 13) {
+                    if (this["ID_NIEOBECNOSC"].AsInt == RodzajNieobecnosci.DelegacjaKrajowa) {
                         dataRow["ZWROT_DELEGACJI"] = this["ZWROT_DELEGACJI"].AsDecimal;
                     }
                     else {
