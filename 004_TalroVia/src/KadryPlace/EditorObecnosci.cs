@@ -133,7 +133,7 @@ namespace TalroVia.KadryPlace
                 bool dzienPracy = umowa != null && KalendarzPracy.DzienRoboczyWedlugHarmonogramu(umowa, Utils.ToDate(dr["DATA"]), out DateTime od, out DateTime _, out idKalendarz, out idHarmonogram);
                 // Type 19 on a working day is counted so that those days are not subtracted again
                 // in the Saturday holiday correction.
-                if (Utils.ToInt(dr["ID_NIEOBECNOSC"]) == 19 & dzienPracy)
+                if (Utils.ToInt(dr["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.DzienWolnyZaSobote & dzienPracy)
                 {
                     urlopWypoczynkowyNaZadanie++;
                 }
