@@ -121,7 +121,7 @@ namespace TalroVia.KadryPlace
             this["DATA_URODZENIA"].Value = new DateTime(1990, 1, 1);
             this["DATA_BADANIA"].Value = Now;
             this["DATA_BHP"].Value = Now;
-            this["RODZAJ_DOKUMENTU"].Value = 1;
+            this["RODZAJ_DOKUMENTU"].Value = DokumentTozsamosci.DowodOsobisty;
             // If no KRAJ row is named 'Polska', the value is whatever SimpleSelect returns for no
             // match.
             this["ID_KRAJ"].Value = DataBase.SimpleSelect("ID_KRAJ", "KRAJ", "NAZWA = 'Polska'");
