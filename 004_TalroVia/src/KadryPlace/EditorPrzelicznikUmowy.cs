@@ -52,7 +52,7 @@ namespace TalroVia.KadryPlace
         /// </summary>
         private decimal KwotaPoczatkowa()
         {
-            if (umowa["RODZAJ_WYNAGRODZENIA"].AsInt == 2)
+            if (umowa["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Godzinowe)
             {
                 return umowa["STAWKA_GODZINOWA"].AsDecimal;
             }
