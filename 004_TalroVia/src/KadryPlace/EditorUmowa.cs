@@ -369,8 +369,8 @@ namespace TalroVia.KadryPlace
                 }
             }
 
-            this["RODZAJ_WYNAGRODZENIA"].Value = 1;
-            this["ID_PLATNOSC"].Value = 1;
+            this["RODZAJ_WYNAGRODZENIA"].Value = RodzajWynagrodzenia.Miesieczne;
+            this["ID_PLATNOSC"].Value = FormaPlatnosciWynagrodzenia.Przelew;
 
             // The default schedule is 8 h Monday to Friday, 08:00–16:00, and zero at weekends;
             // this matches PELEN_ETAT 8 and ETAT 1/1.
@@ -438,7 +438,7 @@ namespace TalroVia.KadryPlace
             this["UKRYJ_NA_LISCIE"].Value = false;
 
             // The end date is not shown as visible for kind 3 or for cooperating persons.
-            this["WIDOCZNA_DATA_WYGASNIECIA"].Value = this["ID_ZATRUDNIENIE"].AsInt != 3 && !Umowa.OsobaWspolpracujaca(this["ID_ZATRUDNIENIE"].AsInt);
+            this["WIDOCZNA_DATA_WYGASNIECIA"].Value = this["ID_ZATRUDNIENIE"].AsInt != RodzajZatrudnienia.CzasNieokreslony && !Umowa.OsobaWspolpracujaca(this["ID_ZATRUDNIENIE"].AsInt);
             this["PRZEDLUZENIE_URLOP"].Value = true;
             this["PRZEDLUZENIE_MIESIAC"].Value = true;
             UstawDomyslneParametryRozliczen();
@@ -488,7 +488,7 @@ namespace TalroVia.KadryPlace
             this["ZASILEK_PO14"].Value = false;
 
             this["PONIZEJ_PODATEK_ZRYCZALTOWANY"].Value = true;
-            this["ID_KOSZT_UZYSKANIA"].Value = 2;
+            this["ID_KOSZT_UZYSKANIA"].Value = KosztUzyskania.Standardowe;
             this["PROCENT_TWORCA"].Value = 100;
 
             this["PROG_PODATKOWY"].Value = 0;
@@ -631,7 +631,7 @@ namespace TalroVia.KadryPlace
             // the hourly rate or the base pay depending on salary type, rounded to 2 decimals.
             if (Galnevex.Library.Controller.Open(editorPrzelicznik))
             {
-                if (this["RODZAJ_WYNAGRODZENIA"].AsInt == 2)
+                if (this["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Godzinowe)
                 {
                     this["STAWKA_GODZINOWA"].Value = Utils.Round2(((EditorPrzelicznikUmowy)editorPrzelicznik).Brutto);
                 }
