@@ -103,7 +103,7 @@ namespace TalroVia.KadryPlace
         private void UstawDostepnoscDelegacji()
         {
             // The refund field can be edited only for type 13, the only type that saves it.
-            this["#ZWROT_DELEGACJI"].Enabled = this["#ID_NIEOBECNOSC"].AsInt == 13;
+            this["#ZWROT_DELEGACJI"].Enabled = this["#ID_NIEOBECNOSC"].AsInt == RodzajNieobecnosci.DelegacjaKrajowa;
         }
     }
 }
