@@ -1148,7 +1148,7 @@ namespace TalroVia.KadryPlace
                     // A day qualifies if RodzajNieobecnosci.Niezdolnosc accepts it or its
                     // ID_NIEOBECNOSC is 12 or 6. The same test is repeated in the counting loop
                     // and the grouping loop, and all three must stay in step.
-                    if (RodzajNieobecnosci.Niezdolnosc(dane2["ID_NIEOBECNOSC"]) || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == 12 || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == 6)
+                    if (RodzajNieobecnosci.Niezdolnosc(dane2["ID_NIEOBECNOSC"]) || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.NieobecnoscNieusprawiedliwiona || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.UrlopBezplatny)
                     {
                         owczesnie_tez_blok = true;
                         break;
@@ -1210,7 +1210,7 @@ namespace TalroVia.KadryPlace
                 int dlugosc = 0;
                 foreach (System.Data.DataRow dane2 in zasilki.Rows)
                 {
-                    if (RodzajNieobecnosci.Niezdolnosc(dane2["ID_NIEOBECNOSC"]) || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == 12 || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == 6)
+                    if (RodzajNieobecnosci.Niezdolnosc(dane2["ID_NIEOBECNOSC"]) || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.NieobecnoscNieusprawiedliwiona || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.UrlopBezplatny)
                     {
                         dlugosc++;
                     }
@@ -1218,7 +1218,7 @@ namespace TalroVia.KadryPlace
                 for (int i = 0; i < zasilki.Rows.Count; i++)
                 {
                     System.Data.DataRow dane2 = zasilki.Rows[i];
-                    if (RodzajNieobecnosci.Niezdolnosc(dane2["ID_NIEOBECNOSC"]) || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == 12 || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == 6)
+                    if (RodzajNieobecnosci.Niezdolnosc(dane2["ID_NIEOBECNOSC"]) || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.NieobecnoscNieusprawiedliwiona || Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.UrlopBezplatny)
                     {
                         var kod_choroby = dane2["KOD"].ToString();
                         var nieobecnosc = Galnevex.Library.Utils.ToInt(dane2["ID_NIEOBECNOSC"]);
