@@ -149,7 +149,7 @@ namespace TalroVia.KadryPlace
             {
                 DateTime data = Utils.ToDate(dzien["DATA"]);
 
-                if (Utils.ToInt(dzien["ID_NIEOBECNOSC"]) == 19 && KalendarzPracy.DzienRoboczyWedlugHarmonogramu(umowa, data))
+                if (Utils.ToInt(dzien["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.DzienWolnyZaSobote && KalendarzPracy.DzienRoboczyWedlugHarmonogramu(umowa, data))
                     liczba++;
             }
 
