@@ -115,7 +115,7 @@ namespace TalroVia.KadryPlace
                 {
                     // A working day with a zero-length schedule gets type 1, the same as a
                     // non-working day.
-                    dzien["ID_NIEOBECNOSC"] = godziny > 0 || minuty > 0 ? 2 : 1;
+                    dzien["ID_NIEOBECNOSC"] = godziny > 0 || minuty > 0 ? RodzajNieobecnosci.Obecny : RodzajNieobecnosci.DzienUstawowoWolny;
                     UstawCzas(dzien, "GODZINY_START", od.Hour, od.Minute);
                     UstawCzas(dzien, "GODZINY_KONIEC", doDnia.Hour, doDnia.Minute);
                     UstawCzas(dzien, "ILOSC_NORMATYWNA", godziny, minuty);
@@ -123,7 +123,7 @@ namespace TalroVia.KadryPlace
                 }
                 else
                 {
-                    dzien["ID_NIEOBECNOSC"] = 1;
+                    dzien["ID_NIEOBECNOSC"] = RodzajNieobecnosci.DzienUstawowoWolny;
                     UstawCzas(dzien, "GODZINY_START", 0, 0);
                     UstawCzas(dzien, "GODZINY_KONIEC", 0, 0);
                     UstawCzas(dzien, "ILOSC_NORMATYWNA", 0, 0);
