@@ -39,7 +39,7 @@ namespace TalroVia.KadryPlace
             {
                 // The flag keeps the first matching day as the start; later matches only move the
                 // end forward.
-                if ((Utils.ToInt(dane["ID_NIEOBECNOSC"]) == 3) && (!dataOdZnaleziona))
+                if ((Utils.ToInt(dane["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.UrlopWypoczynkowy) && (!dataOdZnaleziona))
                 {
                     dataOd = Utils.ToDate(dane["DATA"]);
                     dataOdZnaleziona = true;
@@ -47,7 +47,7 @@ namespace TalroVia.KadryPlace
                 // Since rows are sorted by date, the last match is the latest day. Days between
                 // the first and last match are not checked, so a gap still yields one continuous
                 // range.
-                if (Utils.ToInt(dane["ID_NIEOBECNOSC"]) == 3)
+                if (Utils.ToInt(dane["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.UrlopWypoczynkowy)
                 {
                     dataDo = Utils.ToDate(dane["DATA"]);
                 }
