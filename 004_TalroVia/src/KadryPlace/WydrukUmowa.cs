@@ -246,7 +246,7 @@ namespace TalroVia.KadryPlace
             }
             // A changed expiry date alone becomes an item only when the type is unchanged, the
             // type id is not 3 and Umowa.OsobaWspolpracujaca is false for it.
-            if (!RozneInt(dane, umowaAneksowana, "ID_ZATRUDNIENIE") && RozneDaty(dane, umowaAneksowana, "DATA_WYGASNIECIA") && Utils.ToInt(dane["ID_ZATRUDNIENIE"]) != 3 && !Umowa.OsobaWspolpracujaca(dane["ID_ZATRUDNIENIE"]))
+            if (!RozneInt(dane, umowaAneksowana, "ID_ZATRUDNIENIE") && RozneDaty(dane, umowaAneksowana, "DATA_WYGASNIECIA") && Utils.ToInt(dane["ID_ZATRUDNIENIE"]) != RodzajZatrudnienia.CzasNieokreslony && !Umowa.OsobaWspolpracujaca(dane["ID_ZATRUDNIENIE"]))
             {
                 DodajWierszAneksu(kolumna, ref lp, "Data wygaśnięcia umowy:", Utils.ToDateString(dane["DATA_WYGASNIECIA"]) + "\r\n");
             }
@@ -272,7 +272,7 @@ namespace TalroVia.KadryPlace
                 kolumna.Add(PrintFunctions.Text($"{lp}) Wynagrodzenie", 25, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
                 // Pay type 2 is printed as an hourly rate. Every other value is printed as a
                 // monthly breakdown.
-                if (Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == 2)
+                if (Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == RodzajWynagrodzenia.Godzinowe)
                 {
                     kolumna.Add(PrintFunctions.DoubleText("Płaca podstawowa brutto za jedną godzinę pracy: ", Utils.ToCurrencyString(Utils.ToDecimal(dane["STAWKA_GODZINOWA"]), 2) + " zł", 60, StringAlignment.Near, 8));
                 }
@@ -320,7 +320,7 @@ namespace TalroVia.KadryPlace
                 }
                 // The amount in words always uses the hourly rate for pay type 2 and BRUTTO for
                 // any other type. It does not depend on which components were listed above.
-                DodajPodwierszAneksu(kolumna, "Słownie: ", Utils.ToAmountInWords(Utils.ToDecimal(Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == 2 ? dane["STAWKA_GODZINOWA"] : dane["BRUTTO"]), "PLN", true));
+                DodajPodwierszAneksu(kolumna, "Słownie: ", Utils.ToAmountInWords(Utils.ToDecimal(Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == RodzajWynagrodzenia.Godzinowe ? dane["STAWKA_GODZINOWA"] : dane["BRUTTO"]), "PLN", true));
                 kolumna.NewRow();
                 kolumna.Add(PrintFunctions.Text(" ", 25, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
                 kolumna.Add(PrintFunctions.Text("(składniki wynagrodzenia i ich wysokość oraz podstawa prawna ich ustalenia)", 60, 0, StringAlignment.Near, false, FontStyle.Regular, 6));
@@ -521,7 +521,7 @@ namespace TalroVia.KadryPlace
             }
             // Pay type 2 prints the hourly rate and its amount in words. Other types list the
             // basic pay and only the allowances greater than zero.
-            if (Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == 2)
+            if (Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == RodzajWynagrodzenia.Godzinowe)
             {
                 z1.NewRow();
                 z1.Add(PrintFunctions.Text(" ", 5, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
@@ -848,7 +848,7 @@ namespace TalroVia.KadryPlace
             PrintManager.Add(PrintFunctions.Text(" ", 0, 0.5F, StringAlignment.Near, true, FontStyle.Regular, 8));
             // Pay type 2 describes an hourly rate paid at least monthly. Otherwise a lump sum from
             // PLACA_PODSTAWOWA is paid after the work is completed.
-            if (Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == 2)
+            if (Utils.ToInt(dane["RODZAJ_WYNAGRODZENIA"]) == RodzajWynagrodzenia.Godzinowe)
             {
                 PrintManager.Add(PrintFunctions.Text("Za wykonanie czynności, o których mowa w § 1 niniejszej umowy, Zleceniobiorca otrzyma wynagrodzenie w kwocie " + Utils.ToCurrencyString(Utils.ToDecimal(dane["STAWKA_GODZINOWA"]), 2) + " zł brutto (słownie: " + Utils.ToAmountInWords(Utils.ToDecimal(dane["STAWKA_GODZINOWA"]), "PLN", true) + ") za każdą godzinę wykonania zlecenia. Wynagrodzenie płatne jest co najmniej jeden raz w miesiącu.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
             }
@@ -1010,7 +1010,7 @@ namespace TalroVia.KadryPlace
             PrintManager.Add(PrintFunctions.Text("§ " + lp.ToString(), 100, 0, StringAlignment.Center, true, FontStyle.Bold, 8));
             PrintManager.Add(PrintFunctions.Text(" ", 0, 0.5F, StringAlignment.Near, true, FontStyle.Regular, 8));
             // Payment method id 1 prints payment by transfer. Any other value prints cash.
-            if (Utils.ToInt(dane["ID_PLATNOSC"]) == 1)
+            if (Utils.ToInt(dane["ID_PLATNOSC"]) == FormaPlatnosciWynagrodzenia.Przelew)
             {
                 PrintManager.Add(PrintFunctions.Text("1. Za wykonanie dzieła Wykonawca otrzyma wynagrodzenie brutto w wysokości " + Utils.ToCurrencyString(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), 2) + " zł, słownie: " + Utils.ToAmountInWords(Utils.ToDecimal(dane["PLACA_PODSTAWOWA"]), "PLN", true) + " płatne przelewem na podstawie rachunku w terminie " + dane["TERMIN_PLATNOSCI"] + " dni od dnia wykonania dzieła i przyjęcia go przez Zamawiającego.", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
             }
