@@ -44,7 +44,7 @@ namespace TalroVia.KadryPlace
             // moves the end forward.
             foreach (DataRow dataRow in dataTable.Rows)
             {
-                if (Utils.ToInt(dataRow["ID_NIEOBECNOSC"]) == 3)
+                if (Utils.ToInt(dataRow["ID_NIEOBECNOSC"]) == RodzajNieobecnosci.UrlopWypoczynkowy)
                 {
                     // The first matching day also sets the start; every matching day is counted.
                     if (!nieobecnosci)
