@@ -294,17 +294,17 @@ namespace TalroVia.KadryPlace
                                     // Days with scheduled hours get code 2 and count toward
                                     // normative days. Every other day, including scheduled days
                                     // with zero hours, gets code 1.
-                                    obecnoscDzien["ID_NIEOBECNOSC"] = 2;
+                                    obecnoscDzien["ID_NIEOBECNOSC"] = RodzajNieobecnosci.Obecny;
                                     dni++;
                                 }
                                 else
                                 {
-                                    obecnoscDzien["ID_NIEOBECNOSC"] = 1;
+                                    obecnoscDzien["ID_NIEOBECNOSC"] = RodzajNieobecnosci.DzienUstawowoWolny;
                                 }
                             }
                             else
                             {
-                                obecnoscDzien["ID_NIEOBECNOSC"] = 1;
+                                obecnoscDzien["ID_NIEOBECNOSC"] = RodzajNieobecnosci.DzienUstawowoWolny;
                             }
 
                             obecnoscDzien["GODZINY_START_G"] = start.Hour;
@@ -376,7 +376,7 @@ namespace TalroVia.KadryPlace
                     decimal plaga;
                     decimal stawkaGodzinowa;
 
-                    if (Utils.ToInt(umowa["RODZAJ_WYNAGRODZENIA"]) == 1)
+                    if (Utils.ToInt(umowa["RODZAJ_WYNAGRODZENIA"]) == RodzajWynagrodzenia.Miesieczne)
                     {
                         decimal minutyObecnosci = LiczbaMinutDoStawkiMiesiecznej(umowa, obecnosc, rok, miesiac);
                         plaga = Utils.ToDecimal(umowa["PLACA_PODSTAWOWA"]) + Utils.ToDecimal(umowa["DODATEK1"]) + Utils.ToDecimal(umowa["DODATEK2"]) + Utils.ToDecimal(umowa["DODATEK3"]);
@@ -1002,7 +1002,7 @@ namespace TalroVia.KadryPlace
             DateTime data = new DateTime(wyplata["ROK"].AsInt, wyplata["MIESIAC"].AsInt, 1);
             DataRow umowa = DataBase.TopSelect("*", "UMOWA", string.Format("ID_UMOWA = {0}", wyplata["ID_UMOWA"].AsLong));
 
-            if (!wyplata["ID_UMOWA"].IsNull && idZatrudnienie != 5 && idZatrudnienie != 6)
+            if (!wyplata["ID_UMOWA"].IsNull && idZatrudnienie != RodzajZatrudnienia.UmowaZlecenia && idZatrudnienie != RodzajZatrudnienia.UmowaDzielo)
             {
                 DataRow obecnosc = DataBase.TopSelect("*", "OBECNOSC", string.Format("ID_UMOWA = {0} AND ID_MIESIAC = {1}", wyplata["ID_UMOWA"].AsLong, wyplata["ID_MIESIAC"].AsLong));
 
@@ -1034,7 +1034,7 @@ namespace TalroVia.KadryPlace
                     stawkaNocna = Utils.Round2(0.2M * (SkladnikPlacowy.WynagrodzenieMinimalne(Utils.ToDate(pierwszyDzien["DATA"]).Year, Utils.ToDate(pierwszyDzien["DATA"]).Month) / godzinyNormatywne) * (Utils.ToDecimal(umowa["ETAT"]) / Utils.ToDecimal(umowa["ETAT_PRZEZ"])));
                 }
 
-                if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == 1)
+                if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Miesieczne)
                 {
                     placaMiesieczna = wyplata["PLACA_PODSTAWOWA"].AsDecimal + SumaDodatkow(wyplata, UwzgledniajDodatekPrzyL4);
 
@@ -1166,7 +1166,7 @@ namespace TalroVia.KadryPlace
                         srednia = ObliczSrednia(wyplata, dataPodstawy, "BRUTTO");
 
                         // For hourly pay, a zero average falls back to this month's monthly pay.
-                        if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == 2 && srednia == 0)
+                        if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Godzinowe && srednia == 0)
                             srednia = placaMiesieczna;
 
                         wyplata["SREDNIA_WYLICZONA"].Value = srednia;
@@ -1213,7 +1213,7 @@ namespace TalroVia.KadryPlace
 
                     // Only monthly pay is cut for sick days, by 1/divisor of the monthly pay per
                     // day; hourly pay is never earned for those days.
-                    if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == 1)
+                    if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Miesieczne)
                         potracenieZaDzien = placaMiesieczna / dzielnik;
                     else
                         potracenieZaDzien = 0;
@@ -1240,14 +1240,14 @@ namespace TalroVia.KadryPlace
 
                     if (KalendarzPracy.DzienRoboczyWedlugHarmonogramu(umowa, dataDnia) && !KalendarzPracy.DzienWolny(dataDnia))
                     {
-                        if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == 1)
+                        if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Miesieczne)
                             brutto = brutto + stawkaDzienna + stawka - potracenieZaDzien;
                         else
                             brutto += stawka;
 
                         podstawaEkwiwalent += stawkaDzienna;
                     }
-                    else if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == 1)
+                    else if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Miesieczne)
                     {
                         brutto = brutto + stawka - potracenieZaDzien;
                     }
@@ -1547,7 +1547,7 @@ namespace TalroVia.KadryPlace
             wyplata["NOCKI"].Value = Utils.Round2(sumaNocek);
             wyplata["URLOP"].Value = Utils.Round2(sumaUrlopow);
 
-            if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == 2)
+            if (wyplata["RODZAJ_WYNAGRODZENIA"].AsInt == RodzajWynagrodzenia.Godzinowe)
             {
                 // Hourly pay: the basic pay shown is pay for hours minus overtime at the overtime
                 // rate plus the overtime supplement. Add-ons are added to gross only here, because
@@ -1690,7 +1690,7 @@ namespace TalroVia.KadryPlace
                 decimal stawkaGodzinowa;
                 decimal minuty = NormatywnaLiczbaMinutObecnosci(obecnosc);
 
-                if (Utils.ToInt(umowa["RODZAJ_WYNAGRODZENIA"]) == 1)
+                if (Utils.ToInt(umowa["RODZAJ_WYNAGRODZENIA"]) == RodzajWynagrodzenia.Miesieczne)
                 {
                     decimal minutyObecnosci = LiczbaMinutDoStawkiMiesiecznej(umowa, obecnosc, wyplata["ROK"].AsInt, wyplata["MIESIAC"].AsInt);
                     plaga = wyplata["PLACA_PODSTAWOWA"].AsDecimal + wyplata["DODATEK1"].AsDecimal + wyplata["DODATEK2"].AsDecimal + wyplata["DODATEK3"].AsDecimal;
@@ -1835,7 +1835,7 @@ namespace TalroVia.KadryPlace
 
                     // Civil-law contracts with cost type 2 use 20% of gross minus social
                     // contributions. For example, 1000 − 137.10 gives 172.58.
-                    if (Umowa.CywilnoPrawna(idZatrudnienie) && wyplata["ID_KOSZT_UZYSKANIA"].AsInt == 2)
+                    if (Umowa.CywilnoPrawna(idZatrudnienie) && wyplata["ID_KOSZT_UZYSKANIA"].AsInt == KosztUzyskania.Standardowe)
                         wyplata["KOSZT_UZYSKANIA"].Value = Utils.Round2((wyplata["BRUTTO"].AsDecimal - wyplata["SUMA_UBEZPIECZEN_SPOLECZNYCH"].AsDecimal) * 0.2m);
                     else if (Umowa.CywilnoPrawna(idZatrudnienie) && KosztUzyskania.KontraktMenedzerskiKoszt(wyplata["ID_KOSZT_UZYSKANIA"].AsInt))
                         wyplata["KOSZT_UZYSKANIA"].Value = 250m;
@@ -1859,9 +1859,9 @@ namespace TalroVia.KadryPlace
                         }
 
                         // Types 5 and 6 add a fixed 250 or 300 on top of the creator 50%.
-                        if (wyplata["ID_KOSZT_UZYSKANIA"].AsInt == 5)
+                        if (wyplata["ID_KOSZT_UZYSKANIA"].AsInt == KosztUzyskania.DlaTworcowStandardowe)
                             wyplata["KOSZT_UZYSKANIA"].Value = wyplata["KOSZT_UZYSKANIA"].AsDecimal + 250;
-                        else if (wyplata["ID_KOSZT_UZYSKANIA"].AsInt == 6)
+                        else if (wyplata["ID_KOSZT_UZYSKANIA"].AsInt == KosztUzyskania.DlaTworcowDojazdy)
                             wyplata["KOSZT_UZYSKANIA"].Value = wyplata["KOSZT_UZYSKANIA"].AsDecimal + 300;
                     }
 
@@ -1875,9 +1875,9 @@ namespace TalroVia.KadryPlace
                     wyplata["KOSZT_UZYSKANIA"].Value = 0;
                 }
 
-                // Tax threshold 2 never has income costs; its tax base is gross and its rate is
+                // The Cudzoziemiec rate never has income costs; its tax base is gross and its rate is
                 // 20%.
-                if (wyplata["PROG_PODATKOWY"].AsInt == 2)
+                if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Cudzoziemiec)
                     wyplata["KOSZT_UZYSKANIA"].Value = 0;
 
                 if (wyplata["JEST_PPK"].AsBoolean)
@@ -1889,7 +1889,7 @@ namespace TalroVia.KadryPlace
                 {
                     decimal pu = wyplata["PODSTAWA_NALICZANIA_SPOLECZNEGO"].AsDecimal + wyplata["PPK_PRACODAWCA"].AsDecimal + wyplata["SWIADCZENIE_PODLEGAJACE_PDOF"].AsDecimal;
 
-                    if (wyplata["ULGA_DLA_SREDNIEJ_RODZAJ"].AsInt == 1)
+                    if (wyplata["ULGA_DLA_SREDNIEJ_RODZAJ"].AsInt == UlgaDlaKlasySredniej.Prog1)
                         wyplata["ULGA_DLA_SREDNIEJ"].Value = (pu * 0.0668m - 380.5m) / 0.17m;
                     else
                         wyplata["ULGA_DLA_SREDNIEJ"].Value = (-pu * 0.0735m + 819.0833333333333333333333333m) / 0.17m;
@@ -1905,7 +1905,7 @@ namespace TalroVia.KadryPlace
                 if (wyplata["BRUTTO"].AsDecimal == 0)
                     wyplata["KOSZT_UZYSKANIA"].Value = 0;
 
-                if (wyplata["PROG_PODATKOWY"].AsInt != 2)
+                if (wyplata["PROG_PODATKOWY"].AsInt != RodzajPodatku.Cudzoziemiec)
                 {
                     if (wyplata["WIRTUALNA_DIETA"].AsDecimal > 0)
                     {
@@ -1971,16 +1971,16 @@ namespace TalroVia.KadryPlace
                     wyplata["ODLICZENIE_SKLADKI_ZDROWOTNEJ"].Value = 0;
                 }
 
-                if (wyplata["PROG_PODATKOWY"].AsInt == 2)
+                if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Cudzoziemiec)
                     wyplata["ODLICZENIE_SKLADKI_ZDROWOTNEJ"].Value = 0;
 
                 if (wyplata["UWZGLEDNIJ_KWOTE_WOLNA"].AsBoolean)
                 {
                     if (polskiLad)
                     {
-                        if (wyplata["PROG_PODATKOWY"].AsInt == 0)
+                        if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Prog1)
                             wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].Value = SkladnikPlacowy.KwotaZmniejszajacaZaliczke(rok, miesiac, idZatrudnienie, wyplata["KWOTA_ZMNIEJSZAJACA_PODATEK"], polskiLad2021, polskiLad2022);
-                        else if (wyplata["PROG_PODATKOWY"].AsInt == 3)
+                        else if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Przejsciowy2019)
                             wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].Value = SkladnikPlacowy.KwotaZmniejszajacaZaliczke(rok, miesiac, idZatrudnienie, wyplata["KWOTA_ZMNIEJSZAJACA_PODATEK"], polskiLad2021, polskiLad2022);
                         else
                             wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].Value = 0;
@@ -2009,15 +2009,15 @@ namespace TalroVia.KadryPlace
                         zaliczka = wyplata["PODSTAWA_OPODATKOWANIA"].AsDecimal * 0.18m - wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].AsDecimal;
                     }
                 }
-                else if (wyplata["PROG_PODATKOWY"].AsInt == 1)
+                else if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Prog2)
                 {
                     zaliczka = wyplata["PODSTAWA_OPODATKOWANIA"].AsDecimal * 0.32m - wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].AsDecimal;
                 }
-                else if (wyplata["PROG_PODATKOWY"].AsInt == 2)
+                else if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Cudzoziemiec)
                 {
                     zaliczka = wyplata["PODSTAWA_OPODATKOWANIA"].AsDecimal * 0.2m - wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].AsDecimal;
                 }
-                else if (wyplata["PROG_PODATKOWY"].AsInt == 3)
+                else if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Przejsciowy2019)
                 {
                     if (polskiLad)
                         zaliczka = wyplata["PODSTAWA_OPODATKOWANIA"].AsDecimal * 0.1775m - wyplata["KWOTA_ZMNIEJSZAJACA_ZALICZKE"].AsDecimal;
@@ -2032,11 +2032,11 @@ namespace TalroVia.KadryPlace
                 if (zaliczka < 0)
                     zaliczka = 0;
 
-                if (wyplata["PROG_PODATKOWY"].AsInt != 4 && !polskiLad2021)
+                if (wyplata["PROG_PODATKOWY"].AsInt != RodzajPodatku.Zwolniony && !polskiLad2021)
                 {
                     // Before 2022 rules, health insurance is capped at the tax advance. The
                     // deductible part is capped the same way, except when idZatrudnienie is 8.
-                    if (Utils.Round2(zaliczka) < wyplata["SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"].AsDecimal && idZatrudnienie != 8)
+                    if (Utils.Round2(zaliczka) < wyplata["SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"].AsDecimal && idZatrudnienie != RodzajZatrudnienia.OsobaWspolpracujaca)
                     {
                         wyplata["SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"].Value = Utils.Round2(zaliczka);
 
@@ -2044,7 +2044,7 @@ namespace TalroVia.KadryPlace
                             wyplata["ODLICZENIE_SKLADKI_ZDROWOTNEJ"].Value = Utils.Round2(zaliczka);
                     }
                 }
-                else if (wyplata["PROG_PODATKOWY"].AsInt != 4 && polskiLad2021 && Settings.ReadBool("Preferencje", "ObnizajZaliczke", false))
+                else if (wyplata["PROG_PODATKOWY"].AsInt != RodzajPodatku.Zwolniony && polskiLad2021 && Settings.ReadBool("Preferencje", "ObnizajZaliczke", false))
                 {
                     if (wyplata["UWZGLEDNIJ_KWOTE_WOLNA"].AsBoolean)
                         zaliczkaPolskiLad = wyplata["PODSTAWA_OPODATKOWANIA"].AsDecimal * 0.17m - SkladnikPlacowy.KwotaZmniejszajacaZaliczke(2021, 12, idZatrudnienie, 0, true, polskiLad2022);
@@ -2059,7 +2059,7 @@ namespace TalroVia.KadryPlace
                     if (zaliczkaPolskiLad < zaliczka && wyplata["BRUTTO"].AsDecimal <= 12800)
                         zaliczka = zaliczkaPolskiLad;
 
-                    if (Utils.Round2(zaliczkaPolskiLad) < wyplata["SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"].AsDecimal && idZatrudnienie != 8)
+                    if (Utils.Round2(zaliczkaPolskiLad) < wyplata["SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"].AsDecimal && idZatrudnienie != RodzajZatrudnienia.OsobaWspolpracujaca)
                         wyplata["SKLADKA_UBEZPIECZENIA_ZDROWOTNEGO"].Value = Utils.Round2(zaliczkaPolskiLad);
                 }
 
@@ -2098,12 +2098,12 @@ namespace TalroVia.KadryPlace
                 if (zaliczka < 0)
                     zaliczka = 0;
 
-                if (wyplata["PROG_PODATKOWY"].AsInt == 4)
+                if (wyplata["PROG_PODATKOWY"].AsInt == RodzajPodatku.Zwolniony)
                 {
                     wyplata["ODLICZENIE_SKLADKI_ZDROWOTNEJ"].Value = 0;
                     wyplata["PODSTAWA_OPODATKOWANIA"].Value = 0;
                     wyplata["KOSZT_UZYSKANIA"].Value = 0;
-                    wyplata["ID_KOSZT_UZYSKANIA"].Value = 1;
+                    wyplata["ID_KOSZT_UZYSKANIA"].Value = KosztUzyskania.Brak;
                 }
 
                 wyplata["POBRANA_ZALICZKA"].Value = zaliczka;
