@@ -65,7 +65,7 @@ namespace TalroVia.Ksiegowosc
 			AddDataField("Numer noty księgowej", "NUMER", EditorFieldType.String, true);
 
 			// Kind 1 gets the income label here, as the footer sums count kind 1 as income.
-			if (this["RODZAJ"].AsInt == 1)
+			if (this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Uznanie)
 			{
 				AddDataField("Nazwa towaru, opłaty lub tytuł i źródło przychodu", "POZYCJA", EditorFieldType.Text, true);
 			}
@@ -80,14 +80,14 @@ namespace TalroVia.Ksiegowosc
 			AddDataField("Sporządził", "PODPIS", EditorFieldType.String, true);
 
 			AddSeparator("Księgowanie");
-			if (this["RODZAJ"].AsInt == 1)
+			if (this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Uznanie)
 			{
 				// Ksiegowosc.JestKsiega chooses between ledger columns and flat-rate tax fields;
 				// for kind 2, flat-rate records show no posting fields.
 				if (Ksiegowosc.JestKsiega)
 				{
 					AddDataField("Kolumna księgi", "KSIEGA_KOLUMNA", new KolumnaPrzychoduKsiega(), false, null, false);
-					AddDataField("Opis zdarzenia gospodarczego", "KSIEGA_OPIS", "OPIS", "OPIS", "ZDARZENIE", DataFunctions.Or(DataFunctions.WhereEquals("DLAPRZYCHODU", this["RODZAJ"].AsInt == 1), DataFunctions.WhereEquals("DLAPRZYCHODU", this["RODZAJ"].AsInt == 1)), "OPIS", false, typeof(BrowserZdarzeniaGospodarcze), "OPIS", true);
+					AddDataField("Opis zdarzenia gospodarczego", "KSIEGA_OPIS", "OPIS", "OPIS", "ZDARZENIE", DataFunctions.Or(DataFunctions.WhereEquals("DLAPRZYCHODU", this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Uznanie), DataFunctions.WhereEquals("DLAPRZYCHODU", this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Uznanie)), "OPIS", false, typeof(BrowserZdarzeniaGospodarcze), "OPIS", true);
 				}
 				else
 				{
@@ -95,12 +95,12 @@ namespace TalroVia.Ksiegowosc
 					AddDataField("Uwagi", "RYCZALT_UWAGI", "TRESC", "TRESC", "UWAGA", "", "TRESC", false, typeof(BrowserUwagi), "TRESC", true);
 				}
 			}
-			else if (this["RODZAJ"].AsInt == 2)
+			else if (this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Obciazenie)
 			{
 				if (Ksiegowosc.JestKsiega)
 				{
 					AddDataField("Kolumna księgi", "KSIEGA_KOLUMNA", new KolumnaRozchoduKsiega(), false, null, false);
-					AddDataField("Opis zdarzenia gospodarczego", "KSIEGA_OPIS", "OPIS", "OPIS", "ZDARZENIE", DataFunctions.Or(DataFunctions.WhereEquals("DLAPRZYCHODU", this["RODZAJ"].AsInt == 1), DataFunctions.WhereEquals("DLAROZCHODU", this["RODZAJ"].AsInt == 2)), "OPIS", false, typeof(BrowserZdarzeniaGospodarcze), "OPIS", true);
+					AddDataField("Opis zdarzenia gospodarczego", "KSIEGA_OPIS", "OPIS", "OPIS", "ZDARZENIE", DataFunctions.Or(DataFunctions.WhereEquals("DLAPRZYCHODU", this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Uznanie), DataFunctions.WhereEquals("DLAROZCHODU", this["RODZAJ"].AsInt == RodzajNotyKsiegowej.Obciazenie)), "OPIS", false, typeof(BrowserZdarzeniaGospodarcze), "OPIS", true);
 				}
 			}
 		}
