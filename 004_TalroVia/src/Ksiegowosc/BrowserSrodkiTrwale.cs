@@ -356,13 +356,13 @@ namespace TalroVia.Ksiegowosc
         srodekTrwaly["LP"] = lp;
 
         // Dokonaj obliczeń
-        if (Library.Utils.ToInt(srodekTrwaly["METODA"]) == 1)
+        if (Library.Utils.ToInt(srodekTrwaly["METODA"]) == MetodaAmortyzacji.Degresywna)
         {
           // METODA 1 is declining balance; METODA 2 or a 100% rate is a one-off write-off;
           // anything else is straight-line.
           AmortyzacjaDegresywna(srodekTrwaly, ulepszenia);
         }
-        else if (Library.Utils.ToInt(srodekTrwaly["METODA"]) == 2 || Library.Utils.ToDecimal(srodekTrwaly["STAWKA"]) == 100)
+        else if (Library.Utils.ToInt(srodekTrwaly["METODA"]) == MetodaAmortyzacji.Jednorazowa || Library.Utils.ToDecimal(srodekTrwaly["STAWKA"]) == 100)
         {
           AmortyzacjaJednorazowa(srodekTrwaly);
         }
