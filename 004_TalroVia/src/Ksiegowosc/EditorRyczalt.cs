@@ -49,7 +49,7 @@ namespace TalroVia.Ksiegowosc
     {
       base.SetDefault();
       // New entries default to kind 1, the kind counted in the totals.
-      this["RODZAJ_WPISU"].Value = 1;
+      this["RODZAJ_WPISU"].Value = RodzajWpisuRyczaltu.Ewidencja;
       this["DATA_PRZYCHODU"].Value = DomyslneWartosciKsiegowe.DataKsiegowa();
       this["DATA_WPISU"].Value = this["DATA_PRZYCHODU"].Value;
       this["ZAPLACONO"].Value = false;
