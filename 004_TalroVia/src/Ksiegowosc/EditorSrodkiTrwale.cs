@@ -77,7 +77,7 @@ namespace TalroVia.Ksiegowosc
       this["DATA_LIKWIDACJI"].Value = DateTime.Now.Date;
       this["ZLIKWIDOWANY"].Value = false;
       this["PODLEGA_ODLICZENIU"].Value = true;
-      this["METODA"].Value = 0;
+      this["METODA"].Value = MetodaAmortyzacji.Liniowa;
     }
 
     protected override void SaveData()
