@@ -532,7 +532,7 @@ namespace TalroVia.Ksiegowosc
             base.SetDefault();
             this["DATA"].Value = ZwrocDate;
             this["DATA_UJECIA"].Value = this["DATA"].Value;
-            this["RODZAJ_ZDARZENIA"].Value = 1;
+            this["RODZAJ_ZDARZENIA"].Value = RodzajZdarzeniaKsiegowego.Zwykle;
             this["NIEUWZGLEDNIAJ_ZDROWOTNE"].Value = false;
             this["INWENTARYZACJA"].Value = this["RODZAJ"].AsInt == 3;
             this["ZAPLACONO"].Value = false;
@@ -553,13 +553,13 @@ namespace TalroVia.Ksiegowosc
                     this["OPIS"].Value = "Remanent początkowy";
                     // The event kind sets the order used for numbering: 0 for the opening count, 1
                     // for ordinary entries, 2 for the closing count.
-                    this["RODZAJ_ZDARZENIA"].Value = 0;
+                    this["RODZAJ_ZDARZENIA"].Value = RodzajZdarzeniaKsiegowego.RemanentPoczatkowy;
                 }
                 else if (DomyslneWartosciKsiegowe.OstatniOkres())
                 {
                     this["DATA"].Value = new DateTime(rok, 12, 31, 23, 59, 59);
                     this["OPIS"].Value = "Remanent końcowy";
-                    this["RODZAJ_ZDARZENIA"].Value = 2;
+                    this["RODZAJ_ZDARZENIA"].Value = RodzajZdarzeniaKsiegowego.RemanentKoncowy;
                 }
                 // Both other dates are copied again because the stock-count branch may have
                 // changed DATA.
