@@ -133,7 +133,7 @@ namespace TalroVia.Ksiegowosc
         {
             // Only regular entries (type 1) of a VAT payer are linked; stock entries never reach
             // the register.
-            if (!Vatowiec() || editor["RODZAJ_WPISU"].AsInt != 1 || !TabelaIstnieje("VATSPRZEDAZ"))
+            if (!Vatowiec() || editor["RODZAJ_WPISU"].AsInt != RodzajWpisuRyczaltu.Ewidencja || !TabelaIstnieje("VATSPRZEDAZ"))
                 return;
 
             long idVat = editor["ID_REJESTRVAT"].AsLong;
