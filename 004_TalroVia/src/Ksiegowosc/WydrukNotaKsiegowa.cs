@@ -93,7 +93,7 @@ namespace TalroVia.Ksiegowosc
             naglowek.Add(PrintFunctions.HeaderSmall("Lp", 5), PrintFunctions.Borders, PrintFunctions.Fill);
             // RODZAJ equal to 1 selects the income wording; every other value, including an empty
             // one, gets the expense wording.
-            if (Utils.ToInt(notaKsiegowa["RODZAJ"]) == 1)
+            if (Utils.ToInt(notaKsiegowa["RODZAJ"]) == RodzajNotyKsiegowej.Uznanie)
             {
                 //dla przychodu
                 naglowek.Add(PrintFunctions.HeaderSmall("Nazwa towaru, opłaty lub tytuł i źródło przychodu", 55), PrintFunctions.Borders, PrintFunctions.Fill);
