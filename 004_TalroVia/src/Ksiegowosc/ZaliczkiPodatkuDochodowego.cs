@@ -157,7 +157,7 @@ namespace TalroVia.Ksiegowosc
                 DataRow wKsiedze = DataBase.TopSelect("SUM(ROUND(RAZEM_PRZYCHOD, 2)) AS PRZYCHOD, SUM(ROUND(ZAKUP, 2)) AS ZAKUP, SUM(ROUND(ZAKUP_KOSZTY, 2)) AS ZAKUP_KOSZTY, SUM(ROUND(RAZEM_WYDATKI, 2)) AS WYDATKI_RAZEM, SUM(ROUND(BADANIA_KOSZT, 2)) AS BADANIA_KOSZT", "KSIEGA", String.Format("INWENTARYZACJA = FALSE AND YEAR(DATA_UJECIA) = {0} AND MONTH(DATA_UJECIA) <= {1}", okresDo.Year, okresDo.Month), "", "");
                 przychod = Wartosc(wKsiedze, "PRZYCHOD") + UstawienieRoczne("Ksiega", okresDo.Year, "WartoscSprzedanychTowarowUslug") + UstawienieRoczne("Ksiega", okresDo.Year, "PozostalePrzychody");
 
-                DataRow spisPocz = DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND MONTH(DATA_UJECIA) = 1 AND INWENTARYZACJA = TRUE AND RODZAJ_ZDARZENIA = {1}", okresDo.Year, (int)RodzajZdarzenia.SpisZNatury), "DATA, ID_KSIEGA", "");
+                DataRow spisPocz = DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND MONTH(DATA_UJECIA) = 1 AND INWENTARYZACJA = TRUE AND RODZAJ_ZDARZENIA = {1}", okresDo.Year, RodzajZdarzenia.SpisZNatury), "DATA, ID_KSIEGA", "");
                 DataRow spisKon = DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND MONTH(DATA_UJECIA) <= {1} AND INWENTARYZACJA = TRUE", okresDo.Year, okresDo.Month), "DATA DESC, ID_KSIEGA DESC", "");
                 // Costs are the opening inventory from January plus purchases and expenses, minus
                 // the latest inventory up to this month. Yearly settings are added on top.
@@ -397,8 +397,8 @@ namespace TalroVia.Ksiegowosc
                 return 0;
 
             DataRow w = DataBase.TopSelect("SUM(RAZEM_PRZYCHOD) AS PRZYCHOD, SUM(ZAKUP) AS ZAKUP, SUM(ZAKUP_KOSZTY) AS ZAKUP_KOSZTY, SUM(RAZEM_WYDATKI) AS RAZEM_WYDATKI, SUM(WYDATKI_INNE) AS WYDATKI_INNE", "KSIEGA", String.Format("INWENTARYZACJA <> TRUE AND YEAR(DATA_UJECIA) = {0}", rok), "", "");
-            decimal spisPocz = Wartosc(DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND INWENTARYZACJA = TRUE AND RODZAJ_ZDARZENIA = {1}", rok, (int)RodzajZdarzenia.SpisZNatury), "DATA, ID_KSIEGA", ""), "ZAKUP");
-            decimal spisKon = Wartosc(DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND INWENTARYZACJA = TRUE AND RODZAJ_ZDARZENIA = {1}", rok, (int)RodzajZdarzenia.SpisZNaturyKoncowy), "DATA DESC, ID_KSIEGA DESC", ""), "ZAKUP");
+            decimal spisPocz = Wartosc(DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND INWENTARYZACJA = TRUE AND RODZAJ_ZDARZENIA = {1}", rok, RodzajZdarzenia.SpisZNatury), "DATA, ID_KSIEGA", ""), "ZAKUP");
+            decimal spisKon = Wartosc(DataBase.TopSelect("ZAKUP", "KSIEGA", String.Format("YEAR(DATA_UJECIA) = {0} AND INWENTARYZACJA = TRUE AND RODZAJ_ZDARZENIA = {1}", rok, RodzajZdarzenia.SpisZNaturyKoncowy), "DATA DESC, ID_KSIEGA DESC", ""), "ZAKUP");
             decimal przychod = Wartosc(w, "PRZYCHOD");
             decimal koszty = spisPocz + Wartosc(w, "ZAKUP") + Wartosc(w, "ZAKUP_KOSZTY") + Wartosc(w, "RAZEM_WYDATKI") + Wartosc(w, "WYDATKI_INNE") - spisKon;
             return (przychod - koszty) * udzial;
@@ -652,7 +652,7 @@ namespace TalroVia.Ksiegowosc
             if (!TabelaIstnieje("RYCZALT"))
                 return suma;
 
-            DataRow r = DataBase.TopSelect("SUM(STAWKA200) AS STAWKA200, SUM(STAWKA170) AS STAWKA170, SUM(STAWKA150) AS STAWKA150, SUM(STAWKA140) AS STAWKA140, SUM(STAWKA125) AS STAWKA125, SUM(STAWKA120) AS STAWKA120, SUM(STAWKA100) AS STAWKA100, SUM(STAWKA85) AS STAWKA85, SUM(STAWKA55) AS STAWKA55, SUM(STAWKA30) AS STAWKA30, SUM(RAZEM) AS RAZEM", "RYCZALT", String.Format("(RODZAJ_WPISU = {0} OR RODZAJ_WPISU IS NULL) AND YEAR(DATA_PRZYCHODU) = {1} AND MONTH(DATA_PRZYCHODU) >= {2} AND MONTH(DATA_PRZYCHODU) <= {3}", (int)RodzajWpisuRyczaltu.Ewidencja, okresDo.Year, okresOd.Month, okresDo.Month), "", "");
+            DataRow r = DataBase.TopSelect("SUM(STAWKA200) AS STAWKA200, SUM(STAWKA170) AS STAWKA170, SUM(STAWKA150) AS STAWKA150, SUM(STAWKA140) AS STAWKA140, SUM(STAWKA125) AS STAWKA125, SUM(STAWKA120) AS STAWKA120, SUM(STAWKA100) AS STAWKA100, SUM(STAWKA85) AS STAWKA85, SUM(STAWKA55) AS STAWKA55, SUM(STAWKA30) AS STAWKA30, SUM(RAZEM) AS RAZEM", "RYCZALT", String.Format("(RODZAJ_WPISU = {0} OR RODZAJ_WPISU IS NULL) AND YEAR(DATA_PRZYCHODU) = {1} AND MONTH(DATA_PRZYCHODU) >= {2} AND MONTH(DATA_PRZYCHODU) <= {3}", RodzajWpisuRyczaltu.Ewidencja, okresDo.Year, okresOd.Month, okresDo.Month), "", "");
             suma.Stawka200 = Wartosc(r, "STAWKA200") * udzial;
             suma.Stawka170 = Wartosc(r, "STAWKA170") * udzial;
             suma.Stawka150 = Wartosc(r, "STAWKA150") * udzial;
@@ -672,7 +672,7 @@ namespace TalroVia.Ksiegowosc
             if (!TabelaIstnieje("RYCZALT"))
                 return 0;
 
-            string warunek = String.Format("(RODZAJ_WPISU = {0} OR RODZAJ_WPISU IS NULL) AND YEAR(DATA_PRZYCHODU) = {1} AND MONTH(DATA_PRZYCHODU) <= {2}", (int)RodzajWpisuRyczaltu.Ewidencja, rok, miesiac);
+            string warunek = String.Format("(RODZAJ_WPISU = {0} OR RODZAJ_WPISU IS NULL) AND YEAR(DATA_PRZYCHODU) = {1} AND MONTH(DATA_PRZYCHODU) <= {2}", RodzajWpisuRyczaltu.Ewidencja, rok, miesiac);
             if (KolumnaIstnieje("RYCZALT", "NIEUWZGLEDNIAJ_ZDROWOTNE"))
                 warunek = DataFunctions.And(warunek, "NIEUWZGLEDNIAJ_ZDROWOTNE <> TRUE");
             return Wartosc(DataBase.SimpleSelect("SUM(RAZEM)", "RYCZALT", warunek, "", "")) * udzial;
