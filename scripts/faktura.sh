@@ -1,7 +1,7 @@
 #!/bin/sh
-# Starts the Faktura program (001) on MariaDB: builds it when its sources are newer than the
+# Starts the Faktura program on MariaDB: builds it when its sources are newer than the
 # program, starts the server with the database and its user (scripts/mariadb.sh), loads the schema
-# 001_TalroViaFakturaWinForms/faktura.sql when its tables are missing, writes connection.xml
+# TalroVia.Faktura.WinForms/faktura.sql when its tables are missing, writes connection.xml
 # beside Faktura.exe (as ConnectionConfig writes it, method Remote) and runs the program under
 # Mono, on a virtual display unless DISPLAY is set. The edition, FakturaVAT (the default) or
 # SprzedazMagazyn, is passed to the program as its argument.
@@ -12,7 +12,7 @@ set -e
 cd "$(dirname "$0")/.."
 EDITION=${1:-FakturaVAT}
 DB=${2:-faktura}; USER=${3:-$DB}; PASS=${4:-$USER}
-PROJECT=001_TalroViaFakturaWinForms; EXE=Faktura.exe; SCHEMA=$PROJECT/faktura.sql
+PROJECT=TalroVia.Faktura.WinForms; EXE=Faktura.exe; SCHEMA=$PROJECT/faktura.sql
 OUT=${FAKTURA_OUT:-out/Faktura}
 set -- "$EDITION"
 . scripts/program.sh

@@ -1,5 +1,5 @@
 #!/bin/sh
-# Starts the Ksiegowosc program (009) on MariaDB in one of its variants, Ksiega (the default),
+# Starts the Ksiegowosc program on MariaDB in one of its variants, Ksiega (the default),
 # Ryczalt, MalaKsiegowosc or PelnaRachunkowosc: builds it when its sources are newer than the
 # program, as the variant's program where the posting of Rachunek, Faktura and KadryPlace looks for
 # it beside their folders (out/Ksiega/Ksiega.exe, out/Ryczalt/Ryczalt.exe, out/MalaKsiegowosc/Biuro.exe,
@@ -19,7 +19,7 @@ case $VARIANT in
     PelnaRachunkowosc) PROGRAMNAME=Ksiegowosc ;;
     *) PROGRAMNAME=$VARIANT ;;
 esac
-PROJECT=009_TalroViaKsiegowoscWinForms; EXE=$PROGRAMNAME.exe; SCHEMA=
+PROJECT=TalroVia.Ksiegowosc.WinForms; EXE=$PROGRAMNAME.exe; SCHEMA=
 OUT=${KSIEGOWOSC_OUT:-out/$VARIANT}
 set -- "$VARIANT"
 . scripts/program.sh

@@ -3,7 +3,7 @@
 # placeholders under the names the code reads from the program's first manifest resource.
 # The classic .resources format is needed (the code reads it with new ResourceSet(stream)), so the
 # file is written by Mono's ResourceWriter, not by the SDK's resource generator.
-#   scripts/placeholder-images.sh 006_TalroViaRachunekWinForms
+#   scripts/placeholder-images.sh TalroVia.Rachunek.WinForms
 set -e
 cd "$(dirname "$0")/.."
 OUT=$1/resources/Images.resources

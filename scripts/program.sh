@@ -5,7 +5,7 @@
 # it under Mono in its folder, as an installed program starts, with the script's remaining
 # arguments, on a virtual display unless DISPLAY is set.
 PORT=${MARIADB_PORT:-3306}
-if [ ! -f "$OUT/$EXE" ] || [ -n "$(find $PROJECT 004_TalroVia 005_GalnevexLibrary 007_GalnevexWinForms -newer "$OUT/$EXE" \( -name '*.cs' -o -name '*.csproj' -o -name '*.resources' \) -not -path '*/obj/*' -not -path '*/bin/*' | head -1)" ]; then
+if [ ! -f "$OUT/$EXE" ] || [ -n "$(find $PROJECT TalroVia Galnevex.Library Galnevex.WinForms -newer "$OUT/$EXE" \( -name '*.cs' -o -name '*.csproj' -o -name '*.resources' \) -not -path '*/obj/*' -not -path '*/bin/*' | head -1)" ]; then
     dotnet build $PROJECT -o "$OUT" ${OBJROOT:+-p:ObjRoot=$OBJROOT} ${PROGRAMNAME:+-p:ProgramName=$PROGRAMNAME}
 fi
 scripts/mariadb.sh "$DB" "$USER" "$PASS"

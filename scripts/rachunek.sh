@@ -1,7 +1,7 @@
 #!/bin/sh
-# Starts the Rachunek program (006) on MariaDB: builds it when its sources are newer than the
+# Starts the Rachunek program on MariaDB: builds it when its sources are newer than the
 # program, starts the server with the database and its user (scripts/mariadb.sh), loads the schema
-# 006_TalroViaRachunekWinForms/rachunek.sql when its tables are missing, writes connection.xml
+# TalroVia.Rachunek.WinForms/rachunek.sql when its tables are missing, writes connection.xml
 # beside Rachunek.exe (as ConnectionConfig writes it, method Remote) and runs the program under
 # Mono, on a virtual display unless DISPLAY is set.
 #   scripts/rachunek.sh [database [user [password]]]
@@ -10,7 +10,7 @@
 set -e
 cd "$(dirname "$0")/.."
 DB=${1:-rachunek}; USER=${2:-$DB}; PASS=${3:-$USER}
-PROJECT=006_TalroViaRachunekWinForms; EXE=Rachunek.exe; SCHEMA=$PROJECT/rachunek.sql
+PROJECT=TalroVia.Rachunek.WinForms; EXE=Rachunek.exe; SCHEMA=$PROJECT/rachunek.sql
 OUT=${RACHUNEK_OUT:-out/Rachunek}
 set --
 . scripts/program.sh

@@ -1,4 +1,4 @@
-// Stand-in for the Allegro marketplace that Faktura's Allegro window (004_TalroVia/src/Faktura/Allegro.cs) signs in
+// Stand-in for the Allegro marketplace that Faktura's Allegro window (TalroVia/src/Faktura/Allegro.cs) signs in
 // to and reads orders from; none of it is the real marketplace. allegro.pl: the authorisation page (OAuth with PKCE)
 // sends the browser on to the redirect_uri with a code, the token endpoint trades the code and the PKCE verifier for
 // tokens; api.allegro.pl: order/checkout-forms pages the orders of Data/allegro-zamowienia.json for a known token;

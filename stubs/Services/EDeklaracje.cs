@@ -1,5 +1,5 @@
 // Stand-in for the e-Deklaracje gateway of the Ministry of Finance (bramka.e-deklaracje.mf.gov.pl/uslugi/dokumenty/),
-// not the real one, written from the program's client (004 GateServicePortTypeClient as WysylkaDeklaracje and
+// not the real one, written from the program's client (TalroVia GateServicePortTypeClient as WysylkaDeklaracje and
 // BrowserEdeklaracje call it): SOAP 1.2 or 1.1, answered in the request's version. sendDocument takes a declaration
 // XAdES-signed (the signature is checked, JPKPodpis) and sendUnsignDocument one with the taxpayer's authorising data
 // (podp:DaneAutoryzujace: NIP, first name, surname, birth date and income, all present); each answers a reference id

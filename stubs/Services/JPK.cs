@@ -1,5 +1,5 @@
 // Stand-in for the JPK gateway of the Ministry of Finance (e-dokumenty.mf.gov.pl, api/Storage) and its file storage,
-// not the real one, written from the program's client (004 TalroVia.JPK.cs WysylkaJPK, 005 REST.JPKStatus):
+// not the real one, written from the program's client (TalroVia.JPK.cs WysylkaJPK, Galnevex.Library REST.JPKStatus):
 // InitUploadSigned takes the InitUpload XML, XAdES-signed (the signature is checked, JPKPodpis) or with the taxpayer's
 // encrypted income data (AuthData, which only the ministry's key opens: it is taken as present), and answers a
 // reference number and an upload address on this stand-in; the PUT there is kept and checked against the size and MD5

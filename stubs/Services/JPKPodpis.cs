@@ -1,5 +1,5 @@
 // Stand-in for the signature check of the MF gateways (JPK.cs, EDeklaracje.cs) and of KSeF's authentication (KSeF.cs),
-// not the real one: an enveloping XAdES-BES signature (as 004's XadesBes makes it) is checked against the certificate
+// not the real one: an enveloping XAdES-BES signature (as TalroVia's XadesBes makes it) is checked against the certificate
 // it carries, and the signed document is the content of its ds:Object that the signature's first reference names. No
 // check of the certificate's issuer or revocation.
 using System.Linq;

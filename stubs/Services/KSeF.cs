@@ -1,5 +1,5 @@
 // Stand-in for the Krajowy System e-Faktur (KSeF, API v2 under api.ksef.mf.gov.pl/v2), not the real system, written
-// from the program's client (004 KSeF/KSeFOnLine.cs) as it calls it. It serves its own public-key certificate; a
+// from the program's client (TalroVia KSeF/KSeFOnLine.cs) as it calls it. It serves its own public-key certificate; a
 // challenge; authentication with a KSeF token (sent as "token|timestamp in ms" encrypted with RSA-OAEP-SHA256, checked
 // against the subjects' tokens in its store) or with a XAdES-signed AuthTokenRequest (signature checked, signer's
 // certificate one it issued and did not revoke, or one whose subject names the NIP, VATPL-<NIP>); authentication status,

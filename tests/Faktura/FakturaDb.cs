@@ -8,7 +8,7 @@ namespace Tests
         /// <summary>An empty database with faktura.sql loaded, and connection.xml beside the program pointing at it.</summary>
         public static void Prepare(string db)
         {
-            MariaDb.Prepare(db, "001_TalroViaFakturaWinForms/faktura.sql");
+            MariaDb.Prepare(db, "TalroVia.Faktura.WinForms/faktura.sql");
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ using static Tests.Forms;
 
 namespace Tests
 {
-    /// <summary>The Faktura program (001) started through FormMain, in each edition, on the MariaDB that scripts/mariadb.sh starts.</summary>
+    /// <summary>The Faktura program started through FormMain, in each edition, on the MariaDB that scripts/mariadb.sh starts.</summary>
     public class FakturaStartTests
     {
         /// <summary>Fills in and saves the company-data window of the first start when it is open.</summary>

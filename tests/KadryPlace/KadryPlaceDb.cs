@@ -11,7 +11,7 @@ namespace Tests
         /// </summary>
         public static TalroVia.KadryPlace.KadryPlace Open(string db)
         {
-            MariaDb.Prepare(db, "008_TalroViaKadryPlaceWinForms/kadryplace.sql");
+            MariaDb.Prepare(db, "TalroVia.KadryPlace.WinForms/kadryplace.sql");
             return MariaDb.Open(() => new TalroVia.KadryPlace.KadryPlace());
         }
 

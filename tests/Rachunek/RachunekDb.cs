@@ -6,7 +6,7 @@ namespace Tests
         /// <summary>An empty database with rachunek.sql loaded, and connection.xml beside the program pointing at it.</summary>
         public static void Prepare(string db)
         {
-            MariaDb.Prepare(db, "006_TalroViaRachunekWinForms/rachunek.sql");
+            MariaDb.Prepare(db, "TalroVia.Rachunek.WinForms/rachunek.sql");
         }
 
         /// <summary>

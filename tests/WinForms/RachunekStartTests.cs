@@ -9,7 +9,7 @@ using static Tests.Forms;
 
 namespace Tests
 {
-    /// <summary>The Rachunek program (006) started through FormMain on the MariaDB that scripts/mariadb.sh starts.</summary>
+    /// <summary>The Rachunek program started through FormMain on the MariaDB that scripts/mariadb.sh starts.</summary>
     public class RachunekStartTests
     {
         const string Db = "tests_rachunek";

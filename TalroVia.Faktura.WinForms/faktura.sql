@@ -1,11 +1,11 @@
 -- Database of the Faktura program (001), both editions (Faktura VAT and Sprzedaż i magazyn), on
--- MariaDB 10.11: the tables and columns that the Faktura module (004_TalroVia/src/Faktura), the
--- KSeF, JPK and Allegro code it reaches, the program's forms (001_TalroViaFakturaWinForms/src) and
--- the library (005_GalnevexLibrary) read and write, and the dictionary rows its jobs need.
+-- MariaDB 10.11: the tables and columns that the Faktura module (TalroVia/src/Faktura), the
+-- KSeF, JPK and Allegro code it reaches, the program's forms (TalroVia.Faktura.WinForms/src) and
+-- the library (Galnevex.Library) read and write, and the dictionary rows its jobs need.
 -- Runs on an empty database and again on a filled one: tables are created when missing, rows are
 -- added when their id is free.
 --   scripts/mariadb.sh faktura faktura faktura
---   mysql -h 127.0.0.1 -u faktura -pfaktura faktura < 001_TalroViaFakturaWinForms/faktura.sql
+--   mysql -h 127.0.0.1 -u faktura -pfaktura faktura < TalroVia.Faktura.WinForms/faktura.sql
 -- Conventions of the library: the identity of table T is its first column ID_T (ids from
 -- DataBase.GetId, above 2^31), a link to table U is ID_U; yes/no columns are BOOLEAN, money is
 -- DECIMAL(19,4), quantities, prices and rates DECIMAL(19,6). Every column but the identity takes

@@ -1,11 +1,11 @@
 -- Database of the KadryPlace program (008, Kadry i płace) on MariaDB 10.11: the tables and
--- columns that the KadryPlace module (004_TalroVia/src/KadryPlace), the e-declarations it offers
--- (BrowserEdeklaracje, the PIT-11, PIT-4R and IFT-1R forms) and the library (005_GalnevexLibrary)
+-- columns that the KadryPlace module (TalroVia/src/KadryPlace), the e-declarations it offers
+-- (BrowserEdeklaracje, the PIT-11, PIT-4R and IFT-1R forms) and the library (Galnevex.Library)
 -- read and write, and the dictionary rows its jobs need.
 -- Runs on an empty database and again on a filled one: tables are created when missing, rows are
 -- added when their id is free.
 --   scripts/mariadb.sh kadryplace kadryplace kadryplace
---   mysql -h 127.0.0.1 -u kadryplace -pkadryplace kadryplace < 008_TalroViaKadryPlaceWinForms/kadryplace.sql
+--   mysql -h 127.0.0.1 -u kadryplace -pkadryplace kadryplace < TalroVia.KadryPlace.WinForms/kadryplace.sql
 -- Conventions of rachunek.sql: the identity of table T is its first column ID_T (ids from
 -- DataBase.GetId), a link to table U is ID_U; yes/no columns are BOOLEAN, money is DECIMAL(19,4),
 -- rates and shares DECIMAL(19,6); a time is kept as hours X_G and minutes X_M. Every column but

@@ -1,10 +1,10 @@
 -- Database of the Rachunek program (006) on MariaDB 10.11: the tables and columns that the
--- Rachunek module (004_TalroVia/src/Rachunek), the KSeF and JPK_FA code it uses and the library
--- (005_GalnevexLibrary) read and write, and the dictionary rows its jobs need.
+-- Rachunek module (TalroVia/src/Rachunek), the KSeF and JPK_FA code it uses and the library
+-- (Galnevex.Library) read and write, and the dictionary rows its jobs need.
 -- Runs on an empty database and again on a filled one: tables are created when missing, rows are
 -- added when their id is free.
 --   scripts/mariadb.sh rachunek rachunek rachunek
---   mysql -h 127.0.0.1 -u rachunek -prachunek rachunek < 006_TalroViaRachunekWinForms/rachunek.sql
+--   mysql -h 127.0.0.1 -u rachunek -prachunek rachunek < TalroVia.Rachunek.WinForms/rachunek.sql
 -- Conventions of the library: the identity of table T is its first column ID_T (ids from
 -- DataBase.GetId, above 2^31), a link to table U is ID_U; yes/no columns are BOOLEAN, money is
 -- DECIMAL(19,4), quantities, prices and rates DECIMAL(19,6). Every column but the identity takes
