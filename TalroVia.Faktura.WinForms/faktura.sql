@@ -334,7 +334,7 @@ CREATE TABLE IF NOT EXISTS NAGLOWEK (
     KEY KSEF_REFERENCE_NUMBER (KSEF_REFERENCE_NUMBER)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_polish_ci;
 
--- Document lines (EditorPozycja, BrowserPozycje, EditorPozycjaRabat, EditorDokumenty, Magazyn,
+-- Document lines (EditorPozycja, BrowserPozycje, EditorPozycjaRabat, EditorDokument, Magazyn,
 -- the printouts, KSeF and JPK export). MNOZNIK is the document kind's; ROZNICOWA marks the negated
 -- copy of a corrected line, the KOREKTA_ columns the corrected values; SKLADNIK marks a component
 -- line of a set (SKLADNIKI); ID_POTRACENIE the FPPRS fund a farmer line pays into;
