@@ -185,18 +185,7 @@ namespace Galnevex.Library
             }
         }
 
-        protected void Reorganization(string sql)
-        {
-            try
-            {
-                DataBase.Command(sql);
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        private bool TryReorganization(string sql)
+        protected bool Reorganization(string sql)
         {
             try
             {
@@ -212,12 +201,12 @@ namespace Galnevex.Library
         protected void DropNull(string table, string field, string type)
         {
             Reorganization("DROP INDEX " + field + " ON " + table);
-            if (!TryReorganization("ALTER TABLE " + table + " ADD TEMP " + type) || !TryReorganization("UPDATE " + table + " SET TEMP = " + field))
+            if (!Reorganization("ALTER TABLE " + table + " ADD TEMP " + type) || !Reorganization("UPDATE " + table + " SET TEMP = " + field))
             {
                 return;
             }
             Reorganization("ALTER TABLE " + table + " DROP " + field);
-            if (!TryReorganization("ALTER TABLE " + table + " ADD " + field + " " + type) || !TryReorganization("UPDATE " + table + " SET " + field + " = TEMP"))
+            if (!Reorganization("ALTER TABLE " + table + " ADD " + field + " " + type) || !Reorganization("UPDATE " + table + " SET " + field + " = TEMP"))
             {
                 return;
             }
@@ -228,12 +217,12 @@ namespace Galnevex.Library
         protected void DropNull(int version, string table, string field, string type)
         {
             Reorganization(version, "DROP INDEX " + field + " ON " + table);
-            if (lastVersion < version && (!TryReorganization("ALTER TABLE " + table + " ADD TEMP " + type) || !TryReorganization("UPDATE " + table + " SET TEMP = " + field)))
+            if (lastVersion < version && (!Reorganization("ALTER TABLE " + table + " ADD TEMP " + type) || !Reorganization("UPDATE " + table + " SET TEMP = " + field)))
             {
                 return;
             }
             Reorganization(version, "ALTER TABLE " + table + " DROP " + field);
-            if (lastVersion < version && (!TryReorganization("ALTER TABLE " + table + " ADD " + field + " " + type) || !TryReorganization("UPDATE " + table + " SET " + field + " = TEMP")))
+            if (lastVersion < version && (!Reorganization("ALTER TABLE " + table + " ADD " + field + " " + type) || !Reorganization("UPDATE " + table + " SET " + field + " = TEMP")))
             {
                 return;
             }
@@ -243,7 +232,7 @@ namespace Galnevex.Library
 
         protected void RenameColumn(string table, string name, string newName, string type)
         {
-            if (!TryReorganization("ALTER TABLE " + table + " ADD " + newName + " " + type) || !TryReorganization("UPDATE " + table + " SET " + newName + " = " + name))
+            if (!Reorganization("ALTER TABLE " + table + " ADD " + newName + " " + type) || !Reorganization("UPDATE " + table + " SET " + newName + " = " + name))
             {
                 return;
             }
