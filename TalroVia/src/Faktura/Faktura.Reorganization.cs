@@ -536,14 +536,12 @@ namespace TalroVia.Faktura
                 cert = (Org.BouncyCastle.X509.X509Certificate)pemReader.ReadObject();
             }
 
-            byte[] certDer;
-            byte[] digest;
             if (cert != null)
             {
-                certDer = cert.GetEncoded();
+                byte[] certDer = cert.GetEncoded();
                 // The fingerprint is the lowercase hex SHA-256 of the DER-encoded certificate, 64
                 // characters long, stored for both the online and the offline certificate.
-                digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
+                byte[] digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
                 Settings.WriteString("KSeF.Certyfikat", "OdciskPalca", BitConverter.ToString(digest).Replace("-", "").ToLower());
             }
 
@@ -555,8 +553,8 @@ namespace TalroVia.Faktura
 
             if (cert != null)
             {
-                certDer = cert.GetEncoded();
-                digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
+                byte[] certDer = cert.GetEncoded();
+                byte[] digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-256", certDer);
                 Settings.WriteString("KSeF.CertyfikatOffline", "OdciskPalca", BitConverter.ToString(digest).Replace("-", "").ToLower());
             }
         }
