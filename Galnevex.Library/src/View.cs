@@ -234,11 +234,19 @@ namespace Galnevex.Library
                     else
                     {
                         DataBase.BeginTransaction();
-                        foreach (DataRow dataRow in selectedRows)
+                        try
                         {
-                            DataBase.DeleteCascade(tableName, Utils.ToLong(dataRow[0]));
+                            foreach (DataRow dataRow in selectedRows)
+                            {
+                                DataBase.DeleteCascade(tableName, Utils.ToLong(dataRow[0]));
+                            }
+                            DataBase.Commit();
                         }
-                        DataBase.Commit();
+                        catch (Exception)
+                        {
+                            DataBase.Rollback();
+                            throw;
+                        }
                     }
                 }
             }

@@ -39,7 +39,7 @@ namespace Tests
         {
             MariaDb.Ensure("tests_browser", "tests_browser", "tests_browser");
             MariaDb.Command("tests_browser", "tests_browser", "tests_browser",
-                "DROP TABLE IF EXISTS TOWAR; DROP TABLE IF EXISTS _SETTING;" +
+                "DROP TABLE IF EXISTS POZYCJA; DROP TABLE IF EXISTS TOWAR; DROP TABLE IF EXISTS _SETTING;" +
                 "CREATE TABLE TOWAR (ID_TOWAR BIGINT PRIMARY KEY, NAZWA VARCHAR(100), CENA DECIMAL(19,4), RODZAJ INT);" +
                 "CREATE TABLE _SETTING (ID__SETTING BIGINT PRIMARY KEY, PATH VARCHAR(255), VAL MEDIUMTEXT, ID__USER INT);" +
                 "INSERT INTO TOWAR VALUES (1, 'Śruba', 0.25, 0), (2, 'Montaż', 150, 1), (3, 'Deska', 32.5, 0), (4, 'Transport', 80, 1)");
@@ -132,6 +132,28 @@ namespace Tests
             Assert.Equal(0L, DataFunctions.Count("TOWAR", "ID_TOWAR = 2"));
             Assert.Equal(new[] { "Deska", "Śruba", "Transport" }, Names(grid));
             Close(form);
+        }
+
+        [Fact]
+        public void AFailedDeleteOfSeveralRowsKeepsThemAll()
+        {
+            FormBrowser form = Show();
+            MariaDb.Command("tests_browser", "tests_browser", "tests_browser",
+                "CREATE TABLE POZYCJA (ID_POZYCJA BIGINT PRIMARY KEY, ID_TOWAR BIGINT, FOREIGN KEY (ID_TOWAR) REFERENCES TOWAR (ID_TOWAR));" +
+                "INSERT INTO POZYCJA VALUES (1, 2)");
+            DataGridView grid = GridOf(form, form.Browser.Name);
+            grid.CurrentCell = grid.Rows[0].Cells["NAZWA"];
+            grid.Rows[1].Selected = true;
+            Assert.Equal(2, form.Browser.SelectedCount);
+            var texts = Dialogs.Answer(DialogResult.OK, () => form.Browser.Delete());
+            bool transaction = DataBase.IsTransaction();
+            string[] names = Names(grid);
+            if (transaction)
+                DataBase.Rollback();
+            Close(form);
+            Assert.Equal(new[] { "Nie można usunąć wpisu ponieważ jest on powiązany z innymi wpisami." }, texts);
+            Assert.False(transaction);
+            Assert.Equal(new[] { "Deska", "Montaż", "Śruba", "Transport" }, names);
         }
 
         [Fact]
