@@ -181,7 +181,10 @@ namespace Galnevex.Library
                     }
 
                     // Automatyczny eksport bieżącej bazy danych
-                    new ImportExport().ExportToFile();
+                    if (new ImportExport().ExportToFile() != ExportStatus.Exported)
+                    {
+                        return ImportStatus.Error;
+                    }
 
                     // Tworzenie tymczasowego pliku
                     var source1 = File.ReadAllBytes(fileName);

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.IO;
+using System.Text;
 using Galnevex.Library;
 using Xunit;
 
@@ -111,6 +113,24 @@ namespace Tests
             DataTable zadania = DataBase.Select("*", "ZADANIE", "ID_ETAP = " + etap);
             Assert.Single(zadania.Rows);
             Assert.Equal("Gruntowanie", zadania.Rows[0]["NAZWA"]);
+            DataBase.Close();
+        }
+
+        [Fact]
+        public void ABackupIsNotImportedWhenTheCurrentDataCannotBeSavedFirst()
+        {
+            Open();
+            if (string.IsNullOrEmpty(Main.Subtitle))
+                Main.Subtitle = "Testy";
+            string file = Path.Combine(Path.GetTempPath(), "kopia" + Guid.NewGuid().ToString("N") + ".zbd");
+            byte[] zbd = new byte[300];
+            Encoding.ASCII.GetBytes("ZBD").CopyTo(zbd, 0);
+            Encoding.ASCII.GetBytes(Main.Subtitle.Substring(0, 2)).CopyTo(zbd, 6);
+            File.WriteAllBytes(file, zbd);
+            // The current data sit on the server, so their automatic backup file cannot be made.
+            Assert.Equal(ImportStatus.Error, new Galnevex.Library.ImportExport().ImportFromFile(file));
+            Assert.True(DataBase.Active);
+            File.Delete(file);
             DataBase.Close();
         }
 
