@@ -463,9 +463,9 @@ namespace TalroVia.KSeF {
             urlRes = new XmlUrlResolver();
             srt = new XsltSettings(true, false);
             if (xml.IndexOf("WariantFormularza>2<") > 0) {
-                transform.Load(Internet.Address("http://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl"), srt, urlRes);
+                transform.Load(Internet.Address("https://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl"), srt, urlRes);
             } else if (xml.IndexOf("WariantFormularza>3<") > 0) {
-                transform.Load(Internet.Address("http://crd.gov.pl/wzor/2025/06/25/13775/styl.xsl"), srt, urlRes);
+                transform.Load(Internet.Address("https://crd.gov.pl/wzor/2025/06/25/13775/styl.xsl"), srt, urlRes);
             } else
                 return "";
 
