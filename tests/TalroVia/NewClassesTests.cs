@@ -217,8 +217,8 @@ namespace Tests
         [Fact]
         public void VisualisationStylesheetFollowsTheStructureVariant()
         {
-            Assert.Equal("http://crd.gov.pl/wzor/2025/06/25/13775/styl.xsl", TalroVia.KSeF.KSeF.ArkuszWizualizacji(Faktura3));
-            Assert.Equal("http://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl", TalroVia.KSeF.KSeF.ArkuszWizualizacji(Faktura3.Replace("WariantFormularza>3<", "WariantFormularza>2<")));
+            Assert.Equal("https://crd.gov.pl/wzor/2025/06/25/13775/styl.xsl", TalroVia.KSeF.KSeF.ArkuszWizualizacji(Faktura3));
+            Assert.Equal("https://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl", TalroVia.KSeF.KSeF.ArkuszWizualizacji(Faktura3.Replace("WariantFormularza>3<", "WariantFormularza>2<")));
             Assert.Equal("", TalroVia.KSeF.KSeF.ArkuszWizualizacji("<FakturaRR/>"));
         }
 

@@ -482,9 +482,9 @@ namespace TalroVia.KSeF
         public static string ArkuszWizualizacji(string xml)
         {
             if (xml.IndexOf("WariantFormularza>2<", StringComparison.Ordinal) > 0)
-                return "http://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl";
+                return "https://crd.gov.pl/wzor/2023/06/29/12648/styl.xsl";
             if (xml.IndexOf("WariantFormularza>3<", StringComparison.Ordinal) > 0)
-                return "http://crd.gov.pl/wzor/2025/06/25/13775/styl.xsl";
+                return "https://crd.gov.pl/wzor/2025/06/25/13775/styl.xsl";
             return "";
         }
 
