@@ -283,9 +283,9 @@ namespace Galnevex.Library
 					if (sqlText.IndexOf("WHERE") > 0 && sqlText.IndexOf("UNION") > 0 || sqlText.IndexOf("123 <> 456") > 0)
 					{
 						// Replace hits every occurrence, so each branch of a UNION gets the same
-						// filter, e.g. "A WHERE x UNION B WHERE y" becomes "A WHERE f AND x UNION
-						// B WHERE f AND y".
-						sqlText = sqlText.Replace("WHERE", "WHERE " + Where + " AND ");
+						// filter, e.g. "A WHERE x UNION B WHERE y" becomes "A WHERE f AND (x)
+						// UNION B WHERE f AND (y)"; the brackets keep an OR in x or y under f.
+						sqlText = sqlText.Replace("UNION", ") UNION").Replace("WHERE", "WHERE " + Where + " AND (") + ")";
 					}								
 					else
 					{

@@ -35,7 +35,19 @@ namespace Tests
             }
         }
 
-        static FormBrowser Show()
+        class BrowserCeny : Browser
+        {
+            public BrowserCeny()
+            {
+                TableName = "TOWAR";
+                Title = "Ceny";
+                AddColumn("Nazwa", "NAZWA", GridColumnType.Text);
+                SetQuery("SELECT ID_TOWAR, NAZWA FROM TOWAR WHERE RODZAJ = 0 OR CENA > 100 UNION SELECT ID_TOWAR, NAZWA FROM TOWAR WHERE NAZWA = 'Transport'");
+                SortColumn = "NAZWA";
+            }
+        }
+
+        static FormBrowser Show(Browser browser = null)
         {
             MariaDb.Ensure("tests_browser", "tests_browser", "tests_browser");
             MariaDb.Command("tests_browser", "tests_browser", "tests_browser",
@@ -57,7 +69,7 @@ namespace Tests
             License.TrialDays = 30;
             License.Initialize();
 
-            FormBrowser form = new FormBrowser { Browser = new BrowserTowary() };
+            FormBrowser form = new FormBrowser { Browser = browser ?? new BrowserTowary() };
             form.Show();
             Application.DoEvents();
             return form;
@@ -154,6 +166,16 @@ namespace Tests
             Assert.Equal(new[] { "Nie można usunąć wpisu ponieważ jest on powiązany z innymi wpisami." }, texts);
             Assert.False(transaction);
             Assert.Equal(new[] { "Deska", "Montaż", "Śruba", "Transport" }, names);
+        }
+
+        [Fact]
+        public void AFilterHoldsForTheWholeConditionOfEachPartOfAUnion()
+        {
+            FormBrowser form = Show(new BrowserCeny());
+            form.Browser.SetWhere(11, "CENA < 100");
+            form.Browser.Open();
+            Assert.Equal(new[] { "Deska", "Śruba", "Transport" }, form.Browser.DataTable.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["NAZWA"]));
+            Close(form);
         }
 
         [Fact]
