@@ -442,6 +442,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AnItemIssuedToNothingKeepsTheAveragePriceOfItsDeliveries()
+        {
+            Open("tests_stock_average");
+            try
+            {
+                Numeracja(TalroVia.Faktura.Dokument.DokumentMagazynPZ, TalroVia.Faktura.Dokument.DokumentMagazynWZ);
+                long towar = Towar("Kabel HDMI", 20m);
+                Dokument(TalroVia.Faktura.Dokument.DokumentMagazynPZ, Dzis, (towar, 10, 5m));
+                Dokument(TalroVia.Faktura.Dokument.DokumentMagazynWZ, Dzis, (towar, 10, 20m));
+                var stan = new MagazynNaDzien(Dzis, null, 0, 0).Kartoteka(towar);
+                Assert.Equal((0m, 5m, 6.15m), (stan.Ilosc, stan.SredniaNetto, stan.SredniaBrutto));
+            }
+            finally { Close(); }
+        }
+
+        [Fact]
         public void DeletingAGoodsLineTogetherWithALineWithoutACardGivesTheStockBack()
         {
             Open("tests_stock_delete_lines");

@@ -297,26 +297,26 @@ namespace TalroVia.Faktura
                             }
                         }
 
-                        // With zero stock, all four averages keep the zero set when the group
-                        // opened.
+                        // With zero stock, the two remaining-stock averages keep the zero set when
+                        // the group opened.
                         if (kartoteka.Ilosc != 0)
                         {
                             kartoteka.SredniaDostawNetto = sumaWartosNettoPLN / kartoteka.Ilosc;
                             kartoteka.SredniaDostawBrutto = sumaWartoscBruttoPLN / kartoteka.Ilosc;
+                        }
 
-                            // The sum of rounded delivery values divided by the sum of delivered
-                            // quantities gives a quantity-weighted average. Example: 10 pcs for
-                            // 50.00 and 5 pcs for 30.00 give 80.00/15 = 5.33 each.
-                            if (sumaMnoznikow != 0)
-                            {
-                                kartoteka.SredniaNetto = kartoteka.SredniaNetto / sumaMnoznikow;
-                                kartoteka.SredniaBrutto = kartoteka.SredniaBrutto / sumaMnoznikow;
-                            }
-                            else
-                            {
-                                kartoteka.SredniaNetto = 0;
-                                kartoteka.SredniaBrutto = 0;
-                            }
+                        // The sum of rounded delivery values divided by the sum of delivered
+                        // quantities gives a quantity-weighted average, whatever the stock.
+                        // Example: 10 pcs for 50.00 and 5 pcs for 30.00 give 80.00/15 = 5.33 each.
+                        if (sumaMnoznikow != 0)
+                        {
+                            kartoteka.SredniaNetto = kartoteka.SredniaNetto / sumaMnoznikow;
+                            kartoteka.SredniaBrutto = kartoteka.SredniaBrutto / sumaMnoznikow;
+                        }
+                        else
+                        {
+                            kartoteka.SredniaNetto = 0;
+                            kartoteka.SredniaBrutto = 0;
                         }
                     }
 
