@@ -458,6 +458,36 @@ namespace Tests
         }
 
         [Fact]
+        public void TheGoodsOptionOfTheDeliveryHistoryOpensTheGoodsCard()
+        {
+            Open("tests_stock_delivery_history");
+            try
+            {
+                Numeracja(TalroVia.Faktura.Dokument.DokumentMagazynPZ);
+                long towar = Towar("Kabel HDMI", 20m);
+                Dokument(TalroVia.Faktura.Dokument.DokumentMagazynPZ, Dzis, (towar, 10, 5m));
+                var historia = new GridHistoriaDostaw { FilterId = towar };
+                historia.Open();
+                historia.SelectedRows.Add(historia.DataTable.Rows[0]);
+                Editor otwarty = null;
+                Option towarOpcja = Opcja(historia, "Towar");
+                // Whatever editor the option opens is noted and cancelled.
+                var messages = Prowadz(() => towarOpcja.OnClick(towarOpcja, EventArgs.Empty), f =>
+                {
+                    if (!(f is FormEditor form))
+                        return false;
+                    otwarty = form.Editor;
+                    Kliknij(form, "Anuluj");
+                    return true;
+                });
+                Assert.Empty(messages);
+                Assert.IsType<EditorKartoteka>(otwarty);
+                Assert.Equal(towar, otwarty.Id);
+            }
+            finally { Close(); }
+        }
+
+        [Fact]
         public void DeletingAGoodsLineTogetherWithALineWithoutACardGivesTheStockBack()
         {
             Open("tests_stock_delete_lines");

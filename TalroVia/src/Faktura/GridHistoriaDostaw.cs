@@ -55,7 +55,7 @@ namespace TalroVia.Faktura
 
             this.AddOption(DokumentClick, "Dokument", "dokumenty.png", "Pokaż dokument...", "D,Control", "Otwórz dokument zawierający zaznaczoną dostawę...");
             this.AddOption(PozycjaClick, "Pozycja dokumentu", "dokumenty.png", "Pokaż pozycję dokumentu...", "I,Control", "Otwórz okno edycji pozycji zaznaczonej dostawy...");
-            this.AddOption(DokumentClick, "Towar", "kartoteki.png", "Pokaż towar...", "Control,T", "Otwórz okno edycji towaru...");
+            this.AddOption(KartotekaClick, "Towar", "kartoteki.png", "Pokaż towar...", "Control,T", "Otwórz okno edycji towaru...");
 
             this.IsInsert = false;
             this.IsDelete = false;
@@ -103,6 +103,11 @@ namespace TalroVia.Faktura
 
                 Open();
             }
+        }
+
+        private void KartotekaClick(object sender, EventArgs e)
+        {
+            Controller.Update(new EditorKartoteka(), FilterId);
         }
 
         public override void OpenGrid()
