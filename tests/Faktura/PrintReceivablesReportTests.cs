@@ -537,6 +537,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewCashPaymentTakesTheNextNumberOfTheYear()
+        {
+            Open("tests_faktura_payment_number");
+            try
+            {
+                long id = Faktura(DateTime.Today, 14, "Nabywca Sp. z o.o.", ("Usługa", 1, 100m));
+                // A cash receipt of this year is numbered already, yearly with the prefix KP.
+                Settings.WriteInt("Rozrachunki", "Numeracja", RodzajNumeracji.Roczna);
+                Settings.WriteString("Rozrachunki", "PrzedrostekKP", "KP");
+                DataBase.Insert("ROZRACHUNKI", r =>
+                {
+                    r["ID_ROZRACHUNKI_RODZAJ"] = RodzajeRozrachunkow.KP;
+                    r["DATA"] = DateTime.Today;
+                    r["NUMER"] = "KP 1 / " + Rok;
+                });
+                var rozlicz = new EditorDokumentRozlicz();
+                rozlicz.Update(id);
+                var splata = new EditorSplata { OwnerView = rozlicz.Sections.Cast<EditorSection>().Select(s => s.Grid).First(g => g != null) };
+                splata["ID_NAGLOWEK"].Value = id;
+                splata.CreateChoice();
+                splata.Choice.Id = RodzajeRozrachunkow.KP;
+                splata.Insert();
+                Assert.Equal(("KP 2 / " + Rok, DateTime.Today), (splata["NUMER"].AsString, splata["DATA"].AsDateTime));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        [Fact]
         public void InterestIsChargedOnWhatIsLeftBetweenPaymentsFromTheWorkingDayAfterTheDueDate()
         {
             Open("tests_faktura_interest");

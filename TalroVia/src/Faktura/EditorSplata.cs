@@ -131,8 +131,8 @@ namespace TalroVia.Faktura
             {
                 return;
             }
-            // NUMER is assigned before DATA is set to Now below, so it uses whatever DATA holds at
-            // this point.
+            // DATA is set to Now before NUMER is assigned, because the number is built from it.
+            this["DATA"].Value = this.Now;
             this["NUMER"].Value = new Rozrachunki().NadajNumer(this.Id, this["ID_ROZRACHUNKI_RODZAJ"].AsLong, this["DATA"].AsDateTime);
             DataRow rozrachunki = DataBase.Insert("ROZRACHUNKI", delegate(DataRow rozrachunek)
             {
@@ -166,7 +166,6 @@ namespace TalroVia.Faktura
                 rozrachunek["ZA_DOKUMENTY"] = true;
             });
             this["ID_ROZRACHUNKI"].Value = rozrachunki["ID_ROZRACHUNKI"];
-            this["DATA"].Value = this.Now;
             // A rate of 1 is the starting value; for foreign documents the rate lookup below
             // replaces it when a matching rate is found.
             this["WALUTA_KURS"].Value = 1;
