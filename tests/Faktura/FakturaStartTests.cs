@@ -104,5 +104,33 @@ namespace Tests
                 Stop(form);
             }
         }
+
+        /// <summary>A data repair step of the program's updates (Faktura.Reorganization.cs) run on the open database.</summary>
+        static void Krok(Faktura main, string krok) =>
+            typeof(Faktura).GetMethod(krok, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(main, null);
+
+        [Fact]
+        public void TheUpdateCopiesEachItemsLastSaleAndPurchaseDateUnderPolishDates()
+        {
+            var kultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
+            var main = FakturaDb.Open("tests_faktura_update", Aplikacja.SprzedazMagazyn);
+            try
+            {
+                // Item 1 sold on 5 March and bought on 10 February; item 2 has a line whose document is gone.
+                DataBase.Command("INSERT INTO KARTOTEKA (ID_KARTOTEKA, NAZWA) VALUES (1, 'Towar'), (2, 'Usługa')");
+                DataBase.Command("INSERT INTO NAGLOWEK (ID_NAGLOWEK, DATA_SPRZEDAZY) VALUES (1, '2026-03-05 10:00:00'), (2, '2026-02-10 00:00:00')");
+                DataBase.Command("INSERT INTO POZYCJA (ID_POZYCJA, ID_NAGLOWEK, ID_KARTOTEKA, MNOZNIK) VALUES (1, 1, 1, -1), (2, 2, 1, 1), (3, 3, 2, -1)");
+                Krok(main, "UstawOstatnieDatyUzyciaKartotek");
+                Assert.Equal(new[] { "1 2026-03-05 10:00:00 2026-02-10 00:00:00", "2  " }, DataBase.Select("*", "KARTOTEKA", "", "ID_KARTOTEKA").Rows.Cast<System.Data.DataRow>()
+                    .Select(k => k["ID_KARTOTEKA"] + " " + Utils.ToDateTimeString(k["DATA_SPRZEDAZY"]) + " " + Utils.ToDateTimeString(k["DATA_ZAKUPU"])));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = kultura;
+                Settings.Close();
+                DataBase.Close();
+            }
+        }
     }
 }

@@ -35,18 +35,18 @@ namespace TalroVia.Faktura
         private void UstawOstatnieDatyUzyciaKartotek()
         {
             // Multiplier -1 lines count as sales and +1 lines as purchases. The latest document
-            // date of each kind is copied onto the item. A line with no matching header gives an
-            // empty date.
+            // date of each kind is copied onto the item. An item whose lines have no matching
+            // header gets no date (NULL).
             DataTable dt = DataBase.Select("P.ID_KARTOTEKA, MAX(N.DATA_SPRZEDAZY) AS DS", "POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK", "P.MNOZNIK = -1 AND NOT P.ID_KARTOTEKA IS NULL GROUP BY P.ID_KARTOTEKA");
             foreach (DataRow d in dt.Rows)
             {
-                DataBase.Command("UPDATE KARTOTEKA SET DATA_SPRZEDAZY = '" + d["DS"]?.ToString() + "' WHERE ID_KARTOTEKA = " + d["ID_KARTOTEKA"]?.ToString());
+                DataBase.Command("UPDATE KARTOTEKA SET DATA_SPRZEDAZY = " + (d["DS"] is DBNull ? "NULL" : Utils.ToOADateString(d["DS"])) + " WHERE ID_KARTOTEKA = " + d["ID_KARTOTEKA"]?.ToString());
             }
 
             dt = DataBase.Select("P.ID_KARTOTEKA, MAX(N.DATA_SPRZEDAZY) AS DZ", "POZYCJA P LEFT OUTER JOIN NAGLOWEK N ON N.ID_NAGLOWEK = P.ID_NAGLOWEK", "P.MNOZNIK = 1 AND NOT P.ID_KARTOTEKA IS NULL GROUP BY P.ID_KARTOTEKA");
             foreach (DataRow d in dt.Rows)
             {
-                DataBase.Command("UPDATE KARTOTEKA SET DATA_ZAKUPU = '" + d["DZ"]?.ToString() + "' WHERE ID_KARTOTEKA = " + d["ID_KARTOTEKA"]?.ToString());
+                DataBase.Command("UPDATE KARTOTEKA SET DATA_ZAKUPU = " + (d["DZ"] is DBNull ? "NULL" : Utils.ToOADateString(d["DZ"])) + " WHERE ID_KARTOTEKA = " + d["ID_KARTOTEKA"]?.ToString());
             }
         }
 
