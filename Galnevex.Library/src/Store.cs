@@ -69,8 +69,8 @@ namespace Galnevex.Library
 
 		public static string ReadString(string identity)
 		{
-			// The identity must exist; a missing entry gives null bytes to the decoder.
-			return Encoding.UTF8.GetString(ReadBytes(identity));
+			// A missing entry gives an empty text.
+			return Encoding.UTF8.GetString(ReadBytes(identity) ?? new byte[0]);
 		}
 
 		public static void SaveToFile(string identity, string fileName)

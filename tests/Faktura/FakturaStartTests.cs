@@ -132,5 +132,21 @@ namespace Tests
                 DataBase.Close();
             }
         }
+
+        [Fact]
+        public void TheFingerprintUpdateRunsWithNoStoredKSeFCertificate()
+        {
+            var main = FakturaDb.Open("tests_faktura_update", Aplikacja.FakturaVAT);
+            try
+            {
+                Krok(main, "UstalOdciskiPalcow");
+                Assert.Equal(("", ""), (Settings.ReadString("KSeF.Certyfikat", "OdciskPalca", ""), Settings.ReadString("KSeF.CertyfikatOffline", "OdciskPalca", "")));
+            }
+            finally
+            {
+                Settings.Close();
+                DataBase.Close();
+            }
+        }
     }
 }
