@@ -28,7 +28,7 @@ namespace TalroVia
             // The second argument here is an empty string, so this box gets no data column. The
             // other boxes in this row pass a column name prefixed with "!".
             DodajTekst("1. Identyfikator podatkowy NIP podatnika", "", 30);
-            DodajTylkoOdczyt("2. Nr dokumentu", "!NUMER_REFERENCYJNY", 50);
+            DodajTylkoOdczyt("2. Nr dokumentu", "!REFERENCE_NUMBER", 50);
             DodajTylkoOdczyt("3. Status", "!STATUS", 20);
             KoniecWiersza();
             KoniecSekcji();
