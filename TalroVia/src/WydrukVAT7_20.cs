@@ -25,9 +25,9 @@ namespace TalroVia
             // this row add up to 100 (30 + 50 + 20), which looks like percent of the page width.
             PoczatekSekcji("", "", "");
             PoczatekWiersza();
-            // The second argument here is an empty string, so this box gets no data column. The
-            // other boxes in this row pass a column name prefixed with "!".
-            DodajTekst("1. Identyfikator podatkowy NIP podatnika", "", 30);
+            // The NIP box reads the NIP tag of the return's XML. The other boxes in this row pass a
+            // column name prefixed with "!".
+            DodajTekst("1. Identyfikator podatkowy NIP podatnika", "NIP", 30);
             DodajTylkoOdczyt("2. Nr dokumentu", "!REFERENCE_NUMBER", 50);
             DodajTylkoOdczyt("3. Status", "!STATUS", 20);
             KoniecWiersza();

@@ -223,6 +223,43 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A VAT-7 return kept in the register as the form writes it (FormularzVAT_7_20), printed with either of the
+        /// program's VAT-7 prints and saved as PDF: the taxpayer's NIP, the document number and the status are printed.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(WydrukVAT7_20))]
+        public void AVat7ReturnIsPrintedWithTheTaxpayersNipItsNumberAndStatus(Type wydruk)
+        {
+            FakturaDb.Open("jpk_vat7", Aplikacja.FakturaVAT);
+            string plik = Path.Combine(Path.GetTempPath(), "vat7-" + Guid.NewGuid().ToString("N") + ".pdf");
+            try
+            {
+                DataRow rejestr = DataBase.Insert("_JPK_REGISTER", r =>
+                {
+                    r["REFERENCE_NUMBER"] = "b7c1e2d3";
+                    r["STATUS"] = 200;
+                    r["XML"] = "<Deklaracja xmlns=\"http://crd.gov.pl/wzor/2019/11/08/8836/\" xmlns:etd=\"http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2018/08/24/eD/DefinicjeTypy/\">" +
+                        "<Naglowek><KodFormularza kodSystemowy=\"VAT-7 (20)\">VAT-7</KodFormularza><Rok>2020</Rok><Miesiac>3</Miesiac></Naglowek>" +
+                        "<Podmiot1 rola=\"Podatnik\"><OsobaFizyczna><NIP>5260250274</NIP><ImiePierwsze>Jan</ImiePierwsze><Nazwisko>Kowalski</Nazwisko></OsobaFizyczna></Podmiot1>" +
+                        "<PozycjeSzczegolowe><P_19>1000</P_19><P_20>230</P_20></PozycjeSzczegolowe></Deklaracja>";
+                });
+                DataBase.Post(rejestr);
+                PrintItem item = new PrintItem("Drukuj dokument", wydruk, false) { Rows = new System.Collections.ObjectModel.Collection<DataRow> { rejestr } };
+                Controller.IController = new SaveAs { Path = plik };
+                Assert.Empty(Dialogs.Answer(DialogResult.OK, () => FormController.SaveToPDF(item, null)));
+
+                string tekst = PdfFile.Words(plik, false);
+                foreach (string pole in new[] { "5260250274", "b7c1e2d3", "200" })
+                    Assert.Contains(pole, tekst);
+            }
+            finally
+            {
+                Controller.IController = new FormController();
+                Zamknij();
+            }
+        }
+
         [Fact]
         public void DataWhoseDeclarationNamesItsEncodingInCapitalsIsSigned()
         {
