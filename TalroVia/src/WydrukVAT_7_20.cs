@@ -26,7 +26,7 @@ namespace TalroVia
             DodajTekst("1. Identyfikator podatkowy NIP podatnika", "", 30);
             // Names starting with "!" differ from the plain "P_" box names; these two read-only
             // fields take such names, unlike the form boxes below.
-            DodajTylkoOdczyt("2. Nr dokumentu", "!NUMER_REFERENCYJNY", 50);
+            DodajTylkoOdczyt("2. Nr dokumentu", "!REFERENCE_NUMBER", 50);
             DodajTylkoOdczyt("3. Status", "!STATUS", 20);
             KoniecWiersza();
             KoniecSekcji();
