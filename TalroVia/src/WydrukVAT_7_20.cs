@@ -23,7 +23,7 @@ namespace TalroVia
         {
             PoczatekSekcji("", "", "");
             PoczatekWiersza();
-            DodajTekst("1. Identyfikator podatkowy NIP podatnika", "", 30);
+            DodajTekst("1. Identyfikator podatkowy NIP podatnika", "NIP", 30);
             // Names starting with "!" differ from the plain "P_" box names; these two read-only
             // fields take such names, unlike the form boxes below.
             DodajTylkoOdczyt("2. Nr dokumentu", "!REFERENCE_NUMBER", 50);

@@ -229,6 +229,7 @@ namespace Tests
         /// </summary>
         [Theory]
         [InlineData(typeof(WydrukVAT7_20))]
+        [InlineData(typeof(WydrukVAT_7_20))]
         public void AVat7ReturnIsPrintedWithTheTaxpayersNipItsNumberAndStatus(Type wydruk)
         {
             FakturaDb.Open("jpk_vat7", Aplikacja.FakturaVAT);
