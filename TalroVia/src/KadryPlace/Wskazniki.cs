@@ -105,7 +105,7 @@ namespace TalroVia.KadryPlace
         public const int BRAK_KOSZTÓW = 1;
         public const int KOSZTY_STANDARDOWE = 2;
         public const int KOSZTY_POWIEKSZONE_O_DOJAZDY = 4;
-        public const int KOSZTY_KONTRAKT_MENADZERSKI = 4;
+        public const int KOSZTY_KONTRAKT_MENADZERSKI = 7;
         public const int KOSZTY_50_PROCENT = 3;
 
         public const int KOSZTY_50_PROCENT_PLUS_STANDARD = 5;
