@@ -120,7 +120,11 @@ namespace Tests
             {
                 long nowak = Umowy.Pracownik("Nowak", "Anna", "85121616255", new DateTime(1985, 12, 16));
                 long kowalski = Umowy.Pracownik("Kowalski", "Jan", "44051401359", new DateTime(1944, 5, 14));
-                long umowa = Umowy.Umowa(nowak, 2, new DateTime(2024, 1, 1), new DateTime(2024, 9, 30), 6000m, r => r["DODATEK2"] = 300m);
+                long umowa = Umowy.Umowa(nowak, 2, new DateTime(2024, 1, 1), new DateTime(2024, 9, 30), 6000m, r =>
+                {
+                    r["DODATEK2"] = 300m;
+                    r["INNE_POSTANOWIENIA"] = "Pracownik otrzymuje telefon służbowy.";
+                });
                 long aneks = Umowy.Umowa(nowak, 3, new DateTime(2024, 10, 1), null, 7000m, r =>
                 {
                     r["ANEKS"] = true;
@@ -138,6 +142,8 @@ namespace Tests
 
                 Assert.Contains("UMOWA O PRACĘ zawarta w dniu 2023-12-20", Tekst("Umowa", umowa));
                 Assert.Contains("Płaca podstawowa brutto: 6 000,00 zł", Tekst("Umowa", umowa));
+                // The contract's other provisions are printed after the reasons for concluding it.
+                Assert.Contains("3. Inne postanowienia szczegółowe: Pracownik otrzymuje telefon służbowy.", Tekst("Umowa", umowa));
                 string tekst = Tekst("Umowa", aneks);
                 Assert.Contains("ANEKS DO UMOWY O PRACĘ", tekst);
                 Assert.Contains("Z dniem 2024-10-01 wprowadzone zostają zmiany", tekst);

@@ -751,6 +751,13 @@ namespace TalroVia.KadryPlace
             PrintManager.Add(PrintFunctions.Text("2. Przyczyny uzasadniające zawarcie umowy:", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
             PrintManager.Add(z7);
             PrintManager.Add(PrintFunctions.Text("(informacja, o której mowa w art. 29 § l(1) Kodeksu pracy, o obiektywnych przyczynach uzasadniających zawarcie umowy o pracę na czas określony **)", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 6));
+            // The other provisions follow as the third point, only when they are filled in.
+            if (dane["INNE_POSTANOWIENIA"].ToString() != "")
+            {
+                PrintManager.Add(PrintFunctions.Space());
+                PrintManager.Add(PrintFunctions.Text("3. Inne postanowienia szczegółowe:", 100, 0, StringAlignment.Near, true, FontStyle.Regular, 8));
+                PrintManager.Add(z6);
+            }
             PrintManager.Add(PrintFunctions.Space());
             PrintManager.Add(PrintFunctions.Space());
             PrintManager.Add(z8);
