@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Galnevex.Library;
 using Galnevex.WinForms;
 using TalroVia.KadryPlace;
@@ -104,6 +105,20 @@ namespace Tests
                 aneks = DataBase.TopSelect("*", "UMOWA", "ID_UMOWA = " + idAneks);
                 Assert.Equal((1, "Specjalista do spraw kadr"), (Utils.ToInt(aneks["ETAT"]), (string)aneks["RODZAJ"]));
                 Assert.Equal(("pełny etat", "Warszawie"), (Utils.GetXMLTag((string)aneks["SWIADECTWO_PRACY"], "ETAT"), Utils.GetXMLTag((string)aneks["SWIADECTWO_PRACY"], "SAD_PRACY")));
+
+                // "ZUS ZZA" of the Płatnik's options writes the contract's health-insurance registration alone.
+                string plik = Path.Combine(Path.GetTempPath(), "zza-" + Guid.NewGuid().ToString("N") + ".xml");
+                Controller.IController = new SaveAs { Path = plik };
+                try
+                {
+                    Assert.Equal(new[] { "Plik został utworzony." }, Dialogs.Answer(DialogResult.OK, () => Umowy.Menu(lista, "ZUS ZZA")));
+                    Assert.Equal(new[] { "ZUSZZA" }, XElement.Load(plik).Elements().Select(e => e.Name.LocalName).Where(n => n.StartsWith("ZUS")));
+                }
+                finally
+                {
+                    Controller.IController = new FormController();
+                    File.Delete(plik);
+                }
             }
             finally
             {

@@ -229,7 +229,7 @@ namespace TalroVia.KadryPlace
 			if (!String.IsNullOrEmpty(nazwa))
 			{
 				KEDU kedu = new KEDU();
-				kedu.ZgloszenieDoUbezpieczen(nazwa, Id);
+				kedu.ZgloszenieDoUbezpieczen(nazwa, Id, false);
 				Controller.Information("Plik został utworzony.");
 			}
 		}
@@ -241,7 +241,7 @@ namespace TalroVia.KadryPlace
 			if (!String.IsNullOrEmpty(nazwa))
 			{
 				KEDU kedu = new KEDU();
-				kedu.ZgloszenieDoUbezpieczen(nazwa, Id);
+				kedu.ZgloszenieDoUbezpieczen(nazwa, Id, true);
 				Controller.Information("Plik został utworzony.");
 			}
 		}

@@ -1663,20 +1663,22 @@ namespace TalroVia.KadryPlace
         }
 
         /// <summary>
-        /// Writes both ZUSZUA and ZUSZZA for the given contract, in that order.
+        /// Writes the ZUSZZA for the given contract when zza is set, otherwise its ZUSZUA.
         /// </summary>
-        public string ZgloszenieDoUbezpieczen(long idUmowa)
+        public string ZgloszenieDoUbezpieczen(long idUmowa, bool zza)
         {
             Galnevex.Library.XMLBuilder xml = OtworzDokument();
-            ZUSZUA(xml, idUmowa);
-            ZUSZZA(xml, idUmowa);
+            if (zza)
+                ZUSZZA(xml, idUmowa);
+            else
+                ZUSZUA(xml, idUmowa);
             xml.Close("KEDU");
             return xml.ToString();
         }
 
-        public void ZgloszenieDoUbezpieczen(string nazwa, long idUmowa)
+        public void ZgloszenieDoUbezpieczen(string nazwa, long idUmowa, bool zza)
         {
-            var dane = ZgloszenieDoUbezpieczen(idUmowa);
+            var dane = ZgloszenieDoUbezpieczen(idUmowa, zza);
             File.WriteAllText(nazwa, dane);
         }
 
