@@ -192,6 +192,7 @@ namespace TalroVia
                 DodajStalyTekst("7. Rodzaj korekty", "", 94f);
             }
             KoniecWiersza();
+            KoniecSekcji();
 
             // B. Dane identyfikacyjne składającego 
             PoczatekSekcji("B. DANE IDENTYFIKACYJNE SKŁADAJĄCEGO", "", "* — dotyczy płatnika niebędącego osobą fizyczną  ** — dotyczy płatnika będącego osobą fizyczną");
@@ -597,6 +598,7 @@ namespace TalroVia
             DodajKwota("181.", "P_181", 13f);
             DodajKwota("182.", "P_182", 13f);
             KoniecWiersza();
+            KoniecSekcji();
 
             // F. Wyjaśnienie
             PoczatekSekcji("F. WYJAŚNIENIE DOTYCZĄCE WPŁAT", "F.1. WYJAŚNIENIE RÓŻNICY POMIĘDZY POBRANYM PODATKIEM A WPŁACONYM PODATKIEM, INNE NIŻ POMNIEJSZENIE ZALICZEK NA PODATEK WYKAZANE W CZĘŚCI D");

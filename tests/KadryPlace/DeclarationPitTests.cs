@@ -165,6 +165,25 @@ namespace Tests
             }
         }
 
+        /// <summary>The PIT-4R's print has its part A, the purpose of filing, and its part E, the tax to pay.</summary>
+        [Fact]
+        public void ThePit4RPrintsItsPartsAAndE()
+        {
+            KadryDeklaracje.Firma("kp6_pit4rae");
+            try
+            {
+                Platnik();
+                string wydruk = Wydruk(Formularz(KodFormularza.PIT_4R_13, "").Id);
+                Assert.Contains("A. MIEJSCE I CEL SKŁADANIA INFORMACJI", wydruk);
+                Assert.Contains("1. Złożenie informacji", wydruk);
+                Assert.Contains("E. PODATEK DO WPŁATY DO URZĘDU SKARBOWEGO", wydruk);
+            }
+            finally
+            {
+                MariaDb.CloseProgramDataBase();
+            }
+        }
+
         /// <summary>The exempt income's legal basis ticked at poz. 119 is the one the PIT-11's XML carries.</summary>
         [Fact]
         public void ThePit11CarriesTheTickedBasisOfExemptIncome()
