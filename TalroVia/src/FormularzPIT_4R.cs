@@ -177,13 +177,14 @@ namespace TalroVia
 
             PoczatekWiersza();
             DodajWypelnienie(6f);
-            // Field 7 reads the same CelZlozenia value as field 6. Value "1" and value "2" each
-            // pick one of the two correction kinds. Any other value leaves the field blank.
-            if (DaneXML("CelZlozenia") == "1")
+            // Field 7 reads the correction kind P_7. Value "1" and value "2" each pick one of the
+            // two correction kinds. Any other value, as for an original filing, leaves the field
+            // blank.
+            if (DaneXML("P_7") == "1")
             {
                 DodajStalyTekst("7. Rodzaj korekty", "1. Korekta deklaracji, o której mowa w art. 81 Ordynacji podatkowej", 94f);
             }
-            else if (DaneXML("CelZlozenia") == "2")
+            else if (DaneXML("P_7") == "2")
             {
                 DodajStalyTekst("7. Rodzaj korekty", "2. Korekta deklaracji, o której mowa w art. 81b § 1a Ordynacji podatkowej", 94f);
             }

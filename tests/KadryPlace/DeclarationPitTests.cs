@@ -184,6 +184,25 @@ namespace Tests
             }
         }
 
+        /// <summary>The PIT-4R's print shows the kind of correction chosen at poz. 7, and none for an original filing.</summary>
+        [Fact]
+        public void ThePit4RPrintsTheChosenKindOfCorrection()
+        {
+            KadryDeklaracje.Firma("kp6_pit4r7");
+            try
+            {
+                Platnik();
+                Assert.DoesNotContain("Korekta deklaracji", Wydruk(Formularz(KodFormularza.PIT_4R_13, "").Id));
+                string wydruk = Wydruk(Formularz(KodFormularza.PIT_4R_13, "", ("#CelZlozenia", 2), ("#P_7", 1)).Id);
+                Assert.Contains("1. Korekta deklaracji, o której mowa w art. 81 Ordynacji", wydruk);
+                Assert.DoesNotContain("81b", wydruk);
+            }
+            finally
+            {
+                MariaDb.CloseProgramDataBase();
+            }
+        }
+
         /// <summary>The exempt income's legal basis ticked at poz. 119 is the one the PIT-11's XML carries.</summary>
         [Fact]
         public void ThePit11CarriesTheTickedBasisOfExemptIncome()
