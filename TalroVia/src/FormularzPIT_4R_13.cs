@@ -456,12 +456,12 @@ namespace TalroVia
                     DodajPole(xml, i);
                 }
             } else if (WariantFormularza == 9) {
-                DodajPole(xml, 7, true);
+                DodajPole(xml, 7);
                 for (int i = 10; i <= 169; i++) {
                     DodajPole(xml, i);
                 }
             } else if (WariantFormularza <= 12) {
-                DodajPole(xml, 7, true);
+                DodajPole(xml, 7);
                 for (int i = 10; i <= 157; i++) {
                     DodajPole(xml, i);
                 }
@@ -470,7 +470,7 @@ namespace TalroVia
                     DodajPole(xml, i, true);
                 }
             } else {
-                DodajPole(xml, 7, true);
+                DodajPole(xml, 7);
                 for (int i = 10; i <= 157; i++) {
                     DodajPole(xml, i);
                 }

@@ -184,7 +184,7 @@ namespace Tests
             }
         }
 
-        /// <summary>The PIT-4R's print shows the kind of correction chosen at poz. 7, and none for an original filing.</summary>
+        /// <summary>The PIT-4R's XML and print carry the kind of correction chosen at poz. 7, and the print none for an original filing.</summary>
         [Fact]
         public void ThePit4RPrintsTheChosenKindOfCorrection()
         {
@@ -196,6 +196,9 @@ namespace Tests
                 string wydruk = Wydruk(Formularz(KodFormularza.PIT_4R_13, "", ("#CelZlozenia", 2), ("#P_7", 1)).Id);
                 Assert.Contains("1. Korekta deklaracji, o której mowa w art. 81 Ordynacji", wydruk);
                 Assert.DoesNotContain("81b", wydruk);
+                long druga = Formularz(KodFormularza.PIT_4R_13, "", ("#CelZlozenia", 2), ("#P_7", 2)).Id;
+                Assert.Equal("2", Pole(Xml(druga), "P_7"));
+                Assert.Contains("2. Korekta deklaracji, o której mowa w art. 81b", Wydruk(druga));
             }
             finally
             {
