@@ -135,6 +135,23 @@ namespace Tests
             finally { MariaDb.CloseProgramDataBase(); }
         }
 
+        /// <summary>A research cost prints its description under "Opis kosztu" and its value under "Wartość", in that order.</summary>
+        [Fact]
+        public void AResearchCostPrintsItsDescriptionBeforeItsValue()
+        {
+            Open("ks1_research");
+            try
+            {
+                var ksiega = new BrowserKsiega();
+                ksiega.Open();
+                var koszt = new DateTime(2025, 3, 12);
+                Assert.Empty(Prowadz(() => Dodaj(ksiega), Wybierz(2), Zapisz(("DATA", koszt), ("DATA_UJECIA", koszt), ("NUMER", "FZ 8/2025"),
+                    ("FIRMA", "Laboratorium"), ("ADRES", "Łódź, Długa 3"), ("OPIS", "Badania"), ("WYDATKI", 70m), ("BADANIA_KOSZT", 70m), ("BADANIA_OPIS", "Prototyp"))));
+                Assert.Matches("Prototyp +" + Zl(70m), Pdf(ksiega, "Podatkowa księga przychodów i rozchodów"));
+            }
+            finally { MariaDb.CloseProgramDataBase(); }
+        }
+
         [Fact]
         public void AStockCountIsBookedOnTheDayItIsTakenOn()
         {

@@ -103,7 +103,7 @@ namespace TalroVia.Ksiegowosc
             wydatekGlTab.Close();
 
             // Two 5.5-wide cells make up the 11-wide research column. In the number row this is
-            // the single column -16-. In each data row it is BADANIA_KOSZT plus BADANIA_OPIS.
+            // the single column -16-. In each data row it is BADANIA_OPIS plus BADANIA_KOSZT.
             var koszt2Tab = PrintFunctions.Table();
             koszt2Tab.NewRow();
             koszt2Tab.Add(PrintFunctions.Text("\nOpis kosztu\n", 5.5f, 0.25f, StringAlignment.Center, true, FontStyle.Regular, 8), PrintFunctions.Fill);
@@ -182,10 +182,10 @@ namespace TalroVia.Ksiegowosc
                 tableWiersze.Add(PrintFunctions.Sum("WYDATKI", rows["WYDATKI"], 4.5f, 0.25f, FontStyle.Regular, 8));
                 tableWiersze.Add(PrintFunctions.Sum("RAZEM_WYDATKI", rows["RAZEM_WYDATKI"], 4.5f, 0.25f, FontStyle.Regular, 8));
                 tableWiersze.Add(PrintFunctions.Sum("WYDATKI_INNE", rows["WYDATKI_INNE"], 4.5f, 0.25f, FontStyle.Regular, 8));
-                tableWiersze.Add(PrintFunctions.Sum("BADANIA_KOSZT", rows["BADANIA_KOSZT"], 5.5f, 0.25f, FontStyle.Regular, 8));
                 // The research description is plain text with no sum. It shares column -16- with
                 // BADANIA_KOSZT.
                 tableWiersze.Add(PrintFunctions.Text(rows["BADANIA_OPIS"].ToString(), 5.5f, 0.25f, StringAlignment.Near, true, FontStyle.Regular, 8));
+                tableWiersze.Add(PrintFunctions.Sum("BADANIA_KOSZT", rows["BADANIA_KOSZT"], 5.5f, 0.25f, FontStyle.Regular, 8));
                 tableWiersze.Add(PrintFunctions.Text(rows["UWAGI"].ToString(), 4f, 0.25f, StringAlignment.Near, true, FontStyle.Regular, 8));
             }
             tableWiersze.Close();
