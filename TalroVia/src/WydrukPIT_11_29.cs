@@ -433,15 +433,15 @@ namespace TalroVia
                     DodajOpis           ("Składki na ubezpieczenia społeczne, o których mowa w przepisach ustawy, których podstawę wymiaru stanowi przychód zwolniony na podstawie art. 21 ust. 1 pkt 148 oraz 152-154 ustawy, wykazane odpowiednio w poz. 110, 111, 112, 115 i 116", 66);
                     DodajKwota          ("97.", "P_97", 28);
                 KoniecWiersza();
-                PoczatekWiersza();
             KoniecSekcji(true);
 
             // The third argument is the section's side note, which says which filers complete it.
             // Parts E and G carry the opposite note.
             PoczatekSekcji  ("F. INFORMACJA O WYSOKOŚCI PRZYCHODÓW, O KTÓRYCH MOWA W ART. 20 UST. 1 USTAWY", "", "(część tę wypełniają składający niebędący płatnikami, o których mowa w art. 42a ustawy, w tym rolnicy)");
-                DodajWypelnienie    (6);
-                DodajOpis           ("Wynagrodzenie z tytułu umowy o pomocy przy zbiorach - przychód", 66);
-                DodajKwota          ("98.", "P_98", 28);
+                PoczatekWiersza();
+                    DodajWypelnienie    (6);
+                    DodajOpis           ("Wynagrodzenie z tytułu umowy o pomocy przy zbiorach - przychód", 66);
+                    DodajKwota          ("98.", "P_98", 28);
                 KoniecWiersza();
 
                 PoczatekWiersza();
