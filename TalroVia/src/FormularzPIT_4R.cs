@@ -119,9 +119,8 @@ namespace TalroVia
             // Tytuł zawierający identyfikator podatkowy NIP /  numer PESEL składającego i nr ewidensji
             PoczatekSekcji();
             PoczatekWiersza();
-            // The NIP/PESEL box is a text field with no XML field name, so the printout leaves it
-            // empty.
-            DodajTekst("1. Identyfikator podatkowy NIP / numer PESEL składającego", "", 50f);
+            // The NIP/PESEL box reads the first NIP of the XML, the payer's.
+            DodajTekst("1. Identyfikator podatkowy NIP / numer PESEL składającego", "NIP", 50f);
             // The document number and status come from the "!"-prefixed keys and are shown
             // read-only.
             DodajTylkoOdczyt("2. Nr dokumentu", "!REFERENCE_NUMBER", 40f);

@@ -165,7 +165,7 @@ namespace Tests
             }
         }
 
-        /// <summary>The PIT-4R's print has its part A, the purpose of filing, and its part E, the tax to pay.</summary>
+        /// <summary>The PIT-4R's print has its part A, the purpose of filing, and its part E, the tax to pay, and the payer's NIP in box 1.</summary>
         [Fact]
         public void ThePit4RPrintsItsPartsAAndE()
         {
@@ -177,6 +177,7 @@ namespace Tests
                 Assert.Contains("A. MIEJSCE I CEL SKŁADANIA INFORMACJI", wydruk);
                 Assert.Contains("1. Złożenie informacji", wydruk);
                 Assert.Contains("E. PODATEK DO WPŁATY DO URZĘDU SKARBOWEGO", wydruk);
+                Assert.Contains("5260250274", wydruk);
             }
             finally
             {
