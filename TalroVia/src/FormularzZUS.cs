@@ -37,7 +37,7 @@ namespace TalroVia
 
         /// <summary>
         /// Fills all declaration fields and the summary table from payroll records and settings for
-        /// the fixed period. Fields in sections X–XII are not assigned here.
+        /// the previous month. Fields in sections X–XII are not assigned here.
         /// </summary>
         public override void SetDefault()
         {
@@ -51,10 +51,10 @@ namespace TalroVia
             decimal _skladkaWypadkoweStd = 78.40m;
             decimal _skladkaFunduszPracyStd = 115.01m;
 
-            // The period is fixed here rather than read from the form. Every query and the April
-            // check below depend on these two values.
-            int _rok = 2025;
-            int _miesiac = 9;
+            // The period is the month before today, as the other declarations default to. Every
+            // query and the April check below depend on these two values.
+            int _rok = DateTime.Now.AddMonths(-1).Year;
+            int _miesiac = DateTime.Now.AddMonths(-1).Month;
 
             DateTime _obliczenieDate = new DateTime(_rok, _miesiac, 1);
             // Uses the same year, month and contract filter as the contribution sums below, so the
