@@ -77,13 +77,14 @@ namespace Galnevex.Library
             {
                 // Strips every "alias." qualifier from the filter, so "t.ID = 5 AND (x.A > 0)"
                 // becomes "ID = 5 AND (A > 0)" and the columns resolve against the bare table name
-                // used in the query. The loop ends when no dot is left, so a dot inside a literal
-                // or a decimal number is stripped in the same way.
+                // used in the query. The loop ends when no dot is left after searchIndex; a dot in
+                // a number or inside a quoted text is stepped over and kept.
+                int searchIndex = 0;
                 while (true)
                 {
                     int indexLeft;
 
-                    int dotIndex = where.IndexOf('.');
+                    int dotIndex = where.IndexOf('.', searchIndex);
                     if (dotIndex < 0)
                     {
                         break;
@@ -107,7 +108,13 @@ namespace Galnevex.Library
                         indexLeft = 0;
                     }
 
+                    if (!(char.IsLetter(where[indexLeft]) || where[indexLeft] == '_') || where.Substring(0, dotIndex).Split('\'').Length % 2 == 0)
+                    {
+                        searchIndex = dotIndex + 1;
+                        continue;
+                    }
                     where = where.Substring(0, indexLeft) + where.Substring(dotIndex + 1);
+                    searchIndex = indexLeft;
                 }
 
                 // Flag marks sums already filled in this pass. Clearing it first makes every sum

@@ -52,6 +52,11 @@ namespace Tests
                 DataRow row = list.DataTable.Rows.Cast<DataRow>().Single();
                 Assert.Equal((new DateTime(2025, 3, 1), new DateTime(2025, 4, 25), 138m), (Utils.ToDateTime(row["OKRES_OD"]).Date, Utils.ToDateTime(row["TERMIN"]).Date, Utils.ToDecimal(row["KWOTA"])));
                 Assert.Equal(138m, list.GridSums["KWOTA"].Value);
+
+                // The sums keep a filter's decimal number whole: 138 is not above 138.5.
+                list.SetWhere(20, "KWOTA > 138.5");
+                list.Open();
+                Assert.Equal(0m, list.GridSums["KWOTA"].Value);
             }
             finally { MariaDb.CloseProgramDataBase(); }
         }
