@@ -119,12 +119,13 @@ namespace Galnevex.Library
         }
 
         /// <summary>
-        /// Removes the whole last element, tags included; contentPos is left unchanged and now
-        /// points past the gap.
+        /// Removes the whole last element, tags included; contentPos moves back to where it stood,
+        /// so the next search starts at the element that followed it.
         /// </summary>
         public void DeletePart()
         {
             content = content.Substring(0, startPos) + content.Substring(contentPos);
+            contentPos = startPos;
         }
 
         /// <summary>
