@@ -102,12 +102,12 @@ namespace Galnevex.Library
         public static string In(string variable, string list)
         {
             // A list already wrapped in parentheses, such as a subquery, is used as it is.
-            // Anything else, including null or "", gets wrapped; "" gives "IN ()".
+            // Anything else gets wrapped; null or "" gives "IN (NULL)", which matches no row.
             if (list != null && list.Length >= 2 && list[0] == '(' && list[list.Length - 1] == ')')
             {
                 return variable + " IN " + list;
             }
-            return variable + " IN (" + list + ")";
+            return variable + " IN (" + (string.IsNullOrEmpty(list) ? "NULL" : list) + ")";
         }
 
         // Operator IN z wykorzystaniem listy identyfikatorów rekordów

@@ -154,6 +154,8 @@ namespace Tests
                 foreach (string s in new[] { "Dotyczy umowy zlecenia z dnia 2026-01-20", "Nowak Anna", "chorobowa (2,45%) 0,00", "Koszty uzyskania przychodu 532,44",
                     "Pobrana zaliczka na podatek dochodowy [zł] 256,00", "Do wypłaty [zł] 2 166,60" })
                     Assert.Contains(s, rachunek);
+                // With no row chosen the bill prints nothing, instead of stopping on an empty IN list.
+                Assert.DoesNotContain("Rachunek", Place.Pdf(lista, "Rachunek", new DataRow[0]));
                 string karta = Place.Pdf(lista, "Karta wynagrodzeń", jan, ("KartaWynagrodzen.SposobPrezentacji", SposobPrezentacjiKartaWynagrodzen.MiesiacPracy),
                     ("KartaWynagrodzen.RokOd", 2026), ("KartaWynagrodzen.MiesiacOd", 1), ("KartaWynagrodzen.RokDo", 2026), ("KartaWynagrodzen.MiesiacDo", 12));
                 foreach (string s in new[] { "KARTA WYNAGRODZEŃ PRACOWNIKA", "PESEL: 44051401359", "III 6 500,00 6 500,00 6 500,00 6 500,00 250,00 250,00 891,15 891,15",
