@@ -78,6 +78,8 @@ namespace Tests
             var dst = new DataBase();
             Assert.True(dst.Connect("127.0.0.1", "tests_ccdst", "tests_ccdst", "cel", 3306, DataBaseMode.Create));
             Assert.True(src.CopyTo(dst));
+            // Copied again, the rows meet the same keys there: the copy fails instead of reporting success.
+            Assert.Contains("Duplicate entry", Assert.ThrowsAny<Exception>(() => src.CopyTo(dst)).Message);
             src.Close();
             dst.Close();
 

@@ -263,11 +263,12 @@ namespace ConnectionConfig
 
         /// <summary>
         /// Runs in two passes: every table is created first, then rows are copied. Failures per
-        /// table and per row are swallowed, so the method always returns true even when nothing was
-        /// copied.
+        /// table are swallowed. A row that fails to insert does not stop the others; the first
+        /// such error is thrown at the end, instead of the finish message.
         /// </summary>
         public bool CopyTo(DataBase destDataBase)
         {
+            Exception error = null;
             progress = 0;
             string[] tableNames = Tables;
             // Total counts all rows plus the table count plus two. With 3 tables of 10 rows each
@@ -596,12 +597,13 @@ namespace ConnectionConfig
                         }
                         try
                         {
-                            // A row that fails to insert is skipped silently and still counts
-                            // toward progress.
+                            // A row that fails to insert is skipped, still counts toward progress
+                            // and makes the copy fail at the end.
                             command.ExecuteNonQuery();
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
+                            error = error ?? e;
                         }
                         command.Dispose();
                         command = null;
@@ -613,6 +615,10 @@ namespace ConnectionConfig
                 catch (Exception)
                 {
                 }
+            }
+            if (error != null)
+            {
+                throw error;
             }
             if (progressDelegate != null)
             {
@@ -656,9 +662,8 @@ namespace ConnectionConfig
                     }
                     else if (engine == DataBaseEngine.MySQL || engine == DataBaseEngine.Cloud)
                     {
-                        // Not filtered by schema, so tables from every database the account can
-                        // see are returned.
-                        DataTable dataTable = Query("SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = \"BASE TABLE\"");
+                        // Only the connected database's tables, not every one the account can see.
+                        DataTable dataTable = Query("SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_TYPE = \"BASE TABLE\"");
                         foreach (DataRow row in dataTable.Rows)
                         {
                             tables.Add(row["TABLE_NAME"].ToString());
