@@ -73,7 +73,7 @@ namespace Tests
                 () =>
                 {
                     daneFirmy["DaneFirmy.NIP"].Value = "7791983444";
-                    Czekaj(() => daneFirmy["DaneFirmy.REGON"].AsString != "");
+                    Czekaj(() => daneFirmy["DaneFirmy.REGON"].AsString != "" && !daneFirmy["DaneFirmy.REGON"].LockNotify);
                     daneFirmy["DaneFirmy.Kod"].Value = "62-090";
                     daneFirmy["DaneFirmy.Konto1"].Value = "PL09222200157416103400984854";
                 });
@@ -101,7 +101,7 @@ namespace Tests
                 var messages = Prowadz(() => Opcja(lista, "Dodaj"), Edytor<EditorKontrahent>(f =>
                 {
                     f.Editor["NIP"].Value = "5836605954";
-                    Czekaj(() => f.Editor["NAZWA"].AsString != "");
+                    Czekaj(() => f.Editor["KONTO"].AsString != "" && !f.UseWaitCursor);
                     Kliknij(f, f.Editor.ButtonText);
                 }));
                 Assert.Empty(messages);
